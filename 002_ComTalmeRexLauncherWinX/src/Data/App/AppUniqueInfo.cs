@@ -1,0 +1,21 @@
+namespace Com.TalmeRex.Launcher.WinX.Data.App
+{
+	/// <summary>
+	/// Immutable app identity. The label is optional and defaults to null.
+	/// </summary>
+	public class AppUniqueInfo : IAppUniqueInfo
+	{
+		public AppUniqueInfo( string packageName, string name, string label = null )
+		{
+			PackageName = packageName;
+			Name = name;
+			Label = label;
+		}
+
+		public string PackageName { get; }
+
+		public string Name { get; }
+
+		public string Label { get; }
+	}
+}

@@ -1,0 +1,18 @@
+using Newtonsoft.Json;
+
+namespace Com.TalmeRex.Launcher.WinX.Data.App
+{
+	/// <summary>
+	/// Contact fields are JsonIgnore, so they are never saved and must be reloaded.
+	/// </summary>
+	public class ContactApp : App
+	{
+		[JsonIgnore] public long contactId { get; set; }
+
+		[JsonIgnore] public string contactLookup { get; set; }
+
+		[JsonIgnore] public bool IsFavorite { get; set; }
+
+		[JsonIgnore] public string UriString { get; set; }
+	}
+}

@@ -1,0 +1,23 @@
+using Android.Graphics;
+using Com.TalmeRex.Launcher.WinX.Utility;
+
+namespace Com.TalmeRex.Launcher.WinX.Data.App
+{
+	public interface IAppInfo : IAppUniqueInfo
+	{
+		AppType AppType { get; }
+
+		/// <summary>
+		/// Redeclares IAppUniqueInfo.Label, so a single Label property on an implementer satisfies
+		/// both.
+		/// </summary>
+		string Label
+		{
+			get;
+		}
+
+		Bitmap ShortcutBitmap { get; }
+
+		int IconResource { get; }
+	}
+}

@@ -1,0 +1,12 @@
+namespace Com.TalmeRex.Launcher.WinX.Data;
+/// <summary>
+/// Describes one button; the resource fields hold Android resource ids, not text or images.
+/// </summary>
+public class ButtonData
+{
+    public int Id { get; set; }
+    public int NameResource { get; set; }
+    public int IconResource { get; set; }
+    public bool FullSpan { get; set; }
+    public bool Latched { get; set; }
+}

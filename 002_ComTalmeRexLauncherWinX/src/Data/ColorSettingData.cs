@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace Com.TalmeRex.Launcher.WinX.Data;
+/// <summary>
+/// Payload for a color picker dialog; CallbackFunction receives the Id back with the chosen color
+/// string.
+/// </summary>
+public class ColorSettingData
+{
+    public int Id { get; set; }
+    public int HeaderTextResource { get; set; }
+    public string SelectedColor { get; set; }
+    public IList<string> InitialColorList { get; set; }
+    public Action<int, string> CallbackFunction { get; set; }
+}
