@@ -22,8 +22,8 @@ public class GenerateResourceDesigner : Task
     {
         ["anim"] = (0x01, "Animation"), ["array"] = (0x02, "Array"), ["attr"] = (0x03, "Attribute"),
         ["bool"] = (0x04, "Boolean"), ["color"] = (0x05, "Color"), ["dimen"] = (0x06, "Dimension"),
-        ["font"] = (0x07, "Font"), ["drawable"] = (0x08, "Drawable"), ["id"] = (0x09, "Id"),
-        ["integer"] = (0x0a, "Integer"), ["layout"] = (0x0b, "Layout"), ["menu"] = (0x0c, "Menu"),
+        ["font"] = (0x07, "Font"), ["drawable"] = (0x08, "Drawable"), ["id"] = (0x0a, "Id"),
+        ["integer"] = (0x09, "Integer"), ["layout"] = (0x0b, "Layout"), ["menu"] = (0x0c, "Menu"),
         ["mipmap"] = (0x0d, "Mipmap"), ["raw"] = (0x0e, "Raw"), ["string"] = (0x0f, "String"),
         ["style"] = (0x10, "Style"), ["xml"] = (0x11, "Xml"), ["animator"] = (0x12, "Animator"),
         ["plurals"] = (0x13, "Plurals"),
