@@ -1,0 +1,78 @@
+// Stand-in of Mono.Android: Android.Views.MotionEvent, one touch (or mouse) event: action, position, times.
+using System;
+
+namespace Android.Views
+{
+    public sealed partial class MotionEvent : Java.Lang.Object
+    {
+        float x, y;
+
+        MotionEvent()
+        {
+        }
+
+        /// <summary>A new event; x and y are both the view-local and the raw (screen) position until offset.</summary>
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState) =>
+            new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y, RawX = x, RawY = y, MetaState = metaState, Source = InputSourceType.Touchscreen };
+
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) =>
+            Obtain(downTime, eventTime, action, x, y, (MetaKeyStates)metaState);
+
+        public static MotionEvent Obtain(MotionEvent other) =>
+            new MotionEvent
+            {
+                DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y,
+                RawX = other.RawX, RawY = other.RawY, MetaState = other.MetaState, Source = other.Source,
+            };
+
+        public MotionEventActions Action { get; set; }
+
+        public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
+
+        public int ActionIndex => ((int)Action & (int)MotionEventActions.PointerIndexMask) >> (int)MotionEventActions.PointerIndexShift;
+
+        public long DownTime { get; private set; }
+
+        public long EventTime { get; private set; }
+
+        public MetaKeyStates MetaState { get; private set; }
+
+        public InputSourceType Source { get; set; }
+
+        public int PointerCount => 1;
+
+        public float GetX() => x;
+
+        public float GetY() => y;
+
+        public float GetX(int pointerIndex) => x;
+
+        public float GetY(int pointerIndex) => y;
+
+        public float X => x;
+
+        public float Y => y;
+
+        public float RawX { get; private set; }
+
+        public float RawY { get; private set; }
+
+        public void OffsetLocation(float deltaX, float deltaY)
+        {
+            x += deltaX;
+            y += deltaY;
+        }
+
+        public void SetLocation(float x, float y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        public void Recycle()
+        {
+        }
+
+        public override string ToString() => "MotionEvent { action=" + Action + ", x=" + x + ", y=" + y + " }";
+    }
+}

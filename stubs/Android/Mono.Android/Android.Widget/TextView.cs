@@ -1,0 +1,253 @@
+// Stand-in of Mono.Android: Android.Widget.TextView. Keeps its text and look; setting Text raises TextChanged; the editor action is raised by OnEditorAction (the host's "type" ends with it).
+using System;
+using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Text;
+using Android.Util;
+using Android.Views;
+using Android.Views.InputMethods;
+
+namespace Android.Widget
+{
+    public partial class TextView : View
+    {
+        public TextView(Context context) : this(context, null, 0)
+        {
+        }
+
+        public TextView(Context context, IAttributeSet attrs) : this(context, attrs, 0)
+        {
+        }
+
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+            textSize = TypedValue.ApplyDimension(ComplexUnitType.Sp, 14, Resources.DisplayMetrics);
+            if (attrs is XmlAttributeSet set)
+                ApplyTextAttributes(set);
+        }
+
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs, defStyleAttr)
+        {
+        }
+
+        protected TextView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        void ApplyTextAttributes(XmlAttributeSet set)
+        {
+            var res = Android.Content.Res.Resources.System;
+            string value = set.GetFrameworkValue("text");
+            if (value != null)
+                text = res.ResolveString(value);
+            value = set.GetFrameworkValue("hint");
+            if (value != null)
+                Hint = res.ResolveString(value);
+            value = set.GetFrameworkValue("textSize");
+            if (value != null)
+                textSize = res.ResolveDimension(value);
+            value = set.GetFrameworkValue("textColor");
+            if (value != null && TryColor(value, out int color))
+                currentTextColor = color;
+            value = set.GetFrameworkValue("gravity");
+            if (value != null)
+                Gravity = GravityParser.Parse(value);
+            value = set.GetFrameworkValue("maxLines");
+            if (value != null && int.TryParse(value, out int lines))
+                MaxLines = lines;
+            value = set.GetFrameworkValue("singleLine");
+            if (value == "true")
+                MaxLines = 1;
+        }
+
+        static bool TryColor(string value, out int color)
+        {
+            try
+            {
+                color = Android.Content.Res.Resources.System.ResolveColorArgb(value);
+                return true;
+            }
+            catch (Android.Content.Res.Resources.NotFoundException)
+            {
+                color = 0;
+                return false;
+            }
+        }
+
+        // ---------------------------------------------------------------- text
+
+        string text = "";
+
+        /// <summary>The text; setting it raises BeforeTextChanged, TextChanged and AfterTextChanged (and the watchers).</summary>
+        public virtual string Text
+        {
+            get => text;
+            set => SetTextInternal(value ?? "");
+        }
+
+        public virtual Java.Lang.ICharSequence TextFormatted
+        {
+            get => new Java.Lang.String(text);
+            set => SetTextInternal(value?.ToString() ?? "");
+        }
+
+        public void SetText(string text, BufferType type) => Text = text;
+
+        public void SetText(int resid) => Text = Resources.GetString(resid);
+
+        public virtual void Append(string text) => Text = this.text + text;
+
+        internal void SetTextInternal(string value)
+        {
+            string old = text;
+            text = value;
+            OnTextChanged(new Java.Lang.String(value), 0, old.Length, value.Length);
+            TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length));
+        }
+
+        protected virtual void OnTextChanged(Java.Lang.ICharSequence text, int start, int lengthBefore, int lengthAfter)
+        {
+        }
+
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+
+        public virtual string Hint { get; set; }
+
+        public int SelectionStart { get; private set; }
+
+        public int SelectionEnd { get; private set; }
+
+        /// <summary>Stand-in: sets the cursor (EditText.SetSelection uses it).</summary>
+        internal void Select(int start, int stop)
+        {
+            SelectionStart = Math.Max(0, Math.Min(start, text.Length));
+            SelectionEnd = Math.Max(0, Math.Min(stop, text.Length));
+        }
+
+        // ---------------------------------------------------------------- look
+
+        int currentTextColor = unchecked((int)0xff000000);
+        float textSize;
+
+        public virtual void SetTextColor(Color color) => currentTextColor = color.ToArgb();
+
+        public int CurrentTextColor => currentTextColor;
+
+        /// <summary>The text size in pixels.</summary>
+        public virtual float TextSize
+        {
+            get => textSize;
+            set => SetTextSize(ComplexUnitType.Sp, value);
+        }
+
+        public virtual void SetTextSize(ComplexUnitType unit, float size) => textSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
+
+        public virtual Typeface Typeface { get; set; }
+
+        public virtual GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
+
+        public virtual TextUtils.TruncateAt Ellipsize { get; set; }
+
+        public virtual int MaxLines { get; set; } = int.MaxValue;
+
+        public virtual void SetMaxLines(int maxLines) => MaxLines = maxLines;
+
+        public int MaxWidth { get; private set; } = int.MaxValue;
+
+        public virtual void SetMaxWidth(int maxPixels) => MaxWidth = maxPixels;
+
+        public bool HorizontallyScrolling { get; private set; }
+
+        public virtual void SetHorizontallyScrolling(bool whether) => HorizontallyScrolling = whether;
+
+        public virtual Android.Text.Util.MatchOptions AutoLinkMask { get; set; }
+
+        public virtual int CompoundDrawablePadding { get; set; }
+
+        readonly Drawable[] compoundDrawables = new Drawable[4];
+
+        public virtual void SetCompoundDrawablesRelative(Drawable start, Drawable top, Drawable end, Drawable bottom)
+        {
+            compoundDrawables[0] = start;
+            compoundDrawables[1] = top;
+            compoundDrawables[2] = end;
+            compoundDrawables[3] = bottom;
+        }
+
+        public Drawable[] GetCompoundDrawablesRelative() => (Drawable[])compoundDrawables.Clone();
+
+        // ---------------------------------------------------------------- editor action
+
+        IOnEditorActionListener onEditorAction;
+
+        public virtual ImeAction ImeOptions { get; set; }
+
+        public virtual void SetOnEditorActionListener(IOnEditorActionListener l) => onEditorAction = l;
+
+        public event EventHandler<EditorActionEventArgs> EditorAction
+        {
+            add
+            {
+                if (!(onEditorAction is EditorActionAdapter adapter))
+                    SetOnEditorActionListener(adapter = new EditorActionAdapter());
+                adapter.Handler += value;
+            }
+            remove
+            {
+                if (onEditorAction is EditorActionAdapter adapter)
+                    adapter.Handler -= value;
+            }
+        }
+
+        /// <summary>What the keyboard's action key does: the listener is asked first.</summary>
+        public virtual void OnEditorAction(ImeAction actionCode)
+        {
+            onEditorAction?.OnEditorAction(this, actionCode, null);
+        }
+
+        public override string ToString() => base.ToString() + " \"" + text + "\"";
+
+        public partial interface IOnEditorActionListener
+        {
+            bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e);
+        }
+
+        public partial class EditorActionEventArgs : EventArgs
+        {
+            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
+            {
+                Handled = handled;
+                ActionId = actionId;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public ImeAction ActionId { get; private set; }
+
+            public KeyEvent Event { get; private set; }
+        }
+
+        sealed class EditorActionAdapter : Java.Lang.Object, IOnEditorActionListener
+        {
+            public EventHandler<EditorActionEventArgs> Handler;
+
+            public bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e)
+            {
+                if (Handler == null)
+                    return false;
+                var args = new EditorActionEventArgs(true, actionId, e);
+                Handler(v, args);
+                return args.Handled;
+            }
+        }
+
+        public enum BufferType
+        {
+            Normal = 0,
+            Spannable = 1,
+            Editable = 2,
+        }
+    }
+}
