@@ -18,6 +18,15 @@ namespace Android.Views
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) =>
             Obtain(downTime, eventTime, action, x, y, (MetaKeyStates)metaState);
 
+        /// <summary>Stand-in: an event at a view-local point with its screen position (what the host's taps make).</summary>
+        internal static MotionEvent ObtainAt(long downTime, long eventTime, MotionEventActions action, float x, float y, float rawX, float rawY)
+        {
+            var e = Obtain(downTime, eventTime, action, x, y, MetaKeyStates.None);
+            e.RawX = rawX;
+            e.RawY = rawY;
+            return e;
+        }
+
         public static MotionEvent Obtain(MotionEvent other) =>
             new MotionEvent
             {

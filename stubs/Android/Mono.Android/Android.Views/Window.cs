@@ -1,6 +1,6 @@
 // Stand-in of Mono.Android: Android.Views.Window, the window of an activity or dialog: a decor view (a frame the
-// size of the display) that holds the content view. The activity/dialog owner creates it and shows it; the host
-// dumps DecorView.
+// size of the display) that holds the content view. Its owner (activity, dialog) creates it and shows it with
+// Android.Stub.ViewTree.AddWindow(DecorView, owner).
 using Android.Content;
 
 namespace Android.Views
@@ -24,15 +24,6 @@ namespace Android.Views
             var decor = new Android.Widget.FrameLayout(Context);
             decor.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             return decor;
-        }
-
-        /// <summary>Stand-in: the window is shown (its views are attached) or hidden.</summary>
-        public void SetShown(bool shown)
-        {
-            if (shown)
-                DecorView.DispatchAttachedToWindow();
-            else
-                DecorView.DispatchDetachedFromWindow();
         }
 
         public virtual void SetContentView(View view)

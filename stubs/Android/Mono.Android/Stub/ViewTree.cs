@@ -1,0 +1,302 @@
+// Part of the Android stand-in, not of Android: the host's view of the screen. It keeps the open windows (the
+// activity's decor view, dialogs and popups, bottom to top), prints a view tree, finds views by id name, text or
+// content description, and acts on them as a finger or keyboard would (tap, long tap, typing, keys, menu choice).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Stub
+{
+    public static class ViewTree
+    {
+        static readonly object gate = new object();
+        static readonly List<(View Root, object Owner)> windows = new List<(View, object)>();
+
+        // ---------------------------------------------------------------- windows
+
+        /// <summary>The roots of the open windows, bottom to top.</summary>
+        public static IReadOnlyList<View> Windows
+        {
+            get { lock (gate) return windows.Select(w => w.Root).ToArray(); }
+        }
+
+        /// <summary>The top window's root, or null.</summary>
+        public static View TopWindow
+        {
+            get { lock (gate) return windows.Count == 0 ? null : windows[windows.Count - 1].Root; }
+        }
+
+        /// <summary>Opens a window (an activity's Window.DecorView, a dialog's, a popup's content): its views are
+        /// attached (OnAttachedToWindow) and it goes on top. The owner is what opened it (Activity, Dialog, PopupWindow).</summary>
+        public static void AddWindow(View root, object owner = null)
+        {
+            lock (gate)
+            {
+                windows.RemoveAll(w => w.Root == root);
+                windows.Add((root, owner));
+            }
+            root.DispatchAttachedToWindow();
+        }
+
+        /// <summary>Closes a window: its views are detached.</summary>
+        public static void RemoveWindow(View root)
+        {
+            int removed;
+            lock (gate)
+                removed = windows.RemoveAll(w => w.Root == root);
+            if (removed > 0)
+                root.DispatchDetachedFromWindow();
+        }
+
+        /// <summary>What opened the window of this root (null when unknown).</summary>
+        public static object OwnerOf(View root)
+        {
+            lock (gate)
+                return windows.FirstOrDefault(w => w.Root == root).Owner;
+        }
+
+        /// <summary>Closes the top window if it is a popup (what BACK or a touch outside does); true if one was closed.</summary>
+        public static bool DismissTopPopup()
+        {
+            object owner;
+            lock (gate)
+                owner = windows.Count == 0 ? null : windows[windows.Count - 1].Owner;
+            if (owner is PopupWindow popup)
+            {
+                popup.Dismiss();
+                return true;
+            }
+            return false;
+        }
+
+        // ---------------------------------------------------------------- system services of views
+
+        /// <summary>The service of Context.GetSystemService that this part of the stand-in provides (layout inflater,
+        /// input method manager, window manager), or null for any other name.</summary>
+        public static object SystemService(Context context, string name)
+        {
+            switch (name)
+            {
+                case "layout_inflater":
+                    return LayoutInflater.From(context);
+                case "input_method":
+                    return Android.Views.InputMethods.InputMethodManager.Instance;
+                case "window":
+                    return WindowManager.Instance;
+                default:
+                    return null;
+            }
+        }
+
+        // ---------------------------------------------------------------- printing
+
+        /// <summary>One line per visible view, indented two spaces per depth: type, #idName, "text", [checked],
+        /// [disabled], [selected].</summary>
+        public static string Dump(View root)
+        {
+            var sb = new StringBuilder();
+            DumpInto(sb, root, 0);
+            return sb.ToString();
+        }
+
+        /// <summary>Every open window, bottom to top, each under a "window: ..." line.</summary>
+        public static string DumpAll()
+        {
+            var sb = new StringBuilder();
+            (View Root, object Owner)[] all;
+            lock (gate)
+                all = windows.ToArray();
+            foreach (var (root, owner) in all)
+            {
+                sb.Append("window: ").Append(owner?.GetType().Name ?? root.GetType().Name).Append('\n');
+                DumpInto(sb, root, 1);
+            }
+            return sb.ToString();
+        }
+
+        static void DumpInto(StringBuilder sb, View view, int depth)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return;
+            sb.Append(' ', depth * 2).Append(Describe(view)).Append('\n');
+            if (view is ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    DumpInto(sb, group.GetChildAt(i), depth + 1);
+        }
+
+        /// <summary>The dump line of one view (without indentation).</summary>
+        public static string Describe(View view)
+        {
+            var sb = new StringBuilder(view.GetType().Name);
+            string idName = view.Id != View.NoId ? ResourceTable.NameOf(view.Id) : null;
+            if (idName != null)
+                sb.Append(" #").Append(idName);
+            string text = TextOf(view);
+            if (text != null)
+                sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+            if (view is CompoundButton button && button.Checked)
+                sb.Append(" [checked]");
+            if (view is ProgressBar bar)
+                sb.Append(" [").Append(bar.Progress).Append('/').Append(bar.Max).Append(']');
+            if (!view.Enabled)
+                sb.Append(" [disabled]");
+            if (view.Selected)
+                sb.Append(" [selected]");
+            return sb.ToString();
+        }
+
+        static string TextOf(View view)
+        {
+            if (view is TextView textView)
+                return textView.Text;
+            if (view is SearchView search)
+                return search.Query;
+            return null;
+        }
+
+        /// <summary>The visible texts of a tree, " | " between them (for one-line reports of popups and dialogs).</summary>
+        public static string Summary(View root)
+        {
+            var texts = Visible(root).Select(TextOf).Where(t => !string.IsNullOrWhiteSpace(t)).Take(12);
+            return string.Join(" | ", texts);
+        }
+
+        // ---------------------------------------------------------------- finding
+
+        static IEnumerable<View> Visible(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                yield break;
+            yield return view;
+            if (view is ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    foreach (var v in Visible(group.GetChildAt(i)))
+                        yield return v;
+        }
+
+        /// <summary>The nth (from 1) visible view of the tree whose id name is <paramref name="idNameOrText"/>; else
+        /// whose text is exactly it; else whose content description (or tooltip) is it. Null when none.</summary>
+        public static View Find(View root, string idNameOrText, int nth = 1)
+        {
+            if (root == null || idNameOrText == null)
+                return null;
+            var views = Visible(root).ToList();
+            var byId = views.Where(v => v.Id != View.NoId && ResourceTable.NameOf(v.Id) == idNameOrText).ToList();
+            if (byId.Count > 0)
+                return byId.ElementAtOrDefault(nth - 1);
+            var byText = views.Where(v => TextOf(v) == idNameOrText).ToList();
+            if (byText.Count > 0)
+                return byText.ElementAtOrDefault(nth - 1);
+            return views.Where(v => v.ContentDescription == idNameOrText || v.TooltipText == idNameOrText).ElementAtOrDefault(nth - 1);
+        }
+
+        /// <summary>Find over the open windows, top window first.</summary>
+        public static View Find(string idNameOrText, int nth = 1)
+        {
+            foreach (var root in Windows.Reverse())
+            {
+                var found = Find(root, idNameOrText, nth);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        // ---------------------------------------------------------------- acting
+
+        /// <summary>A finger tap on the view: down and up go to the view, or to the nearest ancestor that takes the
+        /// touch (touch listener or clickable); a list item that nothing takes clicks its list's item. True if a view
+        /// took it.</summary>
+        public static bool Tap(View view) => Press(view, 50);
+
+        /// <summary>A long press on the view (the up comes after the long-press time).</summary>
+        public static bool LongTap(View view) => Press(view, View.LongPressTimeout + 100);
+
+        static bool Press(View view, long duration)
+        {
+            long down = Environment.TickCount64;
+            for (View v = view; v != null; v = v.Parent as View)
+            {
+                var location = new int[2];
+                float x = v.Width / 2f, y = v.Height / 2f;
+                ScreenLocation(v, location);
+                var downEvent = MotionEvent.ObtainAt(down, down, MotionEventActions.Down, x, y, location[0] + x, location[1] + y);
+                if (v.DispatchTouchEvent(downEvent))
+                {
+                    var upEvent = MotionEvent.ObtainAt(down, down + duration, MotionEventActions.Up, x, y, location[0] + x, location[1] + y);
+                    v.DispatchTouchEvent(upEvent);
+                    return true;
+                }
+                if (v.Parent is AdapterView list && list.GetPositionForView(v) is int position && position != AdapterView.InvalidPosition)
+                {
+                    if (duration > View.LongPressTimeout)
+                        return false;
+                    return list.PerformItemClick(v, position, list.GetItemIdAtPosition(position));
+                }
+            }
+            return false;
+        }
+
+        static void ScreenLocation(View view, int[] location)
+        {
+            float x = 0, y = 0;
+            for (View v = view; v != null; v = v.Parent as View)
+            {
+                x += v.X;
+                y += v.Y;
+            }
+            location[0] = (int)x;
+            location[1] = (int)y;
+        }
+
+        /// <summary>Typing into the view: an EditText/TextView gets the text (TextChanged), a SearchView its query;
+        /// the view takes the focus first.</summary>
+        public static void Type(View view, string text)
+        {
+            view.RequestFocus();
+            switch (view)
+            {
+                case SearchView search:
+                    search.SetQuery(text, false);
+                    break;
+                case TextView textView:
+                    textView.Text = text;
+                    break;
+                default:
+                    throw new ArgumentException(view + " takes no text");
+            }
+        }
+
+        /// <summary>Presses and releases a key on the window of this root (the focused view gets it first).
+        /// True if a view handled it.</summary>
+        public static bool Key(View root, Keycode code, MetaKeyStates meta = MetaKeyStates.None)
+        {
+            long now = Environment.TickCount64;
+            bool down = root.DispatchKeyEvent(new KeyEvent(now, now, KeyEventActions.Down, code, 0, meta));
+            bool up = root.DispatchKeyEvent(new KeyEvent(now, now, KeyEventActions.Up, code, 0, meta));
+            return down || up;
+        }
+
+        /// <summary>Chooses an item of the open popup (the top window, when it is a popup): the view found there by id
+        /// name or text is tapped. False when no popup is open or it has no such item.</summary>
+        public static bool ChooseMenuItem(string idNameOrText)
+        {
+            View top;
+            object owner;
+            lock (gate)
+            {
+                if (windows.Count == 0)
+                    return false;
+                (top, owner) = windows[windows.Count - 1];
+            }
+            if (!(owner is PopupWindow))
+                return false;
+            var item = Find(top, idNameOrText);
+            return item != null && Tap(item);
+        }
+    }
+}
