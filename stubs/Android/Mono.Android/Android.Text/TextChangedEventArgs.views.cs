@@ -48,3 +48,10 @@ namespace Android.Text.Util
         All = 15,
     }
 }
+
+namespace Android.Text.Method
+{
+    public partial interface ITransformationMethod
+    {
+    }
+}

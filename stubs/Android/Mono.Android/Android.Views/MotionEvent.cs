@@ -50,6 +50,10 @@ namespace Android.Views
 
         public int PointerCount => 1;
 
+        public int GetPointerId(int pointerIndex) => 0;
+
+        public int FindPointerIndex(int pointerId) => pointerId == 0 ? 0 : -1;
+
         public float GetX() => x;
 
         public float GetY() => y;

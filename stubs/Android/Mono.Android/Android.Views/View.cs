@@ -400,6 +400,14 @@ namespace Android.Views
             set => translationY = value - top;
         }
 
+        public virtual float GetX() => X;
+
+        public virtual float GetY() => Y;
+
+        public virtual void SetX(float x) => X = x;
+
+        public virtual void SetY(float y) => Y = y;
+
         public virtual float Alpha { get; set; } = 1f;
 
         /// <summary>Stand-in: how far the content is scrolled (scrolling containers set it).</summary>
@@ -419,7 +427,11 @@ namespace Android.Views
             paddingBottom = bottom;
         }
 
+        public virtual void SetPaddingRelative(int start, int top, int end, int bottom) => SetPadding(start, top, end, bottom);
+
         public virtual LayoutDirection LayoutDirection { get; set; }
+
+        public virtual TextAlignment TextAlignment { get; set; } = TextAlignment.Gravity;
 
         // ---------------------------------------------------------------- background and look
 
@@ -499,6 +511,8 @@ namespace Android.Views
                 Clickable = true;
             onClick = l;
         }
+
+        public virtual bool HasOnClickListeners => onClick != null;
 
         public event EventHandler Click
         {

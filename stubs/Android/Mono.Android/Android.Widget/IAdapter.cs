@@ -3,7 +3,7 @@ using Android.Views;
 
 namespace Android.Widget
 {
-    public partial interface IAdapter
+    public partial interface IAdapter : System.IDisposable
     {
         int Count { get; }
 

@@ -114,6 +114,9 @@ namespace Android.Widget
 
         public virtual string Hint { get; set; }
 
+        /// <summary>How the text is shown (a password method masks it); the text itself is kept as typed.</summary>
+        public virtual Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
+
         public int SelectionStart { get; private set; }
 
         public int SelectionEnd { get; private set; }
