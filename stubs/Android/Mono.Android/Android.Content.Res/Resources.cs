@@ -481,10 +481,11 @@ namespace Android.Content.Res
                 foreach (var item in element.Elements("item"))
                     yield return new KeyValuePair<string, string>((string)item.Attribute("name"), item.Value.Trim());
                 string parent = (string)element.Attribute("parent");
+                string realName = (string)element.Attribute("name");
                 if (parent != null)
-                    name = parent.StartsWith("@android:", StringComparison.Ordinal) || parent.StartsWith("android:", StringComparison.Ordinal) ? null : parent.Replace("@style/", "");
+                    name = parent.StartsWith("@android:", StringComparison.Ordinal) || parent.StartsWith("android:", StringComparison.Ordinal) || parent.Length == 0 ? null : parent.Replace("@style/", "");
                 else
-                    name = name.Contains('.') ? name.Substring(0, name.LastIndexOf('.')) : null;
+                    name = realName.Contains('.') ? realName.Substring(0, realName.LastIndexOf('.')) : null;
             }
         }
 
