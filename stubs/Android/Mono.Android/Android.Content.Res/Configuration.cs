@@ -16,17 +16,11 @@ namespace Android.Content.Res
 
         public Android.OS.LocaleList Locales => new Android.OS.LocaleList(Locale);
 
-        public int ScreenWidthDp { get; set; }
-
-        public int ScreenHeightDp { get; set; }
-
         internal static Configuration FromDevice(Android.Util.DisplayMetrics metrics)
         {
             var configuration = new Configuration
             {
                 Orientation = metrics.WidthPixels > metrics.HeightPixels ? Orientation.Landscape : Orientation.Portrait,
-                ScreenWidthDp = (int)(metrics.WidthPixels / metrics.Density),
-                ScreenHeightDp = (int)(metrics.HeightPixels / metrics.Density),
             };
             if ((bool?)Android.Stub.Device.Setting("display", "night") == true)
                 configuration.UiMode = UiMode.TypeNormal | UiMode.NightYes;

@@ -297,8 +297,6 @@ namespace Android.Content.Res
 
         public virtual Color GetColor(int id, Theme theme) => GetColor(id);
 
-        public virtual ColorStateList GetColorStateList(int id) => ColorStateList.ValueOf(GetColor(id));
-
         /// <summary>Stand-in: a color value (#RGB, #ARGB, #RRGGBB, #AARRGGBB, @color/x, ?attr/x, @android:color/x) as ARGB.</summary>
         internal int ResolveColorArgb(string value, Theme theme = null)
         {
@@ -406,11 +404,6 @@ namespace Android.Content.Res
             return ResourceTable.IdOf(type, name);
         }
 
-        public virtual string GetResourceName(int resid) =>
-            ResourceTable.NameOf(resid) is string name ? ResourceTable.TypeOf(resid) + "/" + name : throw new NotFoundException("Resource ID #0x" + resid.ToString("x"));
-
-        public virtual string GetResourceEntryName(int resid) => ResourceTable.NameOf(resid) ?? throw new NotFoundException("Resource ID #0x" + resid.ToString("x"));
-
         /// <summary>The file of an xml/, menu/ or layout/ resource as a compiled parser gives it: references as "@id"
         /// (decimal), attribute names without namespace prefix, no namespace declarations.</summary>
         public virtual XmlReader GetXml(int id)
@@ -420,8 +413,6 @@ namespace Android.Content.Res
             var compiled = new XDocument(Compile(source.Root));
             return compiled.CreateReader();
         }
-
-        public virtual XmlReader GetLayout(int id) => GetXml(id);
 
         /// <summary>Stand-in: the path of the file of a file resource (layout, menu, xml, anim, drawable, font, raw).</summary>
         internal static string FileOf(int id)

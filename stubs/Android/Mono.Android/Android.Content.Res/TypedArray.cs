@@ -22,18 +22,6 @@ namespace Android.Content.Res
 
         public int Length() => names.Length;
 
-        public int IndexCount
-        {
-            get
-            {
-                int count = 0;
-                for (int i = 0; i < names.Length; i++)
-                    if (HasValue(i))
-                        count++;
-                return count;
-            }
-        }
-
         string Raw(int index) => index >= 0 && index < names.Length && names[index] != null ? lookup(names[index]) : null;
 
         public bool HasValue(int index) => Raw(index) != null;
@@ -45,8 +33,6 @@ namespace Android.Content.Res
         }
 
         public string GetText(int index) => GetString(index);
-
-        public string GetNonResourceString(int index) => Raw(index);
 
         public bool GetBoolean(int index, bool defValue)
         {

@@ -24,15 +24,6 @@ namespace Android.Util
 
         public float Ydpi { get; set; } = DensityDefault;
 
-        public virtual void SetToDefaults()
-        {
-            Density = ScaledDensity = 1f;
-            DensityDpi = DensityDefault;
-            Xdpi = Ydpi = DensityDefault;
-            WidthPixels = 1080;
-            HeightPixels = 1920;
-        }
-
         /// <summary>The metrics of the device: device.json's "display" object over the defaults.</summary>
         internal static DisplayMetrics FromDevice()
         {

@@ -21,11 +21,6 @@ namespace Android.Views.Animations
         /// <summary>Stand-in: how many times it was started (on a view or directly).</summary>
         public int StartCount { get; private set; }
 
-        public virtual bool HasStarted => StartCount > 0;
-
-        /// <summary>Always true: an animation ends as soon as it starts.</summary>
-        public virtual bool HasEnded => StartCount > 0;
-
         public virtual void Start() => StartCount++;
 
         public virtual void Cancel()

@@ -53,16 +53,6 @@ namespace Android.Views
         ViewEnd = 6,
     }
 
-    public enum TextDirection
-    {
-        Inherit = 0,
-        FirstStrong = 1,
-        AnyRtl = 2,
-        Ltr = 3,
-        Rtl = 4,
-        Locale = 5,
-    }
-
     public enum LayoutDirection
     {
         Ltr = 0,
@@ -79,35 +69,6 @@ namespace Android.Views
         Up = 33,
         Right = 66,
         Down = 130,
-    }
-
-    public enum DescendantFocusability
-    {
-        BeforeDescendants = 131072,
-        AfterDescendants = 262144,
-        BlockDescendants = 393216,
-    }
-
-    public enum ScrollbarStyles
-    {
-        InsideOverlay = 0,
-        InsideInset = 16777216,
-        OutsideOverlay = 33554432,
-        OutsideInset = 50331648,
-    }
-
-    public enum OverScrollMode
-    {
-        Always = 0,
-        IfContentScrolls = 1,
-        Never = 2,
-    }
-
-    public enum LayerType
-    {
-        None = 0,
-        Software = 1,
-        Hardware = 2,
     }
 
     [Flags]
@@ -131,31 +92,6 @@ namespace Android.Views
         Immersive = 2048,
         ImmersiveSticky = 4096,
         LightStatusBar = 8192,
-    }
-
-    public enum FeedbackConstants
-    {
-        NoHaptics = -1,
-        LongPress = 0,
-        VirtualKey = 1,
-        KeyboardTap = 3,
-        ClockTick = 4,
-        ContextClick = 6,
-        KeyboardPress = 3,
-        KeyboardRelease = 7,
-        VirtualKeyRelease = 8,
-        TextHandleMove = 9,
-        GestureStart = 12,
-        GestureEnd = 13,
-        Confirm = 16,
-        Reject = 17,
-    }
-
-    [Flags]
-    public enum FeedbackFlags
-    {
-        IgnoreViewSetting = 1,
-        IgnoreGlobalSetting = 2,
     }
 
     public enum SoundEffects
@@ -242,36 +178,6 @@ namespace Android.Views
         DrawsSystemBarBackgrounds = -2147483648,
     }
 
-    public enum WindowManagerTypes
-    {
-        BaseApplication = 1,
-        Application = 2,
-        ApplicationStarting = 3,
-        ApplicationPanel = 1000,
-        ApplicationSubPanel = 1002,
-        SystemAlert = 2003,
-        Toast = 2005,
-        ApplicationOverlay = 2038,
-    }
-
-    public enum WindowFeatures
-    {
-        OptionsPanel = 0,
-        NoTitle = 1,
-        Progress = 2,
-        LeftIcon = 3,
-        RightIcon = 4,
-        IndeterminateProgress = 5,
-        ContextMenu = 6,
-        CustomTitle = 7,
-        ActionBar = 8,
-        ActionBarOverlay = 9,
-        ActionModeOverlay = 10,
-        SwipeToDismiss = 11,
-        ContentTransitions = 12,
-        ActivityTransitions = 13,
-    }
-
     public enum SurfaceOrientation
     {
         Rotation0 = 0,
@@ -331,57 +237,11 @@ namespace Android.Views
         Any = -256,
     }
 
-    [Flags]
-    public enum MotionEventButtonState
-    {
-        Primary = 1,
-        Secondary = 2,
-        Tertiary = 4,
-        Back = 8,
-        Forward = 16,
-        StylusPrimary = 32,
-        StylusSecondary = 64,
-    }
-
-    public enum Axis
-    {
-        X = 0,
-        Y = 1,
-        Pressure = 2,
-        Size = 3,
-        Vscroll = 9,
-        Hscroll = 10,
-        Z = 11,
-        Rx = 12,
-        Ry = 13,
-        Rz = 14,
-        HatX = 15,
-        HatY = 16,
-        Ltrigger = 17,
-        Rtrigger = 18,
-    }
-
     public enum KeyEventActions
     {
         Down = 0,
         Up = 1,
         Multiple = 2,
-    }
-
-    [Flags]
-    public enum KeyEventFlags
-    {
-        WokeHere = 1,
-        SoftKeyboard = 2,
-        KeepTouchMode = 4,
-        FromSystem = 8,
-        EditorAction = 16,
-        Canceled = 32,
-        VirtualHardKey = 64,
-        LongPress = 128,
-        CanceledLongPress = 256,
-        Tracking = 512,
-        Fallback = 1024,
     }
 
     [Flags]
@@ -409,29 +269,5 @@ namespace Android.Views
         Pointer2Up = 262,
         Pointer3Down = 517,
         Pointer3Up = 518,
-    }
-
-    public enum ShowAsAction
-    {
-        Never = 0,
-        IfRoom = 1,
-        Always = 2,
-        WithText = 4,
-        CollapseActionView = 8,
-    }
-
-    [Flags]
-    public enum MenuAppendFlags
-    {
-        None = 0,
-        AppendToGroup = 1,
-    }
-
-    [Flags]
-    public enum MenuPerformFlags
-    {
-        None = 0,
-        NoClose = 1,
-        AlwaysClose = 2,
     }
 }

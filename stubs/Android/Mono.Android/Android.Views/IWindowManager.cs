@@ -1,4 +1,4 @@
-// Stand-in of Mono.Android: Android.Views.IWindowManager (Activity.WindowManager) and Display.
+// Stand-in of Mono.Android: Android.Views.IWindowManager (Activity.WindowManager) and Display (its rotation).
 namespace Android.Views
 {
     public partial interface IWindowManager
@@ -27,20 +27,6 @@ namespace Android.Views
                 int degrees = (int?)Android.Stub.Device.Setting("display", "rotation") ?? 0;
                 return (SurfaceOrientation)((degrees / 90) & 3);
             }
-        }
-
-        public int DisplayId => 0;
-
-        public void GetMetrics(Android.Util.DisplayMetrics outMetrics)
-        {
-            var metrics = Android.Content.Res.Resources.System.DisplayMetrics;
-            outMetrics.Density = metrics.Density;
-            outMetrics.ScaledDensity = metrics.ScaledDensity;
-            outMetrics.DensityDpi = metrics.DensityDpi;
-            outMetrics.WidthPixels = metrics.WidthPixels;
-            outMetrics.HeightPixels = metrics.HeightPixels;
-            outMetrics.Xdpi = metrics.Xdpi;
-            outMetrics.Ydpi = metrics.Ydpi;
         }
     }
 }

@@ -35,16 +35,6 @@ namespace Android.Views
 
         public InputSourceType Source { get; set; }
 
-        public bool IsCtrlPressed => (MetaState & MetaKeyStates.CtrlOn) != 0;
-
-        public bool IsAltPressed => (MetaState & MetaKeyStates.AltOn) != 0;
-
-        public bool IsShiftPressed => (MetaState & MetaKeyStates.ShiftOn) != 0;
-
-        public bool IsMetaPressed => (MetaState & MetaKeyStates.MetaOn) != 0;
-
-        public bool IsLongPress => RepeatCount > 0;
-
         public override string ToString() => "KeyEvent { action=" + Action + ", keyCode=" + KeyCode + ", metaState=" + MetaState + " }";
     }
 }

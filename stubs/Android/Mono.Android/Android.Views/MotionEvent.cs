@@ -38,8 +38,6 @@ namespace Android.Views
 
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
 
-        public int ActionIndex => ((int)Action & (int)MotionEventActions.PointerIndexMask) >> (int)MotionEventActions.PointerIndexShift;
-
         public long DownTime { get; private set; }
 
         public long EventTime { get; private set; }
@@ -47,8 +45,6 @@ namespace Android.Views
         public MetaKeyStates MetaState { get; private set; }
 
         public InputSourceType Source { get; set; }
-
-        public int PointerCount => 1;
 
         public int GetPointerId(int pointerIndex) => 0;
 

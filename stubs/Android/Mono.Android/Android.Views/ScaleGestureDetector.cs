@@ -22,21 +22,11 @@ namespace Android.Views
         public partial interface IOnScaleGestureListener
         {
             bool OnScale(ScaleGestureDetector detector);
-
-            bool OnScaleBegin(ScaleGestureDetector detector);
-
-            void OnScaleEnd(ScaleGestureDetector detector);
         }
 
         public partial class SimpleOnScaleGestureListener : Java.Lang.Object, IOnScaleGestureListener
         {
             public virtual bool OnScale(ScaleGestureDetector detector) => false;
-
-            public virtual bool OnScaleBegin(ScaleGestureDetector detector) => true;
-
-            public virtual void OnScaleEnd(ScaleGestureDetector detector)
-            {
-            }
         }
     }
 }

@@ -132,8 +132,6 @@ namespace Android.Views
             const int ModeShift = 30;
             const int ModeMask = 0x3 << ModeShift;
 
-            public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & ~ModeMask) | ((int)mode & ModeMask);
-
             public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & ModeMask);
 
             public static int GetSize(int measureSpec) => measureSpec & ~ModeMask;

@@ -204,18 +204,6 @@ namespace Android.Views
         {
         }
 
-        /// <summary>Visible itself and all its ancestors.</summary>
-        public virtual bool IsShown
-        {
-            get
-            {
-                for (View view = this; view != null; view = view.Parent as View)
-                    if (view.Visibility != ViewStates.Visible)
-                        return false;
-                return true;
-            }
-        }
-
         bool enabled = true;
 
         public virtual bool Enabled

@@ -272,7 +272,6 @@ namespace Android.Views
         /// <summary>The size a parent gives a child: a number of pixels, MatchParent or WrapContent.</summary>
         public partial class LayoutParams : Java.Lang.Object
         {
-            public const int FillParent = -1;
             public const int MatchParent = -1;
             public const int WrapContent = -2;
 

@@ -50,12 +50,6 @@ namespace Android.Views
 
         public virtual void AddFlags(WindowManagerFlags flags) => Flags |= flags;
 
-        public virtual void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
-
         public virtual void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
-
-        public virtual SoftInput SoftInputMode { get; private set; }
-
-        public virtual void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
     }
 }

@@ -12,8 +12,6 @@ namespace Android.Views
             public static int StatusBars() => 1;
 
             public static int NavigationBars() => 2;
-
-            public static int SystemBars() => StatusBars() | NavigationBars();
         }
     }
 
@@ -31,7 +29,7 @@ namespace Android.Views
     {
         public int SystemBarsBehavior { get; set; }
 
-        public int HiddenTypes { get; private set; }
+        int HiddenTypes { get; set; }
 
         public void Hide(int types) => HiddenTypes |= types;
 

@@ -77,9 +77,6 @@ namespace Android.Widget
 
         public virtual int Count => RawAdapter?.Count ?? 0;
 
-        public virtual Java.Lang.Object GetItemAtPosition(int position) =>
-            RawAdapter == null || position < 0 || position >= RawAdapter.Count ? null : RawAdapter.GetItem(position);
-
         public virtual long GetItemIdAtPosition(int position) => RawAdapter?.GetItemId(position) ?? long.MinValue;
 
         public virtual int FirstVisiblePosition => 0;

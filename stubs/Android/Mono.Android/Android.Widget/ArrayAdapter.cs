@@ -16,14 +16,12 @@ namespace Android.Widget
         IList originalItems;
         readonly int resource;
         readonly int textViewResourceId;
-        int dropDownResource;
         Filter filter;
 
         internal ArrayAdapter(Context context, int resource, int textViewResourceId, IList objects)
         {
             Context = context;
             this.resource = resource;
-            dropDownResource = resource;
             this.textViewResourceId = textViewResourceId;
             items = objects;
         }
@@ -52,11 +50,9 @@ namespace Android.Widget
             NotifyDataSetChanged();
         }
 
-        public virtual void SetDropDownViewResource(int resource) => dropDownResource = resource;
-
         public override View GetView(int position, View convertView, ViewGroup parent) => ViewOf(position, convertView, parent, resource);
 
-        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => ViewOf(position, convertView, parent, dropDownResource);
+        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => ViewOf(position, convertView, parent, resource);
 
         View ViewOf(int position, View convertView, ViewGroup parent, int layout)
         {
@@ -151,18 +147,9 @@ namespace Android.Widget
 
         public new T GetItem(int position) => (T)items[position];
 
-        public virtual int GetPosition(T item) => items.IndexOf(item);
-
         public virtual void Add(T @object)
         {
             items.Add(@object);
-            NotifyDataSetChanged();
-        }
-
-        public virtual void AddAll(ICollection<T> collection)
-        {
-            foreach (var item in collection)
-                items.Add(item);
             NotifyDataSetChanged();
         }
 

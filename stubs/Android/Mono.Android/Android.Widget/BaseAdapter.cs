@@ -30,8 +30,6 @@ namespace Android.Widget
 
         public virtual bool HasStableIds => false;
 
-        public virtual bool IsEmpty => Count == 0;
-
         public virtual void NotifyDataSetChanged() => Changed?.Invoke();
 
         public virtual void NotifyDataSetInvalidated() => Changed?.Invoke();

@@ -41,8 +41,6 @@ namespace Android.Widget
             RebuildItems();
         }
 
-        public virtual IExpandableListAdapter ExpandableListAdapter => expandableAdapter;
-
         internal override void RebuildItems()
         {
             if (expandableAdapter == null)
@@ -105,14 +103,11 @@ namespace Android.Widget
         public virtual void SetSelectedGroup(int groupPosition) => SetSelection(groupPosition);
 
         IOnGroupClickListener onGroupClick;
-        IOnChildClickListener onChildClick;
 
         public virtual void SetOnGroupClickListener(IOnGroupClickListener onGroupClickListener) => onGroupClick = onGroupClickListener;
 
-        public virtual void SetOnChildClickListener(IOnChildClickListener onChildClickListener) => onChildClick = onChildClickListener;
-
         /// <summary>A click on a group row toggles the group unless the group listener handles it; a click on a child
-        /// row goes to the child listener; both then reach the item click listener as Android does.</summary>
+        /// row reaches the item click listener.</summary>
         public override bool PerformItemClick(View view, int position, long id)
         {
             if (expandableAdapter == null || view == null)
@@ -132,20 +127,12 @@ namespace Android.Widget
                     ExpandGroup(group);
                 return true;
             }
-            long childId = expandableAdapter.GetChildId(group, child);
-            if (onChildClick != null)
-                return onChildClick.OnChildClick(this, view, group, child, childId);
             return base.PerformItemClick(view, position, id);
         }
 
         public partial interface IOnGroupClickListener
         {
             bool OnGroupClick(ExpandableListView parent, View v, int groupPosition, long id);
-        }
-
-        public partial interface IOnChildClickListener
-        {
-            bool OnChildClick(ExpandableListView parent, View v, int groupPosition, int childPosition, long id);
         }
     }
 }

@@ -76,11 +76,10 @@ namespace Android.Widget
             return ctor?.Invoke(new object[] { Resources, bitmap }) as Drawable;
         }
 
-        ScaleType scaleType = ScaleType.FitCenter;
+        /// <summary>Stand-in: how the image fits (FitCenter until set).</summary>
+        public ScaleType ImageScaleType { get; private set; } = ScaleType.FitCenter;
 
-        public virtual void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
-
-        public virtual ScaleType GetScaleType() => scaleType;
+        public virtual void SetScaleType(ScaleType scaleType) => ImageScaleType = scaleType;
 
         public virtual void SetColorFilter(Color color) => ColorFilterColor = color;
 
@@ -97,13 +96,8 @@ namespace Android.Widget
                 this.name = name;
             }
 
-            public static readonly ScaleType Matrix = new ScaleType("MATRIX");
             public static readonly ScaleType FitXy = new ScaleType("FIT_XY");
-            public static readonly ScaleType FitStart = new ScaleType("FIT_START");
             public static readonly ScaleType FitCenter = new ScaleType("FIT_CENTER");
-            public static readonly ScaleType FitEnd = new ScaleType("FIT_END");
-            public static readonly ScaleType Center = new ScaleType("CENTER");
-            public static readonly ScaleType CenterCrop = new ScaleType("CENTER_CROP");
             public static readonly ScaleType CenterInside = new ScaleType("CENTER_INSIDE");
 
             public override string ToString() => name;

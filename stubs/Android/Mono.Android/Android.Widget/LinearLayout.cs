@@ -25,9 +25,6 @@ namespace Android.Widget
                 string gravity = set.GetFrameworkValue("gravity");
                 if (gravity != null)
                     Gravity = GravityParser.Parse(gravity);
-                string weightSum = set.GetFrameworkValue("weightSum");
-                if (weightSum != null)
-                    WeightSum = Android.Content.Res.Resources.System.ResolveFloat(weightSum);
             }
         }
 
@@ -45,8 +42,6 @@ namespace Android.Widget
 
         public virtual void SetGravity(GravityFlags gravity) => Gravity = gravity;
 
-        public virtual float WeightSum { get; set; } = -1;
-
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() =>
             Orientation == Orientation.Horizontal
                 ? new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent)
@@ -59,43 +54,29 @@ namespace Android.Widget
 
         protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
 
-        /// <summary>Margins plus a weight and a gravity.</summary>
+        /// <summary>Margins plus a gravity.</summary>
         public new partial class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
             }
 
-            public LayoutParams(int width, int height, float weight) : base(width, height)
-            {
-                Weight = weight;
-            }
-
             public LayoutParams(ViewGroup.LayoutParams p) : base(p)
             {
                 if (p is LayoutParams l)
-                {
-                    Weight = l.Weight;
                     Gravity = l.Gravity;
-                }
             }
 
             public LayoutParams(MarginLayoutParams source) : base(source)
             {
                 if (source is LayoutParams l)
-                {
-                    Weight = l.Weight;
                     Gravity = l.Gravity;
-                }
             }
 
             public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
             {
                 if (!(attrs is XmlAttributeSet set))
                     return;
-                string weight = set.GetFrameworkValue("layout_weight");
-                if (weight != null)
-                    Weight = Android.Content.Res.Resources.System.ResolveFloat(weight);
                 string gravity = set.GetFrameworkValue("layout_gravity");
                 if (gravity != null)
                     Gravity = GravityParser.Parse(gravity);
@@ -104,8 +85,6 @@ namespace Android.Widget
             protected LayoutParams(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
             {
             }
-
-            public float Weight { get; set; }
 
             public GravityFlags Gravity { get; set; } = (GravityFlags)(-1);
         }

@@ -57,12 +57,6 @@ namespace Android.Widget
             Show();
         }
 
-        public virtual void ShowAtLocation(View parent, GravityFlags gravity, int x, int y)
-        {
-            Anchor = parent;
-            Show();
-        }
-
         void Show()
         {
             if (IsShowing || ContentView == null)

@@ -102,9 +102,8 @@ namespace Android.Widget
 
             public void RemoveRule(LayoutRules verb) => rules[(int)verb] = 0;
 
-            public int GetRule(LayoutRules verb) => rules[(int)verb];
-
-            public int[] GetRules() => (int[])rules.Clone();
+            /// <summary>Stand-in: the anchor of a rule (-1 for "true", 0 when unset).</summary>
+            internal int RuleOf(LayoutRules verb) => rules[(int)verb];
         }
     }
 }

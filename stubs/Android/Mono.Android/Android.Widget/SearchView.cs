@@ -19,8 +19,6 @@ namespace Android.Widget
         public SearchView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
             Focusable = true;
-            if (attrs is XmlAttributeSet set && set.GetFrameworkValue("queryHint") is string hint)
-                QueryHint = Android.Content.Res.Resources.System.ResolveString(hint);
         }
 
         protected SearchView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -30,8 +28,6 @@ namespace Android.Widget
         string query = "";
 
         public virtual string Query => query;
-
-        public virtual string QueryHint { get; set; }
 
         /// <summary>Sets the text (telling the listener when it changes) and submits it when asked.</summary>
         public virtual void SetQuery(string query, bool submit)

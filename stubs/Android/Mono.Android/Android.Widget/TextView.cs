@@ -53,12 +53,6 @@ namespace Android.Widget
             value = set.GetFrameworkValue("gravity");
             if (value != null)
                 Gravity = GravityParser.Parse(value);
-            value = set.GetFrameworkValue("maxLines");
-            if (value != null && int.TryParse(value, out int lines))
-                MaxLines = lines;
-            value = set.GetFrameworkValue("singleLine");
-            if (value == "true")
-                MaxLines = 1;
         }
 
         static bool TryColor(string value, out int color)
@@ -85,14 +79,6 @@ namespace Android.Widget
             get => text;
             set => SetTextInternal(value ?? "");
         }
-
-        public virtual Java.Lang.ICharSequence TextFormatted
-        {
-            get => new Java.Lang.String(text);
-            set => SetTextInternal(value?.ToString() ?? "");
-        }
-
-        public void SetText(string text, BufferType type) => Text = text;
 
         public void SetText(int resid) => Text = Resources.GetString(resid);
 
@@ -152,10 +138,6 @@ namespace Android.Widget
 
         public virtual TextUtils.TruncateAt Ellipsize { get; set; }
 
-        public virtual int MaxLines { get; set; } = int.MaxValue;
-
-        public virtual void SetMaxLines(int maxLines) => MaxLines = maxLines;
-
         public int MaxWidth { get; private set; } = int.MaxValue;
 
         public virtual void SetMaxWidth(int maxPixels) => MaxWidth = maxPixels;
@@ -178,79 +160,21 @@ namespace Android.Widget
             compoundDrawables[3] = bottom;
         }
 
-        public Drawable[] GetCompoundDrawablesRelative() => (Drawable[])compoundDrawables.Clone();
 
         // ---------------------------------------------------------------- editor action
 
         IOnEditorActionListener onEditorAction;
 
-        public virtual ImeAction ImeOptions { get; set; }
-
         public virtual void SetOnEditorActionListener(IOnEditorActionListener l) => onEditorAction = l;
 
-        public event EventHandler<EditorActionEventArgs> EditorAction
-        {
-            add
-            {
-                if (!(onEditorAction is EditorActionAdapter adapter))
-                    SetOnEditorActionListener(adapter = new EditorActionAdapter());
-                adapter.Handler += value;
-            }
-            remove
-            {
-                if (onEditorAction is EditorActionAdapter adapter)
-                    adapter.Handler -= value;
-            }
-        }
-
-        /// <summary>What the keyboard's action key does: the listener is asked first.</summary>
-        public virtual void OnEditorAction(ImeAction actionCode)
-        {
-            onEditorAction?.OnEditorAction(this, actionCode, null);
-        }
+        /// <summary>What the keyboard's action key does: the listener is told.</summary>
+        public virtual void OnEditorAction(ImeAction actionCode) => onEditorAction?.OnEditorAction(this, actionCode, null);
 
         public override string ToString() => base.ToString() + " \"" + text + "\"";
 
         public partial interface IOnEditorActionListener
         {
             bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e);
-        }
-
-        public partial class EditorActionEventArgs : EventArgs
-        {
-            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
-            {
-                Handled = handled;
-                ActionId = actionId;
-                Event = e;
-            }
-
-            public bool Handled { get; set; }
-
-            public ImeAction ActionId { get; private set; }
-
-            public KeyEvent Event { get; private set; }
-        }
-
-        sealed class EditorActionAdapter : Java.Lang.Object, IOnEditorActionListener
-        {
-            public EventHandler<EditorActionEventArgs> Handler;
-
-            public bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e)
-            {
-                if (Handler == null)
-                    return false;
-                var args = new EditorActionEventArgs(true, actionId, e);
-                Handler(v, args);
-                return args.Handled;
-            }
-        }
-
-        public enum BufferType
-        {
-            Normal = 0,
-            Spannable = 1,
-            Editable = 2,
         }
     }
 }
