@@ -26,6 +26,7 @@ namespace Android.Stub
         static Dictionary<(string Type, string Name), int> byName;
         static List<(string Name, int[] Array)> styleables;
         static Dictionary<string, string[]> styleableAttrs;
+        static int assembliesSeen;
 
         /// <summary>Forgets what was read (after another assembly with resources is loaded).</summary>
         public static void Reset()
@@ -38,13 +39,16 @@ namespace Android.Stub
         {
             lock (gate)
             {
-                if (byId != null)
+                var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+                // Read again when nothing was found yet and more assemblies are loaded (the app came later).
+                if (byId != null && (byId.Count > 0 || assemblies.Length == assembliesSeen))
                     return;
+                assembliesSeen = assemblies.Length;
                 var ids = new Dictionary<int, (string, string)>();
                 var names = new Dictionary<(string, string), int>();
                 var arrays = new List<(string, int[])>();
                 var attrs = new Dictionary<string, string[]>();
-                foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+                foreach (var assembly in assemblies)
                 {
                     Type root;
                     try

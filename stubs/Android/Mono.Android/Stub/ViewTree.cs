@@ -253,6 +253,33 @@ namespace Android.Stub
             location[1] = (int)y;
         }
 
+        /// <summary>A drag and drop as a finger does it: a long press on the source (the app starts the drag there),
+        /// then the drop on the target. False when the long press started no drag.</summary>
+        public static bool Drag(View source, View target)
+        {
+            LongTap(source);
+            if (DragEvent.Current == null)
+                return false;
+            DragEvent.DropOn(target);
+            return true;
+        }
+
+        /// <summary>A swipe across the view from its middle by (dx, dy) pixels: down, a few moves, up.</summary>
+        public static void Swipe(View view, float dx, float dy, int steps = 5)
+        {
+            long down = Environment.TickCount64;
+            var location = new int[2];
+            ScreenLocation(view, location);
+            float x = view.Width / 2f, y = view.Height / 2f;
+            view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down, MotionEventActions.Down, x, y, location[0] + x, location[1] + y));
+            for (int i = 1; i <= steps; i++)
+            {
+                float mx = x + dx * i / steps, my = y + dy * i / steps;
+                view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down + 20 * i, MotionEventActions.Move, mx, my, location[0] + mx, location[1] + my));
+            }
+            view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down + 20 * (steps + 1), MotionEventActions.Up, x + dx, y + dy, location[0] + x + dx, location[1] + y + dy));
+        }
+
         /// <summary>Typing into the view: an EditText/TextView gets the text (TextChanged), a SearchView its query;
         /// the view takes the focus first.</summary>
         public static void Type(View view, string text)
