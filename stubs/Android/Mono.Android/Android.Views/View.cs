@@ -574,7 +574,10 @@ namespace Android.Views
 
         bool pressedForClick;
 
-        public virtual bool DispatchTouchEvent(MotionEvent e)
+        public virtual bool DispatchTouchEvent(MotionEvent e) => DispatchTouchEventToSelf(e);
+
+        /// <summary>The view's own handling of a touch: its touch listener, then OnTouchEvent (no children).</summary>
+        internal bool DispatchTouchEventToSelf(MotionEvent e)
         {
             if (Enabled && onTouch != null && onTouch.OnTouch(this, e))
                 return true;

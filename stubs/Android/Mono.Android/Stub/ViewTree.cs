@@ -219,16 +219,24 @@ namespace Android.Stub
         static bool Press(View view, long duration)
         {
             long down = Environment.TickCount64;
+            // The chain from the window's root down to the view; an ancestor that intercepts the down takes the touch.
+            var chain = new List<View>();
             for (View v = view; v != null; v = v.Parent as View)
+                chain.Insert(0, v);
+            View start = view;
+            foreach (var v in chain)
             {
-                var location = new int[2];
-                float x = v.Width / 2f, y = v.Height / 2f;
-                ScreenLocation(v, location);
-                var downEvent = MotionEvent.ObtainAt(down, down, MotionEventActions.Down, x, y, location[0] + x, location[1] + y);
-                if (v.DispatchTouchEvent(downEvent))
+                if (v != view && v is ViewGroup group && group.OnInterceptTouchEvent(EventAt(v, down, down, MotionEventActions.Down)))
                 {
-                    var upEvent = MotionEvent.ObtainAt(down, down + duration, MotionEventActions.Up, x, y, location[0] + x, location[1] + y);
-                    v.DispatchTouchEvent(upEvent);
+                    start = v;
+                    break;
+                }
+            }
+            for (View v = start; v != null; v = v.Parent as View)
+            {
+                if (v.DispatchTouchEventToSelf(EventAt(v, down, down, MotionEventActions.Down)))
+                {
+                    v.DispatchTouchEventToSelf(EventAt(v, down, down + duration, MotionEventActions.Up));
                     return true;
                 }
                 if (v.Parent is AdapterView list && list.GetPositionForView(v) is int position && position != AdapterView.InvalidPosition)
@@ -239,6 +247,15 @@ namespace Android.Stub
                 }
             }
             return false;
+        }
+
+        /// <summary>A touch event at the middle of the view, with its screen position.</summary>
+        static MotionEvent EventAt(View v, long downTime, long eventTime, MotionEventActions action)
+        {
+            var location = new int[2];
+            ScreenLocation(v, location);
+            float x = v.Width / 2f, y = v.Height / 2f;
+            return MotionEvent.ObtainAt(downTime, eventTime, action, x, y, location[0] + x, location[1] + y);
         }
 
         static void ScreenLocation(View view, int[] location)
