@@ -170,6 +170,14 @@ namespace Android.Widget
         /// <summary>What the keyboard's action key does: the listener is told.</summary>
         public virtual void OnEditorAction(ImeAction actionCode) => onEditorAction?.OnEditorAction(this, actionCode, null);
 
+        /// <summary>Enter on a hardware keyboard goes to the editor action listener first (with no action id).</summary>
+        public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
+        {
+            if ((keyCode == Keycode.Enter || keyCode == Keycode.NumpadEnter) && onEditorAction != null && onEditorAction.OnEditorAction(this, ImeAction.Unspecified, e))
+                return true;
+            return base.OnKeyDown(keyCode, e);
+        }
+
         public override string ToString() => base.ToString() + " \"" + text + "\"";
 
         public partial interface IOnEditorActionListener

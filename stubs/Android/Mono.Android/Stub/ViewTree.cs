@@ -315,6 +315,23 @@ namespace Android.Stub
             }
         }
 
+        /// <summary>The keyboard's action key on the view: a SearchView submits its query, a text view tells its
+        /// editor action listener (Done).</summary>
+        public static void Submit(View view)
+        {
+            switch (view)
+            {
+                case SearchView search:
+                    search.Submit();
+                    break;
+                case TextView textView:
+                    textView.OnEditorAction(Android.Views.InputMethods.ImeAction.Done);
+                    break;
+                default:
+                    throw new ArgumentException(view + " takes no text");
+            }
+        }
+
         /// <summary>Presses and releases a key on the window of this root (the focused view gets it first).
         /// True if a view handled it.</summary>
         public static bool Key(View root, Keycode code, MetaKeyStates meta = MetaKeyStates.None)
