@@ -623,7 +623,7 @@ namespace Com.TalmeRex.Launcher.WinX
         /// Returns false if the start throws; the optional toast and the benign-error email are
         /// both handled here.
         /// </summary>
-        public bool TryStartActivityForResult(Intent intent, int requestCode, int? errorMessageResource, string additionalMessageToLog, bool sendEmailForError = true)
+        public bool TryStartActivityForResult(Intent intent, int requestCode, int? errorMessageResource = null, string additionalMessageToLog = null, bool sendEmailForError = true)
         {
             Log.Info(TAG, $"Inside {nameof(TryStartActivityForResult)}. Intent: {intent}");
 
@@ -657,7 +657,7 @@ namespace Com.TalmeRex.Launcher.WinX
         /// <param name="intent">The intent to launch</param>
         /// <param name="errorMessageResource">The error message to show if something goes wrong</param>
         /// <returns>true if successfully started activity, false if not</returns>
-        public bool TryStartActivity(Intent intent, int? errorMessageResource) {
+        public bool TryStartActivity(Intent intent, int? errorMessageResource = null) {
             Log.Info(TAG, "Inside TryStartActivity. Intent: " + intent);
 
             // Set only for failures not explained by a permission toast, so the generic error

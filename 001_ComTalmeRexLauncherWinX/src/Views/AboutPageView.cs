@@ -141,7 +141,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     await button.ShowPressEffectAsync();
                 }
                 MainActivityBase mainActivity = MainActivityBase.MainActivityInstance;
-                mainActivity.UpdateDynamicViewsVisibility(out _);
+                mainActivity.UpdateDynamicViewsVisibility(null, out _);
                 await mainActivity.WindowsManagerBase.CreateNewWindowAsync(nameof(HelpPage), nameof(HelpPage));
             }
             catch

@@ -1807,7 +1807,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                             this.MainActivity.AppService.CreateNewFolder();
                             break;
                         case Resource.Id.desktoppasteitem:
-                            this.MainActivity.LauncherClipboardService.ExecuteDesktopAppPasteAsync();
+                            this.MainActivity.LauncherClipboardService.ExecuteDesktopAppPasteAsync(null, StorageMediaType.FolderAppControl);
                             break;
                         case Resource.Id.showtaskbar:
                             this.MainActivity.LauncherSettings.UpdateHideTaskBarSetting(true);

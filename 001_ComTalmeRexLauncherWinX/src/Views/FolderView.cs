@@ -1644,10 +1644,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         this.MainActivity.ShowToast(Resource.String.fileExplorer_refreshInProgress, ToastLength.Long);
                         break;
                     case RibbonButtonId_Pin:
-                        this.MainActivity.AppService.PinApps(selectedFiles, showHomePageAndOpenFolderView: false);
+                        this.MainActivity.AppService.PinApps(selectedFiles);
                         break;
                     case RibbonButtonId_UnPin:
-                        this.MainActivity.AppService.UnpinApps(selectedFiles, showHomePageAndOpenFolderView: false);
+                        this.MainActivity.AppService.UnpinApps(selectedFiles);
                         break;
                     case RibbonButtonId_Zip:
                     case RibbonButtonId_Unzip:
@@ -1706,7 +1706,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 // For launcher folders the target is a package name taken from the window id. For
                 // other media it is whatever the service maps the id to.
                 var packageName = FileExplorerService.GetPackageNameFromWindowIdForDesktopFolder(NavigationStep.MediaType, NavigationStep.WindowViewId);
-                result = await this.MainActivity.LauncherClipboardService.ExecuteDesktopAppPasteAsync(packageName, NavigationStep.MediaType, pasteToRecycleBin: false, autoRenameAndPaste: false, renameTo: null, cancellationToken: GetCancellationToken());
+                result = await this.MainActivity.LauncherClipboardService.ExecuteDesktopAppPasteAsync(packageName, NavigationStep.MediaType, isSourceRecycleBin: false, isDestinationRecycleBin: false, recommendedFileName: null, ct: GetCancellationToken());
             }
             finally
             {

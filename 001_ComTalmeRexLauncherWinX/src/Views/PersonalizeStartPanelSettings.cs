@@ -238,8 +238,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         /// <summary>
         /// Resolves the start view that matches the current style and forwards the resize request
-        /// to it. The task returned by OnResizeButtonClickAsync is discarded, so this handler does
-        /// not wait for it to finish.
+        /// to it. OnResizeButtonClickAsync is async void, so this handler does not wait for it to
+        /// finish.
         /// </summary>
         private void ResizeStartPannelButton_Click(object sender, System.EventArgs e)
         {
@@ -247,7 +247,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // The start view is cast to WindowsStartViewLayoutBase; this cast throws if the found
             // layout is of another type.
             var startView = BaseUtilities.UpdateDynamicViewsVisibility(MainActivity, startPanelLayoutId, out _, true);
-            _ = ((WindowsStartViewLayoutBase)startView).OnResizeButtonClickAsync(resizeStartPannelButton, null);
+            ((WindowsStartViewLayoutBase)startView).OnResizeButtonClickAsync(resizeStartPannelButton, null);
         }
 
         private void ShowPinningAppsLabel_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)

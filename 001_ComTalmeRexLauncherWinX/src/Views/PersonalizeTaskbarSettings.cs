@@ -151,11 +151,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // The resize action goes to whichever taskbar view matches the current mode, Windows
             // 11 or Windows 10.
             var dynamicViewId = MainActivity.LauncherSettings.IsWindows11Mode ? Resource.Id.win11TaskbarView : Resource.Id.win10TaskbarView;
-            // onlyIfAnimationCompleted is passed so the resize waits for any running view
-            // animation to finish. The returned view is cast to WindowsStartViewLayoutBase, so
+            // show is passed so a taskbar view that is already visible stays visible for the
+            // resize. The returned view is cast to WindowsStartViewLayoutBase, so
             // both taskbar views must derive from it.
-            View dynamicView = BaseUtilities.UpdateDynamicViewsVisibility(MainActivity, dynamicViewId, out _, onlyIfAnimationCompleted: true);
-            ((WindowsStartViewLayoutBase)dynamicView).OnResizeButtonClickAsync(resizeTaskBarButton);
+            View dynamicView = BaseUtilities.UpdateDynamicViewsVisibility(MainActivity, dynamicViewId, out _, show: true);
+            ((WindowsStartViewLayoutBase)dynamicView).OnResizeButtonClickAsync(resizeTaskBarButton, null);
         }
 
         private void CollapseSystemTraySwitch_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)

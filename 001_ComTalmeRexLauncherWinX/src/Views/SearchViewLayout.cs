@@ -156,7 +156,7 @@ public class SearchViewLayout : DynamicViewLayoutBase, SearchView.IOnQueryTextLi
     }
 
     private void CloseButton_Click(System.Object sender, System.EventArgs e) {
-        BaseUtilities.UpdateDynamicViewsVisibility(MainActivityBase, null, out _, byForce: false);
+        BaseUtilities.UpdateDynamicViewsVisibility(MainActivityBase, null, out _, show: false);
     }
 
     public void InitializeExtraSearchButtons() {
@@ -611,7 +611,7 @@ public class SearchViewLayout : DynamicViewLayoutBase, SearchView.IOnQueryTextLi
         int narrowRadius = launcherSettings.IsLegacyWindows10Mode ? 0 : MainActivityBase.DeviceConstants.NarrowRadius;
         int wideRadius = launcherSettings.IsLegacyWindows10Mode ? 0 : MainActivityBase.DeviceConstants.WideRadius;
 
-        BaseUtilities.SetRoundedViewColorAndRadius(this, backgroundColor: ThemeUtilities.WindowColor, backgroundRadius: wideRadius, borderColor: ThemeUtilities.OutlineColor1);
+        BaseUtilities.SetRoundedViewColorAndRadius(this, color: ThemeUtilities.WindowColor, radius: wideRadius, strokeColor: ThemeUtilities.OutlineColor1);
 
         verticalDivider.SetBackgroundColor(ThemeUtilities.OutlineColor1);
 
@@ -619,7 +619,7 @@ public class SearchViewLayout : DynamicViewLayoutBase, SearchView.IOnQueryTextLi
         // buttons.
         Color? layoutBackgroundColor = !(launcherSettings.IsSuperDarkModeActive) && launcherSettings.IsDarkMode ? null : ThemeUtilities.OutlineColor1;
 
-        BaseUtilities.SetRoundedViewColorAndRadius(searchEditTextLayout, backgroundColor: ThemeUtilities.WindowContentColor, backgroundRadius: narrowRadius, borderColor: layoutBackgroundColor);
+        BaseUtilities.SetRoundedViewColorAndRadius(searchEditTextLayout, color: ThemeUtilities.WindowContentColor, radius: narrowRadius, strokeColor: layoutBackgroundColor);
 
         int numSearchOptionLayouts = extraSearchOptions.ChildCount;
 
@@ -630,7 +630,7 @@ public class SearchViewLayout : DynamicViewLayoutBase, SearchView.IOnQueryTextLi
                 continue;
             }
 
-            BaseUtilities.SetRoundedViewColorAndRadius(searchOptionLayout, ThemeUtilities.WindowColorGradient1, backgroundRadius: narrowRadius, borderColor: layoutBackgroundColor);
+            BaseUtilities.SetRoundedViewColorAndRadius(searchOptionLayout, ThemeUtilities.WindowColorGradient1, radius: narrowRadius, strokeColor: layoutBackgroundColor);
         }
     }
     
@@ -757,7 +757,7 @@ public class SearchViewLayout : DynamicViewLayoutBase, SearchView.IOnQueryTextLi
             RemoveExistingQuerySuggestionsClickHandlers();
 
             resizeControl?.Dispose();
-            resultListView?.DisposeAndRemoveChildren(shouldRemoveChildren: false);
+            resultListView?.DisposeAndRemoveChildren(disposeContainer: false);
             // The adapter and click listener are detached from the list view before the adapter is
             // disposed.
             resultListView.Adapter = null;

@@ -71,7 +71,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
         {
             // Closing goes through the activity's visibility update instead of hiding this view
             // directly.
-            MainActivityBase.UpdateDynamicViewsVisibility(out _);
+            MainActivityBase.UpdateDynamicViewsVisibility(null, out _);
         }
 
         /// <summary>

@@ -376,7 +376,7 @@ namespace Com.TalmeRex.Launcher.WinX.FileExplorer
             }
         }
 
-        public async Task<FileCopyResultData> MoveConventionalFileOrFolderToNewFolderAsync(string packageToMove, string newFolderPackageName, ClipboardExpectedAction expectedAction, string recommendedName, bool raiseEvent)
+        public async Task<FileCopyResultData> MoveConventionalFileOrFolderToNewFolderAsync(string packageToMove, string newFolderPackageName, ClipboardExpectedAction expectedAction, string recommendedName, bool raiseEvent = true)
         {
             Task<FileCopyResultData> moveTask = Task.Run(() =>
             {

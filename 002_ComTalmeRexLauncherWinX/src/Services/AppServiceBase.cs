@@ -1594,7 +1594,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="appUniqueInfoList"></param>
         /// <param name="newFolderId"></param>
         /// <returns></returns>
-        public bool MoveAppsToNewFolder(IEnumerable<IAppUniqueInfo> appUniqueInfoList, string newFolderId)
+        public bool MoveAppsToNewFolder(IEnumerable<IAppUniqueInfo> appUniqueInfoList, string newFolderId = null)
         {
             if (BaseUtilities.IsAppLayoutFrozen(this.mainActivity)) return false;
 
@@ -2195,7 +2195,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             Intent intent = new Intent(Intent.ActionPickActivity);
             Intent createShortcutIntent = new Intent(Intent.ActionCreateShortcut);
             intent.PutExtra(Intent.ExtraIntent, createShortcutIntent);
-            this.mainActivity.TryStartActivityForResult(intent, 700, Resource.String.shortcutCreationErrorMessage, requestCodeErrorEmailMessage: "Method:AppService.AddShortcut");
+            this.mainActivity.TryStartActivityForResult(intent, 700, Resource.String.shortcutCreationErrorMessage, additionalMessageToLog: "Method:AppService.AddShortcut");
         }
 
         /// <summary>
@@ -2204,7 +2204,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="data"></param>
         private void ConfigureShortcut(Intent data)
         {
-            this.mainActivity.TryStartActivityForResult(data, 800, Resource.String.shortcutCreationErrorMessage, requestCodeErrorEmailMessage: "Method:AppService.ConfigureShortcut", sendEmail: false);
+            this.mainActivity.TryStartActivityForResult(data, 800, Resource.String.shortcutCreationErrorMessage, additionalMessageToLog: "Method:AppService.ConfigureShortcut", sendEmailForError: false);
         }
 
         /// <summary>
@@ -2659,7 +2659,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="dragReceiver">The drag receiver, the app itself.</param>
         /// <param name="pinnedToTaskbar">if set to <c>true</c> [pinned to taskbar].</param>
         /// <returns></returns>
-        public bool HandleViewDropForPinnedAppControl(DragEvent e, IPinnedAppControl dragReceiver, bool pinnedToTaskbar)
+        public bool HandleViewDropForPinnedAppControl(DragEvent e, IPinnedAppControl dragReceiver, bool pinnedToTaskbar = false)
         {
             var appView = e.LocalState.JavaCast<View>();
 

@@ -55,8 +55,8 @@ public class DefaultLauncherManager : Java.Lang.Object
                                 BaseUtilities.ShowToast(mainActivity, Resource.String.unknownError_message);
                             }
                         }
-                        , title: Resource.String.StartView_changeLauncher,
-                        message: Resource.String.MakeDefaultLauncher);
+                        , null, titleResource: Resource.String.StartView_changeLauncher,
+                        messageResource: Resource.String.MakeDefaultLauncher);
                 }
             }
 
@@ -76,10 +76,10 @@ public class DefaultLauncherManager : Java.Lang.Object
         // 1 GB = 1024 MB
         if (memoryDetails.TotalInMB < 1024)
         {
-            BaseUtilities.ShowDialogForConfirmation(mainActivity, onConfirmation: null,
-                onDismissal: null,
-                title: Resource.String.device_memory_low_title,
-                message: Resource.String.device_memory_low_message);
+            BaseUtilities.ShowDialogForConfirmation(mainActivity, okAction: null,
+                cancelAction: null,
+                titleResource: Resource.String.device_memory_low_title,
+                messageResource: Resource.String.device_memory_low_message);
         }
     }
 

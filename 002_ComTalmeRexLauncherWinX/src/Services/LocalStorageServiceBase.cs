@@ -300,7 +300,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 // refresh even after a partial backup.
                 var mediaType = MainActivity.LauncherSettings.UseOneDriveForBackup ? StorageMediaType.OneDrive : StorageMediaType.Files;
                 var friendlyDirName = MainActivity.FileExplorerService.GetBreadCrumbPathForSystemFolder(mediaType, directoryPath);
-                MainActivity.FileExplorerService.InvokeConventionalFolderUpdated(mediaType, shouldBubble: true);
+                MainActivity.FileExplorerService.InvokeConventionalFolderUpdated(mediaType, raiseEvent: true);
 
                 if (success1 && success2 && success3 && success4 && success5 && success6 && success7)
                 {

@@ -112,7 +112,7 @@ public class PermissionsManager : IDisposable
             permisisonRequestId: permisisonRequestId);
     }
 
-    public bool CheckWriteCalendarPermission(int permisisonRequestId)
+    public bool CheckWriteCalendarPermission(int permisisonRequestId = WriteCalendarPermissionRequestIdFromTimeSettings)
     {
         return CheckPermission(
             WriteCalendarPermissions,
@@ -193,7 +193,7 @@ public class PermissionsManager : IDisposable
     /// The legacy write permission applies only on API 23 to 29. The all-files check passes below
     /// API 30, so both must be true.
     /// </summary>
-    public bool CheckWriteStoragePermission(int permisisonRequestId)
+    public bool CheckWriteStoragePermission(int permisisonRequestId = StoragePermissionRequestId)
     {
         var exclusiveStorageWritePermission = CheckPermission(
             WriteStoragePermissions,

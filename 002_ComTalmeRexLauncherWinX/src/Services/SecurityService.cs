@@ -190,7 +190,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
 
 			if (intent != null)
 			{
-				mainActivity.TryStartActivityForResult(intent, (int)MainActivityBase.ActivityRequestResultCodes.SercurityCheckRequest, Resource.String.fingerprintService_errorDuringAuthentication, nameof(ShowAuthenticationScreen), true);
+				mainActivity.TryStartActivityForResult(intent, ActivityRequestCodes.CONFIRM_DEVICE_CREDENTIALS, Resource.String.fingerprintService_errorDuringAuthentication, nameof(ShowAuthenticationScreen), true);
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
 		/// </summary>
 		private void MainActivity_ActivityResultCalled(object sender, ActivityResultEventArgs e)
 		{
-			if (e.RequestCode == (int)MainActivityBase.ActivityRequestResultCodes.SercurityCheckRequest)
+			if (e.RequestCode == ActivityRequestCodes.CONFIRM_DEVICE_CREDENTIALS)
 			{
 				if (e.ResultCode == Result.Ok)
 				{

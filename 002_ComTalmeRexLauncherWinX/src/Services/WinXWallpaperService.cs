@@ -204,7 +204,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 catch (Exception ex)
                 {
                     BaseUtilities.ShowToast(mainActivity, Resource.String.quick_action_errorMessage, ToastLength.Long);
-                    _ = BaseUtilities.SendEmailForBenignException(mainActivity, ex, "Method:PersonalizeView.MainActivity_ActivityResultCalled");
+                    BaseUtilities.SendEmailForBenignException(mainActivity, ex, "Method:PersonalizeView.MainActivity_ActivityResultCalled");
                 }
             }
         }

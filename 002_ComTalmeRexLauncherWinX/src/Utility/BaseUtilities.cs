@@ -136,7 +136,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             progressBar.Visibility = progressPercentage == 100 ? ViewStates.Gone : ViewStates.Visible;
         }
 
-        public static bool SearchAppsFilterPredicate(App app, string filterString)
+        public static bool SearchAppsFilterPredicate(this App app, string filterString)
         {
             // An empty filter matches every app. The label match uses culture-aware,
             // case-insensitive comparison, and the package name match uses ordinal,
@@ -182,7 +182,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
         public static int TopDesktopPadding { get; set; }
         public static int LeftDesktopPadding { get; set; }
 
-        public static Color ConvertColorResourceToColor(Context context, int colorResource)
+        public static Color ConvertColorResourceToColor(this Context context, int colorResource)
         {
             return new Color(ContextCompat.GetColor(context, colorResource));
         }
@@ -203,7 +203,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
         /// currentViewId hides the visible view and shows nothing. With show set to true, a view
         /// that is already visible stays visible instead of being toggled off.
         /// </summary>
-        public static View UpdateDynamicViewsVisibility(MainActivityBase context, int? currentViewId, out bool wasAnythingVisible, bool show = false)
+        public static View UpdateDynamicViewsVisibility(this MainActivityBase context, int? currentViewId, out bool wasAnythingVisible, bool show = false)
         {
             bool skipNextState = false;
             wasAnythingVisible = false;
@@ -309,7 +309,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             }
         }
 
-        public static void ConfigureAsyncButtonHandlers(View button, EventHandler eventHandler)
+        public static void ConfigureAsyncButtonHandlers(this View button, EventHandler eventHandler)
         {
             // A click handler is added only when the button has none yet, so repeated calls do not
             // stack clicks.
@@ -323,7 +323,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             button.FocusChange += OnFocusChange;
         }
 
-        public static void RemoveButtonHandlers(View button, EventHandler eventHandler)
+        public static void RemoveButtonHandlers(this View button, EventHandler eventHandler)
         {
             if (button != null && eventHandler != null)
             {
@@ -396,7 +396,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             button.SetTextColor(enable ? ThemeUtilities.MyTextColor : ThemeUtilities.MyDullTextContrastColor);
         }
 
-        public static async Task OpenBrowserAsync(MainActivityBase mainActivity, string uri, bool displayToast = true)
+        public static async Task OpenBrowserAsync(this MainActivityBase mainActivity, string uri, bool displayToast = true)
         {
             try
             {
@@ -460,7 +460,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             }
         }
 
-        public static long DateTimeInLong(DateTime date)
+        public static long DateTimeInLong(this DateTime date)
         {
             // Milliseconds since 1970-01-01 taken from the raw ticks. The Kind of date is ignored,
             // so a local DateTime is treated as if it were UTC.
@@ -470,7 +470,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return buf / TimeSpan.TicksPerMillisecond;
         }
 
-        public static DateTime ConvertLongToDateTime(long dateNum, bool utc = false)
+        public static DateTime ConvertLongToDateTime(this long dateNum, bool utc = false)
         {
             // Zero and negative values are treated as "no date" and return DateTime.MinValue, not
             // the epoch.
@@ -539,7 +539,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return date;
         }
 
-        public static string GetWindowViewId(string packageName, string name, string label)
+        public static string GetWindowViewId(string packageName, string name, string label = null)
         {
             // The package name is preferred. The label is used only when there is no package name.
             string windowViewId = name + (string.IsNullOrEmpty(packageName) ? label : packageName);
@@ -601,7 +601,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
         /// example, "com.example:10" gives "com.example" and 10. Any name without a colon counts as
         /// the current user with id 0.
         /// </summary>
-        public static string ParsePackageNameForDualApps(string packageName, out bool isCurrentUser, out long userAgentId)
+        public static string ParsePackageNameForDualApps(this string packageName, out bool isCurrentUser, out long userAgentId)
         {
             userAgentId = 0;
             string validPackageName = packageName;
@@ -622,7 +622,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
 
             return validPackageName;
         }
-        public static Drawable ConvertBitmapToDrawable(MainActivityBase mainActivity, Bitmap bitmap)
+        public static Drawable ConvertBitmapToDrawable(this MainActivityBase mainActivity, Bitmap bitmap)
         {
             if (bitmap == null) return null;
 
@@ -639,7 +639,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return thumbnailColors[colorIndex];
         }
 
-        public static void OrganizeGridLayoutColumns(GridLayout gridLayout, int availableWidth, int columnWidth)
+        public static void OrganizeGridLayoutColumns(this GridLayout gridLayout, int availableWidth, int columnWidth)
         {
             if (gridLayout == null || availableWidth <= 0 || columnWidth <= 0) { return; }
 
@@ -689,7 +689,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             gridLayout.ColumnCount = newColumnCount;
         }
 
-        public static void SetRoundedViewColorAndRadius(ViewGroup viewLayout, Color? color, int radius, Color? strokeColor = null /*Stroke*/)
+        public static void SetRoundedViewColorAndRadius(this ViewGroup viewLayout, Color? color, int radius = -1, Color? strokeColor = null /*Stroke*/)
         {
             try
             {
@@ -733,14 +733,14 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             }
         }
 
-        public static void ShowConfirmationDialogForRestartingLauncher(MainActivityBase mainActivity, int messageResource)
+        public static void ShowConfirmationDialogForRestartingLauncher(this MainActivityBase mainActivity, int messageResource)
         {
             ShowDialogForConfirmation(mainActivity, () => { mainActivity.RestartLauncher(); }, null,
                 Resource.String.power_menu_restartLauncher, messageResource,
                 Resource.String.personalize_restartLauncherOkButtonText, Resource.String.personalize_restartLauncherCancelButtonText);
         }
 
-        public static void ShowDialogForConfirmation(MainActivityBase mainActivity, Action okAction, Action cancelAction, int titleResource, int messageResource,
+        public static void ShowDialogForConfirmation(this MainActivityBase mainActivity, Action okAction, Action cancelAction, int titleResource, int messageResource,
                            int okButtonResource = 0, int cancelButtonResource = 0, string messageString = "")
         {
             try
@@ -928,14 +928,14 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return false;
         }
 
-        public static bool IsTimeWithinThreshold(DateTime initialTime, int thresholdInMS, bool isUtc = false)
+        public static bool IsTimeWithinThreshold(this DateTime initialTime, int thresholdInMS = 500, bool isUtc = false)
         {
             // Only milliseconds are given, so 1500 becomes 1.5 seconds.
             TimeSpan timespan = new TimeSpan(0, 0, 0, 0, thresholdInMS);
             return IsTimeWithinThreshold(initialTime, timespan, isUtc);
         }
 
-        public static bool IsTimeWithinThreshold(DateTime initialTime, TimeSpan threshholdTimeSpan, bool isUtc = false)
+        public static bool IsTimeWithinThreshold(this DateTime initialTime, TimeSpan threshholdTimeSpan, bool isUtc = false)
         {
             DateTime currentTime = isUtc ? DateTime.UtcNow : DateTime.Now;
             TimeSpan timeDifference = currentTime - initialTime;
@@ -945,7 +945,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return timeDifferenceIsWithinThreshold;
         }
 
-        public static void ShowToast(Context context, int stringResource, ToastLength duration = ToastLength.Long)
+        public static void ShowToast(this Context context, int stringResource, ToastLength duration = ToastLength.Long)
         {
             try
             {
@@ -958,7 +958,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             catch { }
         }
 
-        public static void ShowToast(Context context, string message, ToastLength duration = ToastLength.Long)
+        public static void ShowToast(this Context context, string message, ToastLength duration = ToastLength.Long)
         {
             try
             {
@@ -991,7 +991,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return redRectangle;
         }
 
-        public static void ShowSoftKeyboard(MainActivityBase context, View view)
+        public static void ShowSoftKeyboard(this MainActivityBase context, View view)
         {
             try
             {
@@ -1008,7 +1008,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             catch { }
         }
 
-        public static void HideSoftKeyboard(MainActivityBase context, View view)
+        public static void HideSoftKeyboard(this MainActivityBase context, View view)
         {
             try
             {
@@ -1046,7 +1046,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return GetColorFromRGBA(red, green, blue, alpha);
         }
 
-        public static Color ChangeColorWeight(Color color, int colorWeight, bool byMultiplying = false)
+        public static Color ChangeColorWeight(this Color color, int colorWeight, bool byMultiplying = false)
         {
             // Adding shifts each channel by a fixed amount. Multiplying treats colorWeight as a
             // percentage, so 50 halves 200 to 100. Results are clamped to 0 to 255.
@@ -1124,7 +1124,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return new MemoryDetails { Available = availableGbMb, Total = totalGbMb, TotalInMB = totalMemoryInMB, AvailableInMB = availableMemoryInMB, FillPercentage = percentTaken };
         }
 
-        public static void SendEmailForBenignException(MainActivityBase mainActivity, Exception ex, string additionalMessageToLog)
+        public static void SendEmailForBenignException(this MainActivityBase mainActivity, Exception ex, string additionalMessageToLog)
         {
             string emailSubject = "Benign Exception report";
             SendEmailForException(mainActivity, emailSubject, ex, additionalMessageToLog, false);
@@ -1153,7 +1153,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             catch { }
         }
 
-        public static void SendEmailForInfo(MainActivityBase mainActivity, string emailSubject, string messageToLog, bool usePermanentKey, bool secondAccount = false)
+        public static void SendEmailForInfo(MainActivityBase mainActivity, string emailSubject, string messageToLog, bool usePermanentKey = false, bool secondAccount = false)
         {
             try
             {
@@ -1164,7 +1164,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             catch { }
         }
 
-        public static async Task ShowPressEffectAsync(View button)
+        public static async Task ShowPressEffectAsync(this View button)
         {
             if (button == null) return;
 
@@ -1187,7 +1187,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
         /// amounts. They only cancel out when paired and when no clamping at 0 or 255 happened in
         /// between. Hover states are not handled in this switch.
         /// </summary>
-        public static void ModifyBackgroundColor(View view, ViewState viewState)
+        public static void ModifyBackgroundColor(this View view, ViewState viewState)
         {
             try
             {
@@ -1295,7 +1295,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return isDoNotDisturbModeOn;
         }
 
-        public static void UpdateDoNotDisturbMode(NotificationManager notificationManager, bool turnOnDoNotDisturb)
+        public static void UpdateDoNotDisturbMode(this NotificationManager notificationManager, bool turnOnDoNotDisturb)
         {
             // Turning it on uses Priority and not None, so priority interruptions still come
             // through.
@@ -1303,7 +1303,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             notificationManager.SetInterruptionFilter(isDoNotDisturbMode);
         }
 
-        public static Bitmap RotateBitmap(Bitmap source, float angle, bool recycleOriginalBitmap)
+        public static Bitmap RotateBitmap(this Bitmap source, float angle, bool recycleOriginalBitmap)
         {
             // Null or empty bitmaps are returned as they are and never recycled.
             if (source == null || source.Width == 0 || source.Height == 0)

@@ -186,7 +186,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         RecurringIntervalInMilliSeconds > 0 &&
                         !IsDisposed)
                     {
-                        handler.PostDelayed();
+                        handler.PostDelayed(RecurringIntervalInMilliSeconds);
                         timerStarted = true;
                     }
                 }

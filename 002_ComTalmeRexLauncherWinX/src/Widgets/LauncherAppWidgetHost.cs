@@ -89,7 +89,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             Intent intent = new Intent(AppWidgetManager.ActionAppwidgetBind);
             intent.PutExtra(AppWidgetManager.ExtraAppwidgetId, widgetId);
             intent.PutExtra(AppWidgetManager.ExtraAppwidgetProvider, widgetInfo.AppWidgetProviderInfo.Provider);
-            MainActivity.TryStartActivityForResult(intent, (int)RequestCode.WidgetBindPermissionIntent, Resource.String.quick_action_errorMessage);
+            MainActivity.TryStartActivityForResult(intent, ActivityRequestCodes.REQUEST_BIND_APPWIDGET, Resource.String.quick_action_errorMessage);
         }
 
         public AppWidgetProviderInfo GetAppWidgetInfo(int widgetId)
@@ -107,7 +107,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             Intent pickIntent = new Intent(AppWidgetManager.ActionAppwidgetPick);
             pickIntent.PutExtra(AppWidgetManager.ExtraAppwidgetId, widgetId);
             AddEmptyData(pickIntent);
-            MainActivity.TryStartActivityForResult(pickIntent, (int)RequestCode.NewWidgetFromDefaultDialogIntent, Resource.String.quick_action_errorMessage);
+            MainActivity.TryStartActivityForResult(pickIntent, ActivityRequestCodes.PICK_APPWIDGET, Resource.String.quick_action_errorMessage);
         }
 
         /// <summary>
@@ -193,8 +193,8 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
                     {
                     }
                     // The caller opens the launcher's configure activity, and the result comes
-                    // back under NewWidgetConfigureIntent.
-                    StartAppWidgetConfigureActivityForResult(MainActivity, widgetId, 0, (int)RequestCode.NewWidgetConfigureIntent, options);
+                    // back under CONFIGURE_APPWIDGET.
+                    StartAppWidgetConfigureActivityForResult(MainActivity, widgetId, 0, ActivityRequestCodes.CONFIGURE_APPWIDGET, options);
                 }
                 catch (System.Exception exception)
                 {

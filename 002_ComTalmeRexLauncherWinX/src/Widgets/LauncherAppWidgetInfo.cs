@@ -71,7 +71,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             // Then fallback to search package with name PackageName and take its icon From there
             try
             {
-                var appMatchingPackageName = it.AppService.GetUnsecuredAppPackages().FindUniqueItem(new AppUniqueInfo(this.PackageName));
+                var appMatchingPackageName = AppServiceBase.FindUniqueItem(it.AppService.GetUnsecuredAppPackages(), new AppUniqueInfo(this.PackageName));
                 if (appMatchingPackageName != null)
                 {
                     return await it.AppService.LoadIcon(appMatchingPackageName);

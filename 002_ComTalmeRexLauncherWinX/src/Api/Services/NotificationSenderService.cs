@@ -112,7 +112,7 @@ namespace Com.TalmeRex.Launcher.WinX.Api.Services
                     LauncherNotificationsExternalUrl = "https://notifications.example/launcherNotifications_sample.json";
                 }
 
-                LauncherNotificationsJsonData? launcherNotificationsJsonData = await BaseUtilities.ReadJsonFromServerAsync<LauncherNotificationsJsonData>(LauncherNotificationsExternalUrl, skipStringCache: true);
+                LauncherNotificationsJsonData? launcherNotificationsJsonData = await BaseUtilities.ReadJsonFromServerAsync<LauncherNotificationsJsonData>(LauncherNotificationsExternalUrl);
                 if (launcherNotificationsJsonData != null && launcherNotificationsJsonData.LauncherNotifications != null && launcherNotificationsJsonData.LauncherNotifications.Count > 0)
                 {
                     sendSuccessEmail = launcherNotificationsJsonData.SendSuccessEmail;

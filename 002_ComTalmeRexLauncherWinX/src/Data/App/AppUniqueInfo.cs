@@ -1,11 +1,11 @@
 namespace Com.TalmeRex.Launcher.WinX.Data.App
 {
 	/// <summary>
-	/// Immutable app identity. The label is optional and defaults to null.
+	/// Immutable app identity. The name and the label are optional and default to null.
 	/// </summary>
 	public class AppUniqueInfo : IAppUniqueInfo
 	{
-		public AppUniqueInfo( string packageName, string name, string label = null )
+		public AppUniqueInfo( string packageName, string name = null, string label = null )
 		{
 			PackageName = packageName;
 			Name = name;

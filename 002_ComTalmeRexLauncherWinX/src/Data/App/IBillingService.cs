@@ -14,12 +14,17 @@ namespace Com.TalmeRex.Launcher.WinX.Data.App
 		/// 
 		/// Specifically call this at the start of every Fragment that represent the HomeScreen
 		/// </summary>
-		bool DoesUserHaveActiveSubscription( bool showBuyDialogIfNot );
+		bool DoesUserHaveActiveSubscription( bool showBuyDialogIfNot = true );
 
 		/// <summary>
 		/// Shows the purchase dialog directly, without checking the current subscription.
 		/// </summary>
 		void ShowPaymentDialog();
+
+		/// <summary>
+		/// Raised when product and purchase details have been fetched from the store.
+		/// </summary>
+		event Services.BillingService.BillingDataEventHandler BillingDataFetched;
 
 		/// <summary>
 		/// Tries to acknowledge any pending purchases. Do this after your app is initialized, to avoid delay in app start up

@@ -73,7 +73,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services.LiveWallpaper
 
         // Draws one frame and sets how long to wait before the next: 50 ms for an animated GIF, -1
         // when its duration is 0, 500 ms while the loading text is shown.
-        public static void DrawMovieFrameToCanvas(Movie movie, Canvas canvas, LiveWallperSettings wallpaperSettings, Paint paint)
+        public static void DrawMovieFrameToCanvas(Movie movie, Canvas canvas, LiveWallperSettings wallpaperSettings, Paint paint = null)
         {
             MainActivityBase mainActivity = MainActivityBase.MainActivityInstance;
 
@@ -166,7 +166,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services.LiveWallpaper
                         var wallpaperColors = WallpaperColors.FromBitmap(bitmap);
                         var colors = wallpaperColors.PrimaryColor;
 
-                        WinXWallpaperService.SetThemeColor(mainActivity, colors: colors);
+                        WinXWallpaperService.SetThemeColor(mainActivity, colorObject: colors);
                     }
                     else
                     {

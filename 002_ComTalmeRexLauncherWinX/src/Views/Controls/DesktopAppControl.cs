@@ -351,7 +351,7 @@ public class DesktopAppControl : DesktopAppControlBase, IDesktopAppControl, View
     /// </summary>
     protected override void PersistToLocalStorage()
     {
-        MainActivity.AppService.UpdateDesktopAppLocationToLocalStorage(Label, this, GridX, GridY, SpanX, SpanY, desktopId: DesktopId, parentId: ParentId, secure: IsSecure);
+        MainActivity.AppService.UpdateDesktopAppLocationToLocalStorage(Label, this, GridX, GridY, SpanX, SpanY, desktopId: DesktopId, parentId: ParentId, newIsSecure: IsSecure);
 
         if (disposeAppControlAfterMove)
         {

@@ -53,7 +53,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 		/// </summary>
 		public void Initialize(App app, Bitmap bitmapIcon, bool showCheckbox)
 		{
-			Initialize(app, refreshCounters: true);
+			Initialize(app, loadImage: true);
 
 			IconView.SetImageBitmap(bitmapIcon);
 
