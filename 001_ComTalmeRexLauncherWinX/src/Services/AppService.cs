@@ -16,12 +16,12 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             base.AnyOtherProcessing();
 
             // A one-time migration tied to stored feature version: installs below 7 that used the
-            // legacy mode are moved to the Contemporary style.
+            // legacy mode are moved to the Win10Modern style.
             if (base.mainActivity.LocalStorageService.FeatureVersion < 7)
             {
                 if (base.mainActivity.LauncherSettings.IsLegacyWindows10Mode)
                 {
-                    base.mainActivity.LauncherSettings.UpdateLauncherStyleSetting(LauncherStyle.Contemporary);
+                    base.mainActivity.LauncherSettings.UpdateLauncherStyleSetting(LauncherStyle.Win10Modern);
                 }
             }
         }
@@ -107,7 +107,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 PackageName = "https://youtu.be/DxV63Qr2zio",
                 Label = base.mainActivity.GetString(Resource.String.helpPage_introduction_video),
-                AppType = AppType.StoreApp
+                AppType = AppType.File
             });
 
             // Premium Video
@@ -115,7 +115,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 PackageName = "https://youtu.be/46vxcOUP65o",
                 Label = base.mainActivity.GetString(Resource.String.paymentControl_viewPremiumFeatures),
-                AppType = AppType.StoreApp
+                AppType = AppType.File
             });
 
             #region Version Release Videos
@@ -129,7 +129,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 PackageName = "https://youtu.be/zIW0VsoELSg",
                 Label = string.Format(versionReleaseVideoFormatString, "22.5"),
-                AppType = AppType.StoreApp
+                AppType = AppType.File
             });
 
             // v22.2 release
@@ -137,7 +137,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 PackageName = "https://youtu.be/GlQmJpEkWH0",
                 Label = string.Format(versionReleaseVideoFormatString, "22.2"),
-                AppType = AppType.StoreApp
+                AppType = AppType.File
             });
 
             // release v21.9
@@ -145,7 +145,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 PackageName = "https://youtu.be/lr1KsIu7QrM",
                 Label = string.Format(versionReleaseVideoFormatString, "21.9"),
-                AppType = AppType.StoreApp
+                AppType = AppType.File
             });
 
             // release v21.2
@@ -153,7 +153,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 PackageName = "https://youtu.be/C7E4SDEuMm4",
                 Label = string.Format(versionReleaseVideoFormatString, "21.2"),
-                AppType = AppType.StoreApp
+                AppType = AppType.File
             });
 
             #endregion

@@ -182,7 +182,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // Right alignment is reapplied before the base handler so any layout pass it triggers
             // uses the updated rules.
-            AdjustLayoutAlignmentRules(DynamicViewAlignment.Right);
+            AdjustLayoutAlignmentRules(DynamicViewAlignment.End);
             base.WinXSettingsChanged(sender, e);
         }
         #endregion // Overridden base methods

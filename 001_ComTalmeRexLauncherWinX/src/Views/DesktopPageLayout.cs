@@ -88,10 +88,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
                     if (view as FileExplorerAppControl is FileExplorerAppControl fileExplorerAppControl)
                     {
-                        // Internal storage combined with the image gallery type is rejected with a
+                        // A file of the image gallery (Images media type) is rejected with a
                         // toast instead of getting a shortcut.
-                        if(fileExplorerAppControl.StorageMediaType == StorageMediaType.InternalStorage &&
-                            fileExplorerAppControl.AppType == AppType.ImageGallery)
+                        if(fileExplorerAppControl.StorageMediaType == StorageMediaType.Images &&
+                            fileExplorerAppControl.AppType == AppType.SystemFile)
                         {
                             BaseUtilities.ShowToast(mainActivityInstance, Resource.String.media_viewer_fileTypeNotSupported, ToastLength.Long);
                         }

@@ -121,7 +121,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 }
 
                 if (!this.MainActivity.LocalStorageService.AskedQuestionAboutLauncherChange ||
-                    this.MainActivity.LauncherSettings.DesktopBackgroundType == DesktopBackgroundType.SolidColor)
+                    this.MainActivity.LauncherSettings.DesktopBackgroundType == DesktopBackgroundType.Color)
                 {
                     _ = SetDesktopBackgroundAsync();
                 }
@@ -150,7 +150,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 launcherSettings.UpdateColorSchemeChangedBeforeRestartSetting(false);
 
                 // This call to 'SetThemeColorAsPrimaryColorOfWallpaperAsync' doesn't need to be awaited, so just keep running it in background.
-                if (launcherSettings.DesktopBackgroundType != DesktopBackgroundType.SolidColor && launcherSettings.TakeWallpaperTheme)
+                if (launcherSettings.DesktopBackgroundType != DesktopBackgroundType.Color && launcherSettings.TakeWallpaperTheme)
                 {
                     _ = this.MainActivity.WinXWallpaperService.SetThemeColorAsPrimaryColorOfWallpaperAsync();
                 }
@@ -387,7 +387,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 {
                     relativeLayoutParams.SetMargins(horizontalPadding, 0, horizontalPadding, verticalPadding);
                 }
-                else if (launcherSettings.CurrentTaskbarPosition == TaskbarPosition.Right)
+                else if (launcherSettings.CurrentTaskbarPosition == TaskbarPosition.RightVertical)
                 {
                     relativeLayoutParams.SetMargins(horizontalPadding, 0, verticalPadding, horizontalPadding);
                 }
@@ -785,7 +785,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 return;
 
 
-            if (launcherSettings.DesktopBackgroundType == DesktopBackgroundType.Wallpaper &&
+            if (launcherSettings.DesktopBackgroundType == DesktopBackgroundType.WinXWallpaper &&
                 launcherSettings.StartSlideshow)
             {
                 // Example: with SlideshowTimerHours=2 this is 7,200,000 ms.
@@ -802,7 +802,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     launcherSettings.UpdateTakeWallpaperThemeSetting(true);
                 }
             }
-            else if (launcherSettings.DesktopBackgroundType == DesktopBackgroundType.BingWallpaper &&
+            else if (launcherSettings.DesktopBackgroundType == DesktopBackgroundType.BingWallPaper &&
                 launcherSettings.ChangeBingWallpaperDaily)
             {
                 const int desktopChangeThresholdMilliseconds = 5 * 60 * 1000;
@@ -826,7 +826,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
             switch (launcherSettings.DesktopBackgroundType)
             {
-                case DesktopBackgroundType.Wallpaper:
+                case DesktopBackgroundType.WinXWallpaper:
                     this.SetBackgroundAsColor(true);
 
                     int wallpaperIndex;
@@ -849,11 +849,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     }
 
                     break;
-                case DesktopBackgroundType.Theme:
+                case DesktopBackgroundType.SystemWallpaper:
                     this.SetBackgroundAsColor(true);
                     await this.MainActivity.WinXWallpaperService.SetThemeColorAsPrimaryColorOfWallpaperAsync();
                     break;
-                case DesktopBackgroundType.BingWallpaper:
+                case DesktopBackgroundType.BingWallPaper:
                     this.SetBackgroundAsColor(true);
                     bool successfullyUpdatedWallpaperToBingWallpaper =
                         await this.MainActivity.WinXWallpaperService.SetWallpaperFromBingAsync();
@@ -863,7 +863,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         BaseUtilities.ShowToast(this.MainActivity, Resource.String.bing_wallpaper_update_unsuccessful, ToastLength.Long);
                     }
                     break;
-                case DesktopBackgroundType.SolidColor:
+                case DesktopBackgroundType.Color:
                     this.SetBackgroundAsColor(false);
                     break;
                 default:
@@ -1341,7 +1341,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         public int GetDesktopWidth(bool useDesktopAffinity = true)
         {
             int desktopWidth = ((base.Width - BaseUtilities.LeftDesktopPadding) / (useDesktopAffinity ? this.desktopCountsOnTheScreen : 1));
-            if (this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.Right)
+            if (this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.RightVertical)
             {
                 desktopWidth -= this.GetTaskbarThickness();
             }
@@ -1379,7 +1379,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private int GetLeftOffsetIncludingTaskbar()
         {
-            return this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.Left ? GetTaskbarThickness() : 0;
+            return this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.LeftVertical ? GetTaskbarThickness() : 0;
         }
 
         public int GetTaskbarThickness()

@@ -257,7 +257,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 await BaseUtilities.ShowPressEffectAsync(button);
                 // Clicking the same column again flips the direction. Switching from another
                 // column always starts ascending.
-                sortOption = sortOption == FilesSortOption.DateModifiedAscending ? FilesSortOption.DateModifiedDescending : FilesSortOption.DateModifiedAscending;
+                sortOption = sortOption == FilesSortOption.DateAscending ? FilesSortOption.DateDescending : FilesSortOption.DateAscending;
                 // Only the active column shows a sort arrow. The other two are hidden.
                 nameHeaderSortButton.Visibility = ViewStates.Gone;
                 sizeHeaderSortButton.Visibility = ViewStates.Gone;
@@ -306,7 +306,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // Any ascending option shows the ascending glyph. Every other value, descending
             // included, shows the descending one.
-            bool isAscending = sortOption == FilesSortOption.NameAscending || sortOption == FilesSortOption.SizeAscending || sortOption == FilesSortOption.DateModifiedAscending;
+            bool isAscending = sortOption == FilesSortOption.NameAscending || sortOption == FilesSortOption.SizeAscending || sortOption == FilesSortOption.DateAscending;
             return mainActivity.GetString(isAscending ? Resource.String.fileExplorer_sortAscending : Resource.String.fileExplorer_sortDescending);
         }
 
@@ -596,12 +596,12 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             StorageMediaType mediaType = NavigationStep.MediaType;
             string breadCrumbPath;
-            // A null index means the root: an empty path with NoMedia, which
+            // A null index means the root: an empty path with None, which
             // UpdateVisualElementsOnNavigationChange uses to show the drive list.
             if (breadCrumbSegmentIndex == null)
             {
                 breadCrumbPath = string.Empty;
-                mediaType = StorageMediaType.NoMedia;
+                mediaType = StorageMediaType.None;
             }
             else
             {
@@ -657,7 +657,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             try
             {
                 // Badges only apply to launcher items, which are matched by package name alone.
-                if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+                if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
                 {
                     e.PackageNames.ForEach((string packageName) =>
                     {
@@ -729,7 +729,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // Launcher app changes matter only when launcher items are shown. Storage locations
             // ignore them.
-            if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 await InitializeFolderViewAsync();
             }
@@ -737,7 +737,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private async Task AppService_DesktopAppAddedAsync(object sender, AppListEventArgs e)
         {
-            if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 await InitializeFolderViewAsync();
             }
@@ -745,7 +745,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private async Task AppService_DesktopAppsRemovedAsync(object sender, AppUniqueInfoListEventArgs e)
         {
-            if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 await InitializeFolderViewAsync();
             }
@@ -753,7 +753,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private async Task AppService_DesktopAppChangedAsync(object sender, AppUniqueInfoEventArgs e)
         {
-            if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 await InitializeFolderViewAsync();
             }
@@ -879,14 +879,14 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     // Deletes everything listed in the recycle bin. The recycle-bin flag is false,
                     // so these items are not moved into the bin again.
                     FileActionState result = this.MainActivity.FileExplorerService.DeleteFilesOrFolders(folderApps, NavigationStep.MediaType, false);
-                    if (result == FileActionState.AccessDenied)
+                    if (result == FileActionState.Failed)
                     {
                         this.MainActivity.ShowToast(Resource.String.fileExplorer_opOnFileFailed, ToastLength.Long);
                     }
                     else
                     {
                         // Mappings to original paths are cleared only when the delete was not
-                        // refused. An AccessDenied result keeps them, so a retry can still restore
+                        // refused. A Failed result keeps them, so a retry can still restore
                         // the items.
                         this.MainActivity.RecycleBinMappingData.ClearRecycleBinEntryData();
                     }
@@ -909,7 +909,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             StoreCurrentScrollPosition();
             // Restore only works for the device recycle bin. Any other location does nothing.
-            if (NavigationStep.MediaType == StorageMediaType.ConventionalStorage && IsRecycleBinFolder)
+            if (NavigationStep.MediaType == StorageMediaType.Files && IsRecycleBinFolder)
             {
                 try
                 {
@@ -935,7 +935,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         }
                     }
                     // One refresh is raised after all restores, not one per item.
-                    this.MainActivity.FileExplorerService.InvokeConventionalFolderUpdated(StorageMediaType.ConventionalStorage, true);
+                    this.MainActivity.FileExplorerService.InvokeConventionalFolderUpdated(StorageMediaType.Files, true);
                 }
                 catch
                 {
@@ -974,7 +974,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         private async Task DeleteSelectedItemsHandlerAsync()
         {
             StoreCurrentScrollPosition();
-            if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 // If any selected launcher item is secure, the whole delete waits for the security
                 // dialog.
@@ -987,7 +987,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     DeleteDesktopItemsCallBack();
                 }
             }
-            else if (NavigationStep.MediaType == StorageMediaType.ConventionalStorage && !IsRecycleBinFolder)
+            else if (NavigationStep.MediaType == StorageMediaType.Files && !IsRecycleBinFolder)
             {
                 //If deleting from a normal folder, then put the file/folder in recycle bin(clipboard copy operation and then move to recycle bin folder)
                 try
@@ -1020,7 +1020,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 if (NavigationStep.MediaType == StorageMediaType.OneDrive)
                 {
                     result = await this.MainActivity.OneDriveService.DeleteFilesOrFoldersAsync(GetCancellationToken(), selectedFiles);
-                    if (result == FileActionState.Success)
+                    if (result == FileActionState.Succeeded)
                     {
                         // Cloud and FTP locations raise no folder-updated event, so the view
                         // reloads itself on success.
@@ -1030,7 +1030,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 else if (NavigationStep.MediaType == StorageMediaType.Ftp)
                 {
                     result = await this.MainActivity.FTPService.DeleteFilesOrFoldersAsync(selectedFiles, GetCancellationToken());
-                    if (result == FileActionState.Success)
+                    if (result == FileActionState.Succeeded)
                     {
                         await RefreshCurrentViewAsync(bringToFocus: true);
                     }
@@ -1040,7 +1040,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     // Inside the recycle bin the flag is true, so items are removed there.
                     result = this.MainActivity.FileExplorerService.DeleteFilesOrFolders(selectedFiles, NavigationStep.MediaType, IsRecycleBinFolder);
                 }
-                if (result == FileActionState.AccessDenied)
+                if (result == FileActionState.Failed)
                 {
                     this.MainActivity.ShowToast(Resource.String.fileExplorer_opOnFileFailed, ToastLength.Long);
                 }
@@ -1275,7 +1275,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             switch (this.MainActivity.LauncherSettings.SelectedFolderAppsViewStyle)
             {
-                case FolderAppsViewStyle.Detailed:
+                case FolderAppsViewStyle.Details:
                     sizeHeaderLayout.Visibility = ViewStates.Visible;
                     dateHeaderLayout.Visibility = ViewStates.Visible;
                     break;
@@ -1296,9 +1296,9 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 return;
             }
 
-            if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
-                var folderString = FileExplorerService.GetPackageNameFromWindowIdForDesktopFolder(StorageMediaType.LauncherFiles, NavigationStep.WindowViewId);
+                var folderString = FileExplorerService.GetPackageNameFromWindowIdForDesktopFolder(StorageMediaType.FolderAppControl, NavigationStep.WindowViewId);
                 // Launcher folders named by a GUID get no New button. All other launcher folders
                 // do.
                 if (!Guid.TryParse(folderString, out _))
@@ -1306,7 +1306,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     createButtonVisible = true;
                 }
             }
-            else if (NavigationStep.MediaType == StorageMediaType.ConventionalStorage)
+            else if (NavigationStep.MediaType == StorageMediaType.Files)
             {
                 // On device storage every action here needs write access to the current folder.
                 bool allowWriteToDirectory = MainActivity.FileExplorerService.CanWriteToConventionFolder(NavigationStep.BreadCrumbPath);
@@ -1363,11 +1363,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 return false;
             }
-            else if (NavigationStep.MediaType == StorageMediaType.LauncherFiles || NavigationStep.MediaType == StorageMediaType.OneDrive || NavigationStep.MediaType == StorageMediaType.Ftp)
+            else if (NavigationStep.MediaType == StorageMediaType.FolderAppControl || NavigationStep.MediaType == StorageMediaType.OneDrive || NavigationStep.MediaType == StorageMediaType.Ftp)
             {
                 return true;
             }
-            else if (NavigationStep.MediaType == StorageMediaType.ConventionalStorage)
+            else if (NavigationStep.MediaType == StorageMediaType.Files)
             {
                 return this.MainActivity.FileExplorerService.CanWriteToConventionFolder(NavigationStep.BreadCrumbPath);
             }
@@ -1376,7 +1376,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 // In media locations, only the first selected item decides whether delete is
                 // offered.
                 var selectedApp = selectedApps[0];
-                return selectedApp.AppType == AppType.MediaFile;
+                return selectedApp.AppType == AppType.SystemFile;
             }
             return false;
         }
@@ -1389,7 +1389,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 return false;
             }
             // The file type is judged by the label's name, not by the file's content.
-            if (NavigationStep.MediaType == StorageMediaType.MediaData || NavigationStep.MediaType == StorageMediaType.ConventionalStorage || NavigationStep.MediaType == StorageMediaType.OneDrive)
+            if (NavigationStep.MediaType == StorageMediaType.Images || NavigationStep.MediaType == StorageMediaType.Files || NavigationStep.MediaType == StorageMediaType.OneDrive)
             {
                 if (MimeHelper.IsImageFile(selectedApps[0].Label))
                 {
@@ -1414,14 +1414,14 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 return false;
             }
-            else if (NavigationStep.MediaType == StorageMediaType.LauncherFiles || NavigationStep.MediaType == StorageMediaType.ConventionalStorage || NavigationStep.MediaType == StorageMediaType.OneDrive)
+            else if (NavigationStep.MediaType == StorageMediaType.FolderAppControl || NavigationStep.MediaType == StorageMediaType.Files || NavigationStep.MediaType == StorageMediaType.OneDrive)
             {
                 return true;
             }
             else if (FileExplorerService.IsMediaRelatedFoldersOrFiles(NavigationStep.MediaType))
             {
                 var selectedApp = selectedApps[0];
-                return selectedApp.AppType == AppType.MediaFile;
+                return selectedApp.AppType == AppType.SystemFile;
             }
             return false;
         }
@@ -1435,12 +1435,12 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 return false;
             }
-            else if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            else if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 var selectedApp = selectedApps[0];
-                return selectedApp.AppType == AppType.Normal || selectedApp.AppType == AppType.SystemFolder || selectedApp.AppType == AppType.Home || selectedApp.AppType == AppType.System;
+                return selectedApp.AppType == AppType.App || selectedApp.AppType == AppType.SystemFolder || selectedApp.AppType == AppType.Folder || selectedApp.AppType == AppType.Shortcut;
             }
-            else if (NavigationStep.MediaType == StorageMediaType.ConventionalStorage)
+            else if (NavigationStep.MediaType == StorageMediaType.Files)
             {
                 return this.MainActivity.FileExplorerService.CanWriteToConventionFolder(NavigationStep.BreadCrumbPath);
             }
@@ -1457,7 +1457,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             if (IsRecycleBinFolder) return false;
 
             List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
-            if(NavigationStep.MediaType == StorageMediaType.ConventionalStorage || NavigationStep.MediaType == StorageMediaType.OneDrive || NavigationStep.MediaType == StorageMediaType.Ftp)
+            if(NavigationStep.MediaType == StorageMediaType.Files || NavigationStep.MediaType == StorageMediaType.OneDrive || NavigationStep.MediaType == StorageMediaType.Ftp)
             {
                 return selectedApps.Count > 0;
             }
@@ -1469,12 +1469,12 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             if (IsRecycleBinFolder) return false;
 
             List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
-            if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
-                // A selection that includes a Home item cannot be cut.
-                return selectedApps.Count > 0 && !selectedApps.Any(t => t.AppType == AppType.Home);
+                // A selection that includes a folder cannot be cut.
+                return selectedApps.Count > 0 && !selectedApps.Any(t => t.AppType == AppType.Folder);
             }
-            else if (NavigationStep.MediaType == StorageMediaType.ConventionalStorage)
+            else if (NavigationStep.MediaType == StorageMediaType.Files)
             {
                 return selectedApps.Count > 0 && this.MainActivity.FileExplorerService.CanWriteToConventionFolder(NavigationStep.BreadCrumbPath);
             }
@@ -1497,7 +1497,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 return false;
             }
-            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.LauncherFiles && NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.FolderAppControl && NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 return true;
             }
@@ -1506,27 +1506,27 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 return true;
             }
             //ConventionalStorage
-            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.ConventionalStorage && NavigationStep.MediaType == StorageMediaType.ConventionalStorage)
+            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.Files && NavigationStep.MediaType == StorageMediaType.Files)
             {
                 return this.MainActivity.FileExplorerService.CanWriteToConventionFolder(breadCrumbPath);
             }
             //ConventionalStorage to OneDrive
-            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.ConventionalStorage && NavigationStep.MediaType == StorageMediaType.OneDrive)
+            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.Files && NavigationStep.MediaType == StorageMediaType.OneDrive)
             {
                 return true;
             }
             //OneDrive to ConventionalStorage
-            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.OneDrive && NavigationStep.MediaType == StorageMediaType.ConventionalStorage)
+            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.OneDrive && NavigationStep.MediaType == StorageMediaType.Files)
             {
                 return this.MainActivity.FileExplorerService.CanWriteToConventionFolder(breadCrumbPath);
             }
             // Ftp to ConventionalStorage
-            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.Ftp && NavigationStep.MediaType == StorageMediaType.ConventionalStorage)
+            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.Ftp && NavigationStep.MediaType == StorageMediaType.Files)
             {
                 return this.MainActivity.FileExplorerService.CanWriteToConventionFolder(breadCrumbPath);
             }
             // ConventionalStorage to Ftp
-            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.ConventionalStorage && NavigationStep.MediaType == StorageMediaType.Ftp)
+            else if (this.MainActivity.LauncherClipboardService.StorageMediaType == StorageMediaType.Files && NavigationStep.MediaType == StorageMediaType.Ftp)
             {
                 return true;
             }
@@ -1562,7 +1562,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             RibbonButtonControl button = ribbonButtonViewDictionary[RibbonButtonId_Uninstall];
             // Uninstall needs exactly one normal app selected.
-            button.Visibility = NavigationStep.MediaType == StorageMediaType.LauncherFiles && selectedFiles.Count == 1 && selectedFiles.ToList()[0].AppType == AppType.Normal ? ViewStates.Visible : ViewStates.Gone;
+            button.Visibility = NavigationStep.MediaType == StorageMediaType.FolderAppControl && selectedFiles.Count == 1 && selectedFiles.ToList()[0].AppType == AppType.App ? ViewStates.Visible : ViewStates.Gone;
         }
 
         private void UpdateUnPinButtonVisibility()
@@ -1570,13 +1570,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             RibbonButtonControl button = ribbonButtonViewDictionary[RibbonButtonId_UnPin];
             // Pin and unpin are both hidden while tiles are locked. Each one shows when at least
             // one selected item could change.
-            button.Visibility = NavigationStep.MediaType == StorageMediaType.LauncherFiles && selectedFiles.Count > 0 && !this.MainActivity.LauncherSettings.LockTiledApps && selectedFiles.Any(t => this.MainActivity.AppService.IsAppTiled(t)) ? ViewStates.Visible : ViewStates.Gone;
+            button.Visibility = NavigationStep.MediaType == StorageMediaType.FolderAppControl && selectedFiles.Count > 0 && !this.MainActivity.LauncherSettings.LockTiledApps && selectedFiles.Any(t => this.MainActivity.AppService.IsAppTiled(t)) ? ViewStates.Visible : ViewStates.Gone;
         }
 
         private void UpdatePinButtonVisibility()
         {
             RibbonButtonControl button = ribbonButtonViewDictionary[RibbonButtonId_Pin];
-            button.Visibility = NavigationStep.MediaType == StorageMediaType.LauncherFiles && selectedFiles.Count > 0 && !this.MainActivity.LauncherSettings.LockTiledApps && selectedFiles.Any(t => !this.MainActivity.AppService.IsAppTiled(t)) ? ViewStates.Visible : ViewStates.Gone;
+            button.Visibility = NavigationStep.MediaType == StorageMediaType.FolderAppControl && selectedFiles.Count > 0 && !this.MainActivity.LauncherSettings.LockTiledApps && selectedFiles.Any(t => !this.MainActivity.AppService.IsAppTiled(t)) ? ViewStates.Visible : ViewStates.Gone;
         }
 
         private void UpdateBottomCheckBoxButtonsVisibility()
@@ -1716,7 +1716,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 }
             }
             // A successful paste raises a folder update, which makes views of that media refresh.
-            if (result == FileActionState.Success)
+            if (result == FileActionState.Succeeded)
             {
                 this.MainActivity.FileExplorerService.InvokeConventionalFolderUpdated(NavigationStep.MediaType, true);
             }
@@ -1736,7 +1736,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             List<DesktopApp> selectedFiles = VisibilityAssister(appUniqueInfo);
 
             int description = -1;
-            if (NavigationStep.MediaType == StorageMediaType.ConventionalStorage && !IsRecycleBinFolder)
+            if (NavigationStep.MediaType == StorageMediaType.Files && !IsRecycleBinFolder)
             {
                 // On ordinary storage the message mentions the recycle bin. Elsewhere the delete
                 // is permanent.
@@ -1757,7 +1757,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 // Only the first selected item's original location is shown.
                 string oldPath = this.MainActivity.RecycleBinMappingData.GetOriginalFilePath(selectedFiles[0].PackageName);
-                string breadCrumbPath = this.MainActivity.FileExplorerService.GetBreadCrumbPathForSystemFolder(StorageMediaType.ConventionalStorage, oldPath);
+                string breadCrumbPath = this.MainActivity.FileExplorerService.GetBreadCrumbPathForSystemFolder(StorageMediaType.Files, oldPath);
                 if (!string.IsNullOrEmpty(breadCrumbPath))
                 {
                     BaseUtilities.ShowDialogForConfirmation(this.MainActivity, null, null, Resource.String.fileExplorer_originalLocationMenu, -1, -1, -1, breadCrumbPath);
@@ -1802,19 +1802,19 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // The current style is left out of the menu.
             switch (this.MainActivity.LauncherSettings.SelectedFolderAppsViewStyle)
             {
-                case FolderAppsViewStyle.Medium:
+                case FolderAppsViewStyle.MediumGrid:
                     popupMenu.HideMenuItem(Resource.Id.menu_folderview_viewType_medium);
                     break;
-                case FolderAppsViewStyle.Detailed:
+                case FolderAppsViewStyle.Details:
                     popupMenu.HideMenuItem(Resource.Id.menu_folderview_viewType_details);
                     break;
-                case FolderAppsViewStyle.Tiles:
+                case FolderAppsViewStyle.List:
                     popupMenu.HideMenuItem(Resource.Id.menu_folderview_viewType_tiles);
                     break;
-                case FolderAppsViewStyle.Small:
+                case FolderAppsViewStyle.SmallGrid:
                     popupMenu.HideMenuItem(Resource.Id.menu_folderview_viewType_small);
                     break;
-                case FolderAppsViewStyle.Large:
+                case FolderAppsViewStyle.LargeGrid:
                     popupMenu.HideMenuItem(Resource.Id.menu_folderview_viewType_large);
                     break;
             }
@@ -1828,23 +1828,23 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             int toolTipResource = 0;
             switch (this.MainActivity.LauncherSettings.SelectedFolderAppsViewStyle)
             {
-                case FolderAppsViewStyle.Medium:
+                case FolderAppsViewStyle.MediumGrid:
                     iconResource = Resource.String.folderView_viewTypeMediumIcon;
                     toolTipResource = Resource.String.folderView_viewTypeMedium;
                     break;
-                case FolderAppsViewStyle.Detailed:
+                case FolderAppsViewStyle.Details:
                     iconResource = Resource.String.folderView_viewTypeDetailedIcon;
                     toolTipResource = Resource.String.folderView_viewTypeDetailed;
                     break;
-                case FolderAppsViewStyle.Tiles:
+                case FolderAppsViewStyle.List:
                     iconResource = Resource.String.folderView_viewTypeTilesIcon;
                     toolTipResource = Resource.String.folderView_viewTypeTiles;
                     break;
-                case FolderAppsViewStyle.Small:
+                case FolderAppsViewStyle.SmallGrid:
                     iconResource = Resource.String.folderView_viewTypeSmallIcon;
                     toolTipResource = Resource.String.folderView_viewTypeSmall;
                     break;
-                case FolderAppsViewStyle.Large:
+                case FolderAppsViewStyle.LargeGrid:
                     iconResource = Resource.String.folderView_viewTypeLargeIcon;
                     toolTipResource = Resource.String.folderView_viewTypeLarge;
                     break;
@@ -1872,11 +1872,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // Launcher folders create a folder directly. Storage and cloud offer a menu of file
             // types.
-            if (NavigationStep.MediaType == StorageMediaType.LauncherFiles)
+            if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 this.MainActivity.AppService.CreateNewFolder();
             }
-            else if (NavigationStep.MediaType == StorageMediaType.ConventionalStorage || NavigationStep.MediaType == StorageMediaType.OneDrive)
+            else if (NavigationStep.MediaType == StorageMediaType.Files || NavigationStep.MediaType == StorageMediaType.OneDrive)
             {
                 RibbonButtonControl button = ribbonButtonViewDictionary[RibbonButtonId_New];
                 IconizedMenu popupMenu = new(this.MainActivity, button);
@@ -1889,13 +1889,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         private void OnMenuItemClicked(object sender, EventArgs e)
         {
             PopupMenuItemControl button = (PopupMenuItemControl)sender;
-            CreateOption createType = CreateOption.NoPreference;
+            CreateOption createType = CreateOption.None;
             // One handler serves both the New menu and the view-style menu. Style items return
             // early so no file gets created.
             switch (button.ItemId)
             {
                 case Resource.Id.menu_new_textdocument:
-                    createType = CreateOption.TextFile;
+                    createType = CreateOption.TxtFile;
                     break;
                 case Resource.Id.menu_new_excel:
                     createType = CreateOption.ExcelFile;
@@ -1907,25 +1907,25 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     createType = CreateOption.Folder;
                     break;
                 case Resource.Id.menu_new_powerpoint:
-                    createType = CreateOption.PowerPointFile;
+                    createType = CreateOption.PowerpointFile;
                     break;
                 case Resource.Id.menu_folderview_viewType_medium:
-                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.Medium);
+                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.MediumGrid);
                     return;
                 case Resource.Id.menu_folderview_viewType_details:
-                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.Detailed);
+                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.Details);
                     return;
                 case Resource.Id.menu_folderview_viewType_tiles:
-                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.Tiles);
+                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.List);
                     return;
                 case Resource.Id.menu_folderview_viewType_small:
-                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.Small);
+                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.SmallGrid);
                     return;
                 case Resource.Id.menu_folderview_viewType_large:
-                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.Large);
+                    ChangeFolderAppsViewStyle(FolderAppsViewStyle.LargeGrid);
                     return;
             }
-            // Items not listed here create with NoPreference.
+            // Items not listed here create with None.
             CreateNewFileOrFolderAsync(NavigationStep.MediaType, NavigationStep.FolderName, createType);
         }
 
@@ -1933,7 +1933,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             FileActionState result = await this.MainActivity.FileExplorerService.CreateNewFileOrFolderAsync(GetCancellationToken(), mediaType, relativePath, createType);
             // Only cloud needs a manual reload. Local creation raises its own folder update.
-            if (mediaType == StorageMediaType.OneDrive && result == FileActionState.Success)
+            if (mediaType == StorageMediaType.OneDrive && result == FileActionState.Succeeded)
             {
                 await RefreshCurrentViewAsync(bringToFocus: true);
             }
@@ -2037,7 +2037,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 fileExplorerName = appControl.PackageName;
             }
             string breadCrumbPath = string.Empty;
-            if (mediaType == StorageMediaType.LauncherFiles)
+            if (mediaType == StorageMediaType.FolderAppControl)
             {
                 // Launcher paths join the current segments with the label. Example:
                 // ["Desk","Games"] plus "Arcade" gives "Desk/Games/Arcade".
@@ -2076,7 +2076,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         private void LauncherSettings_HideShortcutSettingChanged(object sender, EventArgs e)
         {
             // Quick-access shortcuts appear only in the root list, so only the root reloads.
-            if (this.NavigationStep.MediaType == StorageMediaType.NoMedia)
+            if (this.NavigationStep.MediaType == StorageMediaType.None)
             {
                 this.MainActivity.FileExplorerService.ResetRootLevelFolderList();
                 RefreshCurrentViewAsync(bringToFocus: false);

@@ -461,7 +461,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // indexing an empty list would throw.
             if (mediaViewerInput.FolderFiles.Count == 0) { return; }
             var filesToDelete = new List<DesktopApp>() { mediaViewerInput.FolderFiles[CurrentFileIndex] };
-            if (mediaViewerInput.StorageMediaType == StorageMediaType.ExternalMedia_Notepad)
+            if (mediaViewerInput.StorageMediaType == StorageMediaType.Files)
             {
                 try
                 {
@@ -478,7 +478,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             else
             {
                 var result = MainActivity.FileExplorerService.DeleteFilesOrFolders(filesToDelete, mediaViewerInput.StorageMediaType, false);
-                if (result == FileActionState.Success)
+                if (result == FileActionState.Succeeded)
                 {
                     BaseUtilities.ShowToast(MainActivity, Resource.String.delete_file_success, ToastLength.Long);
                     CleanupAfterDeletingFile();
@@ -782,7 +782,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 }
                 else
                 {
-                    currentSwipeDirection = MySwipeDirection.Unknown;
+                    currentSwipeDirection = MySwipeDirection.None;
                 }
             }
             // This must be set before OnMediaPageSelected is called, because that method only acts

@@ -78,7 +78,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         protected override void WinXSettingsChanged(object sender = null, System.EventArgs e = null)
         {
             // The panel is always aligned to the right, whatever the changed settings say.
-            AdjustLayoutAlignmentRules(DynamicViewAlignment.Right);
+            AdjustLayoutAlignmentRules(DynamicViewAlignment.End);
             base.WinXSettingsChanged(sender, e);
         }
 

@@ -208,7 +208,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         App app = new App()
                         {
                             PackageName = metadata.PackageName,
-                            AppType = AppType.Main,
+                            AppType = AppType.App,
                             Name = metadata.Name,
                             Label = customLabel,
                             LauncherActivityInfo = metadata.LauncherActivityInfo
@@ -289,7 +289,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         App app = new App()
                         {
                             PackageName = metadata.PackageName,
-                            AppType = metadata.LauncherActivityInfo == null ? AppType.Shortcut : AppType.Main,
+                            AppType = metadata.LauncherActivityInfo == null ? AppType.Shortcut : AppType.App,
                             Name = metadata.Name,
                             Label = label,
                             LauncherActivityInfo = metadata.LauncherActivityInfo

@@ -112,7 +112,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 case DesktopBackgroundType.SystemWallpaper:
                     radioSystemWallpaper.Checked = true;
                     break;
-                case DesktopBackgroundType.BingWallpaper:
+                case DesktopBackgroundType.BingWallPaper:
                     radioBingWallpaper.Checked = true;
                     break;
                 default:
@@ -304,7 +304,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
                 if (e != null)
                 {
-                    LauncherSettings.SetBackgroundWallpaper(DesktopBackgroundType.BingWallpaper, true);
+                    LauncherSettings.SetBackgroundWallpaper(DesktopBackgroundType.BingWallPaper, true);
                 }else
                 {
                     // The change event may not fire while the page is open, so the labels are

@@ -151,10 +151,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 				case DeviceFoldStatus.Closed:
 					rStringId = Resource.String.personalize_foldDevice_foldClosed;
 					break;
-				case DeviceFoldStatus.HalfOpened:
+				case DeviceFoldStatus.HalfOpen:
 					rStringId = Resource.String.personalize_foldDevice_foldHalfOpen;
 					break;
-				case DeviceFoldStatus.FullyOpened:
+				case DeviceFoldStatus.FullOpen:
 					rStringId = Resource.String.personalize_foldDevice_foldFullyOpen;
 					break;
 			}

@@ -77,19 +77,19 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             leftSwipeUpGestureSpinner = FindViewById<CustomSpinner>(Resource.Id.left_SwipeUp_gesture_spinner);
             // The Tag holds the GestureMotion as an int. It is used as the index into
             // SelectedGestures, and OnItemSelected casts it back.
-            leftSwipeUpGestureSpinner.Tag = (int)GestureMotion.Left_SwipeUp;
+            leftSwipeUpGestureSpinner.Tag = (int)GestureMotion.SwipeUpFromLeft;
             InitializeSpinner(leftSwipeUpGestureSpinner);
 
             rightSwipeUpGestureSpinner = FindViewById<CustomSpinner>(Resource.Id.right_SwipeUp_gesture_spinner);
-            rightSwipeUpGestureSpinner.Tag = (int)GestureMotion.Right_SwipeUp;
+            rightSwipeUpGestureSpinner.Tag = (int)GestureMotion.SwipeUpFromRight;
             InitializeSpinner(rightSwipeUpGestureSpinner);
 
             leftSwipeDownGestureSpinner = FindViewById<CustomSpinner>(Resource.Id.left_SwipeDown_gesture_spinner);
-            leftSwipeDownGestureSpinner.Tag = (int)GestureMotion.Left_SwipeDown;
+            leftSwipeDownGestureSpinner.Tag = (int)GestureMotion.SwipeDownFromLeft;
             InitializeSpinner(leftSwipeDownGestureSpinner);
 
             rightSwipeDownGestureSpinner = FindViewById<CustomSpinner>(Resource.Id.right_SwipeDown_gesture_spinner);
-            rightSwipeDownGestureSpinner.Tag = (int)GestureMotion.Right_SwipeDown;
+            rightSwipeDownGestureSpinner.Tag = (int)GestureMotion.SwipeDownFromRight;
             InitializeSpinner(rightSwipeDownGestureSpinner);
 
             doubleTapGestureSpinner = FindViewById<CustomSpinner>(Resource.Id.double_tap_gesture_spinner);

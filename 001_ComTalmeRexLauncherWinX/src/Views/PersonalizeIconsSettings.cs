@@ -172,8 +172,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         MainActivity.AppService.UninstallApp(packageName);
                         break;
                     case Resource.Id.menu_p_launcher_share:
-                        App app = new App { PackageName = packageName, AppType = Utility.AppType.AndroidApp };
-                        MainActivity.FileExplorerService.ShareAsync([app], StorageMediaType.Apps);
+                        App app = new App { PackageName = packageName, AppType = Utility.AppType.App };
+                        MainActivity.FileExplorerService.ShareAsync([app], StorageMediaType.FolderAppControl);
                         break;
                 }
             });

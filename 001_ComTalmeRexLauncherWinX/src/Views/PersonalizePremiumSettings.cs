@@ -224,13 +224,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
             switch (LauncherSettings.LauncherStyle)
             {
-                case LauncherStyle.WIN10_LEGACY:
+                case LauncherStyle.Win10Legacy:
                     radioWin10ClssicStyle.Checked = true;
                     break;
-                case LauncherStyle.WIN10_MODERN:
+                case LauncherStyle.Win10Modern:
                     radioWin10ModernStyle.Checked = true;
                     break;
-                case LauncherStyle.WIN11_MODERN:
+                case LauncherStyle.Win11:
                     radioWin11Style.Checked = true;
                     break;
             }
@@ -258,13 +258,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
             switch (LauncherSettings.ColorScheme)
             {
-                case ColorScheme.DarkMode:
+                case ColorScheme.Dark:
                     colorSchemeRadioDarkMode.Checked = true;
                     break;
-                case ColorScheme.LightMode:
+                case ColorScheme.Light:
                     colorSchemeRadioLightMode.Checked = true;
                     break;
-                case ColorScheme.SystemSettings:
+                case ColorScheme.System:
                     colorSchemeRadioSystemMode.Checked = true;
                     break;
             }
@@ -325,14 +325,14 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 if (updateSettings)
                 {
-                    mainActivity.LauncherSettings.UpdateLauncherStyleSetting(LauncherStyle.WIN10_LEGACY);
+                    mainActivity.LauncherSettings.UpdateLauncherStyleSetting(LauncherStyle.Win10Legacy);
                 }
             }
             else if (radioWin10ModernStyle.Checked)
             {
                 if (updateSettings)
                 {
-                    mainActivity.LauncherSettings.UpdateLauncherStyleSetting(LauncherStyle.WIN10_MODERN);
+                    mainActivity.LauncherSettings.UpdateLauncherStyleSetting(LauncherStyle.Win10Modern);
                 }
             }
             else if (radioWin11Style.Checked)
@@ -342,7 +342,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 // stored.
                 if (!mainActivity.BillingService.DoesUserHaveActiveSubscription(updateSettings))
                 {
-                    if (currSelection == LauncherStyle.WIN10_LEGACY)
+                    if (currSelection == LauncherStyle.Win10Legacy)
                     {
                         radioWin10LegacyStyle.Checked = true;
                     }
@@ -355,7 +355,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 {
                     if (updateSettings)
                     {
-                        mainActivity.LauncherSettings.UpdateLauncherStyleSetting(LauncherStyle.WIN11_MODERN);
+                        mainActivity.LauncherSettings.UpdateLauncherStyleSetting(LauncherStyle.Win11);
                     }
                 }
             }
@@ -394,21 +394,21 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 {
                     if (updateSettings)
                     {
-                        mainActivity.LauncherSettings.UpdateColorSchemeSetting(ColorScheme.DarkMode);
+                        mainActivity.LauncherSettings.UpdateColorSchemeSetting(ColorScheme.Dark);
                     }
                 }
                 else if (colorSchemeRadioLightMode.Checked)
                 {
                     if (updateSettings)
                     {
-                        mainActivity.LauncherSettings.UpdateColorSchemeSetting(ColorScheme.LightMode);
+                        mainActivity.LauncherSettings.UpdateColorSchemeSetting(ColorScheme.Light);
                     }
                 }
                 else if (colorSchemeRadioSystemMode.Checked)
                 {
                     if (updateSettings)
                     {
-                        mainActivity.LauncherSettings.UpdateColorSchemeSetting(ColorScheme.SystemSettings);
+                        mainActivity.LauncherSettings.UpdateColorSchemeSetting(ColorScheme.System);
                     }
                 }
 

@@ -133,7 +133,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
             switch (LauncherSettings.LauncherStyle)
             {
-                case LauncherStyle.Win10Classic:
+                case LauncherStyle.Win10Legacy:
                     radioWin10ClssicStyle.Checked = true;
                     break;
                 case LauncherStyle.Win10Modern:

@@ -190,8 +190,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         case SettingsButtonId:
                         {
                             var layoutDirection = MainActivityBase.DeviceConstants.IsRtl
-                                ? DesktopAffiliation.LeftSide
-                                : DesktopAffiliation.RightSide;
+                                ? DesktopAffiliation.Left
+                                : DesktopAffiliation.Right;
                             MainActivityBase.WindowsManagerBase.CreateNewWindowAsync("Personalize", 
                                 "Personalize", layoutDirection,
                                 12);

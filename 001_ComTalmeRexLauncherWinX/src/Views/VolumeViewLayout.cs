@@ -250,7 +250,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         protected override void WinXSettingsChanged(object sender = null, EventArgs e = null)
         {
-            AdjustLayoutAlignmentRules(DynamicViewAlignment.Right);
+            AdjustLayoutAlignmentRules(DynamicViewAlignment.End);
             base.WinXSettingsChanged(sender, e);
         }
 

@@ -193,7 +193,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         protected override void WinXSettingsChanged(object sender, EventArgs e)
         {
-            AdjustLayoutAlignmentRules(DynamicViewAlignment.Right);
+            AdjustLayoutAlignmentRules(DynamicViewAlignment.End);
             base.WinXSettingsChanged(sender, e);
         }
 

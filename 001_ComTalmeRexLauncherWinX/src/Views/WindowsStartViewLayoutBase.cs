@@ -622,7 +622,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             await BaseUtilities.ShowPressEffectAsync(button);
 
             MainActivityBase mainActivity = MainActivityBase.MainActivityInstance;
-            StorageMediaType mediaType = StorageMediaType.Local;
+            StorageMediaType mediaType = StorageMediaType.Images;
             string breadCrumbPath = mainActivity.GetString(Resource.String.galleries);
             string folderName = string.Empty;
             string windowId = BaseUtilities.GetWindowViewId(breadCrumbPath, mediaType.ToString(), folderName);

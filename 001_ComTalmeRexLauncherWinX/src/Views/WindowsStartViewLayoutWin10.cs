@@ -170,7 +170,7 @@ public class WindowsStartViewLayoutWin10 : WindowsStartViewLayoutBase
     protected override void WinXSettingsChanged(object? sender = null, EventArgs? e = null)
     {
         // The Windows 10 layout is always aligned left before the shared settings are applied.
-        this.AdjustLayoutAlignmentRules(DynamicViewAlignment.Left);
+        this.AdjustLayoutAlignmentRules(DynamicViewAlignment.Start);
         base.WinXSettingsChanged(sender, e);
     }
 

@@ -98,7 +98,7 @@ public class WindowsStartViewLayoutWin11 : WindowsStartViewLayoutBase
     {
         if (this.MainActivityBase.LauncherSettings.AlignWin11AppTrayToStart)
         {
-            this.AdjustLayoutAlignmentRules(DynamicViewAlignment.Left);
+            this.AdjustLayoutAlignmentRules(DynamicViewAlignment.Start);
         }
         else
         {

@@ -38,9 +38,9 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
                 Visibility = ViewStates.Visible;
                 BaseUtilities.SetLayoutPositionBasedOnTaskbarPosition(MainActivity, this);
-                // The button text names the other bottom position, the one a tap would move to:
-                // bottomLeft offers bottom-middle, every other position offers bottom-left.
-                var resId = MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.bottomLeft ? Resource.String.move_taskbar_to_bottommiddle : Resource.String.move_taskbar_to_bottomleft;
+                // The button text names the other horizontal position, the one a tap would move to:
+                // Bottom offers the second one, every other position offers Bottom.
+                var resId = MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.Bottom ? Resource.String.move_taskbar_to_bottommiddle : Resource.String.move_taskbar_to_bottomleft;
                 showHiddenTrayButtons.Text = MainActivity.GetString(resId);
                 StartHideTaskBarCallbackTimer();
             }
@@ -145,7 +145,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 BaseUtilities.SetLayoutPositionBasedOnTaskbarPosition(MainActivity, this);
                 // The button text names the opposite side: at left it offers right, at any other
                 // vertical position it offers left.
-                var resId = MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.left ? Resource.String.move_taskbar_to_right : Resource.String.move_taskbar_to_left;
+                var resId = MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.LeftVertical ? Resource.String.move_taskbar_to_right : Resource.String.move_taskbar_to_left;
                 showHiddenTrayButtons.Text = MainActivity.GetString(resId);
                 StartHideTaskBarCallbackTimer();
             }
@@ -202,10 +202,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         protected override void ToogleTaskbarPositionViaGesture(bool vertical)
         {
-            // The horizontal branch toggles only between the two bottom positions: bottomLeft goes
-            // to bottomMiddle, any other position goes to bottomLeft. The vertical branch likewise
+            // The horizontal branch toggles only between the two horizontal positions: Bottom goes
+            // to Top, any other position goes to Bottom. The vertical branch likewise
             // goes left unless already left, then right.
-            var newPosition = vertical ? (MainActivity.LauncherSettings.CurrentTaskbarPosition != TaskbarPosition.left ? TaskbarPosition.left : TaskbarPosition.right) : (MainActivity.LauncherSettings.CurrentTaskbarPosition != TaskbarPosition.bottomLeft ? TaskbarPosition.bottomLeft : TaskbarPosition.bottomMiddle);
+            var newPosition = vertical ? (MainActivity.LauncherSettings.CurrentTaskbarPosition != TaskbarPosition.LeftVertical ? TaskbarPosition.LeftVertical : TaskbarPosition.RightVertical) : (MainActivity.LauncherSettings.CurrentTaskbarPosition != TaskbarPosition.Bottom ? TaskbarPosition.Bottom : TaskbarPosition.Top);
             MainActivity.LauncherSettings.UpdateCurrentTaskbarPosition(newPosition);
             // Visibility is not set here, so if the position change shows this strip, this call
             // returns without restarting the hide timer.

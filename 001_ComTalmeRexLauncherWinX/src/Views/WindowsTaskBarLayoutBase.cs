@@ -1061,7 +1061,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
             switch (gestureAction)
             {
-                case GestureAction.OpenStartSearch:
+                case GestureAction.ShowStartPanel:
                     if (ValidityCheckForTaskbarPassed() == false)
                         return;
 
@@ -1069,10 +1069,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     int viewToOpen1 = MainActivity.LauncherSettings.IsWindows11Mode ? Resource.Id.StartMenu_X_Win11 : Resource.Id.StartMenu_X_Win10;
                     OnButtonClickAsync(viewToOpen1);
                     break;
-                case GestureAction.ToggleTaskbarPositionVertical:
+                case GestureAction.ToggleLeftAndRightTaskBars:
                     ToogleTaskbarPositionViaGesture(true);
                     break;
-                case GestureAction.ToggleTaskbarPositionHorizontal:
+                case GestureAction.ToggleTopAndBottomTaskBars:
                     ToogleTaskbarPositionViaGesture(false);
                     break;
                 case GestureAction.ToggleTaskbarVisibility:
@@ -1081,14 +1081,14 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 case GestureAction.LockDevice:
                     LockDeviceViaGesture();
                     break;
-                case GestureAction.OpenSearchControl:
+                case GestureAction.ShowSearchView:
                     if (ValidityCheckForTaskbarPassed() == false)
                         return;
 
                     ShowTaskbarTemporarily();
                     OnButtonClickAsync(Resource.Id.SearchDialog);
                     break;
-                case GestureAction.ShowNotifications:
+                case GestureAction.ShowAndroidStatusBar:
                     if (ValidityCheckForTaskbarPassed() == false)
                         return;
 
@@ -1101,12 +1101,12 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     ShowTaskbarTemporarily();
                     OnButtonClickAsync(Resource.Id.NotificationOverlayMenu);
                     break;
-                case GestureAction.ShowEasterEgg:
+                case GestureAction.ShowHiddenApps:
                     if (ValidityCheckForTaskbarPassed() == false)
                         return;
                     MainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", DesktopAffiliation.None, 8);
                     break;
-                case GestureAction.ShowDesktop:
+                case GestureAction.NoAction:
                     if (ValidityCheckForTaskbarPassed() == false)
                         return;
 

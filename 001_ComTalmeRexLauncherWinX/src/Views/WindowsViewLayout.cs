@@ -120,7 +120,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             var oldLocation = CurrentLocation;
             hingeWidth = this.MainActivity.LauncherSettings.HingeWidth;
             desktopWidth = this.desktopView.GetRealDesktopWidth(this.useDesktopAffinity);
-            var updatedlocation = this.CurrentLocation.CloneAndUpdate(WindowLocation.Custom);
+            var updatedlocation = this.CurrentLocation.CloneAndUpdate(WindowLocation.FreeFlow);
             this.SetLocation(updatedlocation);
             this.SetLocation(oldLocation);
         }
@@ -152,7 +152,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 return;
             }
 
-            if (this.CurrentLocation == null || this.CurrentLocation.WindowLocation != WindowLocation.Maximized)
+            if (this.CurrentLocation == null || this.CurrentLocation.WindowLocation != WindowLocation.FullScreenIgnoreSplit)
             {
                 // A maximized location is never kept as the one to return to, so leaving maximize
                 // restores the layout that was current before it.
@@ -166,8 +166,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // The height includes topMargin, so when the taskbar is on top the bottom edge is
             // still the full desktop height below it.
             var windowHeight = this.MainActivity.WindowsManagerBase.DesktopHeight + topMargin;
-            var leftMargin = this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.Left && !(this.useDesktopAffinity && MyDesktopAffiliation != DesktopAffiliation.Left) ? taskbarThickness : 0;
-            var rightMargin = this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.Right && !(this.useDesktopAffinity && MyDesktopAffiliation != DesktopAffiliation.Right) ? taskbarThickness : 0;
+            var leftMargin = this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.LeftVertical && !(this.useDesktopAffinity && MyDesktopAffiliation != DesktopAffiliation.Left) ? taskbarThickness : 0;
+            var rightMargin = this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.RightVertical && !(this.useDesktopAffinity && MyDesktopAffiliation != DesktopAffiliation.Right) ? taskbarThickness : 0;
             // On a split desktop, a window affiliated with the right half is offset by one desktop
             // width plus the hinge; xOffsetNoMargin keeps that offset without the taskbar margin,
             // for the Default and Custom cases.
@@ -180,7 +180,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             rightMargin += leftMargin;
             xOffset += leftMargin;
 
-            if (this.CurrentLocation.WindowLocation == WindowLocation.Maximized)
+            if (this.CurrentLocation.WindowLocation == WindowLocation.FullScreenIgnoreSplit)
             {
                 // Maximized spans both desktops and the hinge from the origin, ignoring taskbar
                 // margins and desktop affiliation; with a 1000 px desktop and a 40 px hinge the
@@ -204,24 +204,24 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         // offset.
                         TrySetPosition(new Android.Graphics.Point(xOffsetNoMargin + (this.desktopWidth / 6), topMargin + (windowHeight / 6)), new Android.Graphics.Point(xOffsetNoMargin + (this.desktopWidth * 5 / 6), topMargin + (windowHeight * 5 / 6)));
                         break;
-                    case WindowLocation.TopLeftLarge:
+                    case WindowLocation.TopLeft:
                         // The +1 makes the left and right halves meet without a gap when
                         // desktopWidth or windowHeight is odd.
                         TrySetPosition(new Android.Graphics.Point(xOffset, topMargin), new Android.Graphics.Point(xOffset + (this.desktopWidth / 2) + 1 - leftMargin, (windowHeight / 2) + 1));
                         break;
-                    case WindowLocation.TopSplit:
+                    case WindowLocation.Top:
                         TrySetPosition(new Android.Graphics.Point(xOffset, topMargin), new Android.Graphics.Point(xOffset + this.desktopWidth - rightMargin, (windowHeight / 2) + 1));
                         break;
                     case WindowLocation.BottomLeft:
                         TrySetPosition(new Android.Graphics.Point(xOffset, (windowHeight / 2) + 1), new Android.Graphics.Point(xOffset + (this.desktopWidth / 2) + 1 - leftMargin, windowHeight));
                         break;
-                    case WindowLocation.BottomSplit:
+                    case WindowLocation.Bottom:
                         TrySetPosition(new Android.Graphics.Point(xOffset, (windowHeight / 2) + 1), new Android.Graphics.Point(xOffset + this.desktopWidth - rightMargin, windowHeight));
                         break;
-                    case WindowLocation.TopRightLarge:
+                    case WindowLocation.TopRight:
                         TrySetPosition(new Android.Graphics.Point(xOffset + (this.desktopWidth / 2) + 1 - leftMargin, topMargin), new Android.Graphics.Point(xOffset + this.desktopWidth - rightMargin, (windowHeight / 2) + 1));
                         break;
-                    case WindowLocation.BottomRightLarge:
+                    case WindowLocation.BottomRight:
                         TrySetPosition(new Android.Graphics.Point(xOffset + (this.desktopWidth / 2) + 1 - leftMargin, (windowHeight / 2) + 1), new Android.Graphics.Point(xOffset + this.desktopWidth - rightMargin, windowHeight));
                         break;
                     case WindowLocation.Left:
@@ -230,7 +230,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     case WindowLocation.Right:
                         TrySetPosition(new Android.Graphics.Point(xOffset + (this.desktopWidth / 2) + 1 - leftMargin, topMargin), new Android.Graphics.Point(xOffset + this.desktopWidth - rightMargin, windowHeight));
                         break;
-                    case WindowLocation.Custom:
+                    case WindowLocation.FreeFlow:
                         // Custom start X is stored relative to its own desktop, so the
                         // right-desktop offset is added back here; the end position is used as
                         // stored.
@@ -259,7 +259,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private void ValidatePositionAndUpdateIfOutOfBound(WindowViewLocation value)
         {
-            if (value.WindowLocation == WindowLocation.Custom)
+            if (value.WindowLocation == WindowLocation.FreeFlow)
             {
                 var windowHeight = this.desktopView.GetDesktopHeight();
                 // A custom window is never smaller than one and a half times AppMaxSize on each
@@ -424,7 +424,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 }
                 else if (e.Event.Action == MotionEventActions.Move)
                 {
-                    if (this.existingTouchLocation != WindowTouchIntent.NoIntent)
+                    if (this.existingTouchLocation != WindowTouchIntent.None)
                     {
                         this.MoveOrResize((int)e.Event.RawX, (int)e.Event.RawY);
                     }
@@ -433,11 +433,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 }
                 else if (e.Event.Action == MotionEventActions.Up)
                 {
-                    if (this.existingTouchLocation != WindowTouchIntent.NoIntent)
+                    if (this.existingTouchLocation != WindowTouchIntent.None)
                     {
                         // After a drag, the final bounds are saved as a Custom location, which
                         // also clamps them through ValidatePositionAndUpdateIfOutOfBound.
-                        this.SetLocation(new WindowViewLocation { WindowLocation = WindowLocation.Custom, StartPosition = this.StartPosition, EndPosition = this.EndPosition });
+                        this.SetLocation(new WindowViewLocation { WindowLocation = WindowLocation.FreeFlow, StartPosition = this.StartPosition, EndPosition = this.EndPosition });
                         this.InvokeResizedEvent();
                     }
                     this.BringToFront();
@@ -445,7 +445,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     // movement, instead of jumping by the distance between two gestures.
                     this.oldCurserX = null;
                     this.oldCurserY = null;
-                    this.existingTouchLocation = WindowTouchIntent.NoIntent;
+                    this.existingTouchLocation = WindowTouchIntent.None;
                 }
             }
             catch (Exception ex)
@@ -488,7 +488,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     case AlignTopLeftId:
                         if (e.Event.Action == MotionEventActions.Down)
                         {
-                            this.SetLocation(WindowLocation.TopLeftLarge);
+                            this.SetLocation(WindowLocation.TopLeft);
                         }
                         break;
                     case AlignLeftId:
@@ -506,13 +506,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     case AlignBottomId:
                         if (e.Event.Action == MotionEventActions.Down)
                         {
-                            this.SetLocation(WindowLocation.BottomSplit);
+                            this.SetLocation(WindowLocation.Bottom);
                         }
                         break;
                     case AlignBottomRightId:
                         if (e.Event.Action == MotionEventActions.Down)
                         {
-                            this.SetLocation(WindowLocation.BottomRightLarge);
+                            this.SetLocation(WindowLocation.BottomRight);
                         }
                         break;
                     case AlignRightId:
@@ -524,13 +524,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     case AlignTopRightId:
                         if (e.Event.Action == MotionEventActions.Down)
                         {
-                            this.SetLocation(WindowLocation.TopRightLarge);
+                            this.SetLocation(WindowLocation.TopRight);
                         }
                         break;
                     case AlignTopId:
                         if (e.Event.Action == MotionEventActions.Down)
                         {
-                            this.SetLocation(WindowLocation.TopSplit);
+                            this.SetLocation(WindowLocation.Top);
                         }
                         break;
                     case AlignCenterId:
@@ -672,7 +672,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 // Toggles between Center and the location held before it; a Custom previous
                 // location is then reapplied from the copy taken above.
                 this.SetLocation(this.CurrentLocation.WindowLocation != WindowLocation.Center ? WindowViewLocation.Default(WindowLocation.Center) : this.OldLocation);
-                if (this.CurrentLocation.WindowLocation == WindowLocation.Custom)
+                if (this.CurrentLocation.WindowLocation == WindowLocation.FreeFlow)
                 {
                     this.TrySetPosition(oldLocation.StartPosition, oldLocation.EndPosition);
                 }
@@ -707,7 +707,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 }
                 
                 this.MainActivity.WindowsManagerBase.BringWindowToFront(this);
-                var targetLocation = WindowViewLocation.Default(WindowLocation.Maximized);
+                var targetLocation = WindowViewLocation.Default(WindowLocation.FullScreenIgnoreSplit);
                 this.SetLocation(targetLocation);
             }
             catch (Exception ex)
@@ -864,8 +864,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         private IList<WindowAlignmentData> GetWindowAlignmentDataList()
         {
             var taskbarThickness = this.desktopView.GetTaskbarThickness();
-            var leftMargin = this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.Left ? taskbarThickness : 0;
-            var rightMargin = this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.Right ? taskbarThickness : 0;
+            var leftMargin = this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.LeftVertical ? taskbarThickness : 0;
+            var rightMargin = this.MainActivity.LauncherSettings.CurrentTaskbarPosition == TaskbarPosition.RightVertical ? taskbarThickness : 0;
 
             // One button size is kept back so the bottom markers sit inside the desktop.
             var windowHeight = this.desktopView.GetDesktopHeight() - this.MainActivity.DeviceConstants.ButtonSize;
@@ -886,7 +886,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     Position = new Point(0, 0),
                     TextIconResource = Resource.String.icon_resizeWindowMarker,
                     BackGroundColor = global::Android.Graphics.Color.Red,
-                    WindowLocation = WindowLocation.Custom
+                    WindowLocation = WindowLocation.FreeFlow
                 },
                 new WindowAlignmentData
                 {
@@ -896,7 +896,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     Position = new Point(GetMoveMarkerPositionToSet(), 0),
                     TextIconResource = Resource.String.icon_move,
                     BackGroundColor = global::Android.Graphics.Color.Red,
-                    WindowLocation = WindowLocation.Custom
+                    WindowLocation = WindowLocation.FreeFlow
                 },
                 // Top 10% left corner ->
                 new WindowAlignmentData
@@ -907,7 +907,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     Position = new Point(leftPositionX, 0),
                     TextIconResource = Resource.String.icon_alignTopLeft,
                     BackGroundColor = global::Android.Graphics.Color.Black,
-                    WindowLocation = WindowLocation.TopLeftLarge
+                    WindowLocation = WindowLocation.TopLeft
                 },
                 // Top half left corner ->
                 new WindowAlignmentData
@@ -940,7 +940,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     Position = new Point(centerPositionX, windowHeight),
                     TextIconResource = Resource.String.icon_alignBottom,
                     BackGroundColor = global::Android.Graphics.Color.Black,
-                    WindowLocation = WindowLocation.BottomSplit
+                    WindowLocation = WindowLocation.Bottom
                 },
                 // Bottom right corner ->
                 new WindowAlignmentData
@@ -951,7 +951,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     Position = new Point(rightPositionX, windowHeight),
                     TextIconResource = Resource.String.icon_alignBottomRight,
                     BackGroundColor = global::Android.Graphics.Color.Black,
-                    WindowLocation = WindowLocation.BottomSplit
+                    WindowLocation = WindowLocation.Bottom
                 },
                 // Top half right corner ->
                 new WindowAlignmentData
@@ -973,7 +973,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     Position = new Point(rightPositionX, 0),
                     TextIconResource = Resource.String.icon_alignTopRight,
                     BackGroundColor = global::Android.Graphics.Color.Black,
-                    WindowLocation = WindowLocation.TopSplit
+                    WindowLocation = WindowLocation.Top
                 },
                 // Top Split right corner ->
                 new WindowAlignmentData
@@ -984,7 +984,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     Position = new Point(centerPositionX, 0),
                     TextIconResource = Resource.String.icon_alignTop,
                     BackGroundColor = global::Android.Graphics.Color.Black,
-                    WindowLocation = WindowLocation.TopSplit
+                    WindowLocation = WindowLocation.Top
                 },
                 // Center fixed ->
                 new WindowAlignmentData
@@ -1019,7 +1019,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 {
                     // The marker for the current snapped location is left out; in Custom mode
                     // every marker is shown.
-                    if (this.CurrentLocation.WindowLocation != WindowLocation.Custom && this.CurrentLocation.WindowLocation == currentItem.WindowLocation)
+                    if (this.CurrentLocation.WindowLocation != WindowLocation.FreeFlow && this.CurrentLocation.WindowLocation == currentItem.WindowLocation)
                     {
                         continue;
                     }

@@ -463,10 +463,10 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             switch (currentContactsDisplayFlag)
             {
                 case ContactsDisplayFlag.All:
-                    currentContactsDisplayFlag = ContactsDisplayFlag.LimitedToStarred;
+                    currentContactsDisplayFlag = ContactsDisplayFlag.Favorite;
                     favoriteContactsButton.Latched = true;
                     break;
-                case ContactsDisplayFlag.LimitedToStarred:
+                case ContactsDisplayFlag.Favorite:
                     currentContactsDisplayFlag = ContactsDisplayFlag.All;
                     favoriteContactsButton.Latched = false;
                     break;

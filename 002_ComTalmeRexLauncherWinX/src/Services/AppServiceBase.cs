@@ -629,13 +629,13 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             }
 
             this.DesktopAppsProcessing(compareDesktopApps);
-            // Saved entries of any non-Undefined type, such as folders, shortcuts and widgets, are
+            // Saved entries of any non-App type, such as folders, shortcuts and widgets, are
             // added here, after the loop over installed activities.
-            this.tiledApps.AddRange(mTiledApps.Where(app => app != null && app.AppType != AppType.Undefined));
+            this.tiledApps.AddRange(mTiledApps.Where(app => app != null && app.AppType != AppType.App));
             // OrderBy is stable, so items with equal SortRank keep their load order.
             this.tiledApps = this.tiledApps.OrderBy(t => t.SortRank).ToList();
             this.TiledAppsProcessing(this.tiledApps);
-            this.pinnedApps.AddRange(mPinnedApps.Where(app => app != null && app.AppType != AppType.Undefined));
+            this.pinnedApps.AddRange(mPinnedApps.Where(app => app != null && app.AppType != AppType.App));
             this.pinnedApps = this.pinnedApps.OrderBy(t => t.SortRank).ToList();
             this.PinnedAppsProcessing(this.pinnedApps);
             // The all-apps list is sorted by label for display. The other lists keep the user's
@@ -694,7 +694,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 bool addApp = true;
 
-                if (app.AppType != AppType.Undefined)
+                if (app.AppType != AppType.App)
                 {
                     if (app.ParentId == AppServiceBase.MicrosoftFolderPackageName && app.AppType == AppType.File)
                     {
@@ -2427,7 +2427,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 {
                     var mediaType = BaseUtilities.GetStorageMediaType(app.Name);
 
-                    if (mediaType == StorageMediaType.Undefined || string.IsNullOrEmpty(app.PackageName))
+                    if (mediaType == StorageMediaType.None || string.IsNullOrEmpty(app.PackageName))
                     {
                         return null;
                     }

@@ -110,7 +110,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                                                 && MainActivity.LauncherSettings.SplitDesktopView
                                                 && view != null
                                                 && view.MyDesktopAffiliation != desktopAffiliation
-                                                && desktopAffiliation != DesktopAffiliation.Ambigious;
+                                                && desktopAffiliation != DesktopAffiliation.None;
 
             return view == null || shouldOpenInDifferentDesktop;
         }

@@ -27,6 +27,10 @@ public enum WindowLocation
     /// A separate member from FullScreen so callers can choose whether split placement applies.
     /// </summary>
     FullScreenIgnoreSplit,
+    /// <summary>
+    /// The middle two thirds of the window's own desktop on each axis.
+    /// </summary>
+    Default,
 }
 
 public enum MySwipeDirection
@@ -140,7 +144,17 @@ public enum GestureMotion
     /// <summary>
     /// Double click anywhere on the screen.
     /// </summary>
-    DoubleTap
+    DoubleTap,
+
+    /// <summary>
+    /// Rises from the bottom edge of the screen, moving up.
+    /// </summary>
+    SwipeUp,
+
+    /// <summary>
+    /// Falls from the top edge of the screen, moving down.
+    /// </summary>
+    SwipeDownFromTop
 }
 
 public enum NotificationAction

@@ -154,7 +154,14 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
 		//gravity:center_horizontal
 		Center,
 		//text, directionality, orientation
-		End
+		End,
+		// The members below have no rule of their own: along a horizontal taskbar they fall
+		// back to End, along a vertical one to the top.
+		Bottom,
+		BottomJustified,
+		BottomRight,
+		Top,
+		VerticallyBelowSearch
 	}
 
 	/// <summary>

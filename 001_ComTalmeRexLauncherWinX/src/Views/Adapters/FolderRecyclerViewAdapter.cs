@@ -172,8 +172,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Adapters
                 if (metadata != null && folderView != null)
                 {
                     // Details are hidden when the folder is listing apps rather than files.
-                    metadata.HideDetails = folderView.NavigationStep.MediaType == StorageMediaType.DesktopApp
-                    || folderView.NavigationStep.MediaType == StorageMediaType.TalmeRexApp;
+                    metadata.HideDetails = folderView.NavigationStep.MediaType == StorageMediaType.FolderAppControl
+                    || folderView.NavigationStep.MediaType == StorageMediaType.FolderAppControl;
                     appControl.SetMetaData(metadata);
                 }
             }

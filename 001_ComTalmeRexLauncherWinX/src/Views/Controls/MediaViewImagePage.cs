@@ -72,7 +72,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
                 else
                 {
                     Bitmap? bitmap;
-                    if(storageMediaType == StorageMediaType.Media)
+                    if(storageMediaType == StorageMediaType.Images)
                         bitmap = await FileExplorerService.GetBitmapFromMediaAsync(this.mainActivity, storageMediaType, fileUri);
                     else
                         bitmap = await FileExplorerService.GetBitmapFromFilesAsync(this.mainActivity, fileUri, false);

@@ -51,7 +51,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 
             this.mediaViewerProgressBar = this.FindViewById<ProgressBar>(Resource.Id.mediaviewer_progress_bar);
             // Unknown media types never load content, so child fields stay null.
-            if (mediaType != StorageMediaType.Unknown)
+            if (mediaType != StorageMediaType.None)
             {
                 this.InitializeChild();
             }

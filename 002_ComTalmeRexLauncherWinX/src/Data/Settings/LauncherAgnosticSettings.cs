@@ -53,7 +53,7 @@ public class LauncherAgnosticSettings
     [JsonIgnore]
     public string FtpPassword { get => Decrypt(FtpPasswordEncrypted); }
     [JsonIgnore]
-    public bool IsFoldingDevice { get => DeviceFoldType != DeviceType.NonFoldable; }
+    public bool IsFoldingDevice { get => DeviceFoldType != DeviceType.Flat; }
 
     /// <summary>
     /// A new instance on every read, so the edition defaults below can change theirs without
