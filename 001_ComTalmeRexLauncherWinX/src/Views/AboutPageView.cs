@@ -142,7 +142,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 }
                 MainActivityBase mainActivity = MainActivityBase.MainActivityInstance;
                 mainActivity.UpdateDynamicViewsVisibility(null, out _);
-                await mainActivity.WindowsManagerBase.CreateNewWindowAsync(nameof(HelpPage), nameof(HelpPage));
+                await mainActivity.WindowsManagerBase.CreateNewWindowAsync(Services.WindowsManagerBase.HelpPageWindow, Services.WindowsManagerBase.HelpPageWindow);
             }
             catch
             { }

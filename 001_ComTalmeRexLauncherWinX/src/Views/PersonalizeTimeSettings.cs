@@ -180,7 +180,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // this page.
             View view = BaseUtilities.UpdateDynamicViewsVisibility(this.MainActivity, Resource.Id.timeViewLayout, out _, true);            
             TimeViewLayout timeViewLayout = (TimeViewLayout)view;
-            timeViewLayout.OnButtonClicked(TimeView.ButtonTagId.Resize);
+            timeViewLayout.OnButtonClicked(TimeViewLayout.ResizeButtonId);
         }
 
         private void SwipeVerticallyToChangeMonthSwitch_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)

@@ -39,6 +39,9 @@ public class SearchViewLayout : DynamicViewLayoutBase, SearchView.IOnQueryTextLi
 {   
     private static readonly string TAG = "TalmeRexWinX_" + typeof(SearchViewLayout).Name;
 
+    // Most history entries shown when suggestions are hidden and the query is empty.
+    private const int MAX_NUM_SEARCH_SUGGESTION_PER_TYPE = 50;
+
     private LinearLayout extraSearchOptions;
     private LinearLayout querySuggestionsLayout;
     private LinearLayout verticalDivider;

@@ -606,7 +606,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             View button = (View)sender;
             await BaseUtilities.ShowPressEffectAsync(button);
             DesktopAffiliation affiliation = MainActivityBase.DeviceConstants.IsRtl ? DesktopAffiliation.Left : DesktopAffiliation.Right;
-            MainActivityBase.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", affiliation, MenuPersonalizationTabs.Personalization);
+            MainActivityBase.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", affiliation, RibbonButtonIds.Personalization);
         }
 
         public static async void OnPaymentButtonClickAsync(object sender, EventArgs e)
@@ -663,7 +663,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         case (int)Resource.Id.menu_doNotDisturb:
                             // Do Not Disturb is changed only when permission is already granted;
                             // otherwise the permission check handles the request.
-                            if (mainActivity.PermissionsManager.CheckDontDisurbPermission((int)Responses.DontDisturbModeChange))
+                            if (mainActivity.PermissionsManager.CheckDontDisurbPermission(PermissionsManager.DoNotDisturbPermissionRequestId))
                             {
                                 Android.App.NotificationManager notificationManager = (Android.App.NotificationManager)mainActivity.GetSystemService(Context.NotificationService);
                                 notificationManager.UpdateDoNotDisturbMode(true);

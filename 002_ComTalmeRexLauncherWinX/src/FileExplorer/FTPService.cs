@@ -132,7 +132,7 @@ public class FTPService : IDisposable
         BaseUtilities.ShowDialogForConfirmation(mainActivity, () =>
         {
             var desktopAffiliation = mainActivity.DeviceConstants.IsRtl ? DesktopAffiliation.Right : DesktopAffiliation.Left;
-            mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", desktopAffiliation, (int)SettingEntryType.Accounts);
+            mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", desktopAffiliation, RibbonButtonIds.File_Explorer);
         },
         null, Resource.String.fileExplorer_ftpDrive, Resource.String.fileExplorer_ftpDriveFailedConnectionMessage);
 

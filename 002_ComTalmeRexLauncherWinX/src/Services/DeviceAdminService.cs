@@ -78,8 +78,8 @@ public class DeviceAdminService : IDisposable
             }
             else
             {
-                mainActivity.WindowsManagerBase.CreateNewWindowAsync(title: "Personalize", appName: "Personalize", desktopNo: DesktopAffiliation.None,
-                    icon: (int)AesthTools.IconEnum.MDI_LOCKSCREEN);
+                mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", DesktopAffiliation.None,
+                    RibbonButtonIds.Launcher);
 
                 BaseUtilities.ShowToast(mainActivity, Resource.String.deviceAdminService_deviceLockNoAdminWarning);
             }

@@ -84,7 +84,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         }
 
 
-        public abstract Task CreateNewWindowAsync(string windowType, string windowId, DesktopAffiliation desktopAffiliation, object? input);
+        public abstract Task CreateNewWindowAsync(string windowType, string windowId, DesktopAffiliation desktopAffiliation = DesktopAffiliation.None, object? input = null);
 
         public abstract void RemoveView(IWindowView windowsViewLayout);
 

@@ -16,6 +16,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
     public abstract class PersonalizeSettingsBase : LinearLayout
     {
         private static readonly string TAG = "TalmeRexWinX_" + typeof(PersonalizeSettingsBase).Name;
+
+        /// <summary>
+        /// Start of every log tag of the Personalize pages.
+        /// </summary>
+        protected const string TAG_PREFIX = "TalmeRexWinX_";
         public int AssociatedRibbonButtonId { get; set; }
         protected MainActivityBase MainActivity { get; private set; }
         protected LauncherSettings LauncherSettings { get; private set; }

@@ -145,7 +145,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
         {
             // The dialog is dismissed first so the Personalize window does not open behind it.
             this.paymentDialog.Dismiss();
-            this.mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", DesktopAffiliation.Left, WindowsInformation.PersonalizeScreen);
+            this.mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", DesktopAffiliation.Left, RibbonButtonIds.Premium);
         }
 
         private bool DoesActiveMembershipIncludesAnnualSubscription()

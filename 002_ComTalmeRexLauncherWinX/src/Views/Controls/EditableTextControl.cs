@@ -18,7 +18,7 @@ public class EditableTextControl :
     LinearLayout,
     TextView.IOnEditorActionListener
 {
-    private static new readonly string TAG = $"{nameof(TalmeRexWinX)}_{nameof(EditableTextControl)}";
+    private static new readonly string TAG = $"TalmeRexWinX_{nameof(EditableTextControl)}";
 
     /// <summary>
     /// Used by the runtime when it wraps an existing Java instance; no views are drawn here, so

@@ -18,7 +18,7 @@ public class ExpandableControl :
     LinearLayout,
     View.IOnClickListener
 {
-    private static new readonly string TAG = $"{nameof(TalmeRexWinX)}_{nameof(ExpandableControl)}";
+    private static new readonly string TAG = $"TalmeRexWinX_{nameof(ExpandableControl)}";
 
     protected ExpandableControl(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 

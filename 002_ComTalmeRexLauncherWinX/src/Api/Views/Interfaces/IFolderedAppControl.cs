@@ -1,0 +1,12 @@
+using Com.TalmeRex.Launcher.WinX.Data.App;
+
+namespace Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces
+{
+	/// <summary>
+	/// An item shown inside a folder window. It carries the full app info, so a desktop shortcut
+	/// can be made from it.
+	/// </summary>
+	public interface IFolderedAppControl : IDesktopAppControlBase, IAppInfo
+	{
+	}
+}
