@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Android.Util;
 using Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces;
+using Com.TalmeRex.Launcher.WinX.Data;
 using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views;
@@ -46,7 +47,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 BaseUtilities.UpdateDynamicViewsVisibility(MainActivity, null, out _, false);
 
                 IWindowView tempWindow = null;
-                if (ShouldCreateNewInstance(windowType, windowId, desktopAffiliation, ref tempWindow))
+                if (ShouldCreateNewInstance(windowType, windowId, desktopAffiliation, out tempWindow))
                 {
                     WindowViewLocation windowLocation = MainActivity.LauncherSettings.GetWindowViewLocation(windowType);
 

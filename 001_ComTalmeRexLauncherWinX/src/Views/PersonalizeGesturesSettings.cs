@@ -4,7 +4,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Data.App;
-using Com.TalmeRex.Launcher.WinX.Resources;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 using Java.Lang;

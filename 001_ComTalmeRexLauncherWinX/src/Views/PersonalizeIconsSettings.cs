@@ -38,7 +38,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             base.DrawViews(context);
             LayoutInflater inflater = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
             inflater.Inflate(Resource.Layout.layout_personalize_icons_settings, this);
-            LayoutParameters = new LayoutParams(MatchParent, MatchParent);
+            LayoutParameters = new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             Orientation = Orientation.Vertical;
         }
         protected override void InitializeView()
@@ -126,7 +126,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // The package name is kept in Tag; the click and long-click handlers read it back from
             // there.
-            RadioButton radioButton = new RadioButton(MainActivity) { Text = iconPackApp.Label, LayoutParameters = new LayoutParams(MatchParent, WrapContent), Tag = iconPackApp.PackageName, TextAlignment = global::Android.Views.TextAlignment.ViewStart};
+            RadioButton radioButton = new RadioButton(MainActivity) { Text = iconPackApp.Label, LayoutParameters = new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent), Tag = iconPackApp.PackageName, TextAlignment = global::Android.Views.TextAlignment.ViewStart};
             radioButton.SetTextColor(ThemeUtilities.MyTextColor);
             Drawable iconDrawable = iconPackApp.Icon;
             if (iconDrawable != null)

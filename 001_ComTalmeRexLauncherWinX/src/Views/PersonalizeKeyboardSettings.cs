@@ -25,7 +25,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             base.DrawViews(context);
             LayoutInflater inflater = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
             inflater.Inflate(Resource.Layout.layout_personalize_keyboard_settings, this);
-            LayoutParameters = new LayoutParams(MatchParent, MatchParent);
+            LayoutParameters = new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             Orientation = Orientation.Vertical;
         }
         protected override void InitializeView()

@@ -3,13 +3,10 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Utility.Handler;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 using Com.TalmeRex.Launcher.WinX.Views;
 using static Android.Graphics.ColorSpace;
 using static Com.TalmeRex.Launcher.WinX.Utility.BaseUtilities;
-using static Com.TalmeRex.Launcher.WinX.Utility.Handler.LayoutElementSearchHandler;
-
 namespace Com.TalmeRex.Launcher.WinX.Views
 {
     /// <summary>

@@ -7,8 +7,6 @@ using AndroidX.AppCompat.Widget;
 using System;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
-using static Com.TalmeRex.Launcher.WinX.Controllers.LauncherSettingsController;
-
 namespace Com.TalmeRex.Launcher.WinX.Views
 {
     public class PersonalizeTaskbarSettings : PersonalizeSettingsBase, SeekBar.IOnSeekBarChangeListener, AdapterView.IOnItemSelectedListener

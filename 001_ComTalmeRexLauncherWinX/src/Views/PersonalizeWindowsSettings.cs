@@ -3,9 +3,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.TalmeRex.Launcher.WinX.Models;
-using Com.TalmeRex.Launcher.WinX.Settings.Api;
-using Com.TalmeRex.Launcher.WinX.Views.Api;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 
 namespace Com.TalmeRex.Launcher.WinX.Views;

@@ -29,7 +29,6 @@ using Com.TalmeRex.Launcher.WinX.Views.Controls;
 using Java.Lang;
 using Microsoft.Maui.Devices;
 using AlertDialog = Android.App.AlertDialog;
-using LauncherSettings = Com.TalmeRex.Launcher.WinX.Data.LauncherSettings;
 using Thread = System.Threading.Thread;
 
 namespace Com.TalmeRex.Launcher.WinX.Views

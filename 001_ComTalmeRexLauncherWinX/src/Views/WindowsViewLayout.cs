@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces;
 using Com.TalmeRex.Launcher.WinX.Data;
-using Com.TalmeRex.Launcher.WinX.Settings;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 using Microsoft.Maui.Storage;

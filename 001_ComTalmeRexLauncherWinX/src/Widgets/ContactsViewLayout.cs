@@ -15,8 +15,6 @@ using Android.Widget;
 using AndroidX.Core.View;
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Data.Settings;
-using Com.TalmeRex.Launcher.WinX.Extensions;
-using Com.TalmeRex.Launcher.WinX.Logger;
 using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views;

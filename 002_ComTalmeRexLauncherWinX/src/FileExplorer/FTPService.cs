@@ -5,7 +5,6 @@ using FluentFTP;
 using _Microsoft.Android.Resource.Designer;
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Data.Settings;
-using Com.TalmeRex.Launcher.WinX.GraphService;
 using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Api.Views;

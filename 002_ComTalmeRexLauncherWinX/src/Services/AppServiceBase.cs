@@ -14,7 +14,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.TalmeRex.Launcher.WinX.Api.Receivers;
 using Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces;
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Data.Settings;
@@ -439,7 +438,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         public AppServiceBase()
         {
             Log.Info(TAG, $"Inside AppService Constructor");
-            this.launcherAppsService = (Android.Content.PM.LauncherApps)this.mainActivity.GetSystemService(Context.LauncherappsService);
+            this.launcherAppsService = (Android.Content.PM.LauncherApps)this.mainActivity.GetSystemService(Context.LauncherAppsService);
             this.hiddenApps = new List<App>();
             // This is a virtual call from the constructor, so an override runs before the derived
             // class's own constructor body. The override must not depend on fields that

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Com.TalmeRex.Launcher.WinX.Data.App;
-using Com.TalmeRex.Launcher.WinX.Javascript;
 using Com.TalmeRex.Launcher.WinX.Utility;
 
 using Android.App;

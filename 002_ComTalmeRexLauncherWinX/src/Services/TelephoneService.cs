@@ -6,7 +6,7 @@ using Android.Telephony;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
-using Android.Views.Inputmethods;
+using Android.Views.InputMethods;
 using Android.Widget;
 using Android.Content;
 using System;
@@ -37,7 +37,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
 				telephonyManager = (TelephonyManager) MainActivity.GetSystemService(Context.TelephonyService);
 				// Registers this listener for call, signal, service and data-connection changes;
 				// any failure is only logged, leaving the properties at their defaults.
-				telephonyManager.Listen(this, PhoneStateListenerFlags.CallStateChanged | PhoneStateListenerFlags.SignalStrengths | PhoneStateListenerFlags.ServiceState | PhoneStateListenerFlags.DataConnectionState);
+				telephonyManager.Listen(this, PhoneStateListenerFlags.CallState | PhoneStateListenerFlags.SignalStrengths | PhoneStateListenerFlags.ServiceState | PhoneStateListenerFlags.DataConnectionState);
 			}
 			catch (Exception ex)
 			{

@@ -1,7 +1,5 @@
 using System;
 using Android.Graphics;
-using static Com.TalmeRex.Launcher.WinX.DesktopModeSettingsParser;
-
 namespace Com.TalmeRex.Launcher.WinX.Utility
 {
     /// <summary>

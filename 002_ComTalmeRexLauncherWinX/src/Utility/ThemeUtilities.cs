@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content.Res;
 using Android.Graphics;
 using Android.Util;
-using Com.TalmeRex.Launcher.WinX.Data.Entities;
 using Com.TalmeRex.Launcher.WinX.Data.Settings;
 using Resource = _Microsoft.Android.Resource.Designer.Resource;
 

@@ -5,7 +5,6 @@ using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.FileExplorer;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
-using Com.TalmeRex.Launcher.WinX.Views.Interfaces;
 using System;
 using System.Collections.Generic;
 

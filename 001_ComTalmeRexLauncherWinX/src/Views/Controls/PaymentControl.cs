@@ -4,7 +4,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Widget;
 using Android.Views;
-using Com.TalmeRex.Launcher.WinX.Interfaces;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using System;
 using System.Linq;

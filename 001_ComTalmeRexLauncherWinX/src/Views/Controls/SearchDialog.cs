@@ -4,7 +4,6 @@ using Android.Runtime;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Data.Settings;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Views.Animations;
 using System;
 using Android.Views;
 

@@ -9,7 +9,6 @@ using Android.Util;
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Utility.Comparers;
 using Newtonsoft.Json;
 
 namespace Com.TalmeRex.Launcher.WinX.Data.Settings

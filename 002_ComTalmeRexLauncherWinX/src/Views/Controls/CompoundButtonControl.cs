@@ -9,10 +9,7 @@ using Android.Graphics;
 using Android.Media;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Data.App;
-using Com.TalmeRex.Launcher.WinX.Miscellaneous;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Views.WinXView;
-
 namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 {
 	/// <summary>

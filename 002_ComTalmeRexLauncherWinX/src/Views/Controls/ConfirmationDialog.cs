@@ -8,9 +8,7 @@ using Android.Views;
 using Android.Widget;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Com.TalmeRex.Launcher.WinX.Data.App;
-using Com.TalmeRex.Launcher.WinX.Miscellaneous;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Views.WinXView;
 using Java.Lang;
 using AndroidX.AppCompat.App;
 

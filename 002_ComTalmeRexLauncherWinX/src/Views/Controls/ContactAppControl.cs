@@ -11,8 +11,6 @@ using Android.Views;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Views.WinXView;
-
 namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 {
 	/// <summary>

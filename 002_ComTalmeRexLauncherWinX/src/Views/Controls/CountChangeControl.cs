@@ -7,8 +7,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Views.WinXView;
-
 namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 {
 	/// <summary>

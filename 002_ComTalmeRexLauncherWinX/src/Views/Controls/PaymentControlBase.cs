@@ -10,8 +10,6 @@ using Android.Views;
 using Android.Widget;
 using ButtonBinding = Android.Widget.Button;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Models;
-using Com.TalmeRex.Launcher.WinX.ViewModels;
 using _Microsoft.Android.Resource.Designer;
 
 namespace Com.TalmeRex.Launcher.WinX.Views.Controls
@@ -85,7 +83,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             // (Extra)" shows as "Gold ". A title without '(' is kept whole.
             var title = skuDetails.Title.Split(new char[] { '(' }, 2)[0];
             var priceText = string.Empty;
-            if (skuDetails.ProductType == BillingClient.SkuType.Subs)
+            if (skuDetails.ProductType == BillingClient.ProductType.Subs)
             {
                 var offers = skuDetails.GetSubscriptionOfferDetails();
                 if (offers is not null && offers.Count > 0)

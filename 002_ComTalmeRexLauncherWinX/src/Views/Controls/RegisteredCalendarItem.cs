@@ -8,9 +8,7 @@ using Android.Widget;
 using Android.Webkit;
 using Android.Net;
 using System;
-using Com.TalmeRex.Launcher.WinX.DbAccess;
 using Com.TalmeRex.Launcher.WinX.Utility;
-using Com.TalmeRex.Launcher.WinX.Providers;
 using static Android.Widget.CompoundButton;
 
 namespace Com.TalmeRex.Launcher.WinX.Views.Controls

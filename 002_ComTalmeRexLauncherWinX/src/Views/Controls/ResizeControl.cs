@@ -9,8 +9,6 @@ using Android.Graphics;
 using Android.Views;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Android.Widget;
-using Com.TalmeRex.Launcher.WinX.Helpers;
-
 namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 {
     /// <summary>

@@ -7,8 +7,6 @@ using Android.Text.Method;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.TalmeRex.Launcher.WinX.DbAccess;
-using Com.TalmeRex.Launcher.WinX.Helpers;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using static Android.Views.View;
 using static Android.Widget.TextView;

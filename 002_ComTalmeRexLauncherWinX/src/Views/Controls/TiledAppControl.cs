@@ -4,7 +4,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces;
-using Com.TalmeRex.Launcher.WinX.Api.Widget.Options;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using static Android.Views.View;
 using RelativeLayout = Android.Widget.RelativeLayout;

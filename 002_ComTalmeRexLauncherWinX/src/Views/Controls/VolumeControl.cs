@@ -4,7 +4,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
-using Com.TalmeRex.Launcher.WinX.Api.Widget.Options;
 using Com.TalmeRex.Launcher.WinX.Utility;
 
 namespace Com.TalmeRex.Launcher.WinX.Views.Controls

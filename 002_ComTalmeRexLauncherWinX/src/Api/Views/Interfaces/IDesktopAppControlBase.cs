@@ -4,7 +4,6 @@ using Android.Graphics;
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
-using Com.TalmeRex.Launcher.WinX.Views.Windows.MainShell.Sections.LauncherEdit;
 using EventArgs = System.EventArgs;
 
 namespace Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces

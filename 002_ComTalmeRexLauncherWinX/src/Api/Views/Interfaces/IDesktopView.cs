@@ -6,9 +6,6 @@ using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Data.MediaPlayback;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
-using Com.TalmeRex.Launcher.WinX.Views.Controls.Seekbar;
-using Com.TalmeRex.Launcher.WinX.Views.Windows.MainShell.Sections.LauncherEdit;
-
 namespace Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces
 {
 	public interface IDesktopView

@@ -5,8 +5,6 @@ using Com.TalmeRex.Launcher.WinX.Data.MediaPlayback;
 using Com.TalmeRex.Launcher.WinX.FileExplorer;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
-using Com.TalmeRex.Launcher.WinX.Views.Windows.MainShell.Sections.LauncherEdit;
-
 namespace Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces
 {
 	/// <summary>

@@ -1,7 +1,5 @@
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
-using Com.TalmeRex.Launcher.WinX.Views.Windows.MainShell.Sections.LauncherEdit;
-
 namespace Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces
 {
 	/// <summary>

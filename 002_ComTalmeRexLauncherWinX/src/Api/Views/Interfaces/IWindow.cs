@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
-using Com.TalmeRex.Launcher.WinX.Views.Windows.Popups;
-
 namespace Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces
 {
     /// <summary>
