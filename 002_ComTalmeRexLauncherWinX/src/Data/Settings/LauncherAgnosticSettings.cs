@@ -35,6 +35,12 @@ public class LauncherAgnosticSettings
     public DateTime LauncherNotificationsLastFetchedDateTimeUtc { get; set; }
     [JsonPropertyAttribute("searchHistory")]
     public List<string> SearchHistory { get; set; }
+    /// <summary>
+    /// Base address of the Microsoft Graph API that OneDriveService calls; empty means the public
+    /// Graph endpoint.
+    /// </summary>
+    [JsonPropertyAttribute("oneDriveGraphBaseUrl")]
+    public string OneDriveGraphBaseUrl { get; set; }
     [JsonIgnore]
     private LocalStorageServiceBase localStorageService;
 
