@@ -1,5 +1,6 @@
 using Android.Content;
 using Android.Content.Res;
+using Orientation = Android.Widget.Orientation;
 using Android.Util;
 using Android.Views;
 using Android.Widget;

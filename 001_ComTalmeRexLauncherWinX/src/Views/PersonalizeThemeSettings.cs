@@ -254,7 +254,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 var colorChangeControl = new ColorSettingControl(MainActivity);
                 colorChangeControl.Initialize(colorSettingsData);
-                _ = colorSettingsLayout.AddView(colorChangeControl);
+                colorSettingsLayout.AddView(colorChangeControl);
                 // Visibility is set when the row is created, because the switch handler runs only
                 // when the switch changes.
                 if (colorSettingsData.Id == TileColorSettingsId) UpdateVisibilityOfTileColorControl(colorChangeControl);
@@ -300,7 +300,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 var iconChangeControl = new IconChangeSettingControl(MainActivity);
                 iconChangeControl.Initialize(settingData);
-                _ = colorSettingsLayout.AddView(iconChangeControl);
+                colorSettingsLayout.AddView(iconChangeControl);
             }
         }
 

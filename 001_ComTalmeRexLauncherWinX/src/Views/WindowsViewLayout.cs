@@ -12,6 +12,7 @@ using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 using Microsoft.Maui.Storage;
 using static System.Math;
+using Log = Android.Util.Log;
 
 namespace Com.TalmeRex.Launcher.WinX.Views
 {

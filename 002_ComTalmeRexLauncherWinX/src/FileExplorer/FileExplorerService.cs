@@ -27,6 +27,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.Util;
 using Resource = _Microsoft.Android.Resource.Designer.Resource;
+using Stream = System.IO.Stream;
 
 #nullable enable
 namespace Com.TalmeRex.Launcher.WinX.FileExplorer

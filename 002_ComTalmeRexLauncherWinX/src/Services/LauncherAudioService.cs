@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Exception = System.Exception;
 using Object = Java.Lang.Object;
+using Stream = Android.Media.Stream;
 
 namespace Com.TalmeRex.Launcher.WinX.Services
 {

@@ -7,6 +7,7 @@ using Com.TalmeRex.Launcher.WinX.FileExplorer;
 using Java.IO;
 using Java.Lang;
 using System.Linq;
+using File = Java.IO.File;
 
 namespace Com.TalmeRex.Launcher.WinX.Services
 {

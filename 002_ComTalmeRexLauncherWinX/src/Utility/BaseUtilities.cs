@@ -196,7 +196,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
         /// currentViewId hides the visible view and shows nothing. With show set to true, a view
         /// that is already visible stays visible instead of being toggled off.
         /// </summary>
-        public static View UpdateDynamicViewsVisibility(this MainActivityBase context, int? currentViewId, out bool wasAnythingVisible, bool show = false)
+        public static View UpdateDynamicViewsVisibility(MainActivityBase context, int? currentViewId, out bool wasAnythingVisible, bool show = false)
         {
             bool skipNextState = false;
             wasAnythingVisible = false;
@@ -302,7 +302,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             }
         }
 
-        public static void ConfigureAsyncButtonHandlers(this View button, EventHandler eventHandler)
+        public static void ConfigureAsyncButtonHandlers(View button, EventHandler eventHandler)
         {
             // A click handler is added only when the button has none yet, so repeated calls do not
             // stack clicks.
@@ -316,7 +316,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             button.FocusChange += OnFocusChange;
         }
 
-        public static void RemoveButtonHandlers(this View button, EventHandler eventHandler)
+        public static void RemoveButtonHandlers(View button, EventHandler eventHandler)
         {
             if (button != null && eventHandler != null)
             {
@@ -682,7 +682,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             gridLayout.ColumnCount = newColumnCount;
         }
 
-        public static void SetRoundedViewColorAndRadius(this ViewGroup viewLayout, Color? color, int radius = -1, Color? strokeColor = null /*Stroke*/)
+        public static void SetRoundedViewColorAndRadius(ViewGroup viewLayout, Color? color, int radius = -1, Color? strokeColor = null /*Stroke*/)
         {
             try
             {
@@ -726,7 +726,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             }
         }
 
-        public static void ShowConfirmationDialogForRestartingLauncher(this MainActivityBase mainActivity, int messageResource)
+        public static void ShowConfirmationDialogForRestartingLauncher(MainActivityBase mainActivity, int messageResource)
         {
             ShowDialogForConfirmation(mainActivity, () => { mainActivity.RestartLauncher(); }, null,
                 Resource.String.power_menu_restartLauncher, messageResource,
@@ -1157,7 +1157,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             catch { }
         }
 
-        public static async Task ShowPressEffectAsync(this View button)
+        public static async Task ShowPressEffectAsync(View button)
         {
             if (button == null) return;
 

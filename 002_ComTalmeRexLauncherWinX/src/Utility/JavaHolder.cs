@@ -2,6 +2,9 @@ using Android.Runtime;
 using System.IO;
 using System.Collections.Generic;
 using System;
+using System.Threading.Tasks;
+using Android.Graphics;
+using Android.Views;
 
 namespace Com.TalmeRex.Launcher.WinX.Utility
 {
@@ -155,5 +158,19 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             {
             }
         }
+
+        // Extension forms of BaseUtilities helpers. They live here because files that import
+        // BaseUtilities with 'using static' call the same helpers by their plain names.
+        public static View UpdateDynamicViewsVisibility(this MainActivityBase context, int? currentViewId, out bool wasAnythingVisible, bool show = false) => BaseUtilities.UpdateDynamicViewsVisibility(context, currentViewId, out wasAnythingVisible, show);
+
+        public static void ConfigureAsyncButtonHandlers(this View button, EventHandler eventHandler) => BaseUtilities.ConfigureAsyncButtonHandlers(button, eventHandler);
+
+        public static void RemoveButtonHandlers(this View button, EventHandler eventHandler) => BaseUtilities.RemoveButtonHandlers(button, eventHandler);
+
+        public static void SetRoundedViewColorAndRadius(this ViewGroup viewLayout, Color? color, int radius = -1, Color? strokeColor = null) => BaseUtilities.SetRoundedViewColorAndRadius(viewLayout, color, radius, strokeColor);
+
+        public static void ShowConfirmationDialogForRestartingLauncher(this MainActivityBase mainActivity, int messageResource) => BaseUtilities.ShowConfirmationDialogForRestartingLauncher(mainActivity, messageResource);
+
+        public static Task ShowPressEffectAsync(this View button) => BaseUtilities.ShowPressEffectAsync(button);
     }
 }

@@ -4,6 +4,7 @@ using Android.Views;
 using AndroidX.Fragment.App;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using System;
+using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 {

@@ -1,5 +1,6 @@
 using Android.Content;
 using Android.Content.Res;
+using Orientation = Android.Widget.Orientation;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;

@@ -52,7 +52,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
                 // away but still returns the empty layout.
                 if (this.innerControl != null)
                 {
-                    this.startViewResizeDialogView.AddView(this.innerControl);
+                    this.startViewResizeDialogView.AddView((View)this.innerControl);
                 }
                 else
                 {

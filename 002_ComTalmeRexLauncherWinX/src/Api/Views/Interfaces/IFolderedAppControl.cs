@@ -1,4 +1,5 @@
 using Com.TalmeRex.Launcher.WinX.Data.App;
+using Com.TalmeRex.Launcher.WinX.Utility;
 
 namespace Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces
 {
@@ -8,5 +9,9 @@ namespace Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces
 	/// </summary>
 	public interface IFolderedAppControl : IDesktopAppControlBase, IAppInfo
 	{
+		/// <summary>
+		/// Declared again so that the type reads as one member through both base contracts.
+		/// </summary>
+		new AppType AppType { get; }
 	}
 }
