@@ -1263,7 +1263,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 createShortcutButtonVisibility = true;
             }
             // On FTP only folders can get a desktop shortcut.
-            if (NavigationStep.MediaType == StorageMediaType.Ftp && selectedApps[0].AppType != AppType.Folder)
+            if (NavigationStep.MediaType == StorageMediaType.Ftp && selectedApps[0].AppType != AppType.SystemFolder)
             {
                 createShortcutButtonVisibility = false;
             }
