@@ -141,8 +141,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     await button.ShowPressEffectAsync();
                 }
                 MainActivityBase mainActivity = MainActivityBase.MainActivityInstance;
-                mainActivity.UpdateDynamicViewsVisibility(out _);
-                await mainActivity.WindowsManagerBase.CreateNewWindowAsync(nameof(HelpPage), nameof(HelpPage));
+                mainActivity.UpdateDynamicViewsVisibility(null, out _);
+                await mainActivity.WindowsManagerBase.CreateNewWindowAsync(Services.WindowsManagerBase.HelpPageWindow, Services.WindowsManagerBase.HelpPageWindow);
             }
             catch
             { }

@@ -9,10 +9,8 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.TalmeRex.Launcher.WinX.ContentLogic;
 using Com.TalmeRex.Launcher.WinX.Data;
 using Com.TalmeRex.Launcher.WinX.Data.Settings;
-using Com.TalmeRex.Launcher.WinX.RuntimePermissions;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 using Com.Syncfusion.Calendar;
@@ -190,8 +188,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         case SettingsButtonId:
                         {
                             var layoutDirection = MainActivityBase.DeviceConstants.IsRtl
-                                ? DesktopAffiliation.LeftSide
-                                : DesktopAffiliation.RightSide;
+                                ? DesktopAffiliation.Left
+                                : DesktopAffiliation.Right;
                             MainActivityBase.WindowsManagerBase.CreateNewWindowAsync("Personalize", 
                                 "Personalize", layoutDirection,
                                 12);

@@ -5,7 +5,6 @@ using FluentFTP;
 using _Microsoft.Android.Resource.Designer;
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Data.Settings;
-using Com.TalmeRex.Launcher.WinX.GraphService;
 using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Api.Views;
@@ -132,7 +131,7 @@ public class FTPService : IDisposable
         BaseUtilities.ShowDialogForConfirmation(mainActivity, () =>
         {
             var desktopAffiliation = mainActivity.DeviceConstants.IsRtl ? DesktopAffiliation.Right : DesktopAffiliation.Left;
-            mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", desktopAffiliation, (int)SettingEntryType.Accounts);
+            mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", desktopAffiliation, RibbonButtonIds.File_Explorer);
         },
         null, Resource.String.fileExplorer_ftpDrive, Resource.String.fileExplorer_ftpDriveFailedConnectionMessage);
 

@@ -27,6 +27,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.Util;
 using Resource = _Microsoft.Android.Resource.Designer.Resource;
+using Stream = System.IO.Stream;
 
 #nullable enable
 namespace Com.TalmeRex.Launcher.WinX.FileExplorer
@@ -376,7 +377,7 @@ namespace Com.TalmeRex.Launcher.WinX.FileExplorer
             }
         }
 
-        public async Task<FileCopyResultData> MoveConventionalFileOrFolderToNewFolderAsync(string packageToMove, string newFolderPackageName, ClipboardExpectedAction expectedAction, string recommendedName, bool raiseEvent)
+        public async Task<FileCopyResultData> MoveConventionalFileOrFolderToNewFolderAsync(string packageToMove, string newFolderPackageName, ClipboardExpectedAction expectedAction, string recommendedName, bool raiseEvent = true)
         {
             Task<FileCopyResultData> moveTask = Task.Run(() =>
             {

@@ -14,7 +14,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.TalmeRex.Launcher.WinX.Api.Receivers;
 using Com.TalmeRex.Launcher.WinX.Api.Views.Interfaces;
 using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.Data.Settings;
@@ -439,7 +438,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         public AppServiceBase()
         {
             Log.Info(TAG, $"Inside AppService Constructor");
-            this.launcherAppsService = (Android.Content.PM.LauncherApps)this.mainActivity.GetSystemService(Context.LauncherappsService);
+            this.launcherAppsService = (Android.Content.PM.LauncherApps)this.mainActivity.GetSystemService(Context.LauncherAppsService);
             this.hiddenApps = new List<App>();
             // This is a virtual call from the constructor, so an override runs before the derived
             // class's own constructor body. The override must not depend on fields that
@@ -629,13 +628,13 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             }
 
             this.DesktopAppsProcessing(compareDesktopApps);
-            // Saved entries of any non-Undefined type, such as folders, shortcuts and widgets, are
+            // Saved entries of any non-App type, such as folders, shortcuts and widgets, are
             // added here, after the loop over installed activities.
-            this.tiledApps.AddRange(mTiledApps.Where(app => app != null && app.AppType != AppType.Undefined));
+            this.tiledApps.AddRange(mTiledApps.Where(app => app != null && app.AppType != AppType.App));
             // OrderBy is stable, so items with equal SortRank keep their load order.
             this.tiledApps = this.tiledApps.OrderBy(t => t.SortRank).ToList();
             this.TiledAppsProcessing(this.tiledApps);
-            this.pinnedApps.AddRange(mPinnedApps.Where(app => app != null && app.AppType != AppType.Undefined));
+            this.pinnedApps.AddRange(mPinnedApps.Where(app => app != null && app.AppType != AppType.App));
             this.pinnedApps = this.pinnedApps.OrderBy(t => t.SortRank).ToList();
             this.PinnedAppsProcessing(this.pinnedApps);
             // The all-apps list is sorted by label for display. The other lists keep the user's
@@ -694,7 +693,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 bool addApp = true;
 
-                if (app.AppType != AppType.Undefined)
+                if (app.AppType != AppType.App)
                 {
                     if (app.ParentId == AppServiceBase.MicrosoftFolderPackageName && app.AppType == AppType.File)
                     {
@@ -1594,7 +1593,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="appUniqueInfoList"></param>
         /// <param name="newFolderId"></param>
         /// <returns></returns>
-        public bool MoveAppsToNewFolder(IEnumerable<IAppUniqueInfo> appUniqueInfoList, string newFolderId)
+        public bool MoveAppsToNewFolder(IEnumerable<IAppUniqueInfo> appUniqueInfoList, string newFolderId = null)
         {
             if (BaseUtilities.IsAppLayoutFrozen(this.mainActivity)) return false;
 
@@ -2195,7 +2194,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             Intent intent = new Intent(Intent.ActionPickActivity);
             Intent createShortcutIntent = new Intent(Intent.ActionCreateShortcut);
             intent.PutExtra(Intent.ExtraIntent, createShortcutIntent);
-            this.mainActivity.TryStartActivityForResult(intent, 700, Resource.String.shortcutCreationErrorMessage, requestCodeErrorEmailMessage: "Method:AppService.AddShortcut");
+            this.mainActivity.TryStartActivityForResult(intent, 700, Resource.String.shortcutCreationErrorMessage, additionalMessageToLog: "Method:AppService.AddShortcut");
         }
 
         /// <summary>
@@ -2204,7 +2203,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="data"></param>
         private void ConfigureShortcut(Intent data)
         {
-            this.mainActivity.TryStartActivityForResult(data, 800, Resource.String.shortcutCreationErrorMessage, requestCodeErrorEmailMessage: "Method:AppService.ConfigureShortcut", sendEmail: false);
+            this.mainActivity.TryStartActivityForResult(data, 800, Resource.String.shortcutCreationErrorMessage, additionalMessageToLog: "Method:AppService.ConfigureShortcut", sendEmailForError: false);
         }
 
         /// <summary>
@@ -2427,7 +2426,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 {
                     var mediaType = BaseUtilities.GetStorageMediaType(app.Name);
 
-                    if (mediaType == StorageMediaType.Undefined || string.IsNullOrEmpty(app.PackageName))
+                    if (mediaType == StorageMediaType.None || string.IsNullOrEmpty(app.PackageName))
                     {
                         return null;
                     }
@@ -2659,7 +2658,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="dragReceiver">The drag receiver, the app itself.</param>
         /// <param name="pinnedToTaskbar">if set to <c>true</c> [pinned to taskbar].</param>
         /// <returns></returns>
-        public bool HandleViewDropForPinnedAppControl(DragEvent e, IPinnedAppControl dragReceiver, bool pinnedToTaskbar)
+        public bool HandleViewDropForPinnedAppControl(DragEvent e, IPinnedAppControl dragReceiver, bool pinnedToTaskbar = false)
         {
             var appView = e.LocalState.JavaCast<View>();
 

@@ -5,7 +5,6 @@ using Com.TalmeRex.Launcher.WinX.Data.App;
 using Com.TalmeRex.Launcher.WinX.FileExplorer;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
-using Com.TalmeRex.Launcher.WinX.Views.Interfaces;
 using System;
 using System.Collections.Generic;
 
@@ -172,8 +171,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Adapters
                 if (metadata != null && folderView != null)
                 {
                     // Details are hidden when the folder is listing apps rather than files.
-                    metadata.HideDetails = folderView.NavigationStep.MediaType == StorageMediaType.DesktopApp
-                    || folderView.NavigationStep.MediaType == StorageMediaType.TalmeRexApp;
+                    metadata.HideDetails = folderView.NavigationStep.MediaType == StorageMediaType.FolderAppControl
+                    || folderView.NavigationStep.MediaType == StorageMediaType.FolderAppControl;
                     appControl.SetMetaData(metadata);
                 }
             }

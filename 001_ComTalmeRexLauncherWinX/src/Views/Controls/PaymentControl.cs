@@ -4,7 +4,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Widget;
 using Android.Views;
-using Com.TalmeRex.Launcher.WinX.Interfaces;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using System;
 using System.Linq;
@@ -145,7 +144,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
         {
             // The dialog is dismissed first so the Personalize window does not open behind it.
             this.paymentDialog.Dismiss();
-            this.mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", DesktopAffiliation.LeftDesktop, WindowsInformation.PersonalizeScreen);
+            this.mainActivity.WindowsManagerBase.CreateNewWindowAsync("Personalize", "Personalize", DesktopAffiliation.Left, RibbonButtonIds.Premium);
         }
 
         private bool DoesActiveMembershipIncludesAnnualSubscription()

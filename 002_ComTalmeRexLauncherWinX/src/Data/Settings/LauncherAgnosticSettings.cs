@@ -35,6 +35,12 @@ public class LauncherAgnosticSettings
     public DateTime LauncherNotificationsLastFetchedDateTimeUtc { get; set; }
     [JsonPropertyAttribute("searchHistory")]
     public List<string> SearchHistory { get; set; }
+    /// <summary>
+    /// Base address of the Microsoft Graph API that OneDriveService calls; empty means the public
+    /// Graph endpoint.
+    /// </summary>
+    [JsonPropertyAttribute("oneDriveGraphBaseUrl")]
+    public string OneDriveGraphBaseUrl { get; set; }
     [JsonIgnore]
     private LocalStorageServiceBase localStorageService;
 
@@ -53,7 +59,7 @@ public class LauncherAgnosticSettings
     [JsonIgnore]
     public string FtpPassword { get => Decrypt(FtpPasswordEncrypted); }
     [JsonIgnore]
-    public bool IsFoldingDevice { get => DeviceFoldType != DeviceType.NonFoldable; }
+    public bool IsFoldingDevice { get => DeviceFoldType != DeviceType.Flat; }
 
     /// <summary>
     /// A new instance on every read, so the edition defaults below can change theirs without

@@ -1,5 +1,6 @@
 using Android.Content;
 using Android.Content.Res;
+using Orientation = Android.Widget.Orientation;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
@@ -18,7 +19,7 @@ public class ExpandableControl :
     LinearLayout,
     View.IOnClickListener
 {
-    private static new readonly string TAG = $"{nameof(TalmeRexWinX)}_{nameof(ExpandableControl)}";
+    private static new readonly string TAG = $"TalmeRexWinX_{nameof(ExpandableControl)}";
 
     protected ExpandableControl(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
