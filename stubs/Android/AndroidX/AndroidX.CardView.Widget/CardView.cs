@@ -1,0 +1,31 @@
+// Stand-in of AndroidX: AndroidX.CardView.Widget.CardView, a FrameLayout with rounded corners; it keeps
+// its corner radius.
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+
+namespace AndroidX.CardView.Widget
+{
+    public partial class CardView : Android.Widget.FrameLayout
+    {
+        public CardView(Context context) : base(context)
+        {
+        }
+
+        public CardView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public CardView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        protected CardView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        /// <summary>The corner radius in pixels.</summary>
+        public virtual float Radius { get; set; }
+    }
+}

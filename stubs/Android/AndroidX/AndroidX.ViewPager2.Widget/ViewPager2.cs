@@ -1,0 +1,195 @@
+// Stand-in of AndroidX: AndroidX.ViewPager2.Widget.ViewPager2. It keeps its RecyclerView adapter and
+// current item, creates and binds the view holder of the current page only (its view is the one
+// child shown), and tells the registered callbacks when the page changes. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using AndroidX.StandIn;
+
+namespace AndroidX.ViewPager2.Widget
+{
+    public sealed partial class ViewPager2 : Android.Widget.FrameLayout
+    {
+        public const int ScrollStateIdle = 0;
+        public const int ScrollStateDragging = 1;
+        public const int ScrollStateSettling = 2;
+        public const int OrientationHorizontal = 0;
+        public const int OrientationVertical = 1;
+
+        readonly List<OnPageChangeCallback> callbacks = new List<OnPageChangeCallback>();
+        AndroidX.RecyclerView.Widget.RecyclerView.Adapter adapter;
+        AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder page;
+        int pagePosition = -1;
+        int currentItem;
+        bool populatePosted;
+
+        public ViewPager2(Context context) : base(context)
+        {
+        }
+
+        public ViewPager2(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public ViewPager2(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        internal ViewPager2(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        /// <summary>Setting it drops the shown page; the new adapter's page appears on the next
+        /// layout pass (posted to the main looper), as on Android.</summary>
+        public AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter
+        {
+            get => adapter;
+            set
+            {
+                if (adapter == value)
+                    return;
+                RemovePage();
+                adapter = value;
+                currentItem = 0;
+                if (adapter != null)
+                    RequestPopulate();
+            }
+        }
+
+        public int CurrentItem
+        {
+            get => currentItem;
+            set => SetCurrentItem(value, true);
+        }
+
+        public bool UserInputEnabled { get; set; } = true;
+
+        public int Orientation { get; set; } = OrientationHorizontal;
+
+        public int OffscreenPageLimit { get; set; } = -1;
+
+        public int ScrollState { get; private set; } = ScrollStateIdle;
+
+        public void SetCurrentItem(int item, bool smoothScroll)
+        {
+            if (adapter == null || adapter.ItemCount <= 0)
+                return;
+            item = Math.Clamp(item, 0, adapter.ItemCount - 1);
+            if (item == currentItem && pagePosition == item)
+                return;
+            bool changed = item != currentItem;
+            currentItem = item;
+            if (smoothScroll)
+                DispatchScrollStateChanged(ScrollStateSettling);
+            if (changed)
+            {
+                foreach (var callback in callbacks.ToArray())
+                    callback.OnPageSelected(item);
+            }
+            Populate();
+            foreach (var callback in callbacks.ToArray())
+                callback.OnPageScrolled(item, 0f, 0);
+            if (smoothScroll)
+                DispatchScrollStateChanged(ScrollStateIdle);
+        }
+
+        public void RegisterOnPageChangeCallback(OnPageChangeCallback callback)
+        {
+            if (callback != null && !callbacks.Contains(callback))
+                callbacks.Add(callback);
+        }
+
+        public void UnregisterOnPageChangeCallback(OnPageChangeCallback callback)
+        {
+            callbacks.Remove(callback);
+        }
+
+        void DispatchScrollStateChanged(int state)
+        {
+            ScrollState = state;
+            foreach (var callback in callbacks.ToArray())
+                callback.OnPageScrollStateChanged(state);
+        }
+
+        void RequestPopulate()
+        {
+            if (populatePosted)
+                return;
+            populatePosted = true;
+            MainLooper.Post(() =>
+            {
+                populatePosted = false;
+                Populate();
+            });
+        }
+
+        /// <summary>Shows the current item: its holder is created and bound, the previous one removed.</summary>
+        void Populate()
+        {
+            if (adapter == null || adapter.ItemCount <= 0)
+            {
+                RemovePage();
+                return;
+            }
+            currentItem = Math.Clamp(currentItem, 0, adapter.ItemCount - 1);
+            if (page != null && pagePosition == currentItem)
+                return;
+            RemovePage();
+            int viewType = adapter.GetItemViewType(currentItem);
+            var holder = adapter.OnCreateViewHolder(this, viewType);
+            holder.ItemViewType = viewType;
+            page = holder;
+            pagePosition = currentItem;
+            this.AddView(holder.ItemView);
+            adapter.OnBindViewHolder(holder, currentItem);
+        }
+
+        void RemovePage()
+        {
+            if (page == null)
+                return;
+            var old = page;
+            page = null;
+            pagePosition = -1;
+            this.RemoveView(old.ItemView);
+            adapter?.OnViewRecycled(old);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                callbacks.Clear();
+                page = null;
+                adapter = null;
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>Told when the current page changes or scrolls.</summary>
+        public abstract partial class OnPageChangeCallback : Java.Lang.Object
+        {
+            public OnPageChangeCallback()
+            {
+            }
+
+            protected OnPageChangeCallback(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+            {
+            }
+
+            public virtual void OnPageScrollStateChanged(int state)
+            {
+            }
+
+            public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels)
+            {
+            }
+
+            public virtual void OnPageSelected(int position)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in of Mono.Android: Android.Widget.ProgressBar — minimal partial declaration added by the androidx helper so that
+// the AndroidX stand-in compiles before the owner's version is merged; the owner's file replaces it.
+namespace Android.Widget
+{
+    public partial class ProgressBar : Android.Views.View
+    {
+        public ProgressBar(Android.Content.Context context) : base(context)
+        {
+        }
+
+        public ProgressBar(Android.Content.Context context, Android.Util.IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public ProgressBar(Android.Content.Context context, Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        protected ProgressBar(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+    }
+}

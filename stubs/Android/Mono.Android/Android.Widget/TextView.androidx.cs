@@ -1,0 +1,23 @@
+// Stand-in of Mono.Android: Android.Widget.TextView — minimal partial declaration added by the androidx helper so that
+// the AndroidX stand-in compiles before the owner's version is merged; the owner's file replaces it.
+namespace Android.Widget
+{
+    public partial class TextView : Android.Views.View
+    {
+        public TextView(Android.Content.Context context) : base(context)
+        {
+        }
+
+        public TextView(Android.Content.Context context, Android.Util.IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public TextView(Android.Content.Context context, Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        protected TextView(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in of Mono.Android: Java.Lang.Class — minimal partial declaration added by the androidx helper so that
+// the AndroidX stand-in compiles before the owner's version is merged; the owner's file replaces it.
+namespace Java.Lang
+{
+    public partial class Class
+    {
+    }
+}

@@ -1,0 +1,58 @@
+// Stand-in of Play Core: Com.Google.Android.Play.Core.Review (IReviewManager, ReviewManagerFactory,
+// ReviewInfo). The review flow completes without showing anything.
+using System;
+using Com.Google.Android.Play.Core.Tasks;
+
+namespace Com.Google.Android.Play.Core.Review
+{
+    public partial interface IReviewManager : IDisposable
+    {
+        Task RequestReviewFlow();
+
+        Task LaunchReviewFlow(global::Android.App.Activity activity, ReviewInfo reviewInfo);
+    }
+
+    public abstract partial class ReviewInfo : Java.Lang.Object
+    {
+        protected ReviewInfo()
+        {
+        }
+    }
+
+    public partial class ReviewManagerFactory : Java.Lang.Object
+    {
+        ReviewManagerFactory()
+        {
+        }
+
+        public static IReviewManager Create(global::Android.Content.Context context)
+        {
+            return new StandInReviewManager(context);
+        }
+    }
+
+    internal sealed class StandInReviewInfo : ReviewInfo
+    {
+    }
+
+    /// <summary>A review manager whose flows complete at once and show nothing.</summary>
+    internal sealed class StandInReviewManager : Java.Lang.Object, IReviewManager
+    {
+        readonly global::Android.Content.Context context;
+
+        public StandInReviewManager(global::Android.Content.Context context)
+        {
+            this.context = context;
+        }
+
+        public Task RequestReviewFlow()
+        {
+            return new CompletedTask(new StandInReviewInfo());
+        }
+
+        public Task LaunchReviewFlow(global::Android.App.Activity activity, ReviewInfo reviewInfo)
+        {
+            return new CompletedTask(null);
+        }
+    }
+}
