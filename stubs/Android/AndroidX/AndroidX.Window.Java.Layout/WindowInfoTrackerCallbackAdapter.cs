@@ -40,7 +40,7 @@ namespace AndroidX.Window.Java.Layout
                     listening = consumers.Contains(consumer);
                 if (!listening)
                     return;
-                var info = tracker.CurrentWindowLayoutInfo(activity);
+                var info = WindowInfoTracker.CurrentWindowLayoutInfo();
                 executor.Execute(new Runnable(() => consumer.Accept(info)));
             });
         }

@@ -11,8 +11,6 @@ namespace AndroidX.Window.Layout
 {
     public partial interface IWindowInfoTracker : IDisposable
     {
-        /// <summary>The current window layout of the activity's window.</summary>
-        WindowLayoutInfo CurrentWindowLayoutInfo(Android.App.Activity activity);
     }
 
     public static partial class WindowInfoTracker
@@ -33,25 +31,28 @@ namespace AndroidX.Window.Layout
 
         sealed class DeviceWindowInfoTracker : global::Java.Lang.Object, IWindowInfoTracker
         {
-            public WindowLayoutInfo CurrentWindowLayoutInfo(Android.App.Activity activity)
+        }
+
+        /// <summary>The window layout of the device folder's device.</summary>
+        internal static WindowLayoutInfo CurrentWindowLayoutInfo()
+        {
+            var features = new List<IDisplayFeature>();
+            var fold = Device.Setting("fold");
+            if (fold != null)
             {
-                var features = new List<IDisplayFeature>();
-                var fold = Device.Setting("fold");
-                if (fold != null)
-                {
-                    string state = (string)fold["state"] ?? "flat";
-                    string occlusion = (string)fold["occlusion"] ?? "none";
-                    string orientation = (string)fold["orientation"] ?? "vertical";
-                    var b = fold["bounds"]?.AsArray();
-                    int Bound(int i) => b != null && b.Count > i ? (int)b[i] : 0;
-                    features.Add(new FoldingFeature(
-                        new Android.Graphics.Rect(Bound(0), Bound(1), Bound(2), Bound(3)),
-                        state.Equals("half_opened", StringComparison.OrdinalIgnoreCase) || state.Equals("halfopened", StringComparison.OrdinalIgnoreCase) ? FoldingFeatureState.HalfOpened : FoldingFeatureState.Flat,
-                        occlusion.Equals("full", StringComparison.OrdinalIgnoreCase) ? FoldingFeatureOcclusionType.Full : FoldingFeatureOcclusionType.None,
-                        orientation.Equals("horizontal", StringComparison.OrdinalIgnoreCase) ? FoldingFeatureOrientation.Horizontal : FoldingFeatureOrientation.Vertical));
-                }
-                return new WindowLayoutInfo(features);
+                string state = (string)fold["state"] ?? "flat";
+                string occlusion = (string)fold["occlusion"] ?? "none";
+                string orientation = (string)fold["orientation"] ?? "vertical";
+                var b = fold["bounds"]?.AsArray();
+                int Bound(int i) => b != null && b.Count > i ? (int)b[i] : 0;
+                bool halfOpened = state.Replace("_", string.Empty).Equals("halfopened", StringComparison.OrdinalIgnoreCase);
+                features.Add(new FoldingFeature(
+                    new Android.Graphics.Rect(Bound(0), Bound(1), Bound(2), Bound(3)),
+                    halfOpened ? FoldingFeatureState.HalfOpened : FoldingFeatureState.Flat,
+                    occlusion.Equals("full", StringComparison.OrdinalIgnoreCase) ? FoldingFeatureOcclusionType.Full : FoldingFeatureOcclusionType.None,
+                    orientation.Equals("horizontal", StringComparison.OrdinalIgnoreCase) ? FoldingFeatureOrientation.Horizontal : FoldingFeatureOrientation.Vertical));
             }
+            return new WindowLayoutInfo(features);
         }
     }
 }

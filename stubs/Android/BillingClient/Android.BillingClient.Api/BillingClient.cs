@@ -117,6 +117,8 @@ namespace Android.BillingClient.Api
         {
             if (!ready)
                 return Task.FromResult(new QueryProductDetailsResult(BillingResult.Of(BillingResponseCode.ServiceDisconnected), new List<ProductDetails>()));
+            foreach (var product in @params.ProductList)
+                BillingStandIn.LearnProductType(product.ProductId, product.ProductType);
             var details = @params.ProductList.Select(p => new ProductDetails(p.ProductId, p.ProductType)).ToList();
             return Task.FromResult(new QueryProductDetailsResult(BillingResult.Of(BillingResponseCode.Ok), details));
         }

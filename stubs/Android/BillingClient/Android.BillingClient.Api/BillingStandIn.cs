@@ -9,11 +9,12 @@ namespace Android.BillingClient.Api
     public static partial class BillingStandIn
     {
         static readonly List<Purchase> purchases = new List<Purchase>();
+        static readonly Dictionary<string, string> knownProductTypes = new Dictionary<string, string>();
 
         /// <summary>Adds a purchased, not yet acknowledged purchase of the product (tests only).</summary>
         public static Purchase AddPurchaseForTest(string productId)
         {
-            var purchase = new Purchase(productId, ProductTypeOf(productId), PurchaseState.Purchased,
+            var purchase = new Purchase(productId, PurchaseState.Purchased,
                 DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "token-" + productId + "-" + Guid.NewGuid().ToString("N"));
             lock (purchases)
                 purchases.Add(purchase);
@@ -27,8 +28,23 @@ namespace Android.BillingClient.Api
                 purchases.Clear();
         }
 
+        /// <summary>Remembers the type under which the app asked about a product.</summary>
+        internal static void LearnProductType(string productId, string productType)
+        {
+            if (productId == null || productType == null)
+                return;
+            lock (knownProductTypes)
+                knownProductTypes[productId] = productType;
+        }
+
+        /// <summary>The type the app asked about the product with; otherwise guessed from its id.</summary>
         static string ProductTypeOf(string productId)
         {
+            lock (knownProductTypes)
+            {
+                if (productId != null && knownProductTypes.TryGetValue(productId, out var type))
+                    return type;
+            }
             return productId != null && (productId.Contains(".sub.") || productId.Contains("subscription"))
                 ? BillingClient.ProductType.Subs
                 : BillingClient.ProductType.Inapp;
@@ -37,7 +53,7 @@ namespace Android.BillingClient.Api
         internal static List<Purchase> Purchases(string productType)
         {
             lock (purchases)
-                return purchases.Where(p => p.ProductType == productType).ToList();
+                return purchases.Where(p => ProductTypeOf(p.Products[0]) == productType).ToList();
         }
 
         internal static void Acknowledge(string token)

@@ -12,16 +12,13 @@ namespace Android.BillingClient.Api
 
     public partial class Purchase : Java.Lang.Object
     {
-        internal Purchase(string productId, string productType, PurchaseState state, long purchaseTime, string token)
+        internal Purchase(string productId, PurchaseState state, long purchaseTime, string token)
         {
             Products = new List<string> { productId };
-            ProductType = productType;
             PurchaseState = state;
             PurchaseTime = purchaseTime;
             PurchaseToken = token;
         }
-
-        internal string ProductType { get; }
 
         public IList<string> Products { get; }
 

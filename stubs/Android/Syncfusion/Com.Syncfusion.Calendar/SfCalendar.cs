@@ -31,11 +31,13 @@ namespace Com.Syncfusion.Calendar
         public SfCalendar(Context context) : base(context)
         {
             Initialize();
+            Rebuild();
         }
 
         public SfCalendar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Initialize();
+            Rebuild();
         }
 
         protected SfCalendar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
