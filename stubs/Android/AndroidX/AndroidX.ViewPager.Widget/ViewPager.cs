@@ -1,12 +1,14 @@
 // Stand-in of AndroidX: AndroidX.ViewPager.Widget.ViewPager. It keeps its adapter and current item,
 // has the adapter instantiate the current page (and its neighbours, as the real pager keeps one page
-// on each side), and tells its listeners when the page changes. Nothing is drawn or animated.
+// on each side), turns a horizontal swipe into the next or previous page, and tells its listeners
+// when the page changes or scrolls. Nothing is drawn or animated.
 using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
+using AndroidX.StandIn;
 
 namespace AndroidX.ViewPager.Widget
 {
@@ -16,8 +18,12 @@ namespace AndroidX.ViewPager.Widget
         public const int ScrollStateDragging = 1;
         public const int ScrollStateSettling = 2;
 
+        /// <summary>The number of pages kept on each side of the current one.</summary>
+        const int OffscreenPages = 1;
+
         readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
         readonly Dictionary<int, Java.Lang.Object> pages = new Dictionary<int, Java.Lang.Object>();
+        readonly SwipeTracker swipe = new SwipeTracker();
         PagerAdapter adapter;
         int currentItem;
 
@@ -63,9 +69,6 @@ namespace AndroidX.ViewPager.Widget
             set => SetCurrentItem(value, true);
         }
 
-        /// <summary>The number of pages kept on each side of the current one.</summary>
-        public virtual int OffscreenPageLimit { get; set; } = 1;
-
         public virtual void SetCurrentItem(int item, bool smoothScroll)
         {
             if (adapter == null || adapter.Count <= 0)
@@ -95,14 +98,59 @@ namespace AndroidX.ViewPager.Widget
                 listeners.Add(listener);
         }
 
-        public virtual void RemoveOnPageChangeListener(IOnPageChangeListener listener)
+        /// <summary>Takes over the touch from the pages once it turns into a horizontal drag.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
         {
-            listeners.Remove(listener);
+            if (ev == null || adapter == null || adapter.Count == 0)
+                return false;
+            if (swipe.Track(ev, false) == SwipeTracker.Result.DragStarted)
+            {
+                DispatchScrollStateChanged(ScrollStateDragging);
+                return true;
+            }
+            return swipe.IsDragging;
         }
 
-        public virtual void ClearOnPageChangeListeners()
+        /// <summary>A horizontal drag scrolls; when the finger lifts, a long enough drag to the left
+        /// shows the next page, to the right the previous one.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
         {
-            listeners.Clear();
+            if (e == null || adapter == null || adapter.Count == 0)
+                return false;
+            switch (swipe.Track(e, false))
+            {
+                case SwipeTracker.Result.DragStarted:
+                    DispatchScrollStateChanged(ScrollStateDragging);
+                    break;
+                case SwipeTracker.Result.Dragging:
+                    foreach (var listener in listeners.ToArray())
+                        listener.OnPageScrolled(currentItem, 0f, (int)Math.Abs(swipe.DeltaX));
+                    break;
+                case SwipeTracker.Result.NextPage:
+                    EndDrag(currentItem + 1);
+                    break;
+                case SwipeTracker.Result.PreviousPage:
+                    EndDrag(currentItem - 1);
+                    break;
+                case SwipeTracker.Result.SettledBack:
+                    EndDrag(currentItem);
+                    break;
+            }
+            return true;
+        }
+
+        void EndDrag(int target)
+        {
+            target = Math.Clamp(target, 0, adapter.Count - 1);
+            if (target != currentItem)
+            {
+                SetCurrentItem(target, true);
+                return;
+            }
+            DispatchScrollStateChanged(ScrollStateSettling);
+            foreach (var listener in listeners.ToArray())
+                listener.OnPageScrolled(currentItem, 0f, 0);
+            DispatchScrollStateChanged(ScrollStateIdle);
         }
 
         void DispatchScrollStateChanged(int state)
@@ -142,7 +190,7 @@ namespace AndroidX.ViewPager.Widget
             int count = adapter.Count;
             if (count <= 0)
                 return;
-            int limit = Math.Max(0, OffscreenPageLimit);
+            int limit = OffscreenPages;
             int first = Math.Max(0, currentItem - limit);
             int last = Math.Min(count - 1, currentItem + limit);
             adapter.StartUpdate(this);

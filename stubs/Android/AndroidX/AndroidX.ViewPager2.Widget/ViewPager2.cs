@@ -1,11 +1,13 @@
 // Stand-in of AndroidX: AndroidX.ViewPager2.Widget.ViewPager2. It keeps its RecyclerView adapter and
 // current item, creates and binds the view holder of the current page only (its view is the one
-// child shown), and tells the registered callbacks when the page changes. Nothing is drawn.
+// child shown), turns a swipe into the next or previous page while user input is enabled, and tells
+// the registered callbacks when the page changes or scrolls. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
+using Android.Views;
 using AndroidX.StandIn;
 
 namespace AndroidX.ViewPager2.Widget
@@ -19,6 +21,7 @@ namespace AndroidX.ViewPager2.Widget
         public const int OrientationVertical = 1;
 
         readonly List<OnPageChangeCallback> callbacks = new List<OnPageChangeCallback>();
+        readonly SwipeTracker swipe = new SwipeTracker();
         AndroidX.RecyclerView.Widget.RecyclerView.Adapter adapter;
         AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder page;
         int pagePosition = -1;
@@ -68,8 +71,6 @@ namespace AndroidX.ViewPager2.Widget
 
         public int Orientation { get; set; } = OrientationHorizontal;
 
-        public int OffscreenPageLimit { get; set; } = -1;
-
         public int ScrollState { get; private set; } = ScrollStateIdle;
 
         public void SetCurrentItem(int item, bool smoothScroll)
@@ -104,6 +105,61 @@ namespace AndroidX.ViewPager2.Widget
         public void UnregisterOnPageChangeCallback(OnPageChangeCallback callback)
         {
             callbacks.Remove(callback);
+        }
+
+        /// <summary>Takes over the touch from the page once it turns into a drag along the pager.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
+        {
+            if (ev == null || !UserInputEnabled || adapter == null || adapter.ItemCount == 0)
+                return false;
+            if (swipe.Track(ev, Orientation == OrientationVertical) == SwipeTracker.Result.DragStarted)
+            {
+                DispatchScrollStateChanged(ScrollStateDragging);
+                return true;
+            }
+            return swipe.IsDragging;
+        }
+
+        /// <summary>When the finger lifts, a long enough drag towards the start shows the next page,
+        /// towards the end the previous one.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (e == null || !UserInputEnabled || adapter == null || adapter.ItemCount == 0)
+                return false;
+            switch (swipe.Track(e, Orientation == OrientationVertical))
+            {
+                case SwipeTracker.Result.DragStarted:
+                    DispatchScrollStateChanged(ScrollStateDragging);
+                    break;
+                case SwipeTracker.Result.Dragging:
+                    foreach (var callback in callbacks.ToArray())
+                        callback.OnPageScrolled(currentItem, 0f, (int)Math.Abs(swipe.DeltaX));
+                    break;
+                case SwipeTracker.Result.NextPage:
+                    EndDrag(currentItem + 1);
+                    break;
+                case SwipeTracker.Result.PreviousPage:
+                    EndDrag(currentItem - 1);
+                    break;
+                case SwipeTracker.Result.SettledBack:
+                    EndDrag(currentItem);
+                    break;
+            }
+            return true;
+        }
+
+        void EndDrag(int target)
+        {
+            target = Math.Clamp(target, 0, adapter.ItemCount - 1);
+            if (target != currentItem)
+            {
+                SetCurrentItem(target, true);
+                return;
+            }
+            DispatchScrollStateChanged(ScrollStateSettling);
+            foreach (var callback in callbacks.ToArray())
+                callback.OnPageScrolled(currentItem, 0f, 0);
+            DispatchScrollStateChanged(ScrollStateIdle);
         }
 
         void DispatchScrollStateChanged(int state)

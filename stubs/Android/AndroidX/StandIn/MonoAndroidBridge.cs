@@ -38,6 +38,15 @@ namespace AndroidX.StandIn
             public void RemoveAllViews() => ((dynamic)group).RemoveAllViews();
         }
 
+        extension(Android.Views.MotionEvent e)
+        {
+            public Android.Views.MotionEventActions Action => (Android.Views.MotionEventActions)(int)((dynamic)e).Action;
+
+            public float RawX => (float)((dynamic)e).RawX;
+
+            public float RawY => (float)((dynamic)e).RawY;
+        }
+
         extension(Android.Views.View view)
         {
             public void SetOnClickListener(Android.Views.View.IOnClickListener listener) => ((dynamic)view).SetOnClickListener(listener);
