@@ -115,18 +115,6 @@ namespace AndroidX.RecyclerView.Widget
             }
         }
 
-        internal void Rebind(int position)
-        {
-            if (adapter == null || position < 0)
-                return;
-            if (position >= holders.Count || holders[position].ItemViewType != adapter.GetItemViewType(position))
-            {
-                Populate();
-                return;
-            }
-            adapter.OnBindViewHolder(holders[position], position);
-        }
-
         ViewHolder CreateHolder(int viewType, int position)
         {
             var holder = adapter.OnCreateViewHolder(this, viewType);
@@ -184,12 +172,6 @@ namespace AndroidX.RecyclerView.Widget
             {
                 foreach (var view in attached.ToArray())
                     view.Populate();
-            }
-
-            public void NotifyItemChanged(int position)
-            {
-                foreach (var view in attached.ToArray())
-                    view.Rebind(position);
             }
 
             internal void Attach(RecyclerView view)
