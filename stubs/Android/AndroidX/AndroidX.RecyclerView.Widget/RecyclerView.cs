@@ -63,21 +63,19 @@ namespace AndroidX.RecyclerView.Widget
                 layoutManager.RecyclerView = this;
         }
 
-        internal int HolderCount => holders.Count;
-
         void ClearHolders()
         {
             foreach (var holder in holders)
             {
-                if (holder.ItemView != null)
-                    this.RemoveView(holder.ItemView);
+                this.RemoveView(holder.ItemView);
                 adapter?.OnViewRecycled(holder);
             }
             holders.Clear();
         }
 
-        /// <summary>Brings the child views in line with the adapter: a holder per item, reused when its
-        /// view type still matches, created through the adapter otherwise, and bound to its position.</summary>
+        /// <summary>Brings the child views in line with the adapter, in item order: a holder per item,
+        /// reused while the view types stay the same, created through the adapter otherwise, and
+        /// each bound to its position.</summary>
         internal void Populate()
         {
             if (adapter == null)
@@ -86,44 +84,37 @@ namespace AndroidX.RecyclerView.Widget
                 return;
             }
             int count = adapter.ItemCount;
+            var viewTypes = new int[count];
+            bool typesChanged = false;
             for (int position = 0; position < count; position++)
             {
-                int viewType = adapter.GetItemViewType(position);
-                if (position < holders.Count && holders[position].ItemViewType != viewType)
-                {
-                    var stale = holders[position];
-                    if (stale.ItemView != null)
-                        this.RemoveView(stale.ItemView);
-                    adapter.OnViewRecycled(stale);
-                    holders[position] = CreateHolder(viewType, position);
-                }
-                else if (position >= holders.Count)
-                {
-                    holders.Add(CreateHolder(viewType, position));
-                }
-                var holder = holders[position];
-                holder.Position = position;
-                adapter.OnBindViewHolder(holder, position);
+                viewTypes[position] = adapter.GetItemViewType(position);
+                if (position < holders.Count && holders[position].ItemViewType != viewTypes[position])
+                    typesChanged = true;
             }
+            if (typesChanged)
+                ClearHolders();
             while (holders.Count > count)
             {
                 var extra = holders[holders.Count - 1];
                 holders.RemoveAt(holders.Count - 1);
-                if (extra.ItemView != null)
-                    this.RemoveView(extra.ItemView);
+                this.RemoveView(extra.ItemView);
                 adapter.OnViewRecycled(extra);
+            }
+            for (int position = 0; position < count; position++)
+            {
+                if (position >= holders.Count)
+                    holders.Add(CreateHolder(viewTypes[position]));
+                adapter.OnBindViewHolder(holders[position], position);
             }
         }
 
-        ViewHolder CreateHolder(int viewType, int position)
+        ViewHolder CreateHolder(int viewType)
         {
-            var holder = adapter.OnCreateViewHolder(this, viewType);
-            if (holder == null)
-                throw new InvalidOperationException("Adapter.OnCreateViewHolder returned no view holder.");
+            var holder = adapter.OnCreateViewHolder(this, viewType)
+                ?? throw new InvalidOperationException("Adapter.OnCreateViewHolder returned no view holder.");
             holder.ItemViewType = viewType;
-            holder.Position = position;
-            if (holder.ItemView != null)
-                this.AddView(holder.ItemView);
+            this.AddView(holder.ItemView);
             return holder;
         }
 
@@ -201,9 +192,6 @@ namespace AndroidX.RecyclerView.Widget
             public View ItemView { get; }
 
             public int ItemViewType { get; internal set; }
-
-            /// <summary>The position the holder was last bound to.</summary>
-            internal int Position { get; set; } = -1;
         }
 
         /// <summary>Arranges the items of a RecyclerView; here it only keeps the scroll position.</summary>
