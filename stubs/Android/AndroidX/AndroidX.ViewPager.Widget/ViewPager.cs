@@ -103,12 +103,7 @@ namespace AndroidX.ViewPager.Widget
         {
             if (ev == null || adapter == null || adapter.Count == 0)
                 return false;
-            if (swipe.Track(ev, false) == SwipeTracker.Result.DragStarted)
-            {
-                DispatchScrollStateChanged(ScrollStateDragging);
-                return true;
-            }
-            return swipe.IsDragging;
+            return swipe.Intercepts(swipe.Track(ev, false));
         }
 
         /// <summary>A horizontal drag scrolls; when the finger lifts, a long enough drag to the left

@@ -112,12 +112,7 @@ namespace AndroidX.ViewPager2.Widget
         {
             if (ev == null || !UserInputEnabled || adapter == null || adapter.ItemCount == 0)
                 return false;
-            if (swipe.Track(ev, Orientation == OrientationVertical) == SwipeTracker.Result.DragStarted)
-            {
-                DispatchScrollStateChanged(ScrollStateDragging);
-                return true;
-            }
-            return swipe.IsDragging;
+            return swipe.Intercepts(swipe.Track(ev, Orientation == OrientationVertical));
         }
 
         /// <summary>When the finger lifts, a long enough drag towards the start shows the next page,

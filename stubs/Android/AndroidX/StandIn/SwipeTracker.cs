@@ -15,6 +15,8 @@ namespace AndroidX.StandIn
 
         float downX;
         float downY;
+        MotionEvent lastEvent;
+        Result lastResult;
 
         public bool IsDragging { get; private set; }
 
@@ -31,7 +33,25 @@ namespace AndroidX.StandIn
             SettledBack,
         }
 
+        /// <summary>Follows the event; the same event seen twice (by OnInterceptTouchEvent and then
+        /// OnTouchEvent) gives the same result.</summary>
         public Result Track(MotionEvent e, bool vertical)
+        {
+            if (ReferenceEquals(e, lastEvent))
+                return lastResult;
+            lastResult = TrackNew(e, vertical);
+            lastEvent = e;
+            return lastResult;
+        }
+
+        /// <summary>Whether the pager should take over the touch from its pages: while dragging and
+        /// for the event that ends a drag.</summary>
+        public bool Intercepts(Result result)
+        {
+            return IsDragging || result == Result.NextPage || result == Result.PreviousPage || result == Result.SettledBack;
+        }
+
+        Result TrackNew(MotionEvent e, bool vertical)
         {
             float x = e.RawX, y = e.RawY;
             switch (e.Action)
