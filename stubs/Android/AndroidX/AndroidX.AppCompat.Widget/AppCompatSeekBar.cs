@@ -1,8 +1,6 @@
 // Stand-in of AndroidX: AndroidX.AppCompat.Widget.AppCompatSeekBar, a SeekBar with AppCompat tinting
 // (nothing is drawn, so it adds nothing to the SeekBar).
-using System;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 
 namespace AndroidX.AppCompat.Widget
@@ -14,14 +12,6 @@ namespace AndroidX.AppCompat.Widget
         }
 
         public AppCompatSeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public AppCompatSeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected AppCompatSeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
     }

@@ -1,8 +1,6 @@
 // Stand-in of AndroidX: AndroidX.CardView.Widget.CardView, a FrameLayout with rounded corners; it keeps
 // its corner radius.
-using System;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 
 namespace AndroidX.CardView.Widget
@@ -14,14 +12,6 @@ namespace AndroidX.CardView.Widget
         }
 
         public CardView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public CardView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected CardView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 

@@ -11,7 +11,7 @@ using AndroidX.StandIn;
 
 namespace AndroidX.RecyclerView.Widget
 {
-    public partial class RecyclerView : Android.Widget.FrameLayout
+    public partial class RecyclerView : ViewGroup
     {
         readonly List<ViewHolder> holders = new List<ViewHolder>();
         Adapter adapter;

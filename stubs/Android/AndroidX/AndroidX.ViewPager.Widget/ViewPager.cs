@@ -12,7 +12,7 @@ using AndroidX.StandIn;
 
 namespace AndroidX.ViewPager.Widget
 {
-    public partial class ViewPager : Android.Widget.FrameLayout
+    public partial class ViewPager : ViewGroup
     {
         public const int ScrollStateIdle = 0;
         public const int ScrollStateDragging = 1;

@@ -12,7 +12,7 @@ using AndroidX.StandIn;
 
 namespace AndroidX.ViewPager2.Widget
 {
-    public sealed partial class ViewPager2 : Android.Widget.FrameLayout
+    public sealed partial class ViewPager2 : Android.Views.ViewGroup
     {
         public const int ScrollStateIdle = 0;
         public const int ScrollStateDragging = 1;

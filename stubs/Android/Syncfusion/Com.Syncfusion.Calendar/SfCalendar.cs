@@ -9,7 +9,6 @@ using System.Globalization;
 using System.Linq;
 using Android.Content;
 using Android.Graphics;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -38,11 +37,6 @@ namespace Com.Syncfusion.Calendar
         {
             Initialize();
             Rebuild();
-        }
-
-        protected SfCalendar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-            Initialize();
         }
 
         void Initialize()
