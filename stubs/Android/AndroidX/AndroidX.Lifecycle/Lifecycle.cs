@@ -1,5 +1,5 @@
-// Stand-in of AndroidX: AndroidX.Lifecycle.Lifecycle and LifecycleRegistry, the lifecycle object of an
-// activity. The stand-in only keeps who owns it.
+// Stand-in of AndroidX: AndroidX.Lifecycle.Lifecycle, the lifecycle object of an activity. The
+// stand-in only keeps who owns it.
 using System;
 using Android.Runtime;
 
@@ -16,7 +16,8 @@ namespace AndroidX.Lifecycle
         }
     }
 
-    public partial class LifecycleRegistry : Lifecycle
+    /// <summary>The lifecycle of one activity.</summary>
+    internal sealed class LifecycleRegistry : Lifecycle
     {
         public LifecycleRegistry(Java.Lang.Object provider)
         {

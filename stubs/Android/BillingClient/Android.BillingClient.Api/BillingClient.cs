@@ -29,8 +29,6 @@ namespace Android.BillingClient.Api
 
         public abstract void StartConnection(IBillingClientStateListener listener);
 
-        public abstract void EndConnection();
-
         public abstract Task<QueryProductDetailsResult> QueryProductDetailsAsync(QueryProductDetailsParams @params);
 
         public abstract Task<QueryPurchasesResult> QueryPurchasesAsync(QueryPurchasesParams @params);
@@ -106,11 +104,6 @@ namespace Android.BillingClient.Api
                 ready = true;
                 listener?.OnBillingSetupFinished(BillingResult.Of(BillingResponseCode.Ok));
             });
-        }
-
-        public override void EndConnection()
-        {
-            ready = false;
         }
 
         public override Task<QueryProductDetailsResult> QueryProductDetailsAsync(QueryProductDetailsParams @params)

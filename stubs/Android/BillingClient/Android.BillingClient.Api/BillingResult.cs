@@ -21,8 +21,6 @@ namespace Android.BillingClient.Api
     {
         public BillingResponseCode ResponseCode { get; private set; }
 
-        public string DebugMessage { get; private set; } = string.Empty;
-
         internal static BillingResult Of(BillingResponseCode code)
         {
             return new BillingResult { ResponseCode = code };

@@ -5,7 +5,7 @@ namespace Android.BillingClient.Api
 {
     public partial class PendingPurchasesParams : Java.Lang.Object
     {
-        public bool OneTimeProductsEnabled { get; private set; }
+        internal bool OneTimeProductsEnabled { get; private set; }
 
         public static Builder NewBuilder()
         {
@@ -31,7 +31,7 @@ namespace Android.BillingClient.Api
 
     public partial class QueryProductDetailsParams : Java.Lang.Object
     {
-        public IList<Product> ProductList { get; private set; } = new List<Product>();
+        internal IList<Product> ProductList { get; private set; } = new List<Product>();
 
         public static Builder NewBuilder()
         {
@@ -56,9 +56,9 @@ namespace Android.BillingClient.Api
 
         public partial class Product : Java.Lang.Object
         {
-            public string ProductId { get; private set; }
+            internal string ProductId { get; private set; }
 
-            public string ProductType { get; private set; }
+            internal string ProductType { get; private set; }
 
             public static Builder NewBuilder()
             {
@@ -92,7 +92,7 @@ namespace Android.BillingClient.Api
 
     public partial class QueryPurchasesParams : Java.Lang.Object
     {
-        public string ProductType { get; private set; }
+        internal string ProductType { get; private set; }
 
         public static Builder NewBuilder()
         {
@@ -118,7 +118,7 @@ namespace Android.BillingClient.Api
 
     public partial class BillingFlowParams : Java.Lang.Object
     {
-        public IList<ProductDetailsParams> ProductDetailsParamsList { get; private set; } = new List<ProductDetailsParams>();
+        internal IList<ProductDetailsParams> ProductDetailsParamsList { get; private set; } = new List<ProductDetailsParams>();
 
         public static Builder NewBuilder()
         {
@@ -143,9 +143,9 @@ namespace Android.BillingClient.Api
 
         public partial class ProductDetailsParams : Java.Lang.Object
         {
-            public ProductDetails ProductDetails { get; private set; }
+            internal ProductDetails ProductDetails { get; private set; }
 
-            public string OfferToken { get; private set; }
+            internal string OfferToken { get; private set; }
 
             public static Builder NewBuilder()
             {

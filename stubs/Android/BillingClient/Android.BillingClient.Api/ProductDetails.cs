@@ -7,7 +7,6 @@ namespace Android.BillingClient.Api
     public partial class ProductDetails : Java.Lang.Object
     {
         const string PlainPrice = "$1.99";
-        const long PlainPriceMicros = 1990000;
 
         readonly IList<SubscriptionOfferDetails> subscriptionOffers;
         readonly OneTimePurchaseOfferDetails oneTimeOffer;
@@ -17,11 +16,9 @@ namespace Android.BillingClient.Api
             ProductId = productId;
             ProductType = productType;
             Title = productId;
-            Name = productId;
-            Description = productId;
             if (productType == BillingClient.ProductType.Subs)
             {
-                var phase = new PricingPhase(PlainPrice, PlainPriceMicros, "USD", "P1M");
+                var phase = new PricingPhase(PlainPrice);
                 subscriptionOffers = new List<SubscriptionOfferDetails>
                 {
                     new SubscriptionOfferDetails("offer-" + productId, new PricingPhases(new List<PricingPhase> { phase })),
@@ -29,7 +26,7 @@ namespace Android.BillingClient.Api
             }
             else
             {
-                oneTimeOffer = new OneTimePurchaseOfferDetails(PlainPrice, PlainPriceMicros, "USD");
+                oneTimeOffer = new OneTimePurchaseOfferDetails(PlainPrice);
             }
         }
 
@@ -38,10 +35,6 @@ namespace Android.BillingClient.Api
         public string ProductType { get; }
 
         public string Title { get; }
-
-        public string Name { get; }
-
-        public string Description { get; }
 
         /// <summary>The offers of a subscription; null for a one-time product.</summary>
         public IList<SubscriptionOfferDetails> GetSubscriptionOfferDetails()
@@ -57,21 +50,12 @@ namespace Android.BillingClient.Api
 
         public partial class PricingPhase : Java.Lang.Object
         {
-            internal PricingPhase(string formattedPrice, long priceAmountMicros, string currency, string billingPeriod)
+            internal PricingPhase(string formattedPrice)
             {
                 FormattedPrice = formattedPrice;
-                PriceAmountMicros = priceAmountMicros;
-                PriceCurrencyCode = currency;
-                BillingPeriod = billingPeriod;
             }
 
             public string FormattedPrice { get; }
-
-            public long PriceAmountMicros { get; }
-
-            public string PriceCurrencyCode { get; }
-
-            public string BillingPeriod { get; }
         }
 
         public partial class PricingPhases : Java.Lang.Object
@@ -99,18 +83,12 @@ namespace Android.BillingClient.Api
 
         public partial class OneTimePurchaseOfferDetails : Java.Lang.Object
         {
-            internal OneTimePurchaseOfferDetails(string formattedPrice, long priceAmountMicros, string currency)
+            internal OneTimePurchaseOfferDetails(string formattedPrice)
             {
                 FormattedPrice = formattedPrice;
-                PriceAmountMicros = priceAmountMicros;
-                PriceCurrencyCode = currency;
             }
 
             public string FormattedPrice { get; }
-
-            public long PriceAmountMicros { get; }
-
-            public string PriceCurrencyCode { get; }
         }
     }
 }
