@@ -1,30 +1,11 @@
-// Stand-in of MAUI Essentials (Android part): Microsoft.Maui.Devices.Sensors.Geolocation and Location.
-// The position comes from the device folder: device.json {"location": {"latitude": .., "longitude": ..,
-// "altitude": .. (optional)}}; without it the device has no known location (null).
-using System;
+// Stand-in of MAUI Essentials (Android part): Microsoft.Maui.Devices.Sensors.Geolocation. The position comes
+// from the device folder: device.json {"location": {"latitude": .., "longitude": .., "altitude": .. (optional)}};
+// without it the device has no known location (null).
 using System.Threading.Tasks;
 using Android.Stub;
 
 namespace Microsoft.Maui.Devices.Sensors
 {
-    public partial class Location
-    {
-        public Location(double latitude, double longitude)
-        {
-            Latitude = latitude;
-            Longitude = longitude;
-            Timestamp = DateTimeOffset.UtcNow;
-        }
-
-        public double Latitude { get; set; }
-
-        public double Longitude { get; set; }
-
-        public double? Altitude { get; set; }
-
-        public DateTimeOffset Timestamp { get; set; }
-    }
-
     public partial interface IGeolocation
     {
         Task<Location> GetLastKnownLocationAsync();

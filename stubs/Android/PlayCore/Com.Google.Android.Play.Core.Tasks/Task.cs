@@ -1,15 +1,9 @@
-// Stand-in of Play Core: Com.Google.Android.Play.Core.Tasks.Task and IOnCompleteListener. A task here
-// is already complete when it is handed out; its listeners are called through the main looper.
-using System;
+// Stand-in of Play Core: Com.Google.Android.Play.Core.Tasks.Task. A task here is already complete when
+// it is handed out; its listeners are called through the main looper.
 using AndroidX.StandIn;
 
 namespace Com.Google.Android.Play.Core.Tasks
 {
-    public partial interface IOnCompleteListener
-    {
-        void OnComplete(Task task);
-    }
-
     public abstract partial class Task : Java.Lang.Object
     {
         protected Task()

@@ -1,7 +1,4 @@
-// Stand-in of the Syncfusion calendar: CalendarInlineEvent (one event shown inline under its day) and
-// CalendarEventCollection.
-using System.Collections.ObjectModel;
-
+// Stand-in of the Syncfusion calendar: CalendarInlineEvent, one event shown inline under its day.
 namespace Com.Syncfusion.Calendar
 {
     public partial class CalendarInlineEvent : Java.Lang.Object
@@ -19,12 +16,5 @@ namespace Com.Syncfusion.Calendar
         public Android.Graphics.Color Color { get; set; }
 
         public bool IsAllDay { get; set; }
-    }
-
-    public partial class CalendarEventCollection : Collection<CalendarInlineEvent>
-    {
-        public CalendarEventCollection()
-        {
-        }
     }
 }

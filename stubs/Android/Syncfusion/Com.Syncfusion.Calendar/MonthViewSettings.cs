@@ -1,17 +1,8 @@
-// Stand-in of the Syncfusion calendar: MonthViewSettings, MonthViewLabelSetting and YearViewSettings.
-// They keep what is set (nothing is drawn).
+// Stand-in of the Syncfusion calendar: MonthViewSettings, the look of the month view; it keeps what is set (nothing is drawn).
 using Android.Graphics;
 
 namespace Com.Syncfusion.Calendar
 {
-    public partial class MonthViewLabelSetting : Java.Lang.Object
-    {
-        /// <summary>The pattern of the week-day names, e.g. "EEE".</summary>
-        public string DayFormat { get; set; } = "EE";
-
-        public float DateLabelSize { get; set; }
-    }
-
     public partial class MonthViewSettings : Java.Lang.Object
     {
         public int DayHeight { get; set; }
@@ -55,20 +46,5 @@ namespace Com.Syncfusion.Calendar
         public Color InlineTextColor { get; set; }
 
         public Color InlineBackgroundColor { get; set; }
-    }
-
-    public partial class YearViewSettings : Java.Lang.Object
-    {
-        public Color YearHeaderTextColor { get; set; }
-
-        public Color YearHeaderBackground { get; set; }
-
-        public Color YearLayoutBackground { get; set; }
-
-        public Color MonthHeaderTextColor { get; set; }
-
-        public Color DateTextColor { get; set; }
-
-        public Color MonthHeaderBackground { get; set; }
     }
 }

@@ -1,24 +1,9 @@
-// Stand-in of Play Core: Com.Google.Android.Play.Core.Review (IReviewManager, ReviewManagerFactory,
-// ReviewInfo). The review flow completes without showing anything.
-using System;
+// Stand-in of Play Core: Com.Google.Android.Play.Core.Review.ReviewManagerFactory. Its review manager's
+// flows complete at once and show nothing.
 using Com.Google.Android.Play.Core.Tasks;
 
 namespace Com.Google.Android.Play.Core.Review
 {
-    public partial interface IReviewManager : IDisposable
-    {
-        Task RequestReviewFlow();
-
-        Task LaunchReviewFlow(global::Android.App.Activity activity, ReviewInfo reviewInfo);
-    }
-
-    public abstract partial class ReviewInfo : Java.Lang.Object
-    {
-        protected ReviewInfo()
-        {
-        }
-    }
-
     public partial class ReviewManagerFactory : Java.Lang.Object
     {
         ReviewManagerFactory()
@@ -29,10 +14,6 @@ namespace Com.Google.Android.Play.Core.Review
         {
             return new StandInReviewManager(context);
         }
-    }
-
-    internal sealed class StandInReviewInfo : ReviewInfo
-    {
     }
 
     /// <summary>A review manager whose flows complete at once and show nothing.</summary>
