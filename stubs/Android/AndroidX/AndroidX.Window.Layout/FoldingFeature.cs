@@ -1,4 +1,5 @@
-// Stand-in of AndroidX: AndroidX.Window.Layout.IFoldingFeature: the folding feature that the device folder describes (see WindowInfoTracker).
+// Stand-in of AndroidX: AndroidX.Window.Layout, the IFoldingFeature that the device folder describes
+// (see WindowInfoTracker).
 namespace AndroidX.Window.Layout
 {
     /// <summary>The folding feature that the device folder describes.</summary>
