@@ -1,0 +1,67 @@
+// Stand-in of Mono.Android: Android.Graphics.Point and PointF, a pair of coordinates.
+namespace Android.Graphics
+{
+    public partial class Point : Java.Lang.Object
+    {
+        public Point()
+        {
+        }
+
+        public Point(int x, int y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public Point(Point src) : this(src.X, src.Y)
+        {
+        }
+
+        public int X { get; set; }
+
+        public int Y { get; set; }
+
+        public void Set(int x, int y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public void Offset(int dx, int dy)
+        {
+            X += dx;
+            Y += dy;
+        }
+
+        public override bool Equals(object obj) => obj is Point other && other.X == X && other.Y == Y;
+
+        public override int GetHashCode() => X * 31 + Y;
+
+        public override string ToString() => $"Point({X}, {Y})";
+    }
+
+    public partial class PointF : Java.Lang.Object
+    {
+        public PointF()
+        {
+        }
+
+        public PointF(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public float X { get; set; }
+
+        public float Y { get; set; }
+
+        public void Set(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public override string ToString() => $"PointF({X}, {Y})";
+    }
+}

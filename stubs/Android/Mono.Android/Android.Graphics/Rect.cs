@@ -1,0 +1,136 @@
+// Stand-in of Mono.Android: Android.Graphics.Rect and RectF, rectangles by their four edges.
+using System;
+
+namespace Android.Graphics
+{
+    public sealed partial class Rect : Java.Lang.Object
+    {
+        public Rect()
+        {
+        }
+
+        public Rect(int left, int top, int right, int bottom)
+        {
+            Set(left, top, right, bottom);
+        }
+
+        public Rect(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom)
+        {
+        }
+
+        public int Left { get; set; }
+
+        public int Top { get; set; }
+
+        public int Right { get; set; }
+
+        public int Bottom { get; set; }
+
+        public int Width() => Right - Left;
+
+        public int Height() => Bottom - Top;
+
+        public int CenterX() => (Left + Right) >> 1;
+
+        public int CenterY() => (Top + Bottom) >> 1;
+
+        public bool IsEmpty => Left >= Right || Top >= Bottom;
+
+        public void Set(int left, int top, int right, int bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+
+        public void Set(Rect src) => Set(src.Left, src.Top, src.Right, src.Bottom);
+
+        public void SetEmpty() => Set(0, 0, 0, 0);
+
+        public void Offset(int dx, int dy)
+        {
+            Left += dx; Right += dx; Top += dy; Bottom += dy;
+        }
+
+        public void Inset(int dx, int dy)
+        {
+            Left += dx; Right -= dx; Top += dy; Bottom -= dy;
+        }
+
+        public bool Contains(int x, int y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
+
+        public bool Contains(Rect r) => Left < Right && Top < Bottom && Left <= r.Left && Top <= r.Top && Right >= r.Right && Bottom >= r.Bottom;
+
+        public bool Intersect(Rect r)
+        {
+            if (!Intersects(r.Left, r.Top, r.Right, r.Bottom))
+                return false;
+            Set(Math.Max(Left, r.Left), Math.Max(Top, r.Top), Math.Min(Right, r.Right), Math.Min(Bottom, r.Bottom));
+            return true;
+        }
+
+        public bool Intersects(int left, int top, int right, int bottom) => Left < right && left < Right && Top < bottom && top < Bottom;
+
+        public static bool Intersects(Rect a, Rect b) => a.Intersects(b.Left, b.Top, b.Right, b.Bottom);
+
+        public void Union(Rect r)
+        {
+            if (r.IsEmpty) return;
+            if (IsEmpty) { Set(r); return; }
+            Set(Math.Min(Left, r.Left), Math.Min(Top, r.Top), Math.Max(Right, r.Right), Math.Max(Bottom, r.Bottom));
+        }
+
+        public override bool Equals(object obj) => obj is Rect r && r.Left == Left && r.Top == Top && r.Right == Right && r.Bottom == Bottom;
+
+        public override int GetHashCode() => HashCode.Combine(Left, Top, Right, Bottom);
+
+        public override string ToString() => $"Rect({Left}, {Top} - {Right}, {Bottom})";
+    }
+
+    public partial class RectF : Java.Lang.Object
+    {
+        public RectF()
+        {
+        }
+
+        public RectF(float left, float top, float right, float bottom)
+        {
+            Set(left, top, right, bottom);
+        }
+
+        public RectF(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom)
+        {
+        }
+
+        public float Left { get; set; }
+
+        public float Top { get; set; }
+
+        public float Right { get; set; }
+
+        public float Bottom { get; set; }
+
+        public float Width() => Right - Left;
+
+        public float Height() => Bottom - Top;
+
+        public float CenterX() => (Left + Right) / 2;
+
+        public float CenterY() => (Top + Bottom) / 2;
+
+        public bool IsEmpty => Left >= Right || Top >= Bottom;
+
+        public void Set(float left, float top, float right, float bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+
+        public bool Contains(float x, float y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
+
+        public override string ToString() => $"RectF({Left}, {Top}, {Right}, {Bottom})";
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in of Mono.Android: Android.Graphics.Typeface (and TypefaceStyle), a font by name or file; nothing is rendered.
+using System;
+using System.IO;
+
+namespace Android.Graphics
+{
+    [Flags]
+    public enum TypefaceStyle
+    {
+        Normal = 0,
+        Bold = 1,
+        Italic = 2,
+        BoldItalic = 3,
+    }
+
+    public partial class Typeface : Java.Lang.Object
+    {
+        Typeface(string familyName, string file, TypefaceStyle style)
+        {
+            FamilyName = familyName;
+            File = file;
+            Style = style;
+        }
+
+        /// <summary>The family name, or the font file's name without extension.</summary>
+        public string FamilyName { get; }
+
+        /// <summary>The font file it was created from, or null.</summary>
+        public string File { get; }
+
+        public TypefaceStyle Style { get; }
+
+        public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
+
+        public bool IsItalic => (Style & TypefaceStyle.Italic) != 0;
+
+        public static Typeface Default { get; } = new Typeface("sans-serif", null, TypefaceStyle.Normal);
+        public static Typeface DefaultBold { get; } = new Typeface("sans-serif", null, TypefaceStyle.Bold);
+        public static Typeface SansSerif { get; } = new Typeface("sans-serif", null, TypefaceStyle.Normal);
+        public static Typeface Serif { get; } = new Typeface("serif", null, TypefaceStyle.Normal);
+        public static Typeface Monospace { get; } = new Typeface("monospace", null, TypefaceStyle.Normal);
+
+        public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName ?? "sans-serif", null, style);
+
+        public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.FamilyName ?? "sans-serif", family?.File, style);
+
+        public static Typeface DefaultFromStyle(TypefaceStyle style) => Create(Default, style);
+
+        /// <summary>A typeface of a font file; the file must exist.</summary>
+        public static Typeface CreateFromFile(string path)
+        {
+            if (string.IsNullOrEmpty(path) || !System.IO.File.Exists(path))
+                throw new ArgumentException("Font asset not found " + path);
+            return new Typeface(Path.GetFileNameWithoutExtension(path), path, TypefaceStyle.Normal);
+        }
+
+        public override string ToString() => "Typeface(" + FamilyName + ")";
+    }
+}
