@@ -1,0 +1,302 @@
+// Stand-in of Mono.Android: Android.Net.Uri, an immutable URI reference ("content://authority/path",
+// "file:///path", "package:name", a plain path), parsed for real; and its Builder.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace Android.Net
+{
+    public abstract partial class Uri : Java.Lang.Object, IComparable
+    {
+        public static readonly Uri Empty = Parse("");
+
+        internal Uri()
+        {
+        }
+
+        public abstract string Scheme { get; }
+
+        public abstract string SchemeSpecificPart { get; }
+
+        public abstract string EncodedSchemeSpecificPart { get; }
+
+        public abstract string Authority { get; }
+
+        public abstract string EncodedAuthority { get; }
+
+        public abstract string Host { get; }
+
+        public abstract int Port { get; }
+
+        public abstract string Path { get; }
+
+        public abstract string EncodedPath { get; }
+
+        public abstract string Query { get; }
+
+        public abstract string EncodedQuery { get; }
+
+        public abstract string Fragment { get; }
+
+        public abstract string EncodedFragment { get; }
+
+        public abstract IList<string> PathSegments { get; }
+
+        public abstract string LastPathSegment { get; }
+
+        public abstract bool IsHierarchical { get; }
+
+        public bool IsOpaque => !IsHierarchical;
+
+        public bool IsAbsolute => Scheme != null;
+
+        public bool IsRelative => Scheme == null;
+
+        public abstract Builder BuildUpon();
+
+        public string GetQueryParameter(string key)
+        {
+            foreach (var pair in (EncodedQuery ?? "").Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                string name = Decode(eq < 0 ? pair : pair.Substring(0, eq));
+                if (name == key)
+                    return eq < 0 ? "" : Decode(pair.Substring(eq + 1).Replace('+', ' '));
+            }
+            return null;
+        }
+
+        public ICollection<string> QueryParameterNames =>
+            (EncodedQuery ?? "").Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => Decode(p.Split('=')[0])).Distinct().ToList();
+
+        public static Uri Parse(string uriString)
+        {
+            if (uriString == null)
+                throw new ArgumentNullException(nameof(uriString));
+            return new StringUri(uriString);
+        }
+
+        /// <summary>A "file://" uri of a Java.IO.File (its absolute path).</summary>
+        public static Uri FromFile(Java.IO.File file)
+        {
+            if (file == null)
+                throw new ArgumentNullException(nameof(file));
+            // Java.IO.File belongs to another part of the stand-in; its path is read by name.
+            var type = file.GetType();
+            string path = (type.GetProperty("AbsolutePath")?.GetValue(file) ?? type.GetProperty("Path")?.GetValue(file) ?? file.ToString()) as string;
+            return new Builder().Scheme("file").Authority("").Path(path).Build();
+        }
+
+        public static Uri FromParts(string scheme, string ssp, string fragment)
+        {
+            return Parse(scheme + ":" + Encode(ssp, "/:@") + (fragment == null ? "" : "#" + Encode(fragment)));
+        }
+
+        public static Uri WithAppendedPath(Uri baseUri, string pathSegment) => baseUri.BuildUpon().AppendEncodedPath(pathSegment).Build();
+
+        public static string Decode(string s) => s == null ? null : System.Uri.UnescapeDataString(s);
+
+        public static string Encode(string s) => Encode(s, null);
+
+        public static string Encode(string s, string allow)
+        {
+            if (s == null)
+                return null;
+            var sb = new StringBuilder();
+            foreach (byte b in Encoding.UTF8.GetBytes(s))
+            {
+                char c = (char)b;
+                if (b < 128 && (char.IsLetterOrDigit(c) || "_-!.~'()*".IndexOf(c) >= 0 || (allow != null && allow.IndexOf(c) >= 0)))
+                    sb.Append(c);
+                else
+                    sb.Append('%').Append(b.ToString("X2"));
+            }
+            return sb.ToString();
+        }
+
+        public int CompareTo(object obj) => string.CompareOrdinal(ToString(), obj?.ToString());
+
+        public override bool Equals(object obj) => obj is Uri other && other.ToString() == ToString();
+
+        public override int GetHashCode() => ToString().GetHashCode();
+
+        sealed class StringUri : Uri
+        {
+            readonly string text;
+            readonly string scheme, ssp, fragment;
+            readonly string authority, path, query;
+            readonly bool hierarchical;
+
+            public StringUri(string text)
+            {
+                this.text = text;
+                int hash = text.IndexOf('#');
+                fragment = hash < 0 ? null : text.Substring(hash + 1);
+                string rest = hash < 0 ? text : text.Substring(0, hash);
+                int colon = rest.IndexOf(':');
+                int firstDelimiter = rest.IndexOfAny(new[] { '/', '?', '#' });
+                if (colon > 0 && (firstDelimiter < 0 || colon < firstDelimiter))
+                {
+                    scheme = rest.Substring(0, colon);
+                    ssp = rest.Substring(colon + 1);
+                }
+                else
+                {
+                    ssp = rest;
+                }
+                hierarchical = scheme == null || ssp.StartsWith("/", StringComparison.Ordinal);
+                if (!hierarchical)
+                    return;
+                string hier = ssp;
+                int q = hier.IndexOf('?');
+                if (q >= 0)
+                {
+                    query = hier.Substring(q + 1);
+                    hier = hier.Substring(0, q);
+                }
+                if (hier.StartsWith("//", StringComparison.Ordinal))
+                {
+                    int slash = hier.IndexOf('/', 2);
+                    authority = slash < 0 ? hier.Substring(2) : hier.Substring(2, slash - 2);
+                    path = slash < 0 ? "" : hier.Substring(slash);
+                }
+                else
+                {
+                    path = hier;
+                }
+            }
+
+            public override string Scheme => scheme;
+            public override string SchemeSpecificPart => Decode(ssp);
+            public override string EncodedSchemeSpecificPart => ssp;
+            public override string Authority => Decode(authority);
+            public override string EncodedAuthority => authority;
+
+            public override string Host
+            {
+                get
+                {
+                    if (authority == null) return null;
+                    string host = authority;
+                    int at = host.LastIndexOf('@');
+                    if (at >= 0) host = host.Substring(at + 1);
+                    int colon = host.LastIndexOf(':');
+                    if (colon >= 0 && !host.EndsWith("]", StringComparison.Ordinal)) host = host.Substring(0, colon);
+                    return Decode(host);
+                }
+            }
+
+            public override int Port
+            {
+                get
+                {
+                    if (authority == null) return -1;
+                    int colon = authority.LastIndexOf(':');
+                    return colon >= 0 && int.TryParse(authority.Substring(colon + 1), out int port) ? port : -1;
+                }
+            }
+
+            public override string Path => hierarchical ? Decode(path) : null;
+            public override string EncodedPath => hierarchical ? path : null;
+            public override string Query => Decode(query);
+            public override string EncodedQuery => query;
+            public override string Fragment => Decode(fragment);
+            public override string EncodedFragment => fragment;
+            public override bool IsHierarchical => hierarchical;
+
+            public override IList<string> PathSegments =>
+                (path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Decode).ToList();
+
+            public override string LastPathSegment => PathSegments.LastOrDefault();
+
+            public override Builder BuildUpon()
+            {
+                var builder = new Builder().Scheme(scheme);
+                if (!hierarchical)
+                    return builder.OpaquePart(Decode(ssp)).Fragment(Fragment);
+                if (authority != null)
+                    builder.EncodedAuthority(authority);
+                return builder.EncodedPath(path).EncodedQuery(query).EncodedFragment(fragment);
+            }
+
+            public override string ToString() => text;
+        }
+
+        /// <summary>Builds a uri from its parts.</summary>
+        public sealed partial class Builder : Java.Lang.Object
+        {
+            string scheme, opaquePart, authority, path, query, fragment;
+
+            public Builder Scheme(string value) { scheme = value; return this; }
+
+            public Builder OpaquePart(string value) { opaquePart = Encode(value, "/:@"); return this; }
+
+            public Builder EncodedOpaquePart(string value) { opaquePart = value; return this; }
+
+            public Builder Authority(string value) { authority = Encode(value, ":@[]"); opaquePart = null; return this; }
+
+            public Builder EncodedAuthority(string value) { authority = value; opaquePart = null; return this; }
+
+            public Builder Path(string value) { path = value == null ? null : string.Join("/", value.Split('/').Select(s => Encode(s, ":@"))); opaquePart = null; return this; }
+
+            public Builder EncodedPath(string value) { path = value; opaquePart = null; return this; }
+
+            public Builder AppendPath(string segment) => AppendEncodedPath(Encode(segment, ":@"));
+
+            public Builder AppendEncodedPath(string segment)
+            {
+                opaquePart = null;
+                if (string.IsNullOrEmpty(segment))
+                    return this;
+                if (string.IsNullOrEmpty(path))
+                    path = segment.StartsWith("/", StringComparison.Ordinal) ? segment : "/" + segment;
+                else
+                    path = path.TrimEnd('/') + "/" + segment.TrimStart('/');
+                return this;
+            }
+
+            public Builder Query(string value) { query = Encode(value, "=&"); return this; }
+
+            public Builder EncodedQuery(string value) { query = value; return this; }
+
+            public Builder AppendQueryParameter(string key, string value)
+            {
+                string pair = Encode(key) + "=" + Encode(value);
+                query = string.IsNullOrEmpty(query) ? pair : query + "&" + pair;
+                return this;
+            }
+
+            public Builder ClearQuery() { query = null; return this; }
+
+            public Builder Fragment(string value) { fragment = Encode(value); return this; }
+
+            public Builder EncodedFragment(string value) { fragment = value; return this; }
+
+            public Uri Build()
+            {
+                var sb = new StringBuilder();
+                if (scheme != null)
+                    sb.Append(scheme).Append(':');
+                if (opaquePart != null)
+                {
+                    sb.Append(opaquePart);
+                }
+                else
+                {
+                    if (authority != null)
+                        sb.Append("//").Append(authority);
+                    if (!string.IsNullOrEmpty(path))
+                        sb.Append(authority != null && !path.StartsWith("/", StringComparison.Ordinal) ? "/" : "").Append(path);
+                    if (query != null)
+                        sb.Append('?').Append(query);
+                }
+                if (fragment != null)
+                    sb.Append('#').Append(fragment);
+                return Parse(sb.ToString());
+            }
+
+            public override string ToString() => Build().ToString();
+        }
+    }
+}
