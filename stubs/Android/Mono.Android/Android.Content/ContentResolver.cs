@@ -205,6 +205,16 @@ namespace Android.Content
                 .Select(FileRow).ToList();
         }
 
+        /// <summary>The media uri of a file (content://media/external/images|video|audio|file/media/ID).</summary>
+        internal static Android.Net.Uri MediaUriOf(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return null;
+            string ext = Path.GetExtension(path).ToLowerInvariant();
+            string kind = ImageExtensions.Contains(ext) ? "images" : VideoExtensions.Contains(ext) ? "video" : AudioExtensions.Contains(ext) ? "audio" : "file";
+            return Android.Net.Uri.Parse("content://media/external/" + kind + "/media/" + MediaId(Path.GetFullPath(path)).ToString(CultureInfo.InvariantCulture));
+        }
+
         /// <summary>The file behind a file:// uri, a plain path or a media row uri; null when there is none.</summary>
         internal string FileOf(Android.Net.Uri uri)
         {
