@@ -1,0 +1,137 @@
+// Stand-in of Mono.Android: Android.Net.Wifi.WifiManager, ScanResult and WifiInfo. device.json keys read:
+// "wifi": {"enabled": true, "connected": "Home", "scan": [{"ssid":"Home","level":-50,"capabilities":"[WPA2-PSK-CCMP][ESS]",
+//          "bssid":"aa:bb:cc:dd:ee:ff","frequency":2412}]}. Missing keys: Wi-Fi off, no networks.
+// The enabled state is kept in memory; StartScan asks the device for the "android.net.wifi.SCAN_RESULTS" broadcast.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace Android.Net.Wifi
+{
+    public partial class WifiManager : Java.Lang.Object
+    {
+        public const string ScanResultsAvailableAction = "android.net.wifi.SCAN_RESULTS";
+        public const string WifiStateChangedAction = "android.net.wifi.WIFI_STATE_CHANGED";
+
+        static bool? enabled;
+
+        /// <summary>Created by Context.GetSystemService(Context.WifiService); all instances share the device state.</summary>
+        internal WifiManager()
+        {
+        }
+
+        internal static bool Enabled
+        {
+            get
+            {
+                lock (typeof(WifiManager))
+                    return enabled ??= Stub.Device.Setting("wifi", "enabled") is JsonValue v && v.TryGetValue(out bool b) && b;
+            }
+        }
+
+        /// <summary>The SSID the device is connected to (only while Wi-Fi is on), or null.</summary>
+        internal static string ConnectedSsid => Enabled ? Stub.Device.Setting("wifi", "connected")?.ToString() : null;
+
+        public bool IsWifiEnabled => Enabled;
+
+        public WifiState WifiState => Enabled ? WifiState.Enabled : WifiState.Disabled;
+
+        public bool SetWifiEnabled(bool value)
+        {
+            lock (typeof(WifiManager))
+                enabled = value;
+            Stub.Device.RequestBroadcast(WifiStateChangedAction);
+            return true;
+        }
+
+        public bool StartScan()
+        {
+            if (!Enabled)
+                return false;
+            Stub.Device.RequestBroadcast(ScanResultsAvailableAction);
+            return true;
+        }
+
+        static IEnumerable<JsonNode> Scan() =>
+            Stub.Device.Setting("wifi", "scan") is JsonArray list ? list.Where(n => n != null) : Enumerable.Empty<JsonNode>();
+
+        public IList<ScanResult> ScanResults => Enabled ? Scan().Select(n => new ScanResult(n)).ToList() : new List<ScanResult>();
+
+        public WifiInfo ConnectionInfo
+        {
+            get
+            {
+                string ssid = ConnectedSsid;
+                var entry = ssid == null ? null : Scan().FirstOrDefault(n => n["ssid"]?.ToString() == ssid);
+                return new WifiInfo(ssid, entry == null ? (ssid == null ? -127 : -50) : new ScanResult(entry).Level, entry?["bssid"]?.ToString());
+            }
+        }
+
+        /// <summary>The signal level 0..numLevels-1 of an RSSI (-100 dBm and below is 0, -55 and above the top).</summary>
+        public static int CalculateSignalLevel(int rssi, int numLevels)
+        {
+            const int min = -100, max = -55;
+            if (rssi <= min) return 0;
+            if (rssi >= max) return numLevels - 1;
+            return (int)((float)(rssi - min) * (numLevels - 1) / (max - min));
+        }
+    }
+
+    public enum WifiState
+    {
+        Disabling = 0,
+        Disabled = 1,
+        Enabling = 2,
+        Enabled = 3,
+        Unknown = 4,
+    }
+
+    public partial class ScanResult : Java.Lang.Object
+    {
+        internal ScanResult(JsonNode entry)
+        {
+            Ssid = entry?["ssid"]?.ToString();
+            Bssid = entry?["bssid"]?.ToString();
+            Capabilities = entry?["capabilities"]?.ToString() ?? "";
+            Level = entry?["level"] is JsonValue l && l.TryGetValue(out int level) ? level : -127;
+            Frequency = entry?["frequency"] is JsonValue f && f.TryGetValue(out int freq) ? freq : 2412;
+        }
+
+        public string Ssid { get; set; }
+
+        public string Bssid { get; set; }
+
+        public string Capabilities { get; set; }
+
+        public int Level { get; set; }
+
+        public int Frequency { get; set; }
+
+        public override string ToString() => "SSID: " + Ssid + ", BSSID: " + Bssid + ", capabilities: " + Capabilities + ", level: " + Level;
+    }
+
+    public partial class WifiInfo : Java.Lang.Object
+    {
+        public const string UnknownSsid = "<unknown ssid>";
+
+        readonly string ssid;
+
+        internal WifiInfo(string ssid, int rssi, string bssid)
+        {
+            this.ssid = ssid;
+            Rssi = rssi;
+            BSSID = bssid;
+        }
+
+        /// <summary>The SSID in double quotes (as Android returns a UTF-8 SSID), or "&lt;unknown ssid&gt;".</summary>
+        public string SSID => ssid == null ? UnknownSsid : "\"" + ssid + "\"";
+
+        public string BSSID { get; }
+
+        public int Rssi { get; }
+
+        public int LinkSpeed => ssid == null ? -1 : 72;
+
+        public int NetworkId => ssid == null ? -1 : 1;
+    }
+}

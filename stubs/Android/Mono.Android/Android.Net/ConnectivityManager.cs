@@ -1,0 +1,127 @@
+// Stand-in of Mono.Android: Android.Net.ConnectivityManager, Network, NetworkCapabilities, NetworkInfo,
+// TransportType and ConnectivityType. The active network is Wi-Fi when device.json "wifi" is enabled and
+// connected, else mobile data when "telephony": {"dataConnected": true}; otherwise there is none.
+// device.json keys read: "wifi": {"enabled","connected"}, "telephony": {"dataConnected"}.
+using System.Text.Json.Nodes;
+
+namespace Android.Net
+{
+    public enum TransportType
+    {
+        Cellular = 0,
+        Wifi = 1,
+        Bluetooth = 2,
+        Ethernet = 3,
+        Vpn = 4,
+    }
+
+    public enum ConnectivityType
+    {
+        Mobile = 0,
+        Wifi = 1,
+        Wimax = 6,
+        Bluetooth = 7,
+        Ethernet = 9,
+        Vpn = 17,
+    }
+
+    public partial class ConnectivityManager : Java.Lang.Object
+    {
+        public const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
+
+        /// <summary>Created by Context.GetSystemService(Context.ConnectivityService).</summary>
+        internal ConnectivityManager()
+        {
+        }
+
+        static bool Flag(params string[] keys) => Stub.Device.Setting(keys) is JsonValue v && v.TryGetValue(out bool b) && b;
+
+        static TransportType? ActiveTransport()
+        {
+            if (Android.Net.Wifi.WifiManager.Enabled && Android.Net.Wifi.WifiManager.ConnectedSsid != null)
+                return TransportType.Wifi;
+            if (Flag("telephony", "dataConnected"))
+                return TransportType.Cellular;
+            return null;
+        }
+
+        public Network ActiveNetwork
+        {
+            get
+            {
+                var transport = ActiveTransport();
+                return transport == null ? null : new Network(transport.Value);
+            }
+        }
+
+        public Network[] GetAllNetworks()
+        {
+            var network = ActiveNetwork;
+            return network == null ? new Network[0] : new[] { network };
+        }
+
+        public NetworkCapabilities GetNetworkCapabilities(Network network)
+            => network == null ? null : new NetworkCapabilities(network.Transport);
+
+        public NetworkInfo ActiveNetworkInfo
+        {
+            get
+            {
+                var transport = ActiveTransport();
+                if (transport == null)
+                    return null;
+                return new NetworkInfo(transport == TransportType.Wifi ? ConnectivityType.Wifi : ConnectivityType.Mobile);
+            }
+        }
+    }
+
+    public sealed partial class Network : Java.Lang.Object
+    {
+        internal Network(TransportType transport)
+        {
+            Transport = transport;
+        }
+
+        internal TransportType Transport { get; }
+
+        public override bool Equals(object obj) => obj is Network other && other.Transport == Transport;
+
+        public override int GetHashCode() => (int)Transport;
+
+        public override string ToString() => ((int)Transport + 100).ToString();
+    }
+
+    public sealed partial class NetworkCapabilities : Java.Lang.Object
+    {
+        public const int NetCapabilityInternet = 12;
+
+        readonly TransportType transport;
+
+        internal NetworkCapabilities(TransportType transport)
+        {
+            this.transport = transport;
+        }
+
+        public bool HasTransport(TransportType transportType) => transportType == transport;
+
+        public bool HasCapability(int capability) => capability == NetCapabilityInternet;
+    }
+
+    public partial class NetworkInfo : Java.Lang.Object
+    {
+        internal NetworkInfo(ConnectivityType type)
+        {
+            Type = type;
+        }
+
+        public ConnectivityType Type { get; }
+
+        public string TypeName => Type == ConnectivityType.Wifi ? "WIFI" : "MOBILE";
+
+        public bool IsConnected => true;
+
+        public bool IsConnectedOrConnecting => true;
+
+        public bool IsAvailable => true;
+    }
+}

@@ -1,0 +1,147 @@
+// Stand-in of Mono.Android: Android.Telephony.TelephonyManager, PhoneStateListener (and its flags), SignalStrength,
+// ServiceState and CallState. device.json keys read: "telephony": {"operator":"Carrier","signalLevel":3,
+// "networkType":"LTE","roaming":false,"callState":"idle"|"ringing"|"offhook","phoneNumber":"..."}.
+// Without "telephony" the device has no service (empty operator, level 0, out of service).
+// Listen calls the listener at once with the current state of each requested kind, as Android does on register.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace Android.Telephony
+{
+    public enum CallState
+    {
+        Idle = 0,
+        Ringing = 1,
+        Offhook = 2,
+    }
+
+    [Flags]
+    public enum PhoneStateListenerFlags
+    {
+        None = 0,
+        ServiceState = 1,
+        SignalStrength = 2,
+        MessageWaitingIndicator = 4,
+        CallForwardingIndicator = 8,
+        CellLocation = 16,
+        CallStateChanged = 32,
+        DataConnectionState = 64,
+        DataActivity = 128,
+        SignalStrengths = 256,
+    }
+
+    public enum NetworkType
+    {
+        Unknown = 0,
+        Gprs = 1,
+        Edge = 2,
+        Umts = 3,
+        Hspa = 10,
+        Lte = 13,
+        Nr = 20,
+    }
+
+    public partial class TelephonyManager : Java.Lang.Object
+    {
+        static readonly Dictionary<PhoneStateListener, PhoneStateListenerFlags> Listeners = new Dictionary<PhoneStateListener, PhoneStateListenerFlags>();
+
+        /// <summary>Created by Context.GetSystemService(Context.TelephonyService).</summary>
+        internal TelephonyManager()
+        {
+        }
+
+        internal static JsonNode State => Stub.Device.Setting("telephony");
+
+        internal static string Text(string key) => State?[key]?.ToString();
+
+        public string NetworkOperatorName => Text("operator") ?? "";
+
+        public string SimOperatorName => Text("operator") ?? "";
+
+        public string NetworkCountryIso => Text("countryIso") ?? "";
+
+        public bool IsNetworkRoaming => State?["roaming"] is JsonValue v && v.TryGetValue(out bool b) && b;
+
+        public NetworkType NetworkType => Enum.TryParse(Text("networkType"), true, out NetworkType t) ? t : NetworkType.Unknown;
+
+        public CallState CallState => Enum.TryParse(Text("callState"), true, out CallState c) ? c : CallState.Idle;
+
+        public void Listen(PhoneStateListener listener, PhoneStateListenerFlags events)
+        {
+            if (listener == null)
+                return;
+            lock (Listeners)
+            {
+                if (events == PhoneStateListenerFlags.None)
+                    Listeners.Remove(listener);
+                else
+                    Listeners[listener] = events;
+            }
+            if ((events & PhoneStateListenerFlags.CallStateChanged) != 0)
+                listener.OnCallStateChanged(CallState, Text("phoneNumber") ?? "");
+            if ((events & PhoneStateListenerFlags.SignalStrengths) != 0)
+                listener.OnSignalStrengthsChanged(new SignalStrength());
+            if ((events & PhoneStateListenerFlags.ServiceState) != 0)
+                listener.OnServiceStateChanged(new ServiceState());
+        }
+    }
+
+    public partial class PhoneStateListener : Java.Lang.Object
+    {
+        public PhoneStateListener()
+        {
+        }
+
+        protected PhoneStateListener(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public virtual void OnCallStateChanged(CallState state, string phoneNumber)
+        {
+        }
+
+        public virtual void OnSignalStrengthsChanged(SignalStrength signalStrength)
+        {
+        }
+
+        public virtual void OnServiceStateChanged(ServiceState serviceState)
+        {
+        }
+    }
+
+    public partial class SignalStrength : Java.Lang.Object
+    {
+        internal SignalStrength()
+        {
+            Level = TelephonyManager.State?["signalLevel"] is JsonValue v && v.TryGetValue(out int level) ? Math.Clamp(level, 0, 4) : 0;
+        }
+
+        /// <summary>0 (none) to 4 (great).</summary>
+        public int Level { get; }
+
+        public bool IsGsm => true;
+    }
+
+    public partial class ServiceState : Java.Lang.Object
+    {
+        public const int StateInService = 0;
+        public const int StateOutOfService = 1;
+        public const int StateEmergencyOnly = 2;
+        public const int StatePowerOff = 3;
+
+        internal ServiceState()
+        {
+            var state = TelephonyManager.State;
+            Roaming = state?["roaming"] is JsonValue v && v.TryGetValue(out bool b) && b;
+            OperatorAlphaLong = state?["operator"]?.ToString();
+            State = state == null ? StateOutOfService : StateInService;
+        }
+
+        public bool Roaming { get; }
+
+        public int State { get; }
+
+        public string OperatorAlphaLong { get; }
+    }
+}
