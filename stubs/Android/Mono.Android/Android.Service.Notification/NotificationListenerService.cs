@@ -13,11 +13,6 @@ namespace Android.Service.Notification
             Stub.Notifications.Register(this);
         }
 
-        protected NotificationListenerService(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
-        {
-            Stub.Notifications.Register(this);
-        }
-
         public const string ServiceInterface = "android.service.notification.NotificationListenerService";
 
         public virtual void OnListenerConnected()

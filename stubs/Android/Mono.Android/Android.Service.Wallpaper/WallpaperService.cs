@@ -13,10 +13,6 @@ namespace Android.Service.Wallpaper
         {
         }
 
-        protected WallpaperService(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
-        {
-        }
-
         public abstract Engine OnCreateEngine();
 
         public partial class Engine : Java.Lang.Object
@@ -58,7 +54,13 @@ namespace Android.Service.Wallpaper
 
             public virtual void OnVisibilityChanged(bool visible)
             {
+            }
+
+            /// <summary>What the system does when the wallpaper is shown or hidden: keeps IsVisible, then calls OnVisibilityChanged.</summary>
+            public void DispatchVisibilityChanged(bool visible)
+            {
                 IsVisible = visible;
+                OnVisibilityChanged(visible);
             }
 
             public virtual void OnSurfaceCreated(Android.Views.ISurfaceHolder holder)
