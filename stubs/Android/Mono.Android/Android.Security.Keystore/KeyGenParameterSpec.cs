@@ -1,0 +1,144 @@
+// Stand-in of Mono.Android: Android.Security.Keystore.KeyGenParameterSpec (and its Builder), KeyProperties,
+// KeyStorePurpose and the key exceptions. The spec keeps what the key must satisfy (alias, purposes, modes,
+// paddings, user authentication) for the KeyGenerator/Cipher stand-ins to read.
+using System;
+
+namespace Android.Security.Keystore
+{
+    [Flags]
+    public enum KeyStorePurpose
+    {
+        Encrypt = 1,
+        Decrypt = 2,
+        Sign = 4,
+        Verify = 8,
+    }
+
+    public abstract partial class KeyProperties : Java.Lang.Object
+    {
+        public const string KeyAlgorithmAes = "AES";
+        public const string KeyAlgorithmRsa = "RSA";
+        public const string KeyAlgorithmHmacSha256 = "HmacSHA256";
+        public const string BlockModeCbc = "CBC";
+        public const string BlockModeGcm = "GCM";
+        public const string BlockModeEcb = "ECB";
+        public const string EncryptionPaddingPkcs7 = "PKCS7Padding";
+        public const string EncryptionPaddingNone = "NoPadding";
+        public const int AuthDeviceCredential = 1;
+        public const int AuthBiometricStrong = 2;
+    }
+
+    public sealed partial class KeyGenParameterSpec : Java.Lang.Object, Java.Security.Spec.IAlgorithmParameterSpec
+    {
+        KeyGenParameterSpec()
+        {
+        }
+
+        public string KeystoreAlias { get; private set; }
+
+        public KeyStorePurpose Purposes { get; private set; }
+
+        public string[] GetBlockModes() => (string[])blockModes.Clone();
+
+        public string[] GetEncryptionPaddings() => (string[])encryptionPaddings.Clone();
+
+        string[] blockModes = Array.Empty<string>();
+        string[] encryptionPaddings = Array.Empty<string>();
+
+        public bool IsUserAuthenticationRequired { get; private set; }
+
+        /// <summary>Seconds a user authentication stays valid for the key; -1 means every use needs one.</summary>
+        public int UserAuthenticationValidityDurationSeconds { get; private set; } = -1;
+
+        /// <summary>The allowed authenticators (KeyProperties.AuthDeviceCredential | AuthBiometricStrong).</summary>
+        public int UserAuthenticationType { get; private set; } = KeyProperties.AuthBiometricStrong;
+
+        public int KeySize { get; private set; } = -1;
+
+        public sealed partial class Builder : Java.Lang.Object
+        {
+            readonly KeyGenParameterSpec spec = new KeyGenParameterSpec();
+
+            public Builder(string keystoreAlias, KeyStorePurpose purposes)
+            {
+                if (string.IsNullOrEmpty(keystoreAlias))
+                    throw new ArgumentException("keystoreAlias must not be empty");
+                spec.KeystoreAlias = keystoreAlias;
+                spec.Purposes = purposes;
+            }
+
+            public Builder SetBlockModes(params string[] blockModes)
+            {
+                spec.blockModes = blockModes ?? Array.Empty<string>();
+                return this;
+            }
+
+            public Builder SetEncryptionPaddings(params string[] paddings)
+            {
+                spec.encryptionPaddings = paddings ?? Array.Empty<string>();
+                return this;
+            }
+
+            public Builder SetUserAuthenticationRequired(bool required)
+            {
+                spec.IsUserAuthenticationRequired = required;
+                return this;
+            }
+
+            public Builder SetUserAuthenticationValidityDurationSeconds(int seconds)
+            {
+                if (seconds < -1)
+                    throw new ArgumentException("seconds must be -1 or larger");
+                spec.UserAuthenticationValidityDurationSeconds = seconds;
+                return this;
+            }
+
+            public Builder SetUserAuthenticationParameters(int timeout, int type)
+            {
+                if (timeout < 0)
+                    throw new ArgumentException("timeout must be 0 or larger");
+                spec.UserAuthenticationValidityDurationSeconds = timeout;
+                spec.UserAuthenticationType = type;
+                return this;
+            }
+
+            public Builder SetKeySize(int keySize)
+            {
+                spec.KeySize = keySize;
+                return this;
+            }
+
+            public KeyGenParameterSpec Build()
+            {
+                var copy = (KeyGenParameterSpec)spec.MemberwiseClone();
+                return copy;
+            }
+        }
+    }
+
+    /// <summary>Using a key that needs a recent user authentication, without one.</summary>
+    public partial class UserNotAuthenticatedException : Exception
+    {
+        public UserNotAuthenticatedException()
+            : base("User not authenticated")
+        {
+        }
+
+        public UserNotAuthenticatedException(string message) : base(message)
+        {
+        }
+    }
+
+    /// <summary>Using a key that became invalid (e.g. the device's secure lock screen was removed).</summary>
+    public partial class KeyPermanentlyInvalidatedException : Exception
+    {
+        public KeyPermanentlyInvalidatedException()
+            : base("Key permanently invalidated")
+        {
+        }
+
+        public KeyPermanentlyInvalidatedException(string message) : base(message)
+        {
+        }
+    }
+}
