@@ -538,6 +538,18 @@ namespace Android.Content
             return new FileStream(file, FileMode.Create, FileAccess.Write);
         }
 
+        /// <summary>A thumbnail of an image (media row, file uri or path), scaled to fit the size; throws
+        /// FileNotFoundException when there is no such image, as Android does.</summary>
+        public Android.Graphics.Bitmap LoadThumbnail(Android.Net.Uri uri, Android.Util.Size size, Android.OS.CancellationSignal signal)
+        {
+            var bitmap = DecodeMedia(uri) ?? throw new FileNotFoundException("No thumbnail for " + uri);
+            // Size belongs to another part of the stand-in; its Width/Height are read by name.
+            int width = size?.GetType().GetProperty("Width")?.GetValue(size) as int? ?? bitmap.Width;
+            int height = size?.GetType().GetProperty("Height")?.GetValue(size) as int? ?? bitmap.Height;
+            float scale = Math.Min(1f, Math.Min((float)width / bitmap.Width, (float)height / bitmap.Height));
+            return scale >= 1f ? bitmap : Android.Graphics.Bitmap.CreateScaledBitmap(bitmap, Math.Max(1, (int)(bitmap.Width * scale)), Math.Max(1, (int)(bitmap.Height * scale)), true);
+        }
+
         public string GetType(Android.Net.Uri url)
         {
             if (url?.Authority == "com.android.contacts")

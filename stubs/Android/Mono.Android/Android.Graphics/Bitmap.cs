@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Android.Graphics
 {
-    public sealed partial class Bitmap : Java.Lang.Object
+    public sealed partial class Bitmap : Java.Lang.Object, Android.OS.IParcelable
     {
         int[] pixels;
 

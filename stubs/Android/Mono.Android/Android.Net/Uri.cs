@@ -7,7 +7,7 @@ using System.Text;
 
 namespace Android.Net
 {
-    public abstract partial class Uri : Java.Lang.Object, IComparable
+    public abstract partial class Uri : Java.Lang.Object, IComparable, Android.OS.IParcelable
     {
         public static readonly Uri Empty = Parse("");
 
