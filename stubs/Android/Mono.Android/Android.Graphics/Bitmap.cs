@@ -139,7 +139,7 @@ namespace Android.Graphics
                     inverse.MapPoints(point);
                     int sx = (int)Math.Floor(point[0]), sy = (int)Math.Floor(point[1]);
                     if (sx >= 0 && sy >= 0 && sx < width && sy < height)
-                        result.pixels[row * newWidth + col] = source.pixels[(y + sy) * source.Width + x + sx];
+                        result.Pixels[row * newWidth + col] = source.pixels[(y + sy) * source.Width + x + sx];
                 }
             return result;
         }
