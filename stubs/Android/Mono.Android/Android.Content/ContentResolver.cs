@@ -44,6 +44,7 @@ namespace Android.Content
         static readonly object Sync = new object();
         static List<Row> contacts, calendars, events;
         static long nextEventId = 1;
+        static string seededFolder;
 
         static string Text(JsonNode node, string key) => node?[key] is JsonValue v ? v.ToString() : null;
 
@@ -74,8 +75,11 @@ namespace Android.Content
 
         static void Load()
         {
-            if (contacts != null)
+            // Seeded once per device folder (a test may switch folders in one process).
+            if (contacts != null && seededFolder == Stub.Device.Folder)
                 return;
+            seededFolder = Stub.Device.Folder;
+            nextEventId = 1;
             contacts = new List<Row>();
             if (Stub.Device.Setting("contacts") is JsonArray people)
             {

@@ -40,6 +40,7 @@ namespace Android.Media
         static readonly object Sync = new object();
         static Dictionary<Stream, int> volumes, maxima;
         static RingerMode ringerMode;
+        static string seededFolder;
 
         static readonly Dictionary<Stream, string> Keys = new Dictionary<Stream, string>
         {
@@ -73,8 +74,9 @@ namespace Android.Media
         {
             lock (Sync)
             {
-                if (volumes != null)
+                if (volumes != null && seededFolder == Stub.Device.Folder)
                     return;
+                seededFolder = Stub.Device.Folder;
                 volumes = new Dictionary<Stream, int>();
                 maxima = new Dictionary<Stream, int>();
                 foreach (var pair in Keys)
@@ -90,18 +92,20 @@ namespace Android.Media
 
         public RingerMode RingerMode
         {
-            get { lock (Sync) return ringerMode; }
-            set { lock (Sync) ringerMode = value; }
+            get { Seed(); lock (Sync) return ringerMode; }
+            set { Seed(); lock (Sync) ringerMode = value; }
         }
 
         public int GetStreamVolume(Stream streamType)
         {
+            Seed();
             lock (Sync)
                 return volumes.TryGetValue(streamType, out int v) ? v : 0;
         }
 
         public int GetStreamMaxVolume(Stream streamType)
         {
+            Seed();
             lock (Sync)
                 return maxima.TryGetValue(streamType, out int v) ? v : 0;
         }
@@ -110,6 +114,7 @@ namespace Android.Media
 
         public void SetStreamVolume(Stream streamType, int index, VolumeNotificationFlags flags)
         {
+            Seed();
             lock (Sync)
             {
                 if (!maxima.TryGetValue(streamType, out int max))

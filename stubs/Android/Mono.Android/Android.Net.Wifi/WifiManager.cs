@@ -14,6 +14,7 @@ namespace Android.Net.Wifi
         public const string WifiStateChangedAction = "android.net.wifi.WIFI_STATE_CHANGED";
 
         static bool? enabled;
+        static string seededFolder;
 
         /// <summary>Created by Context.GetSystemService(Context.WifiService); all instances share the device state.</summary>
         internal WifiManager()
@@ -25,7 +26,14 @@ namespace Android.Net.Wifi
             get
             {
                 lock (typeof(WifiManager))
+                {
+                    if (seededFolder != Stub.Device.Folder)
+                    {
+                        seededFolder = Stub.Device.Folder;
+                        enabled = null;
+                    }
                     return enabled ??= Stub.Device.Setting("wifi", "enabled") is JsonValue v && v.TryGetValue(out bool b) && b;
+                }
             }
         }
 
@@ -39,7 +47,10 @@ namespace Android.Net.Wifi
         public bool SetWifiEnabled(bool value)
         {
             lock (typeof(WifiManager))
+            {
+                seededFolder = Stub.Device.Folder;
                 enabled = value;
+            }
             Stub.Device.RequestBroadcast(WifiStateChangedAction);
             return true;
         }

@@ -34,6 +34,7 @@ namespace Android.Provider
         {
             readonly string name;
             Dictionary<string, string> values;
+            string seededFolder;
 
             public Table(string name)
             {
@@ -44,8 +45,9 @@ namespace Android.Provider
             {
                 get
                 {
-                    if (values != null)
+                    if (values != null && seededFolder == Stub.Device.Folder)
                         return values;
+                    seededFolder = Stub.Device.Folder;
                     var seeded = new Dictionary<string, string>();
                     if (Stub.Device.Setting("settings", name) is JsonObject table)
                         foreach (var pair in table)
