@@ -28,9 +28,9 @@ namespace Android.Appwidget
 
         public bool IsListening { get; private set; }
 
-        public void StartListening() => IsListening = true;
+        public virtual void StartListening() => IsListening = true;
 
-        public void StopListening() => IsListening = false;
+        public virtual void StopListening() => IsListening = false;
 
         public int AllocateAppWidgetId()
         {
