@@ -12,7 +12,7 @@ using System.Xml.Linq;
 
 namespace Android.Graphics.Drawables
 {
-    internal static class DrawableResources
+    internal static partial class DrawableResources
     {
         static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
 

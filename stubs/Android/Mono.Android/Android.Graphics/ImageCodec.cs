@@ -6,7 +6,7 @@ using System.IO.Compression;
 
 namespace Android.Graphics
 {
-    internal static class ImageCodec
+    internal static partial class ImageCodec
     {
         static readonly uint[] CrcTable = MakeCrcTable();
 

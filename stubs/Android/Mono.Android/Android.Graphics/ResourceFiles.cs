@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace Android.Graphics
 {
-    internal static class ResourceFiles
+    internal static partial class ResourceFiles
     {
         /// <summary>The file of a resource id (drawable, mipmap or raw), or null.</summary>
         public static string Find(int id)

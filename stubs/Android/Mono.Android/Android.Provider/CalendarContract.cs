@@ -12,7 +12,7 @@ namespace Android.Provider
         {
             public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://com.android.calendar/calendars");
 
-            public static class InterfaceConsts
+            public static partial class InterfaceConsts
             {
                 public const string Id = "_id";
                 public const string CalendarDisplayName = "calendar_displayName";
@@ -27,7 +27,7 @@ namespace Android.Provider
         {
             public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://com.android.calendar/events");
 
-            public static class InterfaceConsts
+            public static partial class InterfaceConsts
             {
                 public const string Id = "_id";
                 public const string CalendarId = "calendar_id";
@@ -55,7 +55,7 @@ namespace Android.Provider
             public const string StartMinute = "startMinute";
             public const string EndMinute = "endMinute";
 
-            public static class InterfaceConsts
+            public static partial class InterfaceConsts
             {
                 public const string Id = "_id";
                 public const string CalendarId = "calendar_id";

@@ -26,7 +26,7 @@ namespace Android.Provider
                 return ContentLookupUri.BuildUpon().AppendPath(lookupKey).AppendPath(contactId.ToString(System.Globalization.CultureInfo.InvariantCulture)).Build();
             }
 
-            public static class InterfaceConsts
+            public static partial class InterfaceConsts
             {
                 public const string Id = "_id";
                 public const string DisplayName = "display_name";

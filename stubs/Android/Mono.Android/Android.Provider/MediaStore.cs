@@ -34,7 +34,7 @@ namespace Android.Provider
         }
 
         /// <summary>The columns of a media row (MediaStore.MediaColumns).</summary>
-        public static class MediaColumns
+        public static partial class MediaColumns
         {
             public const string Id = "_id";
             public const string Data = "_data";
@@ -50,7 +50,7 @@ namespace Android.Provider
         }
 
         /// <summary>The media columns, as the binding exposes them on each table.</summary>
-        public static class InterfaceConsts
+        public static partial class InterfaceConsts
         {
             public const string Id = MediaColumns.Id;
             public const string Data = MediaColumns.Data;
@@ -83,7 +83,7 @@ namespace Android.Provider
 
                 public static Android.Net.Uri InternalContentUri { get; } = Android.Net.Uri.Parse("content://media/internal/images/media");
 
-                public static class InterfaceConsts
+                public static partial class InterfaceConsts
                 {
                     public const string Id = MediaColumns.Id;
                     public const string Data = MediaColumns.Data;
@@ -116,7 +116,7 @@ namespace Android.Provider
             {
                 public static Android.Net.Uri ExternalContentUri { get; } = Android.Net.Uri.Parse("content://media/external/video/media");
 
-                public static class InterfaceConsts
+                public static partial class InterfaceConsts
                 {
                     public const string Id = MediaColumns.Id;
                     public const string Data = MediaColumns.Data;
@@ -143,7 +143,7 @@ namespace Android.Provider
             {
                 public static Android.Net.Uri ExternalContentUri { get; } = Android.Net.Uri.Parse("content://media/external/audio/media");
 
-                public static class InterfaceConsts
+                public static partial class InterfaceConsts
                 {
                     public const string Id = MediaColumns.Id;
                     public const string Data = MediaColumns.Data;

@@ -10,7 +10,7 @@ using Android.Service.Notification;
 
 namespace Android.Stub
 {
-    public static class Notifications
+    public static partial class Notifications
     {
         static readonly List<NotificationListenerService> listeners = new List<NotificationListenerService>();
         static readonly List<StatusBarNotification> active = new List<StatusBarNotification>();
