@@ -108,18 +108,21 @@ namespace Android.Stub
 
         /// <summary>A Notification with the title and text in its extras. Notification and Bundle belong to another
         /// part of the stand-in, so they are built through their public members by name: a parameterless
-        /// constructor, the Extras property (a Bundle) and Bundle.PutString.</summary>
+        /// constructor with the Extras property (a Bundle) and Bundle.PutString, or else Notification.Builder
+        /// (constructed with a null context) with SetContentTitle/SetContentText/Build.</summary>
         static Android.App.Notification NewNotification(string title, string text)
         {
             var notificationType = typeof(Android.App.Notification);
-            var notification = (Android.App.Notification)Activator.CreateInstance(notificationType, true);
+            var constructor = notificationType.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null);
+            if (constructor == null)
+                return Build(title, text) ?? throw new InvalidOperationException("Android.App.Notification can be made neither directly nor by its Builder");
+            var notification = (Android.App.Notification)constructor.Invoke(null);
             var extrasProperty = notificationType.GetProperty("Extras", BindingFlags.Public | BindingFlags.Instance);
             object extras = extrasProperty?.GetValue(notification);
-            if (extras == null && extrasProperty != null)
+            if (extras == null && extrasProperty != null && extrasProperty.CanWrite)
             {
                 extras = Activator.CreateInstance(extrasProperty.PropertyType, true);
-                if (extrasProperty.CanWrite)
-                    extrasProperty.SetValue(notification, extras);
+                extrasProperty.SetValue(notification, extras);
             }
             var putString = extras?.GetType().GetMethod("PutString", new[] { typeof(string), typeof(string) });
             putString?.Invoke(extras, new object[] { Constant("ExtraTitle", "android.title"), title });
@@ -128,6 +131,29 @@ namespace Android.Stub
             if (when != null && when.CanWrite && when.PropertyType == typeof(long))
                 when.SetValue(notification, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
             return notification;
+        }
+
+        static Android.App.Notification Build(string title, string text)
+        {
+            var builderType = typeof(Android.App.Notification).GetNestedType("Builder");
+            if (builderType == null)
+                return null;
+            object builder = null;
+            foreach (var ctor in builderType.GetConstructors())
+            {
+                var parameters = ctor.GetParameters();
+                if (parameters.Length >= 1 && parameters.Length <= 2 && parameters[0].ParameterType == typeof(Android.Content.Context)
+                    && (parameters.Length == 1 || parameters[1].ParameterType == typeof(string)))
+                {
+                    builder = ctor.Invoke(parameters.Length == 1 ? new object[] { null } : new object[] { null, "default" });
+                    break;
+                }
+            }
+            if (builder == null)
+                return null;
+            builderType.GetMethod("SetContentTitle", new[] { typeof(string) })?.Invoke(builder, new object[] { title });
+            builderType.GetMethod("SetContentText", new[] { typeof(string) })?.Invoke(builder, new object[] { text });
+            return builderType.GetMethod("Build", Type.EmptyTypes)?.Invoke(builder, null) as Android.App.Notification;
         }
 
         static string Constant(string name, string fallback)
