@@ -1,5 +1,5 @@
-// Stand-in of Mono.Android: Android.Graphics.Drawables.LayerDrawable (a <layer-list>) and AdaptiveIconDrawable
-// (background and foreground layers of an app icon). They keep their layers and draw them in order.
+// Stand-in of Mono.Android: Android.Graphics.Drawables.LayerDrawable (a <layer-list>): it keeps its layers and
+// draws them in order.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,38 +45,6 @@ namespace Android.Graphics.Drawables
         {
             foreach (var layer in layers)
                 layer?.Draw(canvas);
-        }
-    }
-
-    public partial class AdaptiveIconDrawable : Drawable
-    {
-        public AdaptiveIconDrawable(Drawable backgroundDrawable, Drawable foregroundDrawable)
-        {
-            Background = backgroundDrawable;
-            Foreground = foregroundDrawable;
-        }
-
-        public Drawable Background { get; }
-
-        public Drawable Foreground { get; }
-
-        public Drawable Monochrome { get; set; }
-
-        protected override void OnBoundsChange(Rect bounds)
-        {
-            Background?.SetBounds(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
-            Foreground?.SetBounds(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
-        }
-
-        // An adaptive icon is 108dp with a 72dp visible part; at density 1 that is 108 pixels.
-        public override int IntrinsicWidth => 108;
-
-        public override int IntrinsicHeight => 108;
-
-        public override void Draw(Canvas canvas)
-        {
-            Background?.Draw(canvas);
-            Foreground?.Draw(canvas);
         }
     }
 }

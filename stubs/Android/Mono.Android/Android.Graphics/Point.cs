@@ -1,4 +1,4 @@
-// Stand-in of Mono.Android: Android.Graphics.Point and PointF, a pair of coordinates.
+// Stand-in of Mono.Android: Android.Graphics.Point, a pair of int coordinates.
 namespace Android.Graphics
 {
     public partial class Point : Java.Lang.Object
@@ -38,30 +38,5 @@ namespace Android.Graphics
         public override int GetHashCode() => X * 31 + Y;
 
         public override string ToString() => $"Point({X}, {Y})";
-    }
-
-    public partial class PointF : Java.Lang.Object
-    {
-        public PointF()
-        {
-        }
-
-        public PointF(float x, float y)
-        {
-            X = x;
-            Y = y;
-        }
-
-        public float X { get; set; }
-
-        public float Y { get; set; }
-
-        public void Set(float x, float y)
-        {
-            X = x;
-            Y = y;
-        }
-
-        public override string ToString() => $"PointF({X}, {Y})";
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in of Mono.Android: Android.Graphics.PorterDuff (modes), Xfermode, PorterDuffXfermode, ColorFilter and
-// PorterDuffColorFilter. The modes do real compositing of ARGB values (used by the Canvas stand-in).
+// Stand-in of Mono.Android: Android.Graphics.PorterDuff and its Mode values. The modes do real compositing of
+// ARGB values (used by the Canvas and colour filter stand-ins).
 using System;
 
 namespace Android.Graphics
@@ -49,40 +49,5 @@ namespace Android.Graphics
             }
             return (int)Math.Round(ra * 255) << 24 | Channel(16) << 16 | Channel(8) << 8 | Channel(0);
         }
-    }
-
-    public partial class Xfermode : Java.Lang.Object
-    {
-    }
-
-    public partial class PorterDuffXfermode : Xfermode
-    {
-        public PorterDuffXfermode(PorterDuff.Mode mode)
-        {
-            Mode = mode;
-        }
-
-        public PorterDuff.Mode Mode { get; }
-    }
-
-    public partial class ColorFilter : Java.Lang.Object
-    {
-        /// <summary>The filtered colour of one pixel; the base filter leaves it.</summary>
-        internal virtual int Apply(int color) => color;
-    }
-
-    public partial class PorterDuffColorFilter : ColorFilter
-    {
-        public PorterDuffColorFilter(Color color, PorterDuff.Mode mode)
-        {
-            Color = color;
-            Mode = mode;
-        }
-
-        public Color Color { get; }
-
-        public PorterDuff.Mode Mode { get; }
-
-        internal override int Apply(int color) => PorterDuff.Composite(Color.ToArgb(), color, Mode);
     }
 }

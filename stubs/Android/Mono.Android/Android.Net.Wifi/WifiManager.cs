@@ -1,4 +1,4 @@
-// Stand-in of Mono.Android: Android.Net.Wifi.WifiManager, ScanResult and WifiInfo. device.json keys read:
+// Stand-in of Mono.Android: Android.Net.Wifi.WifiManager (and WifiState). device.json keys read:
 // "wifi": {"enabled": true, "connected": "Home", "scan": [{"ssid":"Home","level":-50,"capabilities":"[WPA2-PSK-CCMP][ESS]",
 //          "bssid":"aa:bb:cc:dd:ee:ff","frequency":2412}]}. Missing keys: Wi-Fi off, no networks.
 // The enabled state is kept in memory; StartScan asks the device for the "android.net.wifi.SCAN_RESULTS" broadcast.
@@ -95,54 +95,5 @@ namespace Android.Net.Wifi
         Enabling = 2,
         Enabled = 3,
         Unknown = 4,
-    }
-
-    public partial class ScanResult : Java.Lang.Object
-    {
-        internal ScanResult(JsonNode entry)
-        {
-            Ssid = entry?["ssid"]?.ToString();
-            Bssid = entry?["bssid"]?.ToString();
-            Capabilities = entry?["capabilities"]?.ToString() ?? "";
-            Level = entry?["level"] is JsonValue l && l.TryGetValue(out int level) ? level : -127;
-            Frequency = entry?["frequency"] is JsonValue f && f.TryGetValue(out int freq) ? freq : 2412;
-        }
-
-        public string Ssid { get; set; }
-
-        public string Bssid { get; set; }
-
-        public string Capabilities { get; set; }
-
-        public int Level { get; set; }
-
-        public int Frequency { get; set; }
-
-        public override string ToString() => "SSID: " + Ssid + ", BSSID: " + Bssid + ", capabilities: " + Capabilities + ", level: " + Level;
-    }
-
-    public partial class WifiInfo : Java.Lang.Object
-    {
-        public const string UnknownSsid = "<unknown ssid>";
-
-        readonly string ssid;
-
-        internal WifiInfo(string ssid, int rssi, string bssid)
-        {
-            this.ssid = ssid;
-            Rssi = rssi;
-            BSSID = bssid;
-        }
-
-        /// <summary>The SSID in double quotes (as Android returns a UTF-8 SSID), or "&lt;unknown ssid&gt;".</summary>
-        public string SSID => ssid == null ? UnknownSsid : "\"" + ssid + "\"";
-
-        public string BSSID { get; }
-
-        public int Rssi { get; }
-
-        public int LinkSpeed => ssid == null ? -1 : 72;
-
-        public int NetworkId => ssid == null ? -1 : 1;
     }
 }

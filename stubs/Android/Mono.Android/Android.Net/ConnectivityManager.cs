@@ -1,7 +1,6 @@
-// Stand-in of Mono.Android: Android.Net.ConnectivityManager, Network, NetworkCapabilities, NetworkInfo,
-// TransportType and ConnectivityType. The active network is Wi-Fi when device.json "wifi" is enabled and
-// connected, else mobile data when "telephony": {"dataConnected": true}; otherwise there is none.
-// device.json keys read: "wifi": {"enabled","connected"}, "telephony": {"dataConnected"}.
+// Stand-in of Mono.Android: Android.Net.ConnectivityManager (and the TransportType and ConnectivityType enums).
+// The active network is Wi-Fi when device.json "wifi" is enabled and connected, else mobile data when
+// "telephony": {"dataConnected": true}; otherwise there is none.
 using System.Text.Json.Nodes;
 
 namespace Android.Net
@@ -73,55 +72,5 @@ namespace Android.Net
                 return new NetworkInfo(transport == TransportType.Wifi ? ConnectivityType.Wifi : ConnectivityType.Mobile);
             }
         }
-    }
-
-    public sealed partial class Network : Java.Lang.Object
-    {
-        internal Network(TransportType transport)
-        {
-            Transport = transport;
-        }
-
-        internal TransportType Transport { get; }
-
-        public override bool Equals(object obj) => obj is Network other && other.Transport == Transport;
-
-        public override int GetHashCode() => (int)Transport;
-
-        public override string ToString() => ((int)Transport + 100).ToString();
-    }
-
-    public sealed partial class NetworkCapabilities : Java.Lang.Object
-    {
-        public const int NetCapabilityInternet = 12;
-
-        readonly TransportType transport;
-
-        internal NetworkCapabilities(TransportType transport)
-        {
-            this.transport = transport;
-        }
-
-        public bool HasTransport(TransportType transportType) => transportType == transport;
-
-        public bool HasCapability(int capability) => capability == NetCapabilityInternet;
-    }
-
-    public partial class NetworkInfo : Java.Lang.Object
-    {
-        internal NetworkInfo(ConnectivityType type)
-        {
-            Type = type;
-        }
-
-        public ConnectivityType Type { get; }
-
-        public string TypeName => Type == ConnectivityType.Wifi ? "WIFI" : "MOBILE";
-
-        public bool IsConnected => true;
-
-        public bool IsConnectedOrConnecting => true;
-
-        public bool IsAvailable => true;
     }
 }

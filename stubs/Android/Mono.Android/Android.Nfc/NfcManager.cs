@@ -1,5 +1,5 @@
-// Stand-in of Mono.Android: Android.Nfc.NfcManager and NfcAdapter. device.json key read: "nfc": {"enabled": bool};
-// without it the device has no NFC (DefaultAdapter is null).
+// Stand-in of Mono.Android: Android.Nfc.NfcManager. device.json key read: "nfc": {"enabled": bool}; without "nfc"
+// the device has no NFC (DefaultAdapter is null).
 using System.Text.Json.Nodes;
 
 namespace Android.Nfc
@@ -12,14 +12,5 @@ namespace Android.Nfc
         }
 
         public NfcAdapter DefaultAdapter => Stub.Device.Setting("nfc") == null ? null : new NfcAdapter();
-    }
-
-    public sealed partial class NfcAdapter : Java.Lang.Object
-    {
-        internal NfcAdapter()
-        {
-        }
-
-        public bool IsEnabled => Stub.Device.Setting("nfc", "enabled") is JsonValue v && v.TryGetValue(out bool b) && b;
     }
 }

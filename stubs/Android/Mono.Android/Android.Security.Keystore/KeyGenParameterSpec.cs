@@ -1,6 +1,6 @@
-// Stand-in of Mono.Android: Android.Security.Keystore.KeyGenParameterSpec (and its Builder), KeyProperties,
-// KeyStorePurpose and the key exceptions. The spec keeps what the key must satisfy (alias, purposes, modes,
-// paddings, user authentication) for the KeyGenerator/Cipher stand-ins to read.
+// Stand-in of Mono.Android: Android.Security.Keystore.KeyGenParameterSpec (its Builder, and the KeyStorePurpose
+// enum). The spec keeps what the key must satisfy (alias, purposes, modes, paddings, user authentication) for
+// the KeyGenerator/Cipher stand-ins to read.
 using System;
 
 namespace Android.Security.Keystore
@@ -12,20 +12,6 @@ namespace Android.Security.Keystore
         Decrypt = 2,
         Sign = 4,
         Verify = 8,
-    }
-
-    public abstract partial class KeyProperties : Java.Lang.Object
-    {
-        public const string KeyAlgorithmAes = "AES";
-        public const string KeyAlgorithmRsa = "RSA";
-        public const string KeyAlgorithmHmacSha256 = "HmacSHA256";
-        public const string BlockModeCbc = "CBC";
-        public const string BlockModeGcm = "GCM";
-        public const string BlockModeEcb = "ECB";
-        public const string EncryptionPaddingPkcs7 = "PKCS7Padding";
-        public const string EncryptionPaddingNone = "NoPadding";
-        public const int AuthDeviceCredential = 1;
-        public const int AuthBiometricStrong = 2;
     }
 
     public sealed partial class KeyGenParameterSpec : Java.Lang.Object, Java.Security.Spec.IAlgorithmParameterSpec
@@ -113,32 +99,6 @@ namespace Android.Security.Keystore
                 var copy = (KeyGenParameterSpec)spec.MemberwiseClone();
                 return copy;
             }
-        }
-    }
-
-    /// <summary>Using a key that needs a recent user authentication, without one.</summary>
-    public partial class UserNotAuthenticatedException : Exception
-    {
-        public UserNotAuthenticatedException()
-            : base("User not authenticated")
-        {
-        }
-
-        public UserNotAuthenticatedException(string message) : base(message)
-        {
-        }
-    }
-
-    /// <summary>Using a key that became invalid (e.g. the device's secure lock screen was removed).</summary>
-    public partial class KeyPermanentlyInvalidatedException : Exception
-    {
-        public KeyPermanentlyInvalidatedException()
-            : base("Key permanently invalidated")
-        {
-        }
-
-        public KeyPermanentlyInvalidatedException(string message) : base(message)
-        {
         }
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in of Mono.Android: Android.Telephony.TelephonyManager, PhoneStateListener (and its flags), SignalStrength,
-// ServiceState and CallState. device.json keys read: "telephony": {"operator":"Carrier","signalLevel":3,
-// "networkType":"LTE","roaming":false,"callState":"idle"|"ringing"|"offhook","phoneNumber":"..."}.
+// Stand-in of Mono.Android: Android.Telephony.TelephonyManager (and the CallState, PhoneStateListenerFlags and
+// NetworkType enums). device.json keys read: "telephony": {"operator":"Carrier","signalLevel":3,"networkType":"LTE",
+// "roaming":false,"callState":"idle"|"ringing"|"offhook","phoneNumber":"...","countryIso":"us"}.
 // Without "telephony" the device has no service (empty operator, level 0, out of service).
 // Listen calls the listener at once with the current state of each requested kind, as Android does on register.
 using System;
@@ -85,63 +85,5 @@ namespace Android.Telephony
             if ((events & PhoneStateListenerFlags.ServiceState) != 0)
                 listener.OnServiceStateChanged(new ServiceState());
         }
-    }
-
-    public partial class PhoneStateListener : Java.Lang.Object
-    {
-        public PhoneStateListener()
-        {
-        }
-
-        protected PhoneStateListener(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
-
-        public virtual void OnCallStateChanged(CallState state, string phoneNumber)
-        {
-        }
-
-        public virtual void OnSignalStrengthsChanged(SignalStrength signalStrength)
-        {
-        }
-
-        public virtual void OnServiceStateChanged(ServiceState serviceState)
-        {
-        }
-    }
-
-    public partial class SignalStrength : Java.Lang.Object
-    {
-        internal SignalStrength()
-        {
-            Level = TelephonyManager.State?["signalLevel"] is JsonValue v && v.TryGetValue(out int level) ? Math.Clamp(level, 0, 4) : 0;
-        }
-
-        /// <summary>0 (none) to 4 (great).</summary>
-        public int Level { get; }
-
-        public bool IsGsm => true;
-    }
-
-    public partial class ServiceState : Java.Lang.Object
-    {
-        public const int StateInService = 0;
-        public const int StateOutOfService = 1;
-        public const int StateEmergencyOnly = 2;
-        public const int StatePowerOff = 3;
-
-        internal ServiceState()
-        {
-            var state = TelephonyManager.State;
-            Roaming = state?["roaming"] is JsonValue v && v.TryGetValue(out bool b) && b;
-            OperatorAlphaLong = state?["operator"]?.ToString();
-            State = state == null ? StateOutOfService : StateInService;
-        }
-
-        public bool Roaming { get; }
-
-        public int State { get; }
-
-        public string OperatorAlphaLong { get; }
     }
 }
