@@ -69,7 +69,9 @@ namespace Android.Content
         {
             if (string.IsNullOrEmpty(text)) return 0;
             if (long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out long ms)) return ms;
-            var time = DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
+            // A date the device file gets wrong gives 0 (1970) rather than breaking every calendar query.
+            if (!DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var time))
+                return 0;
             return new DateTimeOffset(time).ToUnixTimeMilliseconds();
         }
 
