@@ -52,18 +52,6 @@ namespace Android.Appwidget
             views.Remove(appWidgetId);
         }
 
-        public int[] GetAppWidgetIds()
-        {
-            lock (AppWidgetManager.Bound)
-                return new List<int>(Allocated).ToArray();
-        }
-
-        public void DeleteHost()
-        {
-            foreach (int id in GetAppWidgetIds())
-                DeleteAppWidgetId(id);
-        }
-
         public AppWidgetHostView CreateView(Android.Content.Context context, int appWidgetId, AppWidgetProviderInfo appWidget)
         {
             var view = OnCreateView(context, appWidgetId, appWidget);

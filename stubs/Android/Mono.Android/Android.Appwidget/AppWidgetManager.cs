@@ -14,14 +14,10 @@ namespace Android.Appwidget
         public const string ActionAppwidgetPick = "android.appwidget.action.APPWIDGET_PICK";
         public const string ActionAppwidgetBind = "android.appwidget.action.APPWIDGET_BIND";
         public const string ActionAppwidgetConfigure = "android.appwidget.action.APPWIDGET_CONFIGURE";
-        public const string ActionAppwidgetUpdate = "android.appwidget.action.APPWIDGET_UPDATE";
         public const string ExtraAppwidgetId = "appWidgetId";
-        public const string ExtraAppwidgetIds = "appWidgetIds";
         public const string ExtraAppwidgetProvider = "appWidgetProvider";
-        public const string ExtraAppwidgetProviderProfile = "appWidgetProviderProfile";
         public const string ExtraCustomInfo = "customInfo";
         public const string ExtraCustomExtras = "customExtras";
-        public const int InvalidAppwidgetId = 0;
 
         static readonly AppWidgetManager instance = new AppWidgetManager();
 
@@ -39,15 +35,11 @@ namespace Android.Appwidget
                 ? list.Where(n => n != null).Select(AppWidgetProviderInfo.FromJson).ToList()
                 : new List<AppWidgetProviderInfo>();
 
-        public IList<AppWidgetProviderInfo> GetInstalledProvidersForProfile(Android.OS.UserHandle profile) => InstalledProviders;
-
         public AppWidgetProviderInfo GetAppWidgetInfo(int appWidgetId)
         {
             lock (Bound)
                 return Bound.TryGetValue(appWidgetId, out var info) ? info : null;
         }
-
-        public bool BindAppWidgetIdIfAllowed(int appWidgetId, Android.Content.ComponentName provider) => BindAppWidgetIdIfAllowed(appWidgetId, null, provider, null);
 
         public bool BindAppWidgetIdIfAllowed(int appWidgetId, Android.OS.UserHandle user, Android.Content.ComponentName provider, Android.OS.Bundle options)
         {
@@ -77,12 +69,6 @@ namespace Android.Appwidget
                 Bound[appWidgetId] = info;
             }
             return true;
-        }
-
-        public int[] GetAppWidgetIds(Android.Content.ComponentName provider)
-        {
-            lock (Bound)
-                return Bound.Where(b => b.Value.Matches(provider)).Select(b => b.Key).ToArray();
         }
     }
 }

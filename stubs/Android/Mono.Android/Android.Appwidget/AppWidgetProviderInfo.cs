@@ -16,11 +16,6 @@ namespace Android.Appwidget
 
     public partial class AppWidgetProviderInfo : Java.Lang.Object
     {
-        public const int ResizeNone = 0;
-        public const int ResizeHorizontal = 1;
-        public const int ResizeVertical = 2;
-        public const int ResizeBoth = 3;
-
         public AppWidgetProviderInfo()
         {
         }
@@ -37,9 +32,6 @@ namespace Android.Appwidget
                 Label = entry?["label"]?.ToString() ?? cls,
                 MinWidth = Int(entry, "minWidth", 40),
                 MinHeight = Int(entry, "minHeight", 40),
-                MinResizeWidth = Int(entry, "minResizeWidth", 0),
-                MinResizeHeight = Int(entry, "minResizeHeight", 0),
-                ResizeMode = Int(entry, "resizeMode", ResizeBoth),
                 WidgetCategory = (entry?["category"]?.ToString() ?? "home_screen") switch
                 {
                     "keyguard" => AppWidgetCategory.Keyguard,
@@ -106,19 +98,7 @@ namespace Android.Appwidget
 
         public int MinHeight { get; set; }
 
-        public int MinResizeWidth { get; set; }
-
-        public int MinResizeHeight { get; set; }
-
-        public int ResizeMode { get; set; }
-
         public AppWidgetCategory WidgetCategory { get; set; }
-
-        public int InitialLayout { get; set; }
-
-        public int PreviewImage { get; set; }
-
-        public int Icon { get; set; }
 
         /// <summary>The user the provider belongs to (the device has one user; null when core's UserHandle is not set).</summary>
         public Android.OS.UserHandle Profile { get; set; }

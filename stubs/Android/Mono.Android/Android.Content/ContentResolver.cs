@@ -30,7 +30,6 @@ namespace Android.Content
 
         public const string SchemeContent = "content";
         public const string SchemeFile = "file";
-        public const string SchemeAndroidResource = "android.resource";
 
         // ---- the device's provider data (one copy per process) ----
 
@@ -535,15 +534,6 @@ namespace Android.Content
             return new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         }
 
-        public Stream OpenOutputStream(Android.Net.Uri uri)
-        {
-            string file = FileOf(uri);
-            if (file == null)
-                throw new FileNotFoundException("No content provider: " + uri);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            return new FileStream(file, FileMode.Create, FileAccess.Write);
-        }
-
         /// <summary>A thumbnail of an image (media row, file uri or path), scaled to fit the size; throws
         /// FileNotFoundException when there is no such image, as Android does.</summary>
         public Android.Graphics.Bitmap LoadThumbnail(Android.Net.Uri uri, Android.Util.Size size, Android.OS.CancellationSignal signal)
@@ -554,14 +544,6 @@ namespace Android.Content
             int height = size?.GetType().GetProperty("Height")?.GetValue(size) as int? ?? bitmap.Height;
             float scale = Math.Min(1f, Math.Min((float)width / bitmap.Width, (float)height / bitmap.Height));
             return scale >= 1f ? bitmap : Android.Graphics.Bitmap.CreateScaledBitmap(bitmap, Math.Max(1, (int)(bitmap.Width * scale)), Math.Max(1, (int)(bitmap.Height * scale)), true);
-        }
-
-        public string GetType(Android.Net.Uri url)
-        {
-            if (url?.Authority == "com.android.contacts")
-                return url.PathSegments.Count > 1 ? Android.Provider.ContactsContract.Contacts.ContentItemType : Android.Provider.ContactsContract.Contacts.ContentType;
-            string file = FileOf(url);
-            return file == null ? null : MimeOf(file);
         }
     }
 }

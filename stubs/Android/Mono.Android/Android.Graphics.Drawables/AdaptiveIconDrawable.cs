@@ -13,8 +13,6 @@ namespace Android.Graphics.Drawables
 
         public Drawable Foreground { get; }
 
-        public Drawable Monochrome { get; set; }
-
         protected override void OnBoundsChange(Rect bounds)
         {
             Background?.SetBounds(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);

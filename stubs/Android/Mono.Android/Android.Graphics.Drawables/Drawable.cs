@@ -1,5 +1,5 @@
 // Stand-in of Mono.Android: Android.Graphics.Drawables.Drawable, the base of drawables. It keeps bounds, alpha,
-// colour filter, tint and state; Draw paints into a bitmap canvas where the subclass can (colour, bitmap).
+// colour filter and state set; Draw paints into a bitmap canvas where the subclass can (colour, bitmap).
 using System;
 using System.IO;
 
@@ -23,15 +23,11 @@ namespace Android.Graphics.Drawables
             set => SetBounds(value.Left, value.Top, value.Right, value.Bottom);
         }
 
-        public Rect CopyBounds() => new Rect(bounds);
-
         public virtual void SetBounds(int left, int top, int right, int bottom)
         {
             bounds = new Rect(left, top, right, bottom);
             OnBoundsChange(bounds);
         }
-
-        public void SetBounds(Rect rect) => SetBounds(rect.Left, rect.Top, rect.Right, rect.Bottom);
 
         protected virtual void OnBoundsChange(Rect bounds)
         {
@@ -41,10 +37,6 @@ namespace Android.Graphics.Drawables
 
         public virtual int IntrinsicHeight => -1;
 
-        public virtual int MinimumWidth => Math.Max(0, IntrinsicWidth);
-
-        public virtual int MinimumHeight => Math.Max(0, IntrinsicHeight);
-
         int alpha = 255;
 
         public virtual int Alpha
@@ -53,36 +45,11 @@ namespace Android.Graphics.Drawables
             set => alpha = Math.Clamp(value, 0, 255);
         }
 
-        public virtual void SetAlpha(int value) => Alpha = value;
-
-        public virtual int Opacity => -3;
-
         public virtual ColorFilter ColorFilter { get; private set; }
 
         public virtual void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
 
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) => SetColorFilter(new PorterDuffColorFilter(color, mode));
-
-        public void ClearColorFilter() => SetColorFilter(null);
-
-        public Color? Tint { get; private set; }
-
-        public virtual void SetTint(int tintColor) => Tint = new Color(tintColor);
-
-        public virtual bool IsVisible => visible;
-
-        bool visible = true;
-
-        public virtual bool SetVisible(bool visible, bool restart)
-        {
-            bool changed = this.visible != visible;
-            this.visible = visible;
-            return changed;
-        }
-
         int[] state = Array.Empty<int>();
-
-        public virtual bool IsStateful => false;
 
         public virtual bool SetState(int[] stateSet)
         {
@@ -97,31 +64,8 @@ namespace Android.Graphics.Drawables
         /// <summary>The drawable in use now (itself, or the chosen child of a container).</summary>
         public virtual Drawable Current => this;
 
-        bool mutated;
-
-        public virtual Drawable Mutate()
-        {
-            mutated = true;
-            return this;
-        }
-
-        internal bool IsMutated => mutated;
-
-        public int Level { get; private set; }
-
-        public bool SetLevel(int level)
-        {
-            bool changed = Level != level;
-            Level = level;
-            return changed;
-        }
-
-        public virtual void InvalidateSelf()
-        {
-            InvalidateCount++;
-        }
-
-        internal int InvalidateCount { get; private set; }
+        /// <summary>Makes the drawable's state its own; each stand-in drawable already owns its state.</summary>
+        public virtual Drawable Mutate() => this;
 
         public abstract void Draw(Canvas canvas);
 
@@ -129,12 +73,6 @@ namespace Android.Graphics.Drawables
         public static Drawable CreateFromPath(string pathName)
         {
             var bitmap = BitmapFactory.DecodeFile(pathName);
-            return bitmap == null ? null : new BitmapDrawable(null, bitmap);
-        }
-
-        public static Drawable CreateFromStream(Stream stream, string srcName)
-        {
-            var bitmap = BitmapFactory.DecodeStream(stream);
             return bitmap == null ? null : new BitmapDrawable(null, bitmap);
         }
 

@@ -13,12 +13,6 @@ namespace Android.Graphics.Drawables
         {
         }
 
-        public GradientDrawable(Orientation orientation, int[] colors)
-        {
-            GradientOrientation = orientation;
-            colorsValue = colors;
-        }
-
         int[] colorsValue;
 
         public Color? FillColor { get; private set; }
@@ -51,8 +45,6 @@ namespace Android.Graphics.Drawables
 
         float[] cornerRadii;
 
-        public float[] GetCornerRadii() => cornerRadii;
-
         public void SetCornerRadii(float[] radii) => cornerRadii = radii;
 
         public int StrokeWidth { get; private set; }
@@ -64,12 +56,6 @@ namespace Android.Graphics.Drawables
             StrokeWidth = width;
             StrokeColor = new Color(color);
         }
-
-        public void SetStroke(int width, int color, float dashWidth, float dashGap) => SetStroke(width, color);
-
-        public Orientation GradientOrientation { get; set; } = Orientation.TopBottom;
-
-        public void SetOrientation(Orientation orientation) => GradientOrientation = orientation;
 
         int width = -1, height = -1;
 
@@ -89,18 +75,6 @@ namespace Android.Graphics.Drawables
                 FillBounds(canvas, FillColor.Value);
             else if (colorsValue != null && colorsValue.Length > 0)
                 FillBounds(canvas, new Color(colorsValue[0]));
-        }
-
-        public enum Orientation
-        {
-            TopBottom,
-            TrBl,
-            RightLeft,
-            BrTl,
-            BottomTop,
-            BlTr,
-            LeftRight,
-            TlBr,
         }
     }
 }

@@ -15,22 +15,6 @@ namespace Android.Graphics.Drawables
             this.layers = (layers ?? Array.Empty<Drawable>()).ToList();
         }
 
-        public int NumberOfLayers => layers.Count;
-
-        public Drawable GetDrawable(int index) => layers[index];
-
-        public bool SetDrawable(int index, Drawable drawable)
-        {
-            layers[index] = drawable;
-            return true;
-        }
-
-        public int AddLayer(Drawable drawable)
-        {
-            layers.Add(drawable);
-            return layers.Count - 1;
-        }
-
         protected override void OnBoundsChange(Rect bounds)
         {
             foreach (var layer in layers)

@@ -22,14 +22,6 @@ namespace Android.Graphics.Drawables
             OnStateChange(GetState());
         }
 
-        public int StateCount => items.Count;
-
-        public int[] GetStateSet(int index) => items[index].states;
-
-        public Drawable GetStateDrawable(int index) => items[index].drawable;
-
-        public override bool IsStateful => true;
-
         protected override bool OnStateChange(int[] state)
         {
             // A required state is a positive id; a negative id means "must not be set".

@@ -21,17 +21,7 @@ namespace Android.Graphics
 
         public Config BitmapConfig { get; private set; }
 
-        public Config GetConfig() => BitmapConfig;
-
         public bool IsRecycled { get; private set; }
-
-        public bool HasAlpha => BitmapConfig != Config.Rgb565;
-
-        public int ByteCount => Width * Height * 4;
-
-        public int RowBytes => Width * 4;
-
-        public bool IsMutable { get; private set; } = true;
 
         /// <summary>The pixels, allocated on first use (a fresh bitmap is transparent).</summary>
         internal int[] Pixels => pixels ??= new int[Width * Height];
@@ -61,30 +51,10 @@ namespace Android.Graphics
                     target[offset + row * stride + col] = GetPixel(x + col, y + row);
         }
 
-        public void SetPixels(int[] source, int offset, int stride, int x, int y, int width, int height)
-        {
-            for (int row = 0; row < height; row++)
-                for (int col = 0; col < width; col++)
-                    SetPixel(x + col, y + row, source[offset + row * stride + col]);
-        }
-
-        public void EraseColor(int color)
-        {
-            Array.Fill(Pixels, color);
-        }
-
         void CheckXY(int x, int y)
         {
             if (x < 0 || y < 0 || x >= Width || y >= Height)
                 throw new ArgumentException("x and y must be inside the bitmap");
-        }
-
-        public Bitmap Copy(Config config, bool isMutable)
-        {
-            var copy = new Bitmap(Width, Height, config) { IsMutable = isMutable };
-            if (pixels != null)
-                Array.Copy(pixels, copy.Pixels, pixels.Length);
-            return copy;
         }
 
         /// <summary>Writes the bitmap: PNG as a real PNG file, the other formats as the same PNG bytes.</summary>
@@ -102,15 +72,6 @@ namespace Android.Graphics
                 throw new ArgumentException("width and height must be > 0");
             return new Bitmap(width, height, config);
         }
-
-        public static Bitmap CreateBitmap(int[] colors, int width, int height, Config config)
-        {
-            var bitmap = CreateBitmap(width, height, config);
-            Array.Copy(colors, bitmap.Pixels, Math.Min(colors.Length, bitmap.Pixels.Length));
-            return bitmap;
-        }
-
-        public static Bitmap CreateBitmap(Bitmap source) => source.Copy(source.BitmapConfig, false);
 
         public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) => CreateBitmap(source, x, y, width, height, null, false);
 
@@ -175,11 +136,8 @@ namespace Android.Graphics
 
             public string Name { get; }
 
-            public static Config Alpha8 { get; } = new Config("ALPHA_8");
             public static Config Rgb565 { get; } = new Config("RGB_565");
-            public static Config Argb4444 { get; } = new Config("ARGB_4444");
             public static Config Argb8888 { get; } = new Config("ARGB_8888");
-            public static Config Hardware { get; } = new Config("HARDWARE");
 
             public override string ToString() => Name;
         }

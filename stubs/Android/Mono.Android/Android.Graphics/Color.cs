@@ -23,14 +23,6 @@ namespace Android.Graphics
             argb = Pack(a, r, g, b);
         }
 
-        public Color(byte r, byte g, byte b) : this((int)r, g, b, 255)
-        {
-        }
-
-        public Color(byte r, byte g, byte b, byte a) : this((int)r, g, b, a)
-        {
-        }
-
         static uint Pack(int a, int r, int g, int b)
         {
             return ((uint)(a & 0xFF) << 24) | ((uint)(r & 0xFF) << 16) | ((uint)(g & 0xFF) << 8) | (uint)(b & 0xFF);
@@ -66,8 +58,6 @@ namespace Android.Graphics
 
         public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue, 255);
 
-        public static int GetAlphaComponent(int color) => (color >> 24) & 0xFF;
-
         public static int GetRedComponent(int color) => (color >> 16) & 0xFF;
 
         public static int GetGreenComponent(int color) => (color >> 8) & 0xFF;
@@ -93,63 +83,6 @@ namespace Android.Graphics
             if (Names.TryGetValue(colorString.ToLowerInvariant(), out uint named))
                 return new Color(unchecked((int)named));
             throw new ArgumentException("Unknown color");
-        }
-
-        /// <summary>Converts HSV (hue 0..360, saturation and value 0..1) to an opaque colour.</summary>
-        public static Color HSVToColor(float[] hsv) => HSVToColor(255, hsv);
-
-        public static Color HSVToColor(int alpha, float[] hsv)
-        {
-            float h = ((hsv[0] % 360f) + 360f) % 360f, s = Math.Clamp(hsv[1], 0f, 1f), v = Math.Clamp(hsv[2], 0f, 1f);
-            float c = v * s, x = c * (1 - Math.Abs(h / 60f % 2 - 1)), m = v - c;
-            float r, g, b;
-            if (h < 60) { r = c; g = x; b = 0; }
-            else if (h < 120) { r = x; g = c; b = 0; }
-            else if (h < 180) { r = 0; g = c; b = x; }
-            else if (h < 240) { r = 0; g = x; b = c; }
-            else if (h < 300) { r = x; g = 0; b = c; }
-            else { r = c; g = 0; b = x; }
-            return new Color((int)Math.Round((r + m) * 255), (int)Math.Round((g + m) * 255), (int)Math.Round((b + m) * 255), alpha);
-        }
-
-        public static void ColorToHSV(Color color, float[] hsv) => RGBToHSV(color.R, color.G, color.B, hsv);
-
-        public static void RGBToHSV(int red, int green, int blue, float[] hsv)
-        {
-            float r = red / 255f, g = green / 255f, b = blue / 255f;
-            float max = Math.Max(r, Math.Max(g, b)), min = Math.Min(r, Math.Min(g, b)), d = max - min;
-            float h = 0;
-            if (d > 0)
-            {
-                if (max == r) h = 60 * (((g - b) / d) % 6);
-                else if (max == g) h = 60 * ((b - r) / d + 2);
-                else h = 60 * ((r - g) / d + 4);
-            }
-            if (h < 0) h += 360;
-            hsv[0] = h;
-            hsv[1] = max == 0 ? 0 : d / max;
-            hsv[2] = max;
-        }
-
-        public float GetHue()
-        {
-            var hsv = new float[3];
-            ColorToHSV(this, hsv);
-            return hsv[0];
-        }
-
-        public float GetSaturation()
-        {
-            var hsv = new float[3];
-            ColorToHSV(this, hsv);
-            return hsv[1];
-        }
-
-        public float GetBrightness()
-        {
-            var hsv = new float[3];
-            ColorToHSV(this, hsv);
-            return hsv[2];
         }
 
         public static implicit operator int(Color color) => color.ToArgb();
@@ -181,13 +114,9 @@ namespace Android.Graphics
         public static Color Black => new Color(unchecked((int)0xFF000000));
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
         public static Color Red => new Color(unchecked((int)0xFFFF0000));
-        public static Color Green => new Color(unchecked((int)0xFF008000));
-        public static Color Blue => new Color(unchecked((int)0xFF0000FF));
         public static Color Gray => new Color(unchecked((int)0xFF808080));
         public static Color DarkGray => new Color(unchecked((int)0xFFA9A9A9));
-        public static Color LightGray => new Color(unchecked((int)0xFFD3D3D3));
         public static Color DarkGreen => new Color(unchecked((int)0xFF006400));
         public static Color Aqua => new Color(unchecked((int)0xFF00FFFF));
-        public static Color Yellow => new Color(unchecked((int)0xFFFFFF00));
     }
 }

@@ -17,8 +17,6 @@ namespace Android.Graphics
             Set(src);
         }
 
-        public bool IsIdentity => a == 1 && b == 0 && c == 0 && d == 0 && e == 1 && f == 0;
-
         public void Reset()
         {
             a = 1; b = 0; c = 0; d = 0; e = 1; f = 0;
@@ -28,18 +26,6 @@ namespace Android.Graphics
         {
             if (src == null) { Reset(); return; }
             a = src.a; b = src.b; c = src.c; d = src.d; e = src.e; f = src.f;
-        }
-
-        public void GetValues(float[] values)
-        {
-            values[0] = a; values[1] = b; values[2] = c;
-            values[3] = d; values[4] = e; values[5] = f;
-            values[6] = 0; values[7] = 0; values[8] = 1;
-        }
-
-        public void SetValues(float[] values)
-        {
-            a = values[0]; b = values[1]; c = values[2]; d = values[3]; e = values[4]; f = values[5];
         }
 
         // this = m * this (post) or this * m (pre)
@@ -70,20 +56,9 @@ namespace Android.Graphics
 
         public void SetScale(float sx, float sy) { Reset(); a = sx; e = sy; }
 
-        public void SetScale(float sx, float sy, float px, float py) { Reset(); a = sx; e = sy; c = px - sx * px; f = py - sy * py; }
-
         public void SetTranslate(float dx, float dy) { Reset(); c = dx; f = dy; }
 
-        public void SetRotate(float degrees) => SetRotate(degrees, 0, 0);
-
-        public void SetRotate(float degrees, float px, float py)
-        {
-            Rotation(degrees, px, py, out a, out b, out c, out d, out e, out f);
-        }
-
         public bool PostScale(float sx, float sy) { Post(sx, 0, 0, 0, sy, 0); return true; }
-
-        public bool PostScale(float sx, float sy, float px, float py) { Post(sx, 0, px - sx * px, 0, sy, py - sy * py); return true; }
 
         public bool PostTranslate(float dx, float dy) { Post(1, 0, dx, 0, 1, dy); return true; }
 
@@ -98,11 +73,7 @@ namespace Android.Graphics
 
         public bool PreScale(float sx, float sy) { Pre(sx, 0, 0, 0, sy, 0); return true; }
 
-        public bool PreScale(float sx, float sy, float px, float py) { Pre(sx, 0, px - sx * px, 0, sy, py - sy * py); return true; }
-
         public bool PreTranslate(float dx, float dy) { Pre(1, 0, dx, 0, 1, dy); return true; }
-
-        public bool PreRotate(float degrees) => PreRotate(degrees, 0, 0);
 
         public bool PreRotate(float degrees, float px, float py)
         {
@@ -110,8 +81,6 @@ namespace Android.Graphics
             Pre(ra, rb, rc, rd, re, rf);
             return true;
         }
-
-        public bool PostConcat(Matrix other) { Post(other.a, other.b, other.c, other.d, other.e, other.f); return true; }
 
         public bool PreConcat(Matrix other) { Pre(other.a, other.b, other.c, other.d, other.e, other.f); return true; }
 
@@ -147,7 +116,5 @@ namespace Android.Graphics
             rect.Bottom = Math.Max(Math.Max(pts[1], pts[3]), Math.Max(pts[5], pts[7]));
             return b == 0 && d == 0 || a == 0 && e == 0;
         }
-
-        public override string ToString() => $"Matrix{{[{a}, {b}, {c}][{d}, {e}, {f}][0, 0, 1]}}";
     }
 }

@@ -23,8 +23,6 @@ namespace Android.Graphics
 
         public int Duration() => duration;
 
-        public bool IsOpaque => false;
-
         public int Time { get; private set; }
 
         public int DrawCount { get; private set; }
@@ -66,15 +64,5 @@ namespace Android.Graphics
         }
 
         public static Task<Movie> DecodeStreamAsync(Stream stream) => Task.Run(() => DecodeStream(stream));
-
-        public static Movie DecodeFile(string pathName)
-        {
-            if (string.IsNullOrEmpty(pathName) || !File.Exists(pathName))
-                return null;
-            var bytes = File.ReadAllBytes(pathName);
-            return DecodeByteArray(bytes, 0, bytes.Length);
-        }
-
-        public static Task<Movie> DecodeFileAsync(string pathName) => Task.Run(() => DecodeFile(pathName));
     }
 }

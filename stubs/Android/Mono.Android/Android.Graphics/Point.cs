@@ -13,25 +13,9 @@ namespace Android.Graphics
             Y = y;
         }
 
-        public Point(Point src) : this(src.X, src.Y)
-        {
-        }
-
         public int X { get; set; }
 
         public int Y { get; set; }
-
-        public void Set(int x, int y)
-        {
-            X = x;
-            Y = y;
-        }
-
-        public void Offset(int dx, int dy)
-        {
-            X += dx;
-            Y += dy;
-        }
 
         public override bool Equals(object obj) => obj is Point other && other.X == X && other.Y == Y;
 

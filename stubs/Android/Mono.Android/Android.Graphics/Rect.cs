@@ -14,10 +14,6 @@ namespace Android.Graphics
             Set(left, top, right, bottom);
         }
 
-        public Rect(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom)
-        {
-        }
-
         public int Left { get; set; }
 
         public int Top { get; set; }
@@ -30,55 +26,12 @@ namespace Android.Graphics
 
         public int Height() => Bottom - Top;
 
-        public int CenterX() => (Left + Right) >> 1;
-
-        public int CenterY() => (Top + Bottom) >> 1;
-
-        public bool IsEmpty => Left >= Right || Top >= Bottom;
-
         public void Set(int left, int top, int right, int bottom)
         {
             Left = left;
             Top = top;
             Right = right;
             Bottom = bottom;
-        }
-
-        public void Set(Rect src) => Set(src.Left, src.Top, src.Right, src.Bottom);
-
-        public void SetEmpty() => Set(0, 0, 0, 0);
-
-        public void Offset(int dx, int dy)
-        {
-            Left += dx; Right += dx; Top += dy; Bottom += dy;
-        }
-
-        public void Inset(int dx, int dy)
-        {
-            Left += dx; Right -= dx; Top += dy; Bottom -= dy;
-        }
-
-        public bool Contains(int x, int y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
-
-        public bool Contains(Rect r) => Left < Right && Top < Bottom && Left <= r.Left && Top <= r.Top && Right >= r.Right && Bottom >= r.Bottom;
-
-        public bool Intersect(Rect r)
-        {
-            if (!Intersects(r.Left, r.Top, r.Right, r.Bottom))
-                return false;
-            Set(Math.Max(Left, r.Left), Math.Max(Top, r.Top), Math.Min(Right, r.Right), Math.Min(Bottom, r.Bottom));
-            return true;
-        }
-
-        public bool Intersects(int left, int top, int right, int bottom) => Left < right && left < Right && Top < bottom && top < Bottom;
-
-        public static bool Intersects(Rect a, Rect b) => a.Intersects(b.Left, b.Top, b.Right, b.Bottom);
-
-        public void Union(Rect r)
-        {
-            if (r.IsEmpty) return;
-            if (IsEmpty) { Set(r); return; }
-            Set(Math.Min(Left, r.Left), Math.Min(Top, r.Top), Math.Max(Right, r.Right), Math.Max(Bottom, r.Bottom));
         }
 
         public override bool Equals(object obj) => obj is Rect r && r.Left == Left && r.Top == Top && r.Right == Right && r.Bottom == Bottom;

@@ -28,12 +28,6 @@ namespace Android.Graphics
 
         public float Height() => Bottom - Top;
 
-        public float CenterX() => (Left + Right) / 2;
-
-        public float CenterY() => (Top + Bottom) / 2;
-
-        public bool IsEmpty => Left >= Right || Top >= Bottom;
-
         public void Set(float left, float top, float right, float bottom)
         {
             Left = left;
@@ -41,8 +35,6 @@ namespace Android.Graphics
             Right = right;
             Bottom = bottom;
         }
-
-        public bool Contains(float x, float y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
 
         public override string ToString() => $"RectF({Left}, {Top}, {Right}, {Bottom})";
     }

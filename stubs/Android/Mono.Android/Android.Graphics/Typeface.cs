@@ -30,21 +30,7 @@ namespace Android.Graphics
 
         public TypefaceStyle Style { get; }
 
-        public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
-
-        public bool IsItalic => (Style & TypefaceStyle.Italic) != 0;
-
         public static Typeface Default { get; } = new Typeface("sans-serif", null, TypefaceStyle.Normal);
-        public static Typeface DefaultBold { get; } = new Typeface("sans-serif", null, TypefaceStyle.Bold);
-        public static Typeface SansSerif { get; } = new Typeface("sans-serif", null, TypefaceStyle.Normal);
-        public static Typeface Serif { get; } = new Typeface("serif", null, TypefaceStyle.Normal);
-        public static Typeface Monospace { get; } = new Typeface("monospace", null, TypefaceStyle.Normal);
-
-        public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName ?? "sans-serif", null, style);
-
-        public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.FamilyName ?? "sans-serif", family?.File, style);
-
-        public static Typeface DefaultFromStyle(TypefaceStyle style) => Create(Default, style);
 
         /// <summary>A typeface of a font file; the file must exist.</summary>
         public static Typeface CreateFromFile(string path)
