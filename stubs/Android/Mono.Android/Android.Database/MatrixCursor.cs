@@ -18,10 +18,6 @@ namespace Android.Database
             columns = columnNames ?? Array.Empty<string>();
         }
 
-        public MatrixCursor(string[] columnNames, int initialCapacity) : this(columnNames)
-        {
-        }
-
         public void AddRow(object[] columnValues)
         {
             if (columnValues.Length != columns.Length)
@@ -29,29 +25,11 @@ namespace Android.Database
             rows.Add((object[])columnValues.Clone());
         }
 
-        public void AddRow(IEnumerable<object> columnValues) => AddRow(columnValues.ToArray());
-
         public int Count => rows.Count;
 
-        public int Position => position;
+        bool closed;
 
-        public int ColumnCount => columns.Length;
-
-        public string[] GetColumnNames() => (string[])columns.Clone();
-
-        public bool IsFirst => position == 0 && rows.Count > 0;
-
-        public bool IsLast => rows.Count > 0 && position == rows.Count - 1;
-
-        public bool IsBeforeFirst => rows.Count == 0 || position == -1;
-
-        public bool IsAfterLast => rows.Count == 0 || position == rows.Count;
-
-        public bool IsClosed { get; private set; }
-
-        public bool Move(int offset) => MoveToPosition(position + offset);
-
-        public bool MoveToPosition(int newPosition)
+        bool MoveToPosition(int newPosition)
         {
             if (newPosition >= rows.Count)
             {
@@ -69,11 +47,7 @@ namespace Android.Database
 
         public bool MoveToFirst() => MoveToPosition(0);
 
-        public bool MoveToLast() => MoveToPosition(rows.Count - 1);
-
         public bool MoveToNext() => MoveToPosition(position + 1);
-
-        public bool MoveToPrevious() => MoveToPosition(position - 1);
 
         public int GetColumnIndex(string columnName)
         {
@@ -83,19 +57,9 @@ namespace Android.Database
             return -1;
         }
 
-        public int GetColumnIndexOrThrow(string columnName)
-        {
-            int index = GetColumnIndex(columnName);
-            if (index < 0)
-                throw new ArgumentException("column '" + columnName + "' does not exist");
-            return index;
-        }
-
-        public string GetColumnName(int columnIndex) => columns[columnIndex];
-
         object Value(int columnIndex)
         {
-            if (IsClosed)
+            if (closed)
                 throw new InvalidOperationException("the cursor is closed");
             if (position < 0 || position >= rows.Count)
                 throw new IndexOutOfRangeException("Index " + position + " requested, with a size of " + rows.Count);
@@ -128,8 +92,6 @@ namespace Android.Database
             };
         }
 
-        public short GetShort(int columnIndex) => (short)GetLong(columnIndex);
-
         public int GetInt(int columnIndex) => (int)GetLong(columnIndex);
 
         public long GetLong(int columnIndex)
@@ -141,15 +103,7 @@ namespace Android.Database
             return (long)Number(columnIndex);
         }
 
-        public float GetFloat(int columnIndex) => (float)Number(columnIndex);
-
-        public double GetDouble(int columnIndex) => Number(columnIndex);
-
-        public byte[] GetBlob(int columnIndex) => Value(columnIndex) as byte[];
-
-        public bool IsNull(int columnIndex) => Value(columnIndex) == null;
-
-        public void Close() => IsClosed = true;
+        public void Close() => closed = true;
 
         protected override void Dispose(bool disposing)
         {

@@ -51,14 +51,6 @@ namespace Android.Graphics
 
         public Align TextAlign { get; set; } = Align.Left;
 
-        public Typeface Typeface { get; set; }
-
-        Style style = Style.Fill;
-
-        public void SetStyle(Style value) => style = value ?? Style.Fill;
-
-        public Style GetStyle() => style;
-
         public Xfermode Xfermode { get; private set; }
 
         public Xfermode SetXfermode(Xfermode xfermode)
@@ -90,15 +82,6 @@ namespace Android.Graphics
             Align(string name) { Name = name; }
             public string Name { get; }
             public static Align Left { get; } = new Align("LEFT");
-            public override string ToString() => Name;
-        }
-
-        public sealed partial class Style : Java.Lang.Object
-        {
-            Style(string name) { Name = name; }
-            public string Name { get; }
-            public static Style Fill { get; } = new Style("FILL");
-            public static Style Stroke { get; } = new Style("STROKE");
             public override string ToString() => Name;
         }
     }

@@ -110,7 +110,8 @@ namespace Android.Media
                 return maxima.TryGetValue(streamType, out int v) ? v : 0;
         }
 
-        public int GetStreamMinVolume(Stream streamType) => streamType == Stream.VoiceCall ? 1 : 0;
+        // The lowest level of a stream (a call can not be muted).
+        static int MinVolume(Stream streamType) => streamType == Stream.VoiceCall ? 1 : 0;
 
         public void SetStreamVolume(Stream streamType, int index, VolumeNotificationFlags flags)
         {
@@ -119,13 +120,11 @@ namespace Android.Media
             {
                 if (!maxima.TryGetValue(streamType, out int max))
                     return;
-                volumes[streamType] = Math.Clamp(index, GetStreamMinVolume(streamType), max);
+                volumes[streamType] = Math.Clamp(index, MinVolume(streamType), max);
                 // On a phone, ring volume 0 puts the ringer into vibrate, and a ring volume > 0 back to normal.
                 if (streamType == Stream.Ring && (flags & VolumeNotificationFlags.AllowRingerModes) != 0)
                     ringerMode = volumes[streamType] == 0 ? RingerMode.Vibrate : RingerMode.Normal;
             }
         }
-
-        public bool IsMusicActive { get; internal set; }
     }
 }

@@ -17,11 +17,6 @@ namespace Android.Media
             void OnCompletion(MediaPlayer mp);
         }
 
-        public partial interface IOnPreparedListener
-        {
-            void OnPrepared(MediaPlayer mp);
-        }
-
         enum State { Idle, Initialized, Prepared, Started, Paused, Stopped, Completed, End }
 
         State state = State.Idle;
@@ -30,7 +25,6 @@ namespace Android.Media
         int basePosition;
         readonly Stopwatch clock = new Stopwatch();
         IOnCompletionListener completionListener;
-        IOnPreparedListener preparedListener;
         Timer completionTimer;
         SynchronizationContext context;
 
@@ -38,26 +32,7 @@ namespace Android.Media
         {
         }
 
-        public event EventHandler Completion;
-
-        public event EventHandler Prepared;
-
-        /// <summary>The file or uri being played (for the host and tests).</summary>
-        public string DataSource => source;
-
-        public bool Looping { get; set; }
-
         public bool IsPlaying => state == State.Started;
-
-        public float LeftVolume { get; private set; } = 1f;
-
-        public float RightVolume { get; private set; } = 1f;
-
-        public void SetVolume(float leftVolume, float rightVolume)
-        {
-            LeftVolume = leftVolume;
-            RightVolume = rightVolume;
-        }
 
         public int CurrentPosition
         {
@@ -74,9 +49,7 @@ namespace Android.Media
 
         public void SetOnCompletionListener(IOnCompletionListener listener) => completionListener = listener;
 
-        public void SetOnPreparedListener(IOnPreparedListener listener) => preparedListener = listener;
-
-        public void SetDataSource(string path)
+        void SetDataSource(string path)
         {
             if (state != State.Idle)
                 throw new InvalidOperationException("setDataSource called in state " + state);
@@ -84,15 +57,13 @@ namespace Android.Media
             state = State.Initialized;
         }
 
-        public void SetDataSource(Android.Content.Context context, Android.Net.Uri uri)
+        void SetDataSource(Android.Content.Context context, Android.Net.Uri uri)
         {
             string path = uri.Scheme == null || uri.Scheme == "file" ? uri.Path : uri.ToString();
             if (uri.Scheme == "content")
                 path = new Android.Content.ContentResolver(context).FileOf(uri) ?? path;
             SetDataSource(path);
         }
-
-        public Task SetDataSourceAsync(string path) => Task.Run(() => SetDataSource(path));
 
         public Task SetDataSourceAsync(Android.Content.Context context, Android.Net.Uri uri) => Task.Run(() => SetDataSource(context, uri));
 
@@ -104,11 +75,7 @@ namespace Android.Media
             basePosition = 0;
             clock.Reset();
             state = State.Prepared;
-            preparedListener?.OnPrepared(this);
-            Prepared?.Invoke(this, EventArgs.Empty);
         }
-
-        public void PrepareAsync() => Prepare();
 
         static int MeasureDuration(string path)
         {
@@ -185,7 +152,6 @@ namespace Android.Media
         {
             Reset();
             completionListener = null;
-            preparedListener = null;
             state = State.End;
         }
 
@@ -210,18 +176,10 @@ namespace Android.Media
             {
                 if (state != State.Started)
                     return;
-                if (Looping)
-                {
-                    basePosition = 0;
-                    clock.Restart();
-                    ScheduleCompletion();
-                    return;
-                }
                 basePosition = duration;
                 clock.Reset();
                 state = State.Completed;
                 completionListener?.OnCompletion(this);
-                Completion?.Invoke(this, EventArgs.Empty);
             }
             if (context != null)
                 context.Post(_ => Run(), null);

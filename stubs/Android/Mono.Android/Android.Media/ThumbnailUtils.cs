@@ -7,19 +7,16 @@ namespace Android.Media
 {
     public partial class ThumbnailUtils : Java.Lang.Object
     {
-        public static Graphics.Bitmap CreateVideoThumbnail(string filePath, Android.Provider.ThumbnailKind kind)
+        static Graphics.Bitmap CreateVideoThumbnail(string filePath, Android.Provider.ThumbnailKind kind)
         {
             var bitmap = Graphics.BitmapFactory.DecodeFile(filePath);
             if (bitmap == null)
                 return null;
             int max = kind == Android.Provider.ThumbnailKind.MicroKind ? 96 : 512;
-            return ExtractThumbnail(bitmap, Math.Min(max, bitmap.Width), Math.Min(max, bitmap.Height));
+            return Graphics.Bitmap.CreateScaledBitmap(bitmap, Math.Min(max, bitmap.Width), Math.Min(max, bitmap.Height), true);
         }
 
         public static Task<Graphics.Bitmap> CreateVideoThumbnailAsync(string filePath, Android.Provider.ThumbnailKind kind)
             => Task.Run(() => CreateVideoThumbnail(filePath, kind));
-
-        public static Graphics.Bitmap ExtractThumbnail(Graphics.Bitmap source, int width, int height)
-            => source == null ? null : Graphics.Bitmap.CreateScaledBitmap(source, width, height, true);
     }
 }

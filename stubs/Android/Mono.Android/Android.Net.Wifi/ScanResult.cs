@@ -1,4 +1,5 @@
-// Stand-in of Mono.Android: Android.Net.Wifi.ScanResult, one network of a Wi-Fi scan (an entry of device.json "wifi": {"scan": [...]}).
+// Stand-in of Mono.Android: Android.Net.Wifi.ScanResult, one network of a Wi-Fi scan (an entry of device.json
+// "wifi": {"scan": [{"ssid", "level", "capabilities"}]}).
 using System.Text.Json.Nodes;
 
 namespace Android.Net.Wifi
@@ -8,22 +9,16 @@ namespace Android.Net.Wifi
         internal ScanResult(JsonNode entry)
         {
             Ssid = entry?["ssid"]?.ToString();
-            Bssid = entry?["bssid"]?.ToString();
             Capabilities = entry?["capabilities"]?.ToString() ?? "";
             Level = entry?["level"] is JsonValue l && l.TryGetValue(out int level) ? level : -127;
-            Frequency = entry?["frequency"] is JsonValue f && f.TryGetValue(out int freq) ? freq : 2412;
         }
 
         public string Ssid { get; set; }
-
-        public string Bssid { get; set; }
 
         public string Capabilities { get; set; }
 
         public int Level { get; set; }
 
-        public int Frequency { get; set; }
-
-        public override string ToString() => "SSID: " + Ssid + ", BSSID: " + Bssid + ", capabilities: " + Capabilities + ", level: " + Level;
+        public override string ToString() => "SSID: " + Ssid + ", capabilities: " + Capabilities + ", level: " + Level;
     }
 }

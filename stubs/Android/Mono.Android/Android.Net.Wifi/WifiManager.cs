@@ -42,8 +42,6 @@ namespace Android.Net.Wifi
 
         public bool IsWifiEnabled => Enabled;
 
-        public WifiState WifiState => Enabled ? WifiState.Enabled : WifiState.Disabled;
-
         public bool SetWifiEnabled(bool value)
         {
             lock (typeof(WifiManager))
@@ -74,26 +72,8 @@ namespace Android.Net.Wifi
             {
                 string ssid = ConnectedSsid;
                 var entry = ssid == null ? null : Scan().FirstOrDefault(n => n["ssid"]?.ToString() == ssid);
-                return new WifiInfo(ssid, entry == null ? (ssid == null ? -127 : -50) : new ScanResult(entry).Level, entry?["bssid"]?.ToString());
+                return new WifiInfo(ssid, entry == null ? (ssid == null ? -127 : -50) : new ScanResult(entry).Level);
             }
         }
-
-        /// <summary>The signal level 0..numLevels-1 of an RSSI (-100 dBm and below is 0, -55 and above the top).</summary>
-        public static int CalculateSignalLevel(int rssi, int numLevels)
-        {
-            const int min = -100, max = -55;
-            if (rssi <= min) return 0;
-            if (rssi >= max) return numLevels - 1;
-            return (int)((float)(rssi - min) * (numLevels - 1) / (max - min));
-        }
-    }
-
-    public enum WifiState
-    {
-        Disabling = 0,
-        Disabled = 1,
-        Enabling = 2,
-        Enabled = 3,
-        Unknown = 4,
     }
 }

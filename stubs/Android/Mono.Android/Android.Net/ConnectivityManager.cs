@@ -26,8 +26,6 @@ namespace Android.Net
 
     public partial class ConnectivityManager : Java.Lang.Object
     {
-        public const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
-
         /// <summary>Created by Context.GetSystemService(Context.ConnectivityService).</summary>
         internal ConnectivityManager()
         {
@@ -51,12 +49,6 @@ namespace Android.Net
                 var transport = ActiveTransport();
                 return transport == null ? null : new Network(transport.Value);
             }
-        }
-
-        public Network[] GetAllNetworks()
-        {
-            var network = ActiveNetwork;
-            return network == null ? new Network[0] : new[] { network };
         }
 
         public NetworkCapabilities GetNetworkCapabilities(Network network)

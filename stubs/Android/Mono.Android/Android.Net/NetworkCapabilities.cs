@@ -3,8 +3,6 @@ namespace Android.Net
 {
     public sealed partial class NetworkCapabilities : Java.Lang.Object
     {
-        public const int NetCapabilityInternet = 12;
-
         readonly TransportType transport;
 
         internal NetworkCapabilities(TransportType transport)
@@ -13,7 +11,5 @@ namespace Android.Net
         }
 
         public bool HasTransport(TransportType transportType) => transportType == transport;
-
-        public bool HasCapability(int capability) => capability == NetCapabilityInternet;
     }
 }

@@ -9,13 +9,5 @@ namespace Android.Net
         }
 
         public ConnectivityType Type { get; }
-
-        public string TypeName => Type == ConnectivityType.Wifi ? "WIFI" : "MOBILE";
-
-        public bool IsConnected => true;
-
-        public bool IsConnectedOrConnecting => true;
-
-        public bool IsAvailable => true;
     }
 }

@@ -7,10 +7,8 @@ using System.Text;
 
 namespace Android.Net
 {
-    public abstract partial class Uri : Java.Lang.Object, IComparable, Android.OS.IParcelable
+    public abstract partial class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
-        public static readonly Uri Empty = Parse("");
-
         internal Uri()
         {
         }
@@ -19,56 +17,17 @@ namespace Android.Net
 
         public abstract string SchemeSpecificPart { get; }
 
-        public abstract string EncodedSchemeSpecificPart { get; }
-
         public abstract string Authority { get; }
-
-        public abstract string EncodedAuthority { get; }
 
         public abstract string Host { get; }
 
-        public abstract int Port { get; }
-
         public abstract string Path { get; }
-
-        public abstract string EncodedPath { get; }
-
-        public abstract string Query { get; }
-
-        public abstract string EncodedQuery { get; }
-
-        public abstract string Fragment { get; }
-
-        public abstract string EncodedFragment { get; }
 
         public abstract IList<string> PathSegments { get; }
 
         public abstract string LastPathSegment { get; }
 
-        public abstract bool IsHierarchical { get; }
-
-        public bool IsOpaque => !IsHierarchical;
-
-        public bool IsAbsolute => Scheme != null;
-
-        public bool IsRelative => Scheme == null;
-
         public abstract Builder BuildUpon();
-
-        public string GetQueryParameter(string key)
-        {
-            foreach (var pair in (EncodedQuery ?? "").Split('&', StringSplitOptions.RemoveEmptyEntries))
-            {
-                int eq = pair.IndexOf('=');
-                string name = Decode(eq < 0 ? pair : pair.Substring(0, eq));
-                if (name == key)
-                    return eq < 0 ? "" : Decode(pair.Substring(eq + 1).Replace('+', ' '));
-            }
-            return null;
-        }
-
-        public ICollection<string> QueryParameterNames =>
-            (EncodedQuery ?? "").Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => Decode(p.Split('=')[0])).Distinct().ToList();
 
         public static Uri Parse(string uriString)
         {
@@ -88,16 +47,9 @@ namespace Android.Net
             return new Builder().Scheme("file").Authority("").Path(path).Build();
         }
 
-        public static Uri FromParts(string scheme, string ssp, string fragment)
-        {
-            return Parse(scheme + ":" + Encode(ssp, "/:@") + (fragment == null ? "" : "#" + Encode(fragment)));
-        }
-
         public static Uri WithAppendedPath(Uri baseUri, string pathSegment) => baseUri.BuildUpon().AppendEncodedPath(pathSegment).Build();
 
         public static string Decode(string s) => s == null ? null : System.Uri.UnescapeDataString(s);
-
-        public static string Encode(string s) => Encode(s, null);
 
         public static string Encode(string s, string allow)
         {
@@ -114,8 +66,6 @@ namespace Android.Net
             }
             return sb.ToString();
         }
-
-        public int CompareTo(object obj) => string.CompareOrdinal(ToString(), obj?.ToString());
 
         public override bool Equals(object obj) => obj is Uri other && other.ToString() == ToString();
 
@@ -168,10 +118,10 @@ namespace Android.Net
             }
 
             public override string Scheme => scheme;
+
             public override string SchemeSpecificPart => Decode(ssp);
-            public override string EncodedSchemeSpecificPart => ssp;
+
             public override string Authority => Decode(authority);
-            public override string EncodedAuthority => authority;
 
             public override string Host
             {
@@ -187,23 +137,7 @@ namespace Android.Net
                 }
             }
 
-            public override int Port
-            {
-                get
-                {
-                    if (authority == null) return -1;
-                    int colon = authority.LastIndexOf(':');
-                    return colon >= 0 && int.TryParse(authority.Substring(colon + 1), out int port) ? port : -1;
-                }
-            }
-
             public override string Path => hierarchical ? Decode(path) : null;
-            public override string EncodedPath => hierarchical ? path : null;
-            public override string Query => Decode(query);
-            public override string EncodedQuery => query;
-            public override string Fragment => Decode(fragment);
-            public override string EncodedFragment => fragment;
-            public override bool IsHierarchical => hierarchical;
 
             public override IList<string> PathSegments =>
                 (path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Decode).ToList();
@@ -214,7 +148,7 @@ namespace Android.Net
             {
                 var builder = new Builder().Scheme(scheme);
                 if (!hierarchical)
-                    return builder.OpaquePart(Decode(ssp)).Fragment(Fragment);
+                    return builder.OpaquePart(Decode(ssp)).EncodedFragment(fragment);
                 if (authority != null)
                     builder.EncodedAuthority(authority);
                 return builder.EncodedPath(path).EncodedQuery(query).EncodedFragment(fragment);
@@ -231,8 +165,6 @@ namespace Android.Net
             public Builder Scheme(string value) { scheme = value; return this; }
 
             public Builder OpaquePart(string value) { opaquePart = Encode(value, "/:@"); return this; }
-
-            public Builder EncodedOpaquePart(string value) { opaquePart = value; return this; }
 
             public Builder Authority(string value) { authority = Encode(value, ":@[]"); opaquePart = null; return this; }
 
@@ -256,20 +188,7 @@ namespace Android.Net
                 return this;
             }
 
-            public Builder Query(string value) { query = Encode(value, "=&"); return this; }
-
             public Builder EncodedQuery(string value) { query = value; return this; }
-
-            public Builder AppendQueryParameter(string key, string value)
-            {
-                string pair = Encode(key) + "=" + Encode(value);
-                query = string.IsNullOrEmpty(query) ? pair : query + "&" + pair;
-                return this;
-            }
-
-            public Builder ClearQuery() { query = null; return this; }
-
-            public Builder Fragment(string value) { fragment = Encode(value); return this; }
 
             public Builder EncodedFragment(string value) { fragment = value; return this; }
 

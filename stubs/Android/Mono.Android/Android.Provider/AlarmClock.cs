@@ -4,6 +4,5 @@ namespace Android.Provider
     public sealed partial class AlarmClock : Java.Lang.Object
     {
         public const string ActionShowAlarms = "android.intent.action.SHOW_ALARMS";
-        public const string ActionSetAlarm = "android.intent.action.SET_ALARM";
     }
 }

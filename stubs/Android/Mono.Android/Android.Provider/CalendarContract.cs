@@ -4,8 +4,6 @@ namespace Android.Provider
 {
     public sealed partial class CalendarContract : Java.Lang.Object
     {
-        public const string Authority = "com.android.calendar";
-
         public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://com.android.calendar");
 
         public sealed partial class Calendars : Java.Lang.Object
@@ -18,28 +16,12 @@ namespace Android.Provider
                 public const string CalendarDisplayName = "calendar_displayName";
                 public const string AccountName = "account_name";
                 public const string AccountType = "account_type";
-                public const string CalendarColor = "calendar_color";
-                public const string Visible = "visible";
             }
         }
 
         public sealed partial class Events : Java.Lang.Object
         {
             public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://com.android.calendar/events");
-
-            public static partial class InterfaceConsts
-            {
-                public const string Id = "_id";
-                public const string CalendarId = "calendar_id";
-                public const string Title = "title";
-                public const string Description = "description";
-                public const string EventLocation = "eventLocation";
-                public const string Dtstart = "dtstart";
-                public const string Dtend = "dtend";
-                public const string AllDay = "allDay";
-                public const string EventColor = "eventColor";
-                public const string EventTimezone = "eventTimezone";
-            }
         }
 
         public sealed partial class Instances : Java.Lang.Object
@@ -51,19 +33,14 @@ namespace Android.Provider
             public const string Begin = "begin";
             public const string End = "end";
             public const string StartDay = "startDay";
-            public const string EndDay = "endDay";
-            public const string StartMinute = "startMinute";
-            public const string EndMinute = "endMinute";
 
             public static partial class InterfaceConsts
             {
-                public const string Id = "_id";
                 public const string CalendarId = "calendar_id";
                 public const string CalendarDisplayName = "calendar_displayName";
                 public const string Title = "title";
                 public const string AllDay = "allDay";
                 public const string EventColor = "eventColor";
-                public const string EventLocation = "eventLocation";
             }
         }
     }

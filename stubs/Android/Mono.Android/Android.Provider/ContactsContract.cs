@@ -4,17 +4,11 @@ namespace Android.Provider
 {
     public partial class ContactsContract : Java.Lang.Object
     {
-        public const string Authority = "com.android.contacts";
-
-        public static Android.Net.Uri AuthorityUri { get; } = Android.Net.Uri.Parse("content://" + Authority);
-
         public sealed partial class Contacts : Java.Lang.Object
         {
             public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://com.android.contacts/contacts");
 
             public static Android.Net.Uri ContentLookupUri { get; } = Android.Net.Uri.Parse("content://com.android.contacts/contacts/lookup");
-
-            public const string ContentType = "vnd.android.cursor.dir/contact";
 
             public const string ContentItemType = "vnd.android.cursor.item/contact";
 
@@ -32,19 +26,13 @@ namespace Android.Provider
                 public const string DisplayName = "display_name";
                 public const string LookupKey = "lookup";
                 public const string Starred = "starred";
-                public const string PhotoUri = "photo_uri";
                 public const string PhotoThumbnailUri = "photo_thumb_uri";
-                public const string HasPhoneNumber = "has_phone_number";
             }
         }
 
         public sealed partial class RawContacts : Java.Lang.Object
         {
-            public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://com.android.contacts/raw_contacts");
-
             public const string ContentType = "vnd.android.cursor.dir/raw_contact";
-
-            public const string ContentItemType = "vnd.android.cursor.item/raw_contact";
         }
     }
 }

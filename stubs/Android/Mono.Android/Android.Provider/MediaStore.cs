@@ -1,5 +1,6 @@
 // Stand-in of Mono.Android: Android.Provider.MediaStore (and ThumbnailKind, VideoThumbnailKind), the media
-// provider's uris, columns and thumbnail helpers. Its rows are the files under the device folder's sdcard/.
+// provider's uris, columns and thumbnail helpers. Its rows are the files under the device folder's sdcard/
+// (see Android.Content.ContentResolver).
 using System;
 
 namespace Android.Provider
@@ -20,52 +21,13 @@ namespace Android.Provider
 
     public sealed partial class MediaStore : Java.Lang.Object
     {
-        public const string Authority = "media";
-
-        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
-
         public partial interface IMediaColumns
         {
-            public const string Id = "_id";
-            public const string Data = "_data";
             public const string DisplayName = "_display_name";
-            public const string Size = "_size";
-            public const string MimeType = "mime_type";
         }
 
-        /// <summary>The columns of a media row (MediaStore.MediaColumns).</summary>
-        public static partial class MediaColumns
-        {
-            public const string Id = "_id";
-            public const string Data = "_data";
-            public const string DisplayName = "_display_name";
-            public const string Size = "_size";
-            public const string MimeType = "mime_type";
-            public const string Title = "title";
-            public const string DateAdded = "date_added";
-            public const string DateModified = "date_modified";
-            public const string DateTaken = "datetaken";
-            public const string BucketDisplayName = "bucket_display_name";
-            public const string BucketId = "bucket_id";
-        }
-
-        /// <summary>The media columns, as the binding exposes them on each table.</summary>
-        public static partial class InterfaceConsts
-        {
-            public const string Id = MediaColumns.Id;
-            public const string Data = MediaColumns.Data;
-            public const string DisplayName = MediaColumns.DisplayName;
-            public const string Size = MediaColumns.Size;
-            public const string MimeType = MediaColumns.MimeType;
-            public const string Title = MediaColumns.Title;
-            public const string DateAdded = MediaColumns.DateAdded;
-            public const string DateModified = MediaColumns.DateModified;
-            public const string DateTaken = MediaColumns.DateTaken;
-            public const string BucketDisplayName = MediaColumns.BucketDisplayName;
-            public const string BucketId = MediaColumns.BucketId;
-        }
-
-        internal static Graphics.Bitmap Thumbnail(Android.Content.ContentResolver cr, Android.Net.Uri table, long id, int kind)
+        /// <summary>The image of a media row scaled to the kind (micro 96 px, mini 512 px), or null.</summary>
+        static Graphics.Bitmap Thumbnail(Android.Content.ContentResolver cr, Android.Net.Uri table, long id, int kind)
         {
             var bitmap = cr.DecodeMedia(Android.Content.ContentUris.WithAppendedId(table, id));
             if (bitmap == null)
@@ -81,18 +43,13 @@ namespace Android.Provider
             {
                 public static Android.Net.Uri ExternalContentUri { get; } = Android.Net.Uri.Parse("content://media/external/images/media");
 
-                public static Android.Net.Uri InternalContentUri { get; } = Android.Net.Uri.Parse("content://media/internal/images/media");
-
                 public static partial class InterfaceConsts
                 {
-                    public const string Id = MediaColumns.Id;
-                    public const string Data = MediaColumns.Data;
-                    public const string DisplayName = MediaColumns.DisplayName;
-                    public const string Size = MediaColumns.Size;
-                    public const string MimeType = MediaColumns.MimeType;
-                    public const string DateAdded = MediaColumns.DateAdded;
-                    public const string DateTaken = MediaColumns.DateTaken;
-                    public const string BucketDisplayName = MediaColumns.BucketDisplayName;
+                    public const string Id = "_id";
+                    public const string DisplayName = "_display_name";
+                    public const string Size = "_size";
+                    public const string DateTaken = "datetaken";
+                    public const string BucketDisplayName = "bucket_display_name";
                 }
 
                 /// <summary>The decoded image of a media/file uri (throws when there is no such file, as a failed open does).</summary>
@@ -118,14 +75,11 @@ namespace Android.Provider
 
                 public static partial class InterfaceConsts
                 {
-                    public const string Id = MediaColumns.Id;
-                    public const string Data = MediaColumns.Data;
-                    public const string DisplayName = MediaColumns.DisplayName;
-                    public const string Size = MediaColumns.Size;
-                    public const string MimeType = MediaColumns.MimeType;
-                    public const string DateAdded = MediaColumns.DateAdded;
-                    public const string DateTaken = MediaColumns.DateTaken;
-                    public const string BucketDisplayName = MediaColumns.BucketDisplayName;
+                    public const string Id = "_id";
+                    public const string DisplayName = "_display_name";
+                    public const string Size = "_size";
+                    public const string DateTaken = "datetaken";
+                    public const string BucketDisplayName = "bucket_display_name";
                 }
             }
 
@@ -145,14 +99,11 @@ namespace Android.Provider
 
                 public static partial class InterfaceConsts
                 {
-                    public const string Id = MediaColumns.Id;
-                    public const string Data = MediaColumns.Data;
-                    public const string DisplayName = MediaColumns.DisplayName;
-                    public const string Size = MediaColumns.Size;
-                    public const string MimeType = MediaColumns.MimeType;
-                    public const string DateAdded = MediaColumns.DateAdded;
-                    public const string DateTaken = MediaColumns.DateTaken;
-                    public const string BucketDisplayName = MediaColumns.BucketDisplayName;
+                    public const string Id = "_id";
+                    public const string DisplayName = "_display_name";
+                    public const string DateAdded = "date_added";
+                    public const string DateTaken = "datetaken";
+                    public const string BucketDisplayName = "bucket_display_name";
                 }
             }
         }

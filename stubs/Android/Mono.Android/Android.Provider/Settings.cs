@@ -21,13 +21,8 @@ namespace Android.Provider
         public const string ActionMemoryCardSettings = "android.settings.MEMORY_CARD_SETTINGS";
         public const string ActionBatterySaverSettings = "android.settings.BATTERY_SAVER_SETTINGS";
         public const string ActionApplicationSettings = "android.settings.APPLICATION_SETTINGS";
-        public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
         public const string ActionNotificationListenerSettings = "android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS";
         public const string ActionNotificationPolicyAccessSettings = "android.settings.NOTIFICATION_POLICY_ACCESS_SETTINGS";
-        public const string ActionManageWriteSettings = "android.settings.action.MANAGE_WRITE_SETTINGS";
-        public const string ActionManageOverlayPermission = "android.settings.action.MANAGE_OVERLAY_PERMISSION";
-        public const string ActionHomeSettings = "android.settings.HOME_SETTINGS";
-        public const string ActionManageDefaultAppsSettings = "android.settings.MANAGE_DEFAULT_APPS_SETTINGS";
 
         /// <summary>One settings table ("system", "global", "secure"): name to string value.</summary>
         internal sealed class Table
@@ -82,18 +77,6 @@ namespace Android.Provider
                 string value = Get(key);
                 return value != null && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int result) ? result : def;
             }
-
-            public long GetLong(string key, long def)
-            {
-                string value = Get(key);
-                return value != null && long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long result) ? result : def;
-            }
-
-            public float GetFloat(string key, float def)
-            {
-                string value = Get(key);
-                return value != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float result) ? result : def;
-            }
         }
 
         public sealed partial class System : Java.Lang.Object
@@ -101,11 +84,7 @@ namespace Android.Provider
             internal static readonly Table Values = new Table("system");
 
             public const string ScreenBrightness = "screen_brightness";
-            public const string ScreenBrightnessMode = "screen_brightness_mode";
-            public const string AccelerometerRotation = "accelerometer_rotation";
-            public const string UserRotation = "user_rotation";
             public const string Time1224 = "time_12_24";
-            public const string ScreenOffTimeout = "screen_off_timeout";
 
             /// <summary>Whether the app may write system settings (device.json "settings": {"canWrite": false} denies it).</summary>
             public static bool CanWrite(Android.Content.Context context)
@@ -116,32 +95,18 @@ namespace Android.Provider
 
             public static string GetString(Android.Content.ContentResolver resolver, string name) => Values.Get(name);
 
-            public static bool PutString(Android.Content.ContentResolver resolver, string name, string value) => Values.Put(name, value);
-
             public static int GetInt(Android.Content.ContentResolver cr, string name) => Values.GetInt(name);
 
             public static int GetInt(Android.Content.ContentResolver cr, string name, int def) => Values.GetInt(name, def);
 
             public static bool PutInt(Android.Content.ContentResolver cr, string name, int value) => Values.Put(name, value.ToString(CultureInfo.InvariantCulture));
-
-            public static long GetLong(Android.Content.ContentResolver cr, string name, long def) => Values.GetLong(name, def);
-
-            public static float GetFloat(Android.Content.ContentResolver cr, string name, float def) => Values.GetFloat(name, def);
         }
 
         public sealed partial class Global : Java.Lang.Object
         {
             internal static readonly Table Values = new Table("global");
 
-            public const string AirplaneModeOn = "airplane_mode_on";
-
-            public static string GetString(Android.Content.ContentResolver resolver, string name) => Values.Get(name);
-
-            public static int GetInt(Android.Content.ContentResolver cr, string name) => Values.GetInt(name);
-
             public static int GetInt(Android.Content.ContentResolver cr, string name, int def) => Values.GetInt(name, def);
-
-            public static bool PutInt(Android.Content.ContentResolver cr, string name, int value) => Values.Put(name, value.ToString(CultureInfo.InvariantCulture));
         }
 
         public sealed partial class Secure : Java.Lang.Object
@@ -149,19 +114,11 @@ namespace Android.Provider
             internal static readonly Table Values = new Table("secure");
 
             public static string GetString(Android.Content.ContentResolver resolver, string name) => Values.Get(name);
-
-            public static bool PutString(Android.Content.ContentResolver resolver, string name, string value) => Values.Put(name, value);
-
-            public static int GetInt(Android.Content.ContentResolver cr, string name) => Values.GetInt(name);
-
-            public static int GetInt(Android.Content.ContentResolver cr, string name, int def) => Values.GetInt(name, def);
         }
 
         public sealed partial class Panel : Java.Lang.Object
         {
             public const string ActionWifi = "android.settings.panel.action.WIFI";
-            public const string ActionInternetConnectivity = "android.settings.panel.action.INTERNET_CONNECTIVITY";
-            public const string ActionVolume = "android.settings.panel.action.VOLUME";
         }
 
         public partial class SettingNotFoundException : Exception

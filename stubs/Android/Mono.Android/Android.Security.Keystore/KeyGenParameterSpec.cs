@@ -39,8 +39,6 @@ namespace Android.Security.Keystore
         /// <summary>The allowed authenticators (KeyProperties.AuthDeviceCredential | AuthBiometricStrong).</summary>
         public int UserAuthenticationType { get; private set; } = KeyProperties.AuthBiometricStrong;
 
-        public int KeySize { get; private set; } = -1;
-
         public sealed partial class Builder : Java.Lang.Object
         {
             readonly KeyGenParameterSpec spec = new KeyGenParameterSpec();
@@ -85,12 +83,6 @@ namespace Android.Security.Keystore
                     throw new ArgumentException("timeout must be 0 or larger");
                 spec.UserAuthenticationValidityDurationSeconds = timeout;
                 spec.UserAuthenticationType = type;
-                return this;
-            }
-
-            public Builder SetKeySize(int keySize)
-            {
-                spec.KeySize = keySize;
                 return this;
             }
 

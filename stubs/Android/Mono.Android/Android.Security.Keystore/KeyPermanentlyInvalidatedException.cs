@@ -6,11 +6,6 @@ namespace Android.Security.Keystore
     /// <summary>Using a key that became invalid (e.g. the device's secure lock screen was removed).</summary>
     public partial class KeyPermanentlyInvalidatedException : Exception
     {
-        public KeyPermanentlyInvalidatedException()
-            : base("Key permanently invalidated")
-        {
-        }
-
         public KeyPermanentlyInvalidatedException(string message) : base(message)
         {
         }

@@ -4,13 +4,8 @@ namespace Android.Security.Keystore
     public abstract partial class KeyProperties : Java.Lang.Object
     {
         public const string KeyAlgorithmAes = "AES";
-        public const string KeyAlgorithmRsa = "RSA";
-        public const string KeyAlgorithmHmacSha256 = "HmacSHA256";
         public const string BlockModeCbc = "CBC";
-        public const string BlockModeGcm = "GCM";
-        public const string BlockModeEcb = "ECB";
         public const string EncryptionPaddingPkcs7 = "PKCS7Padding";
-        public const string EncryptionPaddingNone = "NoPadding";
         public const int AuthDeviceCredential = 1;
         public const int AuthBiometricStrong = 2;
     }

@@ -6,11 +6,6 @@ namespace Android.Security.Keystore
     /// <summary>Using a key that needs a recent user authentication, without one.</summary>
     public partial class UserNotAuthenticatedException : Exception
     {
-        public UserNotAuthenticatedException()
-            : base("User not authenticated")
-        {
-        }
-
         public UserNotAuthenticatedException(string message) : base(message)
         {
         }

@@ -13,13 +13,7 @@ namespace Android.Service.Notification
             Stub.Notifications.Register(this);
         }
 
-        public const string ServiceInterface = "android.service.notification.NotificationListenerService";
-
         public virtual void OnListenerConnected()
-        {
-        }
-
-        public virtual void OnListenerDisconnected()
         {
         }
 
@@ -33,9 +27,13 @@ namespace Android.Service.Notification
 
         public StatusBarNotification[] GetActiveNotifications() => Stub.Notifications.Active();
 
-        public StatusBarNotification[] GetActiveNotifications(string[] keys) => Stub.Notifications.Active(keys);
-
-        public void CancelNotification(string key) => Stub.Notifications.Remove(key);
+        /// <summary>Removes every clearable (not ongoing) notification.</summary>
+        public void CancelAllNotifications()
+        {
+            foreach (var sbn in Stub.Notifications.Active())
+                if (!sbn.IsOngoing)
+                    Stub.Notifications.Remove(sbn.Key);
+        }
 
         public void CancelNotifications(string[] keys)
         {
@@ -43,20 +41,6 @@ namespace Android.Service.Notification
                 return;
             foreach (string key in keys)
                 Stub.Notifications.Remove(key);
-        }
-
-        public void CancelAllNotifications()
-        {
-            foreach (var sbn in Stub.Notifications.Active())
-                if (sbn.IsClearable)
-                    Stub.Notifications.Remove(sbn.Key);
-        }
-
-        /// <summary>Stops this instance receiving notifications (the stand-in's counterpart of unbinding).</summary>
-        public void RequestUnbind()
-        {
-            Stub.Notifications.Unregister(this);
-            OnListenerDisconnected();
         }
     }
 }

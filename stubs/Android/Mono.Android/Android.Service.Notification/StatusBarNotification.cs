@@ -7,19 +7,14 @@ namespace Android.Service.Notification
         public StatusBarNotification(string pkg, string opPkg, int id, string tag, int uid, int initialPid, Android.App.Notification notification, Android.OS.UserHandle user, string overrideGroupKey, long postTime)
         {
             PackageName = pkg;
-            OpPkg = opPkg;
             Id = id;
             Tag = tag;
             Uid = uid;
             Notification = notification;
-            User = user;
-            OverrideGroupKey = overrideGroupKey;
             PostTime = postTime;
         }
 
         public string PackageName { get; }
-
-        public string OpPkg { get; }
 
         public int Id { get; }
 
@@ -27,26 +22,18 @@ namespace Android.Service.Notification
 
         public int Uid { get; }
 
-        /// <summary>The user's id (0 for the owner; the stand-in device has one user unless a test posts for another).</summary>
+        /// <summary>The user's id (0 for the owner; the stand-in device has one user).</summary>
         public int UserId { get; internal set; }
 
         public Android.App.Notification Notification { get; }
-
-        public Android.OS.UserHandle User { get; }
-
-        public string OverrideGroupKey { get; }
 
         public long PostTime { get; }
 
         /// <summary>Whether the notification is ongoing (FLAG_ONGOING_EVENT); set by the poster.</summary>
         public bool IsOngoing { get; internal set; }
 
-        public bool IsClearable => !IsOngoing;
-
         /// <summary>"userId|package|id|tag|uid", unique for a posted notification.</summary>
         public string Key => UserId + "|" + PackageName + "|" + Id + "|" + (Tag ?? "null") + "|" + Uid;
-
-        public string GroupKey => UserId + "|" + PackageName + "|" + (OverrideGroupKey ?? "g:" + Id);
 
         public override string ToString() => "StatusBarNotification(pkg=" + PackageName + " id=" + Id + " tag=" + Tag + " key=" + Key + ")";
     }

@@ -13,7 +13,5 @@ namespace Android.Telephony
 
         /// <summary>0 (none) to 4 (great).</summary>
         public int Level { get; }
-
-        public bool IsGsm => true;
     }
 }

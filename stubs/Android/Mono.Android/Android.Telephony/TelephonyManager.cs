@@ -31,17 +31,6 @@ namespace Android.Telephony
         SignalStrengths = 256,
     }
 
-    public enum NetworkType
-    {
-        Unknown = 0,
-        Gprs = 1,
-        Edge = 2,
-        Umts = 3,
-        Hspa = 10,
-        Lte = 13,
-        Nr = 20,
-    }
-
     public partial class TelephonyManager : Java.Lang.Object
     {
         static readonly Dictionary<PhoneStateListener, PhoneStateListenerFlags> Listeners = new Dictionary<PhoneStateListener, PhoneStateListenerFlags>();
@@ -56,14 +45,6 @@ namespace Android.Telephony
         internal static string Text(string key) => State?[key]?.ToString();
 
         public string NetworkOperatorName => Text("operator") ?? "";
-
-        public string SimOperatorName => Text("operator") ?? "";
-
-        public string NetworkCountryIso => Text("countryIso") ?? "";
-
-        public bool IsNetworkRoaming => State?["roaming"] is JsonValue v && v.TryGetValue(out bool b) && b;
-
-        public NetworkType NetworkType => Enum.TryParse(Text("networkType"), true, out NetworkType t) ? t : NetworkType.Unknown;
 
         public CallState CallState => Enum.TryParse(Text("callState"), true, out CallState c) ? c : CallState.Idle;
 

@@ -1,5 +1,5 @@
-// Stand-in of Mono.Android: Android.Text.TextChangedEventArgs (the arguments of TextView.TextChanged and
-// BeforeTextChanged) and AfterTextChangedEventArgs.
+// Stand-in of Mono.Android: Android.Text.TextChangedEventArgs, the arguments of TextView.TextChanged (raised by
+// the views helper's TextView).
 using System;
 using System.Collections.Generic;
 
@@ -23,16 +23,5 @@ namespace Android.Text
         public int BeforeCount { get; }
 
         public int AfterCount { get; }
-    }
-
-    public partial class AfterTextChangedEventArgs : EventArgs
-    {
-        public AfterTextChangedEventArgs(object editable)
-        {
-            Editable = editable;
-        }
-
-        /// <summary>The edited text (an IEditable where the widget stand-in has one).</summary>
-        public object Editable { get; }
     }
 }
