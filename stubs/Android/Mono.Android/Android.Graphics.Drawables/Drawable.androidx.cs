@@ -1,8 +1,0 @@
-// Stand-in of Mono.Android: Android.Graphics.Drawables.Drawable — minimal partial declaration added by the androidx helper so that
-// the AndroidX stand-in compiles before the owner's version is merged; the owner's file replaces it.
-namespace Android.Graphics.Drawables
-{
-    public partial class Drawable
-    {
-    }
-}

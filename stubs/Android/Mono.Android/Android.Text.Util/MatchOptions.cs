@@ -1,0 +1,15 @@
+// Stand-in of Mono.Android: Android.Text.Util.MatchOptions, the kinds of links a TextView finds in its text.
+using System;
+
+namespace Android.Text.Util
+{
+    [Flags]
+    public enum MatchOptions
+    {
+        WebUrls = 1,
+        EmailAddresses = 2,
+        PhoneNumbers = 4,
+        MapAddresses = 8,
+        All = 15,
+    }
+}
