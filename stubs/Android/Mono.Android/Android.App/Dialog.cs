@@ -1,0 +1,180 @@
+// Stand-in of Mono.Android: Android.App.Dialog. Show() records the dialog on the device and keeps it as open.
+using System;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+
+namespace Android.App
+{
+    public partial class Dialog : Java.Lang.Object, IDialogInterface
+    {
+        Window window;
+        View contentView;
+        bool created;
+        Message dismissMessage;
+        IDialogInterfaceOnDismissListener dismissListener;
+        IDialogInterfaceOnCancelListener cancelListener;
+        IDialogInterfaceOnShowListener showListener;
+
+        public Dialog(Context context) : this(context, 0)
+        {
+        }
+
+        public Dialog(Context context, int themeResId)
+        {
+            Context = context;
+            ThemeResId = themeResId;
+        }
+
+        protected Dialog(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public Context Context { get; }
+
+        internal int ThemeResId { get; }
+
+        /// <summary>Stand-in: the view given to SetContentView.</summary>
+        public View ContentView => contentView;
+
+        /// <summary>Stand-in: the title set, for the device's record.</summary>
+        protected internal string TitleText { get; set; }
+
+        /// <summary>Stand-in: the message of the dialog, for the device's record.</summary>
+        protected internal virtual string MessageText => null;
+
+        public Window Window => window ??= (Window)Android.Stub.Instances.Create(typeof(Window), Context);
+
+        public bool IsShowing { get; private set; }
+
+        public bool Cancelable { get; private set; } = true;
+
+        public bool CanceledOnTouchOutside { get; private set; } = true;
+
+        public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
+
+        public Activity OwnerActivity { get; set; }
+
+        public event EventHandler DismissEvent;
+
+        public event EventHandler CancelEvent;
+
+        public event EventHandler ShowEvent;
+
+        public void SetTitle(string title) => TitleText = title;
+
+        public virtual void SetTitle(int titleId) => TitleText = Context?.GetString(titleId);
+
+        public void SetTitle(Java.Lang.ICharSequence title) => TitleText = title?.ToString();
+
+        public void SetCancelable(bool flag) => Cancelable = flag;
+
+        public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
+
+        public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null));
+
+        public void SetContentView(View view)
+        {
+            contentView = view;
+            Window?.SetContentView(view);
+        }
+
+        public void SetContentView(View view, ViewGroup.LayoutParams @params)
+        {
+            if (view != null && @params != null)
+                view.LayoutParameters = @params;
+            SetContentView(view);
+        }
+
+        public View FindViewById(int id) => contentView?.FindViewById(id);
+
+        public T FindViewById<T>(int id) where T : View => contentView?.FindViewById<T>(id);
+
+        public void SetDismissMessage(Message msg) => dismissMessage = msg;
+
+        public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;
+
+        public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => cancelListener = listener;
+
+        public void SetOnShowListener(IDialogInterfaceOnShowListener listener) => showListener = listener;
+
+        void EnsureCreated()
+        {
+            if (created)
+                return;
+            created = true;
+            OnCreate(null);
+        }
+
+        public virtual void Create() => EnsureCreated();
+
+        public virtual void Show()
+        {
+            if (IsShowing)
+                return;
+            EnsureCreated();
+            OnStart();
+            IsShowing = true;
+            Android.Stub.Dialogs.Shown(this, TitleText, MessageText, Dismiss);
+            showListener?.OnShow(this);
+            ShowEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public virtual void Hide()
+        {
+            IsShowing = false;
+        }
+
+        public virtual void Dismiss()
+        {
+            if (!IsShowing)
+                return;
+            bool wasShowing = IsShowing;
+            IsShowing = false;
+            Android.Stub.Dialogs.Closed(this);
+            if (wasShowing)
+                OnStop();
+            dismissListener?.OnDismiss(this);
+            DismissEvent?.Invoke(this, EventArgs.Empty);
+            if (dismissMessage != null)
+                dismissMessage.Target?.SendMessage(dismissMessage);
+        }
+
+        public virtual void Cancel()
+        {
+            cancelListener?.OnCancel(this);
+            CancelEvent?.Invoke(this, EventArgs.Empty);
+            Dismiss();
+        }
+
+        protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        protected virtual void OnStart()
+        {
+        }
+
+        protected virtual void OnStop()
+        {
+        }
+
+        public virtual void OnBackPressed()
+        {
+            if (Cancelable)
+                Cancel();
+        }
+
+        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
+
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e)
+        {
+            if (keyCode == Keycode.Back)
+            {
+                OnBackPressed();
+                return true;
+            }
+            return false;
+        }
+    }
+}

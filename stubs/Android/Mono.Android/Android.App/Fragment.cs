@@ -1,0 +1,231 @@
+// Stand-in of Mono.Android: Android.App.Fragment, DialogFragment and FragmentManager (the framework ones).
+// DialogFragment.Show runs the fragment's lifecycle at once on the main thread and shows its dialog.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+
+namespace Android.App
+{
+    public partial class Fragment : Java.Lang.Object
+    {
+        public Fragment()
+        {
+        }
+
+        protected Fragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public Activity Activity { get; internal set; }
+
+        public Context Context => Activity;
+
+        public FragmentManager FragmentManager { get; internal set; }
+
+        public string Tag { get; internal set; }
+
+        public View View { get; internal set; }
+
+        public Bundle Arguments { get; set; }
+
+        public bool RetainInstance { get; set; }
+
+        public bool IsAdded { get; internal set; }
+
+        public bool IsVisible => IsAdded && View != null;
+
+        public Android.Content.Res.Resources Resources => Activity?.Resources;
+
+        public string GetString(int resId) => Activity?.GetString(resId);
+
+        public virtual void OnAttach(Context context)
+        {
+        }
+
+        public virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+        }
+
+        public virtual void OnActivityCreated(Bundle savedInstanceState)
+        {
+        }
+
+        public virtual void OnStart()
+        {
+        }
+
+        public virtual void OnResume()
+        {
+        }
+
+        public virtual void OnPause()
+        {
+        }
+
+        public virtual void OnStop()
+        {
+        }
+
+        public virtual void OnDestroyView()
+        {
+        }
+
+        public virtual void OnDestroy()
+        {
+        }
+
+        public virtual void OnDetach()
+        {
+        }
+    }
+
+    public partial class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
+    {
+        bool shown;
+        bool dismissing;
+
+        public DialogFragment()
+        {
+        }
+
+        protected DialogFragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public Dialog Dialog { get; private set; }
+
+        public bool Cancelable { get; set; } = true;
+
+        public bool ShowsDialog { get; set; } = true;
+
+        public DialogFragmentStyle Style { get; private set; }
+
+        public int Theme { get; private set; }
+
+        public void SetStyle(DialogFragmentStyle style, int theme)
+        {
+            Style = style;
+            Theme = theme;
+        }
+
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity, Theme);
+
+        public virtual void Show(FragmentManager manager, string tag)
+        {
+            if (shown)
+                return;
+            shown = true;
+            var activity = manager?.Activity ?? Android.Stub.ActivityThread.Current;
+            Android.Stub.ActivityThread.OnMain(() =>
+            {
+                Activity = activity;
+                FragmentManager = manager;
+                Tag = tag;
+                IsAdded = true;
+                manager?.Added(this);
+                OnAttach(activity);
+                OnCreate(null);
+                Dialog = OnCreateDialog(null);
+                var inflater = LayoutInflater.From(activity);
+                View = OnCreateView(inflater, null, null);
+                if (View != null)
+                {
+                    OnViewCreated(View, null);
+                    Dialog?.SetContentView(View);
+                }
+                Dialog?.SetCancelable(Cancelable);
+                if (Dialog != null)
+                {
+                    Dialog.SetOnDismissListener(this);
+                    Dialog.SetOnCancelListener(this);
+                }
+                OnActivityCreated(null);
+                OnStart();
+                if (Dialog != null)
+                {
+                    if (Dialog.TitleText == null)
+                        Dialog.TitleText = GetType().Name;
+                    Dialog.Show();
+                }
+                OnResume();
+            });
+        }
+
+        public virtual void Dismiss()
+        {
+            if (!IsAdded || dismissing)
+                return;
+            dismissing = true;
+            try
+            {
+                OnPause();
+                OnStop();
+                Dialog?.Dismiss();
+                OnDestroyView();
+                OnDestroy();
+                OnDetach();
+                IsAdded = false;
+                FragmentManager?.Removed(this);
+            }
+            finally
+            {
+                dismissing = false;
+            }
+        }
+
+        public void DismissAllowingStateLoss() => Dismiss();
+
+        public virtual void OnCancel(IDialogInterface dialog)
+        {
+        }
+
+        public virtual void OnDismiss(IDialogInterface dialog)
+        {
+            if (!dismissing)
+                Dismiss();
+        }
+    }
+
+    public enum DialogFragmentStyle
+    {
+        Normal = 0,
+        NoTitle = 1,
+        NoFrame = 2,
+        NoInput = 3,
+    }
+
+    public partial class FragmentManager : Java.Lang.Object
+    {
+        readonly List<Fragment> fragments = new List<Fragment>();
+
+        internal FragmentManager(Activity activity = null)
+        {
+            Activity = activity;
+        }
+
+        internal Activity Activity { get; set; }
+
+        internal void Added(Fragment fragment)
+        {
+            if (!fragments.Contains(fragment))
+                fragments.Add(fragment);
+        }
+
+        internal void Removed(Fragment fragment) => fragments.Remove(fragment);
+
+        public IList<Fragment> Fragments => fragments.ToList();
+
+        public Fragment FindFragmentByTag(string tag) => fragments.LastOrDefault(f => f.Tag == tag);
+
+        public bool ExecutePendingTransactions() => false;
+    }
+}

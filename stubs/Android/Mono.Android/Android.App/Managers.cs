@@ -1,0 +1,132 @@
+// Stand-in of Mono.Android: Android.App.ActivityManager, KeyguardManager, StatusBarManager and WallpaperManager.
+using System;
+using Android.Content;
+
+namespace Android.App
+{
+    public partial class ActivityManager : Java.Lang.Object
+    {
+        /// <summary>Fills the memory figures from device.json ("memory": {"totalMb", "availableMb"}) or this machine.</summary>
+        public void GetMemoryInfo(MemoryInfo outInfo)
+        {
+            var info = GC.GetGCMemoryInfo();
+            long total = info.TotalAvailableMemoryBytes;
+            var totalMb = Android.Stub.Device.Setting("memory", "totalMb");
+            var availMb = Android.Stub.Device.Setting("memory", "availableMb");
+            outInfo.TotalMem = totalMb != null ? (long)totalMb.GetValue<double>() * 1024 * 1024 : total;
+            outInfo.AvailMem = availMb != null ? (long)availMb.GetValue<double>() * 1024 * 1024 : Math.Max(0, total - info.MemoryLoadBytes);
+            outInfo.Threshold = outInfo.TotalMem / 10;
+            outInfo.LowMemory = outInfo.AvailMem <= outInfo.Threshold;
+        }
+
+        public int MemoryClass => 256;
+
+        public bool IsLowRamDevice => false;
+
+        public partial class MemoryInfo : Java.Lang.Object, Android.OS.IParcelable
+        {
+            public long AvailMem { get; set; }
+
+            public long TotalMem { get; set; }
+
+            public long Threshold { get; set; }
+
+            public bool LowMemory { get; set; }
+        }
+    }
+
+    public partial class KeyguardManager : Java.Lang.Object
+    {
+        /// <summary>From device.json "keyguardSecure" (default false: no lock screen set).</summary>
+        public bool IsKeyguardSecure => Android.Stub.Device.Setting("keyguardSecure")?.GetValue<bool>() ?? false;
+
+        public bool IsDeviceSecure => IsKeyguardSecure;
+
+        public bool IsKeyguardLocked => false;
+
+        public Intent CreateConfirmDeviceCredentialIntent(string title, string description) =>
+            IsKeyguardSecure ? new Intent("android.app.action.CONFIRM_DEVICE_CREDENTIAL").PutExtra("android.app.extra.TITLE", title) : null;
+    }
+
+    public partial class StatusBarManager : Java.Lang.Object
+    {
+        public void ExpandNotificationsPanel() => Android.Stub.Device.Send("intent", "expand notifications panel");
+
+        public void CollapsePanels()
+        {
+        }
+    }
+
+    public partial class WallpaperManager : Java.Lang.Object
+    {
+        public const string ActionChangeLiveWallpaper = "android.service.wallpaper.CHANGE_LIVE_WALLPAPER";
+        public const string ExtraLiveWallpaperComponent = "android.service.wallpaper.extra.LIVE_WALLPAPER_COMPONENT";
+
+        static Android.Graphics.Bitmap bitmap;
+        static Android.Graphics.Drawables.Drawable drawable;
+
+        public WallpaperManager()
+        {
+        }
+
+        public static WallpaperManager GetInstance(Context context) =>
+            (WallpaperManager)(context ?? Android.Stub.ContextImpl.Instance).GetSystemService(Context.WallpaperService);
+
+        /// <summary>Stand-in: the bitmap last set.</summary>
+        public Android.Graphics.Bitmap Bitmap => bitmap;
+
+        public Android.Graphics.Drawables.Drawable Drawable => drawable;
+
+        public Android.Graphics.Drawables.Drawable PeekDrawable() => drawable;
+
+        public void SetBitmap(Android.Graphics.Bitmap value)
+        {
+            bitmap = value;
+            Android.Stub.Device.Send("intent", "set wallpaper bitmap");
+        }
+
+        public void ClearWallpaper()
+        {
+            bitmap = null;
+            drawable = null;
+        }
+
+        public void Clear() => ClearWallpaper();
+
+        public WallpaperColors GetWallpaperColors(WallpaperManagerFlags which) => null;
+
+        public WallpaperInfo WallpaperInfo => null;
+    }
+
+    [Flags]
+    public enum WallpaperManagerFlags
+    {
+        System = 1,
+        Lock = 2,
+    }
+
+    public sealed partial class WallpaperColors : Java.Lang.Object, Android.OS.IParcelable
+    {
+        public WallpaperColors(Android.Graphics.Color primaryColor, Android.Graphics.Color secondaryColor, Android.Graphics.Color tertiaryColor)
+        {
+            PrimaryColor = primaryColor;
+            SecondaryColor = secondaryColor;
+            TertiaryColor = tertiaryColor;
+        }
+
+        public Android.Graphics.Color PrimaryColor { get; }
+
+        public Android.Graphics.Color SecondaryColor { get; }
+
+        public Android.Graphics.Color TertiaryColor { get; }
+    }
+
+    public sealed partial class WallpaperInfo : Java.Lang.Object, Android.OS.IParcelable
+    {
+        public string PackageName { get; internal set; }
+
+        public string ServiceName { get; internal set; }
+
+        public ComponentName Component => new ComponentName(PackageName, ServiceName);
+    }
+}

@@ -1,0 +1,243 @@
+// Stand-in of Mono.Android: Android.App.Notification, NotificationChannel, NotificationManager. A posted
+// notification is recorded on the device as "notification: title | text".
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.OS;
+
+namespace Android.App
+{
+    public partial class Notification : Java.Lang.Object, IParcelable
+    {
+        public const string ExtraTitle = "android.title";
+        public const string ExtraText = "android.text";
+        public const string ExtraSubText = "android.subText";
+        public const string ExtraBigText = "android.bigText";
+        public const string ExtraProgress = "android.progress";
+        public const string ExtraProgressMax = "android.progressMax";
+        public const string ExtraProgressIndeterminate = "android.progressIndeterminate";
+        public const string ExtraPicture = "android.picture";
+        public const string ExtraMediaSession = "android.mediaSession";
+
+        public Notification()
+        {
+        }
+
+        public Bundle Extras { get; set; } = new Bundle();
+
+        public long When { get; set; } = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
+        public string TickerText { get; set; }
+
+        public PendingIntent ContentIntent { get; set; }
+
+        public PendingIntent DeleteIntent { get; set; }
+
+        public string Category { get; set; }
+
+        public string ChannelId { get; set; }
+
+        public Action[] Actions { get; set; }
+
+        public NotificationFlags Flags { get; set; }
+
+        public int SmallIconId { get; set; }
+
+        public Android.Graphics.Drawables.Icon SmallIcon { get; set; }
+
+        public Android.Graphics.Drawables.Icon LargeIcon { get; set; }
+
+        public Android.Widget.RemoteViews ContentView { get; set; }
+
+        public Android.Graphics.Drawables.Icon GetLargeIcon() => LargeIcon;
+
+        public override string ToString() => (Extras?.GetString(ExtraTitle) ?? "") + " | " + (Extras?.GetString(ExtraText) ?? "");
+
+        public partial class Action : Java.Lang.Object, IParcelable
+        {
+            public Action(int icon, string title, PendingIntent intent)
+            {
+                IconId = icon;
+                Title = title;
+                ActionIntent = intent;
+            }
+
+            public int IconId { get; }
+
+            public string Title { get; }
+
+            public PendingIntent ActionIntent { get; }
+
+            public Bundle Extras { get; } = new Bundle();
+        }
+
+        public partial class Builder : Java.Lang.Object
+        {
+            readonly Notification notification = new Notification();
+            readonly List<Action> actions = new List<Action>();
+
+            public Builder(Context context)
+            {
+            }
+
+            public Builder(Context context, string channelId)
+            {
+                notification.ChannelId = channelId;
+            }
+
+            public Builder SetContentTitle(string title) { notification.Extras.PutString(ExtraTitle, title); return this; }
+
+            public Builder SetContentText(string text) { notification.Extras.PutString(ExtraText, text); return this; }
+
+            public Builder SetSubText(string text) { notification.Extras.PutString(ExtraSubText, text); return this; }
+
+            public Builder SetSmallIcon(int icon) { notification.SmallIconId = icon; return this; }
+
+            public Builder SetAutoCancel(bool autoCancel) { if (autoCancel) notification.Flags |= NotificationFlags.AutoCancel; return this; }
+
+            public Builder SetOngoing(bool ongoing) { if (ongoing) notification.Flags |= NotificationFlags.OngoingEvent; return this; }
+
+            public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
+
+            public Builder SetCategory(string category) { notification.Category = category; return this; }
+
+            public Builder SetWhen(long when) { notification.When = when; return this; }
+
+            public Builder AddAction(Action action) { actions.Add(action); return this; }
+
+            public Notification Build()
+            {
+                notification.Actions = actions.ToArray();
+                return notification;
+            }
+        }
+    }
+
+    [Flags]
+    public enum NotificationFlags
+    {
+        ShowLights = 1,
+        OngoingEvent = 2,
+        Insistent = 4,
+        OnlyAlertOnce = 8,
+        AutoCancel = 16,
+        NoClear = 32,
+        ForegroundService = 64,
+    }
+
+    public enum NotificationImportance
+    {
+        Unspecified = -1000,
+        None = 0,
+        Min = 1,
+        Low = 2,
+        Default = 3,
+        High = 4,
+        Max = 5,
+    }
+
+    public enum InterruptionFilter
+    {
+        Unknown = 0,
+        All = 1,
+        Priority = 2,
+        None = 3,
+        Alarms = 4,
+    }
+
+    public sealed partial class NotificationChannel : Java.Lang.Object, IParcelable
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance)
+        {
+            Id = id;
+            Name = name;
+            Importance = importance;
+        }
+
+        public string Id { get; }
+
+        public string Name { get; set; }
+
+        public NotificationImportance Importance { get; set; }
+
+        public string Description { get; set; }
+
+        public bool CanShowBadge { get; set; }
+
+        public void SetShowBadge(bool showBadge) => CanShowBadge = showBadge;
+
+        public void EnableVibration(bool vibration)
+        {
+        }
+
+        public void EnableLights(bool lights)
+        {
+        }
+
+        public void SetSound(Android.Net.Uri sound, Java.Lang.Object audioAttributes)
+        {
+        }
+    }
+
+    public partial class NotificationManager : Java.Lang.Object
+    {
+        static readonly Dictionary<string, NotificationChannel> channels = new Dictionary<string, NotificationChannel>();
+        static readonly Dictionary<(string, int), Notification> active = new Dictionary<(string, int), Notification>();
+        static InterruptionFilter filter = InterruptionFilter.All;
+
+        public NotificationManager()
+        {
+        }
+
+        public void CreateNotificationChannel(NotificationChannel channel)
+        {
+            lock (channels)
+                channels[channel.Id] = channel;
+        }
+
+        public NotificationChannel GetNotificationChannel(string channelId)
+        {
+            lock (channels)
+                return channels.TryGetValue(channelId, out var channel) ? channel : null;
+        }
+
+        public void Notify(int id, Notification notification) => Notify(null, id, notification);
+
+        public void Notify(string tag, int id, Notification notification)
+        {
+            lock (active)
+                active[(tag, id)] = notification;
+            Android.Stub.Device.Send("notification", notification.ToString());
+        }
+
+        public void Cancel(int id) => Cancel(null, id);
+
+        public void Cancel(string tag, int id)
+        {
+            lock (active)
+                active.Remove((tag, id));
+        }
+
+        public void CancelAll()
+        {
+            lock (active)
+                active.Clear();
+        }
+
+        /// <summary>Stand-in: the notifications the app posted and did not cancel.</summary>
+        public IReadOnlyList<Notification> Posted
+        {
+            get { lock (active) return active.Values.ToList(); }
+        }
+
+        public bool AreNotificationsEnabled() => !Android.Stub.ContextImpl.IsDenied("android.permission.POST_NOTIFICATIONS");
+
+        /// <summary>Granted unless device.json's "deniedPermissions" lists android.permission.ACCESS_NOTIFICATION_POLICY.</summary>
+        public bool IsNotificationPolicyAccessGranted => !Android.Stub.ContextImpl.IsDenied("android.permission.ACCESS_NOTIFICATION_POLICY");
+
+        public InterruptionFilter CurrentInterruptionFilter => filter;
+
+        public void SetInterruptionFilter(InterruptionFilter interruptionFilter) => filter = interruptionFilter;
+    }
+}

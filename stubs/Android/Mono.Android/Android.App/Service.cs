@@ -1,0 +1,57 @@
+// Stand-in of Mono.Android: Android.App.Service. Started services are created by the stand-in's context.
+namespace Android.App
+{
+    public abstract partial class Service : Android.Content.ContextWrapper
+    {
+        protected Service() : base(null)
+        {
+        }
+
+        protected Service(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public Application Application => ApplicationContext as Application;
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual StartCommandResult OnStartCommand(Android.Content.Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+
+        public abstract Android.OS.IBinder OnBind(Android.Content.Intent intent);
+
+        public virtual bool OnUnbind(Android.Content.Intent intent) => false;
+
+        public virtual void OnDestroy()
+        {
+        }
+
+        public void StopSelf() => StopService(new Android.Content.Intent(this, GetType()));
+
+        public void StartForeground(int id, Notification notification)
+        {
+            Android.Stub.Device.Send("notification", "foreground " + notification);
+        }
+
+        public void StopForeground(bool removeNotification)
+        {
+        }
+    }
+
+    public enum StartCommandResult
+    {
+        StickyCompatibility = 0,
+        Sticky = 1,
+        NotSticky = 2,
+        RedeliverIntent = 3,
+    }
+
+    [System.Flags]
+    public enum StartCommandFlags
+    {
+        None = 0,
+        Redelivery = 1,
+        Retry = 2,
+    }
+}

@@ -1,0 +1,208 @@
+// Stand-in of Mono.Android: Android.Content.PM.LauncherApps, LauncherActivityInfo and ShortcutInfo, answered
+// from apps.json (one user; shortcuts only where an app lists "shortcuts").
+using System.Collections.Generic;
+using System.Linq;
+using Android.OS;
+
+namespace Android.Content.PM
+{
+    public partial class LauncherApps : Java.Lang.Object
+    {
+        public const string ActionConfirmPinShortcut = "android.content.pm.action.CONFIRM_PIN_SHORTCUT";
+        public const string ExtraPinItemRequest = "android.content.pm.extra.PIN_ITEM_REQUEST";
+
+        readonly List<Callback> callbacks = new List<Callback>();
+
+        public IList<UserHandle> Profiles => new List<UserHandle> { UserHandle.Owner };
+
+        public bool HasShortcutHostPermission => true;
+
+        /// <summary>The launchable activities of a package (all packages when null) for the user.</summary>
+        public IList<LauncherActivityInfo> GetActivityList(string packageName, UserHandle user) =>
+            Android.Stub.Apps.Installed.Where(a => packageName == null || a.Package == packageName)
+                .Select(a => new LauncherActivityInfo(a, user ?? UserHandle.Owner)).ToList();
+
+        public LauncherActivityInfo ResolveActivity(Intent intent, UserHandle user)
+        {
+            var pkg = intent?.Component?.PackageName ?? intent?.Package;
+            return GetActivityList(pkg, user).FirstOrDefault(a => intent?.Component == null || a.ComponentName.Equals(intent.Component));
+        }
+
+        public bool IsPackageEnabled(string packageName, UserHandle user) => Android.Stub.Apps.Find(packageName) != null;
+
+        public bool IsActivityEnabled(ComponentName component, UserHandle user) =>
+            Android.Stub.Apps.Installed.Any(a => a.Package == component?.PackageName && a.Activity == component.ClassName);
+
+        public void StartMainActivity(ComponentName component, UserHandle user, Android.Graphics.Rect sourceBounds, Bundle opts)
+        {
+            var intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).SetComponent(component).SetFlags(ActivityFlags.NewTask);
+            Android.Stub.Device.Send("intent", intent.ToString());
+        }
+
+        public void StartAppDetailsActivity(ComponentName component, UserHandle user, Android.Graphics.Rect sourceBounds, Bundle opts) =>
+            Android.Stub.Device.Send("intent", "android.settings.APPLICATION_DETAILS_SETTINGS package:" + component?.PackageName);
+
+        public IList<ShortcutInfo> GetShortcuts(ShortcutQuery query, UserHandle user)
+        {
+            var result = new List<ShortcutInfo>();
+            foreach (var app in Android.Stub.Apps.Installed)
+            {
+                if (query?.Package != null && app.Package != query.Package)
+                    continue;
+                foreach (var (id, label) in app.Shortcuts)
+                {
+                    if (query?.ShortcutIds != null && !query.ShortcutIds.Contains(id))
+                        continue;
+                    result.Add(new ShortcutInfo(id, app.Package, label, new ComponentName(app.Package, app.Activity), user ?? UserHandle.Owner));
+                }
+            }
+            return result;
+        }
+
+        public void StartShortcut(ShortcutInfo shortcut, Android.Graphics.Rect sourceBounds, Bundle startActivityOptions) =>
+            Android.Stub.Device.Send("intent", "shortcut " + shortcut.Package + "/" + shortcut.Id);
+
+        public void StartShortcut(string packageName, string shortcutId, Android.Graphics.Rect sourceBounds, Bundle startActivityOptions, UserHandle user) =>
+            Android.Stub.Device.Send("intent", "shortcut " + packageName + "/" + shortcutId);
+
+        public Android.Graphics.Drawables.Drawable GetShortcutIconDrawable(ShortcutInfo shortcut, int density) => DevicePackageManager.PlaceholderIcon();
+
+        public void PinShortcuts(string packageName, IList<string> shortcutIds, UserHandle user)
+        {
+        }
+
+        public PinItemRequest GetPinItemRequest(Intent intent) => intent?.GetParcelableExtra(ExtraPinItemRequest) as PinItemRequest;
+
+        public void RegisterCallback(Callback callback)
+        {
+            lock (callbacks)
+                callbacks.Add(callback);
+        }
+
+        public void UnregisterCallback(Callback callback)
+        {
+            lock (callbacks)
+                callbacks.Remove(callback);
+        }
+
+        public abstract partial class Callback : Java.Lang.Object
+        {
+            public abstract void OnPackageAdded(string packageName, UserHandle user);
+
+            public abstract void OnPackageChanged(string packageName, UserHandle user);
+
+            public abstract void OnPackageRemoved(string packageName, UserHandle user);
+
+            public abstract void OnPackagesAvailable(string[] packageNames, UserHandle user, bool replacing);
+
+            public abstract void OnPackagesUnavailable(string[] packageNames, UserHandle user, bool replacing);
+        }
+
+        public partial class ShortcutQuery : Java.Lang.Object
+        {
+            internal string Package { get; private set; }
+
+            internal IList<string> ShortcutIds { get; private set; }
+
+            internal LauncherAppsShortcutQueryFlags Flags { get; private set; }
+
+            public ShortcutQuery SetPackage(string packageName) { Package = packageName; return this; }
+
+            public ShortcutQuery SetShortcutIds(IList<string> ids) { ShortcutIds = ids; return this; }
+
+            public ShortcutQuery SetQueryFlags(LauncherAppsShortcutQueryFlags flags) { Flags = flags; return this; }
+
+            public ShortcutQuery SetActivity(ComponentName activity) => this;
+
+            public ShortcutQuery SetChangedSince(long changedSince) => this;
+        }
+
+        public sealed partial class PinItemRequest : Java.Lang.Object, IParcelable
+        {
+            public PinItemRequest(ShortcutInfo shortcutInfo)
+            {
+                ShortcutInfo = shortcutInfo;
+            }
+
+            public PinItemRequestType RequestType => PinItemRequestType.Shortcut;
+
+            public ShortcutInfo ShortcutInfo { get; }
+
+            public bool IsValid => !Accepted;
+
+            public bool Accepted { get; private set; }
+
+            public bool Accept()
+            {
+                Accepted = true;
+                return true;
+            }
+
+            public bool Accept(Bundle options) => Accept();
+        }
+    }
+
+    public sealed partial class LauncherActivityInfo : Java.Lang.Object
+    {
+        readonly Android.Stub.Apps.App app;
+
+        internal LauncherActivityInfo(Android.Stub.Apps.App app, UserHandle user)
+        {
+            this.app = app;
+            User = user;
+        }
+
+        public ComponentName ComponentName => new ComponentName(app.Package, app.Activity);
+
+        public string Label => app.Label;
+
+        public Java.Lang.ICharSequence LabelFormatted => new Java.Lang.String(app.Label);
+
+        public UserHandle User { get; }
+
+        public ApplicationInfo ApplicationInfo => new DevicePackageManager().GetApplicationInfo(app.Package, 0);
+
+        public ActivityInfo ActivityInfo => new ActivityInfo { Name = app.Activity, PackageName = app.Package, NonLocalizedLabel = app.Label, ApplicationInfo = ApplicationInfo };
+
+        public string Name => app.Activity;
+
+        public long FirstInstallTime => 0;
+
+        public Android.Graphics.Drawables.Drawable GetIcon(int density) => DevicePackageManager.PlaceholderIcon();
+
+        public Android.Graphics.Drawables.Drawable GetBadgedIcon(int density) => DevicePackageManager.PlaceholderIcon();
+    }
+
+    public sealed partial class ShortcutInfo : Java.Lang.Object, IParcelable
+    {
+        internal ShortcutInfo(string id, string package, string label, ComponentName activity, UserHandle user)
+        {
+            Id = id;
+            Package = package;
+            ShortLabel = label;
+            LongLabel = label;
+            Activity = activity;
+            UserHandle = user;
+        }
+
+        public string Id { get; }
+
+        public string Package { get; }
+
+        public string ShortLabel { get; }
+
+        public string LongLabel { get; }
+
+        public ComponentName Activity { get; }
+
+        public UserHandle UserHandle { get; }
+
+        public bool IsEnabled => true;
+
+        public bool IsPinned { get; internal set; }
+
+        public bool IsDynamic => true;
+
+        public Intent Intent => new Intent(Intent.ActionMain).SetComponent(Activity);
+    }
+}

@@ -1,0 +1,127 @@
+// Stand-in of Mono.Android: Android.Content.PM.PackageItemInfo, ComponentInfo, ApplicationInfo, ActivityInfo,
+// PackageInfo and ResolveInfo, filled from the device folder's apps.json.
+using System.Collections.Generic;
+
+namespace Android.Content.PM
+{
+    public partial class PackageItemInfo : Java.Lang.Object
+    {
+        public string Name { get; set; }
+
+        public string PackageName { get; set; }
+
+        public int Icon { get; set; }
+
+        public int LabelRes { get; set; }
+
+        public Java.Lang.ICharSequence NonLocalizedLabelFormatted { get; set; }
+
+        public string NonLocalizedLabel
+        {
+            get => NonLocalizedLabelFormatted?.ToString();
+            set => NonLocalizedLabelFormatted = value == null ? null : new Java.Lang.String(value);
+        }
+
+        public Android.OS.Bundle MetaData { get; set; }
+
+        public string LoadLabel(PackageManager pm) => NonLocalizedLabel ?? Name ?? PackageName;
+
+        public Java.Lang.ICharSequence LoadLabelFormatted(PackageManager pm) => new Java.Lang.String(LoadLabel(pm));
+
+        public Android.Graphics.Drawables.Drawable LoadIcon(PackageManager pm) => pm.GetApplicationIcon(PackageName);
+    }
+
+    public partial class ComponentInfo : PackageItemInfo
+    {
+        public ApplicationInfo ApplicationInfo { get; set; }
+
+        public bool Enabled { get; set; } = true;
+
+        public bool Exported { get; set; } = true;
+
+        public string ProcessName { get; set; }
+    }
+
+    public partial class ApplicationInfo : PackageItemInfo, Android.OS.IParcelable
+    {
+        public ApplicationInfoFlags Flags { get; set; }
+
+        public string DataDir { get; set; }
+
+        public string SourceDir { get; set; }
+
+        public string ClassName { get; set; }
+
+        public bool Enabled { get; set; } = true;
+
+        public string ProcessName { get; set; }
+
+        public int TargetSdkVersion { get; set; } = 34;
+
+        public int Uid { get; set; }
+
+        public ApplicationCategories Category { get; set; } = ApplicationCategories.Undefined;
+    }
+
+    public enum ApplicationCategories
+    {
+        Undefined = -1,
+        Game = 0,
+        Audio = 1,
+        Video = 2,
+        Image = 3,
+        Social = 4,
+        News = 5,
+        Maps = 6,
+        Productivity = 7,
+    }
+
+    public partial class ActivityInfo : ComponentInfo, Android.OS.IParcelable
+    {
+        public LaunchMode LaunchMode { get; set; }
+
+        public ScreenOrientation ScreenOrientation { get; set; } = ScreenOrientation.Unspecified;
+
+        public string TargetActivity { get; set; }
+
+        public string TaskAffinity { get; set; }
+
+        public int Theme { get; set; }
+    }
+
+    public partial class PackageInfo : Java.Lang.Object, Android.OS.IParcelable
+    {
+        public string PackageName { get; set; }
+
+        public string VersionName { get; set; }
+
+        public int VersionCode { get; set; }
+
+        public long LongVersionCode { get; set; }
+
+        public long FirstInstallTime { get; set; }
+
+        public long LastUpdateTime { get; set; }
+
+        public ApplicationInfo ApplicationInfo { get; set; }
+
+        public IList<ActivityInfo> Activities { get; set; }
+
+        public IList<string> RequestedPermissions { get; set; }
+    }
+
+    public partial class ResolveInfo : Java.Lang.Object, Android.OS.IParcelable
+    {
+        public ActivityInfo ActivityInfo { get; set; }
+
+        public int Priority { get; set; }
+
+        public bool IsDefault { get; set; }
+
+        public string LoadLabel(PackageManager pm) => ActivityInfo?.LoadLabel(pm);
+
+        public Java.Lang.ICharSequence LoadLabelFormatted(PackageManager pm) => ActivityInfo?.LoadLabelFormatted(pm);
+
+        public Android.Graphics.Drawables.Drawable LoadIcon(PackageManager pm) => ActivityInfo?.LoadIcon(pm);
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in of Mono.Android: Android.Content.ContentValues, column values for a content provider row.
+using System.Collections.Generic;
+
+namespace Android.Content
+{
+    public sealed partial class ContentValues : Java.Lang.Object, Android.OS.IParcelable
+    {
+        /// <summary>Stand-in: the values by column.</summary>
+        public IDictionary<string, object> Values { get; } = new Dictionary<string, object>();
+
+        public void Put(string key, string value) => Values[key] = value;
+
+        public void Put(string key, int value) => Values[key] = value;
+
+        public void Put(string key, long value) => Values[key] = value;
+
+        public void Put(string key, bool value) => Values[key] = value;
+
+        public void Put(string key, float value) => Values[key] = value;
+
+        public void Put(string key, double value) => Values[key] = value;
+
+        public void Put(string key, byte[] value) => Values[key] = value;
+
+        public void PutNull(string key) => Values[key] = null;
+
+        public bool ContainsKey(string key) => Values.ContainsKey(key);
+
+        public string GetAsString(string key) => Values.TryGetValue(key, out var v) ? v?.ToString() : null;
+
+        public int Size() => Values.Count;
+
+        public ICollection<string> KeySet() => Values.Keys;
+
+        public void Clear() => Values.Clear();
+
+        public void Remove(string key) => Values.Remove(key);
+    }
+}

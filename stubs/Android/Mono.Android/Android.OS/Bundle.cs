@@ -1,0 +1,198 @@
+// Stand-in of Mono.Android: Android.OS.Bundle (and BaseBundle's members), a map of keyed values.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Android.OS
+{
+    public partial class BaseBundle : Java.Lang.Object
+    {
+        /// <summary>The values by key (stand-in: .NET values as they were put).</summary>
+        internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+
+        public int Size() => Values.Count;
+
+        public bool IsEmpty => Values.Count == 0;
+
+        public bool ContainsKey(string key) => key != null && Values.ContainsKey(key);
+
+        public ICollection<string> KeySet() => Values.Keys.ToList();
+
+        public void Clear() => Values.Clear();
+
+        public void Remove(string key)
+        {
+            if (key != null)
+                Values.Remove(key);
+        }
+
+        /// <summary>The value of a key as a Java object (strings and numbers wrapped), or null.</summary>
+        public Java.Lang.Object Get(string key)
+        {
+            if (key == null || !Values.TryGetValue(key, out var value) || value == null)
+                return null;
+            return value as Java.Lang.Object ?? (value is string s ? new Java.Lang.String(s) : new Java.Lang.JavaValue(value));
+        }
+
+        /// <summary>Stand-in: the raw value of a key.</summary>
+        public object GetValue(string key) => key != null && Values.TryGetValue(key, out var value) ? value : null;
+
+        protected T Read<T>(string key, T defaultValue)
+        {
+            if (key != null && Values.TryGetValue(key, out var value))
+            {
+                if (value is T typed)
+                    return typed;
+                if (value is Java.Lang.JavaValue boxed && boxed.Value is T inner)
+                    return inner;
+            }
+            return defaultValue;
+        }
+
+        public void PutString(string key, string value) => Values[key] = value;
+
+        public string GetString(string key) => GetValue(key)?.ToString();
+
+        public string GetString(string key, string defaultValue) => ContainsKey(key) ? GetString(key) : defaultValue;
+
+        public void PutInt(string key, int value) => Values[key] = value;
+
+        public int GetInt(string key) => Read(key, 0);
+
+        public int GetInt(string key, int defaultValue) => Read(key, defaultValue);
+
+        public void PutLong(string key, long value) => Values[key] = value;
+
+        public long GetLong(string key) => GetLong(key, 0L);
+
+        public long GetLong(string key, long defaultValue) => GetValue(key) is int i ? i : Read(key, defaultValue);
+
+        public void PutBoolean(string key, bool value) => Values[key] = value;
+
+        public bool GetBoolean(string key) => Read(key, false);
+
+        public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
+
+        public void PutDouble(string key, double value) => Values[key] = value;
+
+        public double GetDouble(string key) => Read(key, 0.0);
+
+        public double GetDouble(string key, double defaultValue) => Read(key, defaultValue);
+
+        public void PutStringArray(string key, string[] value) => Values[key] = value;
+
+        public string[] GetStringArray(string key) => Read<string[]>(key, null);
+
+        public void PutIntArray(string key, int[] value) => Values[key] = value;
+
+        public int[] GetIntArray(string key) => Read<int[]>(key, null);
+
+        public void PutLongArray(string key, long[] value) => Values[key] = value;
+
+        public long[] GetLongArray(string key) => Read<long[]>(key, null);
+
+        public void PutBooleanArray(string key, bool[] value) => Values[key] = value;
+
+        public bool[] GetBooleanArray(string key) => Read<bool[]>(key, null);
+    }
+
+    public sealed partial class Bundle : BaseBundle, IParcelable
+    {
+        public Bundle()
+        {
+        }
+
+        public Bundle(Bundle bundle)
+        {
+            if (bundle != null)
+                PutAll(bundle);
+        }
+
+        public static readonly Bundle Empty = new Bundle();
+
+        public void PutAll(Bundle bundle)
+        {
+            foreach (var pair in bundle.Values)
+                Values[pair.Key] = pair.Value;
+        }
+
+        public void PutFloat(string key, float value) => Values[key] = value;
+
+        public float GetFloat(string key) => Read(key, 0f);
+
+        public float GetFloat(string key, float defaultValue) => Read(key, defaultValue);
+
+        public void PutChar(string key, char value) => Values[key] = value;
+
+        public char GetChar(string key) => Read(key, '\0');
+
+        public void PutByte(string key, sbyte value) => Values[key] = value;
+
+        public void PutShort(string key, short value) => Values[key] = value;
+
+        public void PutCharSequence(string key, Java.Lang.ICharSequence value) => Values[key] = value;
+
+        public void PutCharSequence(string key, string value) => Values[key] = value;
+
+        public Java.Lang.ICharSequence GetCharSequenceFormatted(string key) =>
+            GetValue(key) is Java.Lang.ICharSequence sequence ? sequence : (GetValue(key) is string s ? new Java.Lang.String(s) : null);
+
+        public string GetCharSequence(string key) => GetValue(key)?.ToString();
+
+        public string GetCharSequence(string key, string defaultValue) => ContainsKey(key) ? GetCharSequence(key) : defaultValue;
+
+        public void PutCharSequenceArray(string key, Java.Lang.ICharSequence[] value) => Values[key] = value;
+
+        public void PutParcelable(string key, IParcelable value) => Values[key] = value;
+
+        public Java.Lang.Object GetParcelable(string key) => GetValue(key) as Java.Lang.Object;
+
+        public T GetParcelable<T>(string key) where T : class => GetValue(key) as T;
+
+        public Java.Lang.Object GetParcelable(string key, Java.Lang.Class clazz) => GetValue(key) as Java.Lang.Object;
+
+        public void PutParcelableArray(string key, IParcelable[] value) => Values[key] = value;
+
+        public IParcelable[] GetParcelableArray(string key) => Read<IParcelable[]>(key, null);
+
+        public void PutParcelableArrayList(string key, IList<IParcelable> value) => Values[key] = value;
+
+        public IList<T> GetParcelableArrayList<T>(string key) where T : class =>
+            (GetValue(key) as System.Collections.IEnumerable)?.Cast<object>().OfType<T>().ToList();
+
+        public void PutStringArrayList(string key, IList<string> value) => Values[key] = value;
+
+        public IList<string> GetStringArrayList(string key) => Read<IList<string>>(key, null);
+
+        public void PutIntegerArrayList(string key, IList<Java.Lang.Integer> value) => Values[key] = value;
+
+        public void PutSerializable(string key, Java.IO.ISerializable value) => Values[key] = value;
+
+        public Java.IO.ISerializable GetSerializable(string key) => GetValue(key) as Java.IO.ISerializable;
+
+        public void PutBundle(string key, Bundle value) => Values[key] = value;
+
+        public Bundle GetBundle(string key) => GetValue(key) as Bundle;
+
+        public void PutByteArray(string key, byte[] value) => Values[key] = value;
+
+        public byte[] GetByteArray(string key) => Read<byte[]>(key, null);
+
+        public void PutFloatArray(string key, float[] value) => Values[key] = value;
+
+        public float[] GetFloatArray(string key) => Read<float[]>(key, null);
+
+        public override string ToString() => "Bundle[{" + string.Join(", ", Values.Select(p => p.Key + "=" + p.Value)) + "}]";
+    }
+
+    public partial interface IParcelable : Android.Runtime.IJavaObject
+    {
+    }
+
+    public partial interface IBinder : Android.Runtime.IJavaObject
+    {
+    }
+
+    public partial class Binder : Java.Lang.Object, IBinder
+    {
+    }
+}

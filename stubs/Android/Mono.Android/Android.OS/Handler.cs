@@ -1,0 +1,168 @@
+// Stand-in of Mono.Android: Android.OS.Handler, which queues work and messages on a looper's thread.
+using System;
+using Android.Stub;
+
+namespace Android.OS
+{
+    public partial class Handler : Java.Lang.Object
+    {
+        readonly ICallback callback;
+        readonly Action<Message> handler;
+
+        public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper)
+        {
+        }
+
+        public Handler(Looper looper)
+        {
+            Looper = looper ?? Looper.MainLooper;
+        }
+
+        public Handler(Looper looper, ICallback callback) : this(looper)
+        {
+            this.callback = callback;
+        }
+
+        public Handler(ICallback callback) : this()
+        {
+            this.callback = callback;
+        }
+
+        public Handler(Action<Message> handler) : this()
+        {
+            this.handler = handler;
+        }
+
+        protected Handler(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            Looper = Looper.MainLooper;
+        }
+
+        public Looper Looper { get; }
+
+        MessageQueue Queue => Looper.Queue;
+
+        public bool Post(Action action) => PostAtTime(action, MessageQueue.Now);
+
+        public bool Post(Java.Lang.IRunnable r) => PostAtTime(r, MessageQueue.Now);
+
+        public bool PostDelayed(Action action, long delayMillis) => PostAtTime(action, MessageQueue.Now + Math.Max(0, delayMillis));
+
+        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostAtTime(r, MessageQueue.Now + Math.Max(0, delayMillis));
+
+        public bool PostDelayed(Java.Lang.IRunnable r, Java.Lang.Object token, long delayMillis)
+        {
+            Queue.Enqueue(r.Run, MessageQueue.Now + Math.Max(0, delayMillis), this, r, token);
+            return true;
+        }
+
+        public bool PostAtTime(Action action, long uptimeMillis)
+        {
+            Queue.Enqueue(action, uptimeMillis, this, action);
+            return true;
+        }
+
+        public bool PostAtTime(Java.Lang.IRunnable r, long uptimeMillis)
+        {
+            Queue.Enqueue(r.Run, uptimeMillis, this, r);
+            return true;
+        }
+
+        public bool PostAtFrontOfQueue(Action action)
+        {
+            Queue.Enqueue(action, long.MinValue, this, action);
+            return true;
+        }
+
+        public void RemoveCallbacks(Action action) => Queue.Remove(this, action, null);
+
+        public void RemoveCallbacks(Java.Lang.IRunnable r) => Queue.Remove(this, r, null);
+
+        public void RemoveCallbacks(Java.Lang.IRunnable r, Java.Lang.Object token) => Queue.Remove(this, r, token);
+
+        /// <summary>Removes the queued work and messages whose token is the given one, or all of them when it is null.</summary>
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Queue.Remove(this, null, token);
+
+        public void RemoveMessages(int what) => Queue.Remove(this, null, null, what);
+
+        public void RemoveMessages(int what, Java.Lang.Object obj) => Queue.Remove(this, null, obj, what);
+
+        public bool HasMessages(int what) => Queue.Has(this, what, null);
+
+        public bool HasMessages(int what, Java.Lang.Object obj) => Queue.Has(this, what, obj);
+
+        public Message ObtainMessage() => new Message { Target = this };
+
+        public Message ObtainMessage(int what) => new Message { Target = this, What = what };
+
+        public Message ObtainMessage(int what, Java.Lang.Object obj) => new Message { Target = this, What = what, Obj = obj };
+
+        public Message ObtainMessage(int what, int arg1, int arg2) => new Message { Target = this, What = what, Arg1 = arg1, Arg2 = arg2 };
+
+        public Message ObtainMessage(int what, int arg1, int arg2, Java.Lang.Object obj) => new Message { Target = this, What = what, Arg1 = arg1, Arg2 = arg2, Obj = obj };
+
+        public bool SendMessage(Message msg) => SendMessageAtTime(msg, MessageQueue.Now);
+
+        public bool SendMessageDelayed(Message msg, long delayMillis) => SendMessageAtTime(msg, MessageQueue.Now + Math.Max(0, delayMillis));
+
+        public bool SendMessageAtTime(Message msg, long uptimeMillis)
+        {
+            msg.Target = this;
+            Queue.Enqueue(() => DispatchMessage(msg), uptimeMillis, this, null, msg.Obj, msg.What);
+            return true;
+        }
+
+        public bool SendEmptyMessage(int what) => SendMessage(ObtainMessage(what));
+
+        public bool SendEmptyMessageDelayed(int what, long delayMillis) => SendMessageDelayed(ObtainMessage(what), delayMillis);
+
+        public virtual void DispatchMessage(Message msg)
+        {
+            if (msg.Callback != null)
+            {
+                msg.Callback.Run();
+                return;
+            }
+            if (callback != null && callback.HandleMessage(msg))
+                return;
+            if (handler != null)
+            {
+                handler(msg);
+                return;
+            }
+            HandleMessage(msg);
+        }
+
+        public virtual void HandleMessage(Message msg)
+        {
+        }
+
+        public partial interface ICallback : Android.Runtime.IJavaObject
+        {
+            bool HandleMessage(Message msg);
+        }
+    }
+
+    public sealed partial class Message : Java.Lang.Object
+    {
+        public int What { get; set; }
+
+        public int Arg1 { get; set; }
+
+        public int Arg2 { get; set; }
+
+        public Java.Lang.Object Obj { get; set; }
+
+        public Handler Target { get; set; }
+
+        public Java.Lang.IRunnable Callback { get; set; }
+
+        public Bundle Data { get; set; } = new Bundle();
+
+        public static Message Obtain() => new Message();
+
+        public static Message Obtain(Handler h, int what) => new Message { Target = h, What = what };
+
+        public void SendToTarget() => Target?.SendMessage(this);
+    }
+}

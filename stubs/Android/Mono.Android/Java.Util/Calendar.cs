@@ -1,0 +1,141 @@
+// Stand-in of Mono.Android: Java.Util.Calendar, Locale and TimeZone over .NET dates and cultures.
+using System;
+using System.Globalization;
+
+namespace Java.Util
+{
+    public partial class Calendar : Java.Lang.Object
+    {
+        public const int Sunday = 1;
+        public const int Monday = 2;
+        public const int Year = 1;
+        public const int Month = 2;
+        public const int DayOfMonth = 5;
+        public const int DayOfWeek = 7;
+        public const int HourOfDay = 11;
+        public const int Minute = 12;
+        public const int Second = 13;
+
+        DateTime time = DateTime.Now;
+
+        protected Calendar()
+        {
+        }
+
+        public static Calendar Instance => new GregorianCalendar();
+
+        public static Calendar GetInstance(Locale locale) => new GregorianCalendar();
+
+        public static Calendar GetInstance(TimeZone zone) => new GregorianCalendar();
+
+        public int FirstDayOfWeek { get; set; } = (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 1;
+
+        public long TimeInMillis
+        {
+            get => new DateTimeOffset(time).ToUnixTimeMilliseconds();
+            set => time = DateTimeOffset.FromUnixTimeMilliseconds(value).LocalDateTime;
+        }
+
+        public int Get(int field) => field switch
+        {
+            Year => time.Year,
+            Month => time.Month - 1,
+            DayOfMonth => time.Day,
+            DayOfWeek => (int)time.DayOfWeek + 1,
+            HourOfDay => time.Hour,
+            Minute => time.Minute,
+            Second => time.Second,
+            _ => 0,
+        };
+
+        public void Set(int field, int value)
+        {
+            time = field switch
+            {
+                Year => time.AddYears(value - time.Year),
+                Month => time.AddMonths(value - (time.Month - 1)),
+                DayOfMonth => time.AddDays(value - time.Day),
+                HourOfDay => time.AddHours(value - time.Hour),
+                Minute => time.AddMinutes(value - time.Minute),
+                Second => time.AddSeconds(value - time.Second),
+                _ => time,
+            };
+        }
+
+        public void Add(int field, int amount)
+        {
+            time = field switch
+            {
+                Year => time.AddYears(amount),
+                Month => time.AddMonths(amount),
+                DayOfMonth or DayOfWeek => time.AddDays(amount),
+                HourOfDay => time.AddHours(amount),
+                Minute => time.AddMinutes(amount),
+                Second => time.AddSeconds(amount),
+                _ => time,
+            };
+        }
+    }
+
+    public partial class GregorianCalendar : Calendar
+    {
+    }
+
+    public sealed partial class Locale : Java.Lang.Object
+    {
+        readonly CultureInfo culture;
+
+        public Locale(string language)
+        {
+            culture = new CultureInfo(language);
+        }
+
+        public Locale(string language, string country)
+        {
+            culture = new CultureInfo(language + "-" + country);
+        }
+
+        Locale(CultureInfo culture)
+        {
+            this.culture = culture;
+        }
+
+        public static Locale Default => new Locale(CultureInfo.CurrentCulture);
+
+        public static Locale Us => new Locale("en", "US");
+
+        public static Locale English => new Locale("en");
+
+        public string Language => culture.TwoLetterISOLanguageName;
+
+        public string Country => culture.Name.Contains('-') ? culture.Name.Substring(culture.Name.IndexOf('-') + 1) : "";
+
+        public string DisplayName => culture.DisplayName;
+
+        public string DisplayLanguage => culture.Parent.DisplayName;
+
+        public string ToLanguageTag() => culture.Name;
+
+        public override string ToString() => culture.Name.Replace('-', '_');
+    }
+
+    public partial class TimeZone : Java.Lang.Object
+    {
+        readonly TimeZoneInfo zone;
+
+        TimeZone(TimeZoneInfo zone)
+        {
+            this.zone = zone;
+        }
+
+        public static TimeZone Default => new TimeZone(TimeZoneInfo.Local);
+
+        public string ID => zone.Id;
+
+        public string DisplayName => zone.DisplayName;
+
+        public int RawOffset => (int)zone.BaseUtcOffset.TotalMilliseconds;
+
+        public int GetOffset(long date) => (int)zone.GetUtcOffset(DateTimeOffset.FromUnixTimeMilliseconds(date)).TotalMilliseconds;
+    }
+}

@@ -1,0 +1,300 @@
+// Part of the Android stand-in, not of Android: what the system does to the app's activities, for the host
+// program and tests. Everything runs on the main thread (Looper.MainLooper); the calls wait for it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+
+namespace Android.Stub
+{
+    public static class ActivityThread
+    {
+        static readonly List<Activity> stack = new List<Activity>();
+
+        /// <summary>The activity on top (resumed), or null.</summary>
+        public static Activity Current
+        {
+            get { lock (stack) return stack.Count == 0 ? null : stack[stack.Count - 1]; }
+        }
+
+        /// <summary>The running activities, bottom first.</summary>
+        public static IReadOnlyList<Activity> Activities
+        {
+            get { lock (stack) return stack.ToList(); }
+        }
+
+        /// <summary>The view the current activity gave to SetContentView (for dumps).</summary>
+        public static View ContentView => Current?.ContentView;
+
+        /// <summary>Runs work on the main thread: inline when already there, else queued.</summary>
+        public static void OnMain(Action action)
+        {
+            if (MainThread.IsCurrent)
+                action();
+            else
+                MainThread.Post(action);
+        }
+
+        /// <summary>Creates an activity by reflection and brings it up: attach, OnCreate(null), OnStart, OnResume. Waits for it.</summary>
+        public static Activity Launch(Type activityType, Intent intent = null)
+        {
+            return MainThread.Run(() =>
+            {
+                var previous = Current;
+                var activity = (Activity)Instances.Create(activityType, null);
+                activity.AttachBase(ContextImpl.Instance);
+                activity.Intent = intent ?? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher)
+                    .SetComponent(new ComponentName(ContextImpl.Instance.PackageName, ComponentName.JavaNameOf(activityType)));
+                if (previous != null)
+                    previous.PerformPause();
+                lock (stack)
+                    stack.Add(activity);
+                activity.PerformCreate(null);
+                activity.PerformStart();
+                activity.PerformResume();
+                activity.HasWindowFocus = true;
+                activity.OnWindowFocusChanged(true);
+                if (previous != null)
+                    previous.PerformStop();
+                return activity;
+            });
+        }
+
+        /// <summary>Launches the activity that AndroidManifest.xml names as MAIN/LAUNCHER (or HOME), found among the loaded types.</summary>
+        public static Activity LaunchMain(Intent intent = null)
+        {
+            var names = AppManifest.ActivitiesWith(Intent.ActionMain, Intent.CategoryLauncher).Concat(AppManifest.ActivitiesWith(Intent.ActionMain, Intent.CategoryHome));
+            foreach (var name in names)
+            {
+                var type = FindAppType(name);
+                if (type != null)
+                    return Launch(type, intent);
+            }
+            throw new InvalidOperationException("No MAIN/LAUNCHER activity of AndroidManifest.xml is a loaded type.");
+        }
+
+        /// <summary>A type of the app by Java name (the Name of its [Activity]/[Service] attribute) or .NET full name.</summary>
+        public static Type FindAppType(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+            var direct = Instances.FindType(name);
+            if (direct != null)
+                return direct;
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic)
+                    continue;
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (System.Reflection.ReflectionTypeLoadException e)
+                {
+                    types = e.Types.Where(t => t != null).ToArray();
+                }
+                foreach (var type in types)
+                {
+                    if (!typeof(Java.Lang.Object).IsAssignableFrom(type))
+                        continue;
+                    string javaName = ComponentName.JavaNameOf(type);
+                    if (string.Equals(javaName, name, StringComparison.OrdinalIgnoreCase) || type.FullName == name)
+                        return type;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Delivers the answer of the app that was started for a result to the last pending request.</summary>
+        public static void Result(Result code, Intent data = null)
+        {
+            MainThread.Run(() =>
+            {
+                var activity = Activities.LastOrDefault(a => a.PendingRequestCode >= 0);
+                if (activity == null)
+                    throw new InvalidOperationException("No activity waits for a result.");
+                int requestCode = activity.PendingRequestCode;
+                activity.PendingRequestCode = -1;
+                activity.PerformActivityResult(requestCode, code, data);
+            });
+        }
+
+        /// <summary>Presses BACK: OnKeyDown/OnKeyUp of the current activity, then OnBackPressed when not handled.</summary>
+        public static void Back() => Key(Keycode.Back, false);
+
+        /// <summary>Presses a key on the current activity (with Ctrl held when ctrl).</summary>
+        public static void Key(Keycode keyCode, bool ctrl = false)
+        {
+            MainThread.Run(() =>
+            {
+                var activity = Current ?? throw new InvalidOperationException("No activity runs.");
+                var down = NewKeyEvent(KeyEventActions.Down, keyCode, ctrl);
+                var up = NewKeyEvent(KeyEventActions.Up, keyCode, ctrl);
+                activity.DispatchKeyEvent(down);
+                activity.DispatchKeyEvent(up);
+            });
+        }
+
+        static KeyEvent NewKeyEvent(KeyEventActions action, Keycode keyCode, bool ctrl)
+        {
+            if (ctrl)
+            {
+                var full = typeof(KeyEvent).GetConstructor(new[] { typeof(long), typeof(long), typeof(KeyEventActions), typeof(Keycode), typeof(int), typeof(MetaKeyStates) });
+                if (full != null)
+                {
+                    long now = SystemClock.UptimeMillis();
+                    return (KeyEvent)full.Invoke(new object[] { now, now, action, keyCode, 0, MetaKeyStates.CtrlOn | MetaKeyStates.CtrlLeftOn });
+                }
+            }
+            return new KeyEvent(action, keyCode);
+        }
+
+        /// <summary>Default key dispatch of an activity: OnKeyDown / OnKeyUp, and BACK's up calls OnBackPressed when not handled.</summary>
+        internal static bool DispatchKey(Activity activity, KeyEvent e)
+        {
+            if (e.Action == KeyEventActions.Down)
+                return activity.OnKeyDown(e.KeyCode, e);
+            bool handled = activity.OnKeyUp(e.KeyCode, e);
+            if (!handled && e.KeyCode == Keycode.Back)
+            {
+                activity.OnBackPressed();
+                return true;
+            }
+            return handled;
+        }
+
+        /// <summary>Presses HOME while the launcher is in front: OnUserLeaveHint, OnPause, then OnNewIntent(MAIN/HOME) and OnResume.</summary>
+        public static void Home()
+        {
+            MainThread.Run(() =>
+            {
+                var activity = Current ?? throw new InvalidOperationException("No activity runs.");
+                activity.PerformUserLeaveHint();
+                activity.PerformPause();
+                var home = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryHome)
+                    .SetComponent(new ComponentName(ContextImpl.Instance.PackageName, ComponentName.JavaNameOf(activity.GetType())));
+                activity.Intent = home;
+                activity.PerformNewIntent(home);
+                activity.PerformResume();
+            });
+        }
+
+        /// <summary>Stops the current activity: OnPause, OnStop, OnDestroy.</summary>
+        public static void Stop()
+        {
+            MainThread.Run(() =>
+            {
+                var activity = Current;
+                if (activity != null)
+                    Destroy(activity);
+            });
+        }
+
+        static void Destroy(Activity activity)
+        {
+            activity.PerformPause();
+            activity.PerformStop();
+            activity.PerformDestroy();
+            lock (stack)
+                stack.Remove(activity);
+        }
+
+        /// <summary>Delivers a broadcast to the receivers the app registered (on the main thread) and waits for it.</summary>
+        public static void Broadcast(Intent intent)
+        {
+            MainThread.Run(() => ContextImpl.Instance.Deliver(intent));
+        }
+
+        /// <summary>Destroys an activity and creates a fresh instance of the same class (Activity.Recreate).</summary>
+        internal static void Recreate(Activity activity)
+        {
+            OnMain(() =>
+            {
+                var state = new Bundle();
+                activity.IsChangingConfigurations = true;
+                activity.PerformPause();
+                activity.PerformSaveInstanceState(state);
+                activity.PerformStop();
+                activity.PerformDestroy();
+                int index;
+                lock (stack)
+                {
+                    index = stack.IndexOf(activity);
+                    stack.Remove(activity);
+                }
+                var fresh = (Activity)Instances.Create(activity.GetType(), null);
+                fresh.AttachBase(ContextImpl.Instance);
+                fresh.Intent = activity.Intent;
+                lock (stack)
+                    stack.Insert(index < 0 ? stack.Count : Math.Min(index, stack.Count), fresh);
+                fresh.PerformCreate(state);
+                fresh.PerformStart();
+                fresh.PerformRestoreInstanceState(state);
+                fresh.PerformResume();
+                fresh.HasWindowFocus = true;
+                fresh.OnWindowFocusChanged(true);
+            });
+        }
+
+        /// <summary>Activity.Finish: the activity goes (OnPause, OnStop, OnDestroy) and the one below resumes.</summary>
+        internal static void Finished(Activity activity)
+        {
+            OnMain(() =>
+            {
+                bool wasTop = Current == activity;
+                if (!Activities.Contains(activity))
+                    return;
+                Destroy(activity);
+                Device.Send("intent", "finish " + activity.ComponentName.FlattenToShortString());
+                var below = Current;
+                if (wasTop && below != null)
+                {
+                    if (activity.CallingActivity != null && below.PendingRequestCode >= 0)
+                    {
+                        int requestCode = below.PendingRequestCode;
+                        below.PendingRequestCode = -1;
+                        below.PerformActivityResult(requestCode, activity.ResultCode, activity.ResultData);
+                    }
+                    below.PerformRestart();
+                    below.PerformStart();
+                    below.PerformResume();
+                }
+            });
+        }
+
+        /// <summary>StartActivity / StartActivityForResult of the app: recorded; an activity of the app itself is started or gets OnNewIntent.</summary>
+        internal static void StartActivityFromApp(Intent intent, int requestCode, Activity from)
+        {
+            if (intent == null)
+                throw new ArgumentNullException(nameof(intent));
+            Device.Send("intent", intent.ToString());
+            if (from != null && requestCode >= 0)
+                from.PendingRequestCode = requestCode;
+            var component = intent.Component;
+            if (component == null || component.PackageName != ContextImpl.Instance.PackageName)
+                return;
+            var type = FindAppType(component.ClassName);
+            if (type == null || !typeof(Activity).IsAssignableFrom(type))
+                return;
+            MainThread.Post(() =>
+            {
+                var existing = Activities.LastOrDefault(a => a.GetType() == type);
+                if (existing != null && existing == Current)
+                {
+                    existing.PerformPause();
+                    existing.Intent = intent;
+                    existing.PerformNewIntent(intent);
+                    existing.PerformResume();
+                    return;
+                }
+                var started = Launch(type, intent);
+                if (from != null && requestCode >= 0)
+                    started.CallingActivity = from.ComponentName;
+            });
+        }
+    }
+}
