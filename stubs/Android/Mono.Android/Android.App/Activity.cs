@@ -29,6 +29,9 @@ namespace Android.App
         /// <summary>Stand-in: the request code of the last StartActivityForResult still waiting for its answer.</summary>
         internal int PendingRequestCode { get; set; } = -1;
 
+        /// <summary>Stand-in: the intent of that request.</summary>
+        internal Intent PendingRequestIntent { get; set; }
+
         internal Result ResultCode { get; private set; } = Result.Canceled;
 
         internal Intent ResultData { get; private set; }

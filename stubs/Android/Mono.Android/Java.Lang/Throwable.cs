@@ -87,3 +87,27 @@ namespace Java.Lang
         }
     }
 }
+
+namespace Java.Lang
+{
+    public partial class ReflectiveOperationException : Exception
+    {
+        public ReflectiveOperationException(string message) : base(message)
+        {
+        }
+    }
+
+    public partial class ClassNotFoundException : ReflectiveOperationException
+    {
+        public ClassNotFoundException(string message) : base(message)
+        {
+        }
+    }
+
+    public partial class NoSuchMethodException : ReflectiveOperationException
+    {
+        public NoSuchMethodException(string message) : base(message)
+        {
+        }
+    }
+}

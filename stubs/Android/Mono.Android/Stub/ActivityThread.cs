@@ -118,9 +118,28 @@ namespace Android.Stub
                 if (activity == null)
                     throw new InvalidOperationException("No activity waits for a result.");
                 int requestCode = activity.PendingRequestCode;
+                var request = activity.PendingRequestIntent;
                 activity.PendingRequestCode = -1;
+                activity.PendingRequestIntent = null;
+                if (code == Android.App.Result.Ok)
+                    SystemAnswered(request);
                 activity.PerformActivityResult(requestCode, code, data);
             });
+        }
+
+        /// <summary>What the system keeps when the user agrees on its screen: a confirmed credential, an enabled device admin.</summary>
+        static void SystemAnswered(Intent request)
+        {
+            switch (request?.Action)
+            {
+                case "android.app.action.CONFIRM_DEVICE_CREDENTIAL":
+                    Javax.Crypto.Cipher.LastAuthenticated = DateTime.UtcNow;
+                    break;
+                case Android.App.Admin.DevicePolicyManager.ActionAddDeviceAdmin:
+                    if (request.GetParcelableExtra(Android.App.Admin.DevicePolicyManager.ExtraDeviceAdmin) is ComponentName admin)
+                        Android.App.Admin.DevicePolicyManager.Activate(admin);
+                    break;
+            }
         }
 
         /// <summary>Presses BACK: OnKeyDown/OnKeyUp of the current activity, then OnBackPressed when not handled.</summary>
@@ -273,7 +292,10 @@ namespace Android.Stub
                 throw new ArgumentNullException(nameof(intent));
             Device.Send("intent", intent.ToString());
             if (from != null && requestCode >= 0)
+            {
                 from.PendingRequestCode = requestCode;
+                from.PendingRequestIntent = intent;
+            }
             var component = intent.Component;
             if (component == null || component.PackageName != ContextImpl.Instance.PackageName)
                 return;
