@@ -145,7 +145,10 @@ namespace Android.App
         public virtual void StartActivityForResult(Intent intent, int requestCode, Bundle options) =>
             Android.Stub.ActivityThread.StartActivityFromApp(intent, requestCode, this);
 
-        public void StartIntentSenderForResult(IntentSender intent, int requestCode, Intent fillInIntent, ActivityFlags flagsMask, ActivityFlags flagsValues, int extraFlags)
+        public void StartIntentSenderForResult(IntentSender intent, int requestCode, Intent fillInIntent, ActivityFlags flagsMask, ActivityFlags flagsValues, int extraFlags) =>
+            StartIntentSenderForResult(intent, requestCode, fillInIntent, flagsMask, flagsValues, extraFlags, null);
+
+        public void StartIntentSenderForResult(IntentSender intent, int requestCode, Intent fillInIntent, ActivityFlags flagsMask, ActivityFlags flagsValues, int extraFlags, Bundle options)
         {
             Android.Stub.Device.Send("intent", "intentSender " + intent);
             PendingRequestCode = requestCode;

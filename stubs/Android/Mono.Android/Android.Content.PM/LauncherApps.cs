@@ -62,8 +62,16 @@ namespace Android.Content.PM
         public void StartShortcut(ShortcutInfo shortcut, Android.Graphics.Rect sourceBounds, Bundle startActivityOptions) =>
             Android.Stub.Device.Send("intent", "shortcut " + shortcut.Package + "/" + shortcut.Id);
 
-        public void StartShortcut(string packageName, string shortcutId, Android.Graphics.Rect sourceBounds, Bundle startActivityOptions, UserHandle user) =>
+        /// <summary>Records the shortcut started; ActivityNotFoundException when apps.json has no such shortcut.</summary>
+        public void StartShortcut(string packageName, string shortcutId, Android.Graphics.Rect sourceBounds, Bundle startActivityOptions, UserHandle user)
+        {
+            var app = Android.Stub.Apps.Find(packageName);
+            if (app == null || !app.Shortcuts.Any(s => s.Id == shortcutId))
+                throw new ActivityNotFoundException("Shortcut could not be started: " + packageName + "/" + shortcutId);
             Android.Stub.Device.Send("intent", "shortcut " + packageName + "/" + shortcutId);
+        }
+
+        public Android.Graphics.Drawables.Drawable GetShortcutBadgedIconDrawable(ShortcutInfo shortcut, int density) => DevicePackageManager.PlaceholderIcon();
 
         public Android.Graphics.Drawables.Drawable GetShortcutIconDrawable(ShortcutInfo shortcut, int density) => DevicePackageManager.PlaceholderIcon();
 

@@ -104,6 +104,16 @@ namespace Android.Content
 
         public abstract Android.Content.PM.Permission CheckCallingOrSelfPermission(string permission);
 
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Resources.GetDrawable(id);
+
+        /// <summary>A context for another package: this device's context with that package name (NameNotFoundException when it is not installed).</summary>
+        public virtual Context CreatePackageContext(string packageName, PackageContextFlags flags)
+        {
+            if (packageName != PackageName && Android.Stub.Apps.Find(packageName) == null)
+                throw new Android.Content.PM.PackageManager.NameNotFoundException(packageName);
+            return new Android.Stub.PackageContext(this, packageName);
+        }
+
         public string GetString(int resId) => Resources.GetString(resId);
 
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
@@ -213,6 +223,14 @@ namespace Android.Content
         WorldWriteable = 2,
         Append = 32768,
         MultiProcess = 4,
+    }
+
+    [Flags]
+    public enum PackageContextFlags
+    {
+        IncludeCode = 1,
+        IgnoreSecurity = 2,
+        Restricted = 4,
     }
 
     [Flags]

@@ -181,6 +181,8 @@ namespace Android.Content
             return this;
         }
 
+        public Intent SetDataAndTypeAndNormalize(Android.Net.Uri data, string type) => SetDataAndType(data, type?.Trim().ToLowerInvariant());
+
         public Intent SetComponent(ComponentName component)
         {
             Component = component;

@@ -113,6 +113,8 @@ namespace Java.IO
 
         public string[] List() => IsDirectory ? Directory.EnumerateFileSystemEntries(path).Select(System.IO.Path.GetFileName).ToArray() : null;
 
+        public System.Threading.Tasks.Task<File[]> ListFilesAsync() => System.Threading.Tasks.Task.Run(ListFiles);
+
         public File[] ListFiles() => IsDirectory ? Directory.EnumerateFileSystemEntries(path).Select(p => new File(p)).ToArray() : null;
 
         public long FreeSpace => new DriveInfo(AbsolutePath).TotalFreeSpace;

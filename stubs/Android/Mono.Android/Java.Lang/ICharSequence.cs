@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Java.Lang
 {
-    public partial interface ICharSequence : IEnumerable<char>
+    public partial interface ICharSequence : IEnumerable<char>, Android.Runtime.IJavaObject
     {
         char CharAt(int index);
 

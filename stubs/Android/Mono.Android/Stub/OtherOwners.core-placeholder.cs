@@ -95,6 +95,8 @@ namespace Android.Content.Res
     {
         public string GetString(int id) => null;
 
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id) => null;
+
         public string GetString(int id, params Java.Lang.Object[] formatArgs) => null;
     }
 

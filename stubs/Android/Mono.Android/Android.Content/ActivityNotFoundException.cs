@@ -1,0 +1,14 @@
+// Stand-in of Mono.Android: Android.Content.ActivityNotFoundException.
+namespace Android.Content
+{
+    public partial class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+        public ActivityNotFoundException()
+        {
+        }
+
+        public ActivityNotFoundException(string message) : base(message)
+        {
+        }
+    }
+}
