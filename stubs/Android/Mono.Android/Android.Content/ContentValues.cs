@@ -26,6 +26,14 @@ namespace Android.Content
 
         public bool ContainsKey(string key) => Values.ContainsKey(key);
 
+        /// <summary>The value of a column as a Java object (strings and numbers wrapped), or null.</summary>
+        public Java.Lang.Object Get(string key)
+        {
+            if (key == null || !Values.TryGetValue(key, out var value) || value == null)
+                return null;
+            return value as Java.Lang.Object ?? (value is string s ? new Java.Lang.String(s) : new Java.Lang.JavaValue(value));
+        }
+
         public string GetAsString(string key) => Values.TryGetValue(key, out var v) ? v?.ToString() : null;
 
         public int Size() => Values.Count;
