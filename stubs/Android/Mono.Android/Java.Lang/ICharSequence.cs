@@ -47,6 +47,6 @@ namespace Java.Lang
 
         public static implicit operator String(string value) => value == null ? null : new String(value);
 
-        public static implicit operator string(String value) => value?.value;
+        public static explicit operator string(String value) => value?.value;
     }
 }

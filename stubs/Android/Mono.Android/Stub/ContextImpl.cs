@@ -58,6 +58,10 @@ namespace Android.Stub
 
         ContextImpl()
         {
+            // A stand-in service may ask the device for a system broadcast (Device.BroadcastRequested, when the
+            // device has that event): it is delivered to the registered receivers like SendBroadcast.
+            var requested = typeof(Device).GetEvent("BroadcastRequested");
+            requested?.AddEventHandler(null, new Action<string>(action => Deliver(new Intent(action))));
         }
 
         /// <summary>The device's one base context.</summary>
