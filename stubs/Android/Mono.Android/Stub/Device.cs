@@ -8,7 +8,7 @@ using System.Text.Json.Nodes;
 
 namespace Android.Stub
 {
-    public static class Device
+    public static partial class Device
     {
         static string folder;
 
