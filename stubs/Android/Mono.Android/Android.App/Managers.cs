@@ -119,6 +119,28 @@ namespace Android.App
         public Android.Graphics.Color SecondaryColor { get; }
 
         public Android.Graphics.Color TertiaryColor { get; }
+
+        /// <summary>The colors of a bitmap: the average of its pixels (sampled), a darker and a lighter shade.</summary>
+        public static WallpaperColors FromBitmap(Android.Graphics.Bitmap bitmap)
+        {
+            long a = 0, r = 0, g = 0, b = 0, n = 0;
+            int stepX = Math.Max(1, bitmap.Width / 32), stepY = Math.Max(1, bitmap.Height / 32);
+            for (int y = 0; y < bitmap.Height; y += stepY)
+                for (int x = 0; x < bitmap.Width; x += stepX)
+                {
+                    int p = bitmap.GetPixel(x, y);
+                    a += (p >> 24) & 0xff; r += (p >> 16) & 0xff; g += (p >> 8) & 0xff; b += p & 0xff;
+                    n++;
+                }
+            if (n == 0)
+                n = 1;
+            int Argb(long ca, long cr, long cg, long cb) => (int)((ca << 24) | (Math.Clamp(cr, 0, 255) << 16) | (Math.Clamp(cg, 0, 255) << 8) | Math.Clamp(cb, 0, 255));
+            long ar = r / n, ag = g / n, ab = b / n;
+            return new WallpaperColors(
+                new Android.Graphics.Color(Argb(255, ar, ag, ab)),
+                new Android.Graphics.Color(Argb(255, ar * 2 / 3, ag * 2 / 3, ab * 2 / 3)),
+                new Android.Graphics.Color(Argb(255, ar + (255 - ar) / 3, ag + (255 - ag) / 3, ab + (255 - ab) / 3)));
+        }
     }
 
     public sealed partial class WallpaperInfo : Java.Lang.Object, Android.OS.IParcelable

@@ -65,6 +65,8 @@ namespace Android.App
 
             public int IconId { get; }
 
+            public Android.Graphics.Drawables.Icon Icon { get; set; }
+
             public string Title { get; }
 
             public PendingIntent ActionIntent { get; }

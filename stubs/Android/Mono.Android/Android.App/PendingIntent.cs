@@ -40,6 +40,8 @@ namespace Android.App
             }
         }
 
+        public void Send(Android.OS.Bundle options) => Send();
+
         public void Send(Context context, Result code, Intent intent) => Send();
 
         public void Send(Context context, int code, Intent intent, IOnFinished onFinished, Android.OS.Handler handler, string requiredPermission, Android.OS.Bundle options) => Send();

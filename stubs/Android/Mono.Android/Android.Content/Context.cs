@@ -104,6 +104,30 @@ namespace Android.Content
 
         public abstract Android.Content.PM.Permission CheckCallingOrSelfPermission(string permission);
 
+        int themeResId;
+        Android.Content.Res.Resources.Theme theme;
+
+        /// <summary>Sets the context's theme (a style resource); the Theme is made from it on first use.</summary>
+        public virtual void SetTheme(int resid)
+        {
+            themeResId = resid;
+            theme = null;
+        }
+
+        public virtual Android.Content.Res.Resources.Theme Theme
+        {
+            get
+            {
+                if (theme == null)
+                {
+                    theme = Resources.NewTheme();
+                    if (themeResId != 0)
+                        theme.ApplyStyle(themeResId, true);
+                }
+                return theme;
+            }
+        }
+
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Resources.GetDrawable(id);
 
         /// <summary>A context for another package: this device's context with that package name (NameNotFoundException when it is not installed).</summary>

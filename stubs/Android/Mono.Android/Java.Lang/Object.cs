@@ -62,6 +62,23 @@ namespace Java.Lang
 
         public static explicit operator string(Object value) => value?.ToString();
 
+        static T Unbox<T>(Object value)
+        {
+            if (value is JavaValue boxed)
+                return (T)System.Convert.ChangeType(boxed.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            throw new InvalidCastException("Cannot cast " + (value?.GetType().Name ?? "null") + " to " + typeof(T).Name);
+        }
+
+        public static explicit operator int(Object value) => Unbox<int>(value);
+
+        public static explicit operator long(Object value) => Unbox<long>(value);
+
+        public static explicit operator bool(Object value) => Unbox<bool>(value);
+
+        public static explicit operator float(Object value) => Unbox<float>(value);
+
+        public static explicit operator double(Object value) => Unbox<double>(value);
+
         sealed class JavaArray : Object
         {
             public JavaArray(System.Array items)

@@ -62,6 +62,18 @@ namespace Java.Util
             };
         }
 
+        /// <summary>Sets year, month (0-based) and day; time of day is kept.</summary>
+        public void Set(int year, int month, int date)
+        {
+            time = new DateTime(year, 1, 1, time.Hour, time.Minute, time.Second, time.Millisecond, time.Kind).AddMonths(month).AddDays(date - 1);
+        }
+
+        public void Set(int year, int month, int date, int hourOfDay, int minute, int second)
+        {
+            time = new DateTime(year, 1, 1, 0, 0, 0, time.Millisecond, time.Kind).AddMonths(month).AddDays(date - 1)
+                .AddHours(hourOfDay).AddMinutes(minute).AddSeconds(second);
+        }
+
         public void Add(int field, int amount)
         {
             time = field switch

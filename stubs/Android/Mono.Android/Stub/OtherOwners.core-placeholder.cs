@@ -97,6 +97,15 @@ namespace Android.Content.Res
 
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => null;
 
+        public Theme NewTheme() => null;
+
+        public partial class Theme
+        {
+            public virtual void ApplyStyle(int resId, bool force)
+            {
+            }
+        }
+
         public string GetString(int id, params Java.Lang.Object[] formatArgs) => null;
     }
 
@@ -120,10 +129,18 @@ namespace Android.Graphics
 
     public partial class Bitmap
     {
+        public int Width => 0;
+
+        public int Height => 0;
+
+        public int GetPixel(int x, int y) => 0;
     }
 
     public partial struct Color
     {
+        public Color(int argb)
+        {
+        }
     }
 }
 

@@ -1,4 +1,5 @@
-// Stand-in of Mono.Android: Android.App.Fragment, DialogFragment and FragmentManager (the framework ones).
+// Stand-in of Mono.Android: Android.App.DialogFragment (with the members of its Fragment base that the code
+// calls; Fragment itself is left out so that it does not clash with AndroidX.Fragment.App.Fragment) and FragmentManager.
 // DialogFragment.Show runs the fragment's lifecycle at once on the main thread and shows its dialog.
 using System;
 using System.Collections.Generic;
@@ -9,15 +10,20 @@ using Android.Views;
 
 namespace Android.App
 {
-    public partial class Fragment : Java.Lang.Object
+    public partial class DialogFragment : Java.Lang.Object, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
     {
-        public Fragment()
+        bool shown;
+        bool dismissing;
+
+        public DialogFragment()
         {
         }
 
-        protected Fragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        protected DialogFragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
+
+        public Dialog Dialog { get; private set; }
 
         public Activity Activity { get; internal set; }
 
@@ -86,22 +92,7 @@ namespace Android.App
         public virtual void OnDetach()
         {
         }
-    }
 
-    public partial class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
-    {
-        bool shown;
-        bool dismissing;
-
-        public DialogFragment()
-        {
-        }
-
-        protected DialogFragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
-
-        public Dialog Dialog { get; private set; }
 
         public bool Cancelable { get; set; } = true;
 
@@ -205,7 +196,7 @@ namespace Android.App
 
     public partial class FragmentManager : Java.Lang.Object
     {
-        readonly List<Fragment> fragments = new List<Fragment>();
+        readonly List<DialogFragment> fragments = new List<DialogFragment>();
 
         internal FragmentManager(Activity activity = null)
         {
@@ -214,17 +205,17 @@ namespace Android.App
 
         internal Activity Activity { get; set; }
 
-        internal void Added(Fragment fragment)
+        internal void Added(DialogFragment fragment)
         {
             if (!fragments.Contains(fragment))
                 fragments.Add(fragment);
         }
 
-        internal void Removed(Fragment fragment) => fragments.Remove(fragment);
+        internal void Removed(DialogFragment fragment) => fragments.Remove(fragment);
 
-        public IList<Fragment> Fragments => fragments.ToList();
+        public IList<DialogFragment> Fragments => fragments.ToList();
 
-        public Fragment FindFragmentByTag(string tag) => fragments.LastOrDefault(f => f.Tag == tag);
+        public DialogFragment FindFragmentByTag(string tag) => fragments.LastOrDefault(f => f.Tag == tag);
 
         public bool ExecutePendingTransactions() => false;
     }
