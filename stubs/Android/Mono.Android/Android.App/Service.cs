@@ -19,7 +19,8 @@ namespace Android.App
 
         public virtual StartCommandResult OnStartCommand(Android.Content.Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
 
-        public abstract Android.OS.IBinder OnBind(Android.Content.Intent intent);
+        /// <summary>Abstract on Android; here a plain virtual (no binding), so that framework services of the stand-in need not override it.</summary>
+        public virtual Android.OS.IBinder OnBind(Android.Content.Intent intent) => null;
 
         public virtual bool OnUnbind(Android.Content.Intent intent) => false;
 

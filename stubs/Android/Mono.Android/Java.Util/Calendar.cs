@@ -36,6 +36,12 @@ namespace Java.Util
             set => time = DateTimeOffset.FromUnixTimeMilliseconds(value).LocalDateTime;
         }
 
+        public int Get(CalendarField field) => Get((int)field);
+
+        public void Set(CalendarField field, int value) => Set((int)field, value);
+
+        public void Add(CalendarField field, int amount) => Add((int)field, amount);
+
         public int Get(int field) => field switch
         {
             Year => time.Year,
@@ -45,6 +51,10 @@ namespace Java.Util
             HourOfDay => time.Hour,
             Minute => time.Minute,
             Second => time.Second,
+            6 => time.DayOfYear,
+            9 => time.Hour < 12 ? 0 : 1,
+            10 => time.Hour % 12,
+            14 => time.Millisecond,
             _ => 0,
         };
 
@@ -87,6 +97,25 @@ namespace Java.Util
                 _ => time,
             };
         }
+    }
+
+    public enum CalendarField
+    {
+        Era = 0,
+        Year = 1,
+        Month = 2,
+        WeekOfYear = 3,
+        WeekOfMonth = 4,
+        Date = 5,
+        DayOfMonth = 5,
+        DayOfYear = 6,
+        DayOfWeek = 7,
+        AmPm = 9,
+        Hour = 10,
+        HourOfDay = 11,
+        Minute = 12,
+        Second = 13,
+        Millisecond = 14,
     }
 
     public partial class GregorianCalendar : Calendar
