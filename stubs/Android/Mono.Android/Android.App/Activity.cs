@@ -269,14 +269,29 @@ namespace Android.App
             Finish();
         }
 
+        bool backTracking;
+
+        /// <summary>BACK starts being tracked (handled); its key-up then calls OnBackPressed, as on Android.</summary>
         public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e)
         {
             if (keyCode == Keycode.Back)
-                return false;
+            {
+                backTracking = true;
+                return true;
+            }
             return false;
         }
 
-        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e)
+        {
+            if (keyCode == Keycode.Back && backTracking)
+            {
+                backTracking = false;
+                OnBackPressed();
+                return true;
+            }
+            return false;
+        }
 
         public virtual bool OnKeyLongPress(Keycode keyCode, KeyEvent e) => false;
 

@@ -172,18 +172,15 @@ namespace Android.Stub
             return new KeyEvent(action, keyCode);
         }
 
-        /// <summary>Default key dispatch of an activity: OnKeyDown / OnKeyUp, and BACK's up calls OnBackPressed when not handled.</summary>
+        /// <summary>Default key dispatch of an activity: an open dialog of it gets the key first, then OnKeyDown / OnKeyUp
+        /// (Activity's own OnKeyUp turns a tracked BACK into OnBackPressed).</summary>
         internal static bool DispatchKey(Activity activity, KeyEvent e)
         {
+            if (Dialogs.Current is Dialog dialog && dialog.IsShowing)
+                return e.Action == KeyEventActions.Down ? dialog.OnKeyDown(e.KeyCode, e) || e.KeyCode == Keycode.Back : dialog.OnKeyUp(e.KeyCode, e);
             if (e.Action == KeyEventActions.Down)
                 return activity.OnKeyDown(e.KeyCode, e);
-            bool handled = activity.OnKeyUp(e.KeyCode, e);
-            if (!handled && e.KeyCode == Keycode.Back)
-            {
-                activity.OnBackPressed();
-                return true;
-            }
-            return handled;
+            return activity.OnKeyUp(e.KeyCode, e);
         }
 
         /// <summary>Presses HOME while the launcher is in front: OnUserLeaveHint, OnPause, then OnNewIntent(MAIN/HOME) and OnResume.</summary>
