@@ -43,7 +43,7 @@ namespace Android.Stub
             [VibratorService] = "Android.OS.Vibrator",
             [WallpaperService] = "Android.App.WallpaperManager",
             [WifiService] = "Android.Net.Wifi.WifiManager",
-            [WindowService] = "Android.Views.IWindowManager",
+            [WindowService] = "Android.Views.WindowManager",
             [FingerprintService] = "Android.Hardware.Fingerprints.FingerprintManager",
         };
 
