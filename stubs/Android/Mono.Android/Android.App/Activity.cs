@@ -72,7 +72,7 @@ namespace Android.App
 
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
 
-        public View CurrentFocus => contentView?.FindFocus();
+        public View CurrentFocus => Window?.CurrentFocus;
 
         public int TaskId => 1;
 
@@ -98,9 +98,12 @@ namespace Android.App
             SetContentView(view);
         }
 
-        public virtual View FindViewById(int id) => contentView?.FindViewById(id);
+        public virtual View FindViewById(int id) => Window?.FindViewById(id);
 
-        public T FindViewById<T>(int id) where T : View => contentView?.FindViewById<T>(id);
+        public T FindViewById<T>(int id) where T : View => Window?.FindViewById<T>(id);
+
+        /// <summary>Stand-in: whether the window is on the screen (added to the host's view tree).</summary>
+        internal bool WindowShown { get; set; }
 
         public void RunOnUiThread(Action action)
         {

@@ -86,9 +86,9 @@ namespace Android.App
             SetContentView(view);
         }
 
-        public View FindViewById(int id) => contentView?.FindViewById(id);
+        public View FindViewById(int id) => Window?.FindViewById(id);
 
-        public T FindViewById<T>(int id) where T : View => contentView?.FindViewById<T>(id);
+        public T FindViewById<T>(int id) where T : View => Window?.FindViewById<T>(id);
 
         public void SetDismissMessage(Message msg) => dismissMessage = msg;
 
@@ -115,6 +115,8 @@ namespace Android.App
             EnsureCreated();
             OnStart();
             IsShowing = true;
+            if (Window?.DecorView != null)
+                Android.Stub.ViewTree.AddWindow(Window.DecorView, this);
             Android.Stub.Dialogs.Shown(this, TitleText, MessageText, Dismiss);
             showListener?.OnShow(this);
             ShowEvent?.Invoke(this, EventArgs.Empty);
@@ -122,7 +124,8 @@ namespace Android.App
 
         public virtual void Hide()
         {
-            IsShowing = false;
+            if (Window?.DecorView != null)
+                Android.Stub.ViewTree.RemoveWindow(Window.DecorView);
         }
 
         public virtual void Dismiss()
@@ -132,6 +135,8 @@ namespace Android.App
             bool wasShowing = IsShowing;
             IsShowing = false;
             Android.Stub.Dialogs.Closed(this);
+            if (Window?.DecorView != null)
+                Android.Stub.ViewTree.RemoveWindow(Window.DecorView);
             if (wasShowing)
                 OnStop();
             dismissListener?.OnDismiss(this);

@@ -55,8 +55,7 @@ namespace Android.Stub
                 activity.PerformCreate(null);
                 activity.PerformStart();
                 activity.PerformResume();
-                activity.HasWindowFocus = true;
-                activity.OnWindowFocusChanged(true);
+                ShowWindow(activity);
                 if (previous != null)
                     previous.PerformStop();
                 return activity;
@@ -215,8 +214,31 @@ namespace Android.Stub
             activity.PerformPause();
             activity.PerformStop();
             activity.PerformDestroy();
+            HideWindow(activity);
             lock (stack)
                 stack.Remove(activity);
+        }
+
+        /// <summary>The activity's window goes on the screen (the host's view tree) after its first resume, and gets focus.</summary>
+        static void ShowWindow(Activity activity)
+        {
+            if (!activity.WindowShown && activity.Window?.DecorView != null)
+            {
+                activity.WindowShown = true;
+                ViewTree.AddWindow(activity.Window.DecorView, activity);
+                activity.OnAttachedToWindow();
+            }
+            activity.HasWindowFocus = true;
+            activity.OnWindowFocusChanged(true);
+        }
+
+        static void HideWindow(Activity activity)
+        {
+            if (!activity.WindowShown)
+                return;
+            activity.WindowShown = false;
+            ViewTree.RemoveWindow(activity.Window.DecorView);
+            activity.OnDetachedFromWindow();
         }
 
         /// <summary>Delivers a broadcast to the receivers the app registered (on the main thread) and waits for it.</summary>
@@ -236,6 +258,7 @@ namespace Android.Stub
                 activity.PerformSaveInstanceState(state);
                 activity.PerformStop();
                 activity.PerformDestroy();
+                HideWindow(activity);
                 int index;
                 lock (stack)
                 {
@@ -251,8 +274,7 @@ namespace Android.Stub
                 fresh.PerformStart();
                 fresh.PerformRestoreInstanceState(state);
                 fresh.PerformResume();
-                fresh.HasWindowFocus = true;
-                fresh.OnWindowFocusChanged(true);
+                ShowWindow(fresh);
             });
         }
 
@@ -278,6 +300,7 @@ namespace Android.Stub
                     below.PerformRestart();
                     below.PerformStart();
                     below.PerformResume();
+                    ShowWindow(below);
                 }
             });
         }

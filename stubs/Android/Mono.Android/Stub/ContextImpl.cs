@@ -156,6 +156,12 @@ namespace Android.Stub
             {
                 if (services.TryGetValue(name, out var service))
                     return service;
+                service = ViewTree.SystemService(this, name) as Java.Lang.Object;
+                if (service != null)
+                {
+                    services[name] = service;
+                    return service;
+                }
                 if (!ServiceTypes.TryGetValue(name, out var typeName))
                     return null;
                 var type = Instances.FindType(typeName);

@@ -29,16 +29,18 @@ namespace Android.Views
         public void SetContentView(View view)
         {
         }
-    }
 
-    public partial class View
-    {
-        public View FindFocus() => null;
+        public View DecorView => null;
 
         public View FindViewById(int id) => null;
 
         public T FindViewById<T>(int id) where T : View => null;
 
+        public View CurrentFocus => null;
+    }
+
+    public partial class View
+    {
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
     }
 
@@ -86,6 +88,22 @@ namespace Android.Views
 
     public partial interface IWindowManager
     {
+    }
+}
+
+namespace Android.Stub
+{
+    public static class ViewTree
+    {
+        public static void AddWindow(Android.Views.View root, object owner = null)
+        {
+        }
+
+        public static void RemoveWindow(Android.Views.View root)
+        {
+        }
+
+        public static object SystemService(Android.Content.Context context, string name) => null;
     }
 }
 
