@@ -107,18 +107,18 @@ namespace Android.App
 
     public sealed partial class WallpaperColors : Java.Lang.Object, Android.OS.IParcelable
     {
-        public WallpaperColors(Android.Graphics.Color primaryColor, Android.Graphics.Color secondaryColor, Android.Graphics.Color tertiaryColor)
+        public WallpaperColors(Android.Graphics.ColorObject primaryColor, Android.Graphics.ColorObject secondaryColor, Android.Graphics.ColorObject tertiaryColor)
         {
             PrimaryColor = primaryColor;
             SecondaryColor = secondaryColor;
             TertiaryColor = tertiaryColor;
         }
 
-        public Android.Graphics.Color PrimaryColor { get; }
+        public Android.Graphics.ColorObject PrimaryColor { get; }
 
-        public Android.Graphics.Color SecondaryColor { get; }
+        public Android.Graphics.ColorObject SecondaryColor { get; }
 
-        public Android.Graphics.Color TertiaryColor { get; }
+        public Android.Graphics.ColorObject TertiaryColor { get; }
 
         /// <summary>The colors of a bitmap: the average of its pixels (sampled), a darker and a lighter shade.</summary>
         public static WallpaperColors FromBitmap(Android.Graphics.Bitmap bitmap)
@@ -137,9 +137,9 @@ namespace Android.App
             int Argb(long ca, long cr, long cg, long cb) => (int)((ca << 24) | (Math.Clamp(cr, 0, 255) << 16) | (Math.Clamp(cg, 0, 255) << 8) | Math.Clamp(cb, 0, 255));
             long ar = r / n, ag = g / n, ab = b / n;
             return new WallpaperColors(
-                new Android.Graphics.Color(Argb(255, ar, ag, ab)),
-                new Android.Graphics.Color(Argb(255, ar * 2 / 3, ag * 2 / 3, ab * 2 / 3)),
-                new Android.Graphics.Color(Argb(255, ar + (255 - ar) / 3, ag + (255 - ag) / 3, ab + (255 - ab) / 3)));
+                Android.Graphics.ColorObject.ValueOf(Argb(255, ar, ag, ab)),
+                Android.Graphics.ColorObject.ValueOf(Argb(255, ar * 2 / 3, ag * 2 / 3, ab * 2 / 3)),
+                Android.Graphics.ColorObject.ValueOf(Argb(255, ar + (255 - ar) / 3, ag + (255 - ag) / 3, ab + (255 - ab) / 3)));
         }
     }
 

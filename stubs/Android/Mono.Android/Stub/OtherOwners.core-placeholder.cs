@@ -154,11 +154,9 @@ namespace Android.Graphics
         public int GetPixel(int x, int y) => 0;
     }
 
-    public partial struct Color
+    public partial class ColorObject
     {
-        public Color(int argb)
-        {
-        }
+        public static ColorObject ValueOf(int color) => null;
     }
 }
 
