@@ -128,6 +128,8 @@ namespace Android.Content
             }
         }
 
+        public Android.Graphics.Color GetColor(int id) => Resources.GetColor(id);
+
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Resources.GetDrawable(id);
 
         /// <summary>A context for another package: this device's context with that package name (NameNotFoundException when it is not installed).</summary>

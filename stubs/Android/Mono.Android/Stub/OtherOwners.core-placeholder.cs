@@ -115,6 +115,8 @@ namespace Android.Content.Res
 
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => null;
 
+        public Android.Graphics.Color GetColor(int id) => default;
+
         public Theme NewTheme() => null;
 
         public partial class Theme
@@ -152,6 +154,10 @@ namespace Android.Graphics
         public int Height => 0;
 
         public int GetPixel(int x, int y) => 0;
+    }
+
+    public partial struct Color
+    {
     }
 
     public partial class ColorObject
