@@ -11,8 +11,6 @@ namespace Android.Content.PM
         public const string ActionConfirmPinShortcut = "android.content.pm.action.CONFIRM_PIN_SHORTCUT";
         public const string ExtraPinItemRequest = "android.content.pm.extra.PIN_ITEM_REQUEST";
 
-        readonly List<Callback> callbacks = new List<Callback>();
-
         public IList<UserHandle> Profiles => new List<UserHandle> { UserHandle.Owner };
 
         public bool HasShortcutHostPermission => true;
@@ -80,31 +78,6 @@ namespace Android.Content.PM
         }
 
         public PinItemRequest GetPinItemRequest(Intent intent) => intent?.GetParcelableExtra(ExtraPinItemRequest) as PinItemRequest;
-
-        public void RegisterCallback(Callback callback)
-        {
-            lock (callbacks)
-                callbacks.Add(callback);
-        }
-
-        public void UnregisterCallback(Callback callback)
-        {
-            lock (callbacks)
-                callbacks.Remove(callback);
-        }
-
-        public abstract partial class Callback : Java.Lang.Object
-        {
-            public abstract void OnPackageAdded(string packageName, UserHandle user);
-
-            public abstract void OnPackageChanged(string packageName, UserHandle user);
-
-            public abstract void OnPackageRemoved(string packageName, UserHandle user);
-
-            public abstract void OnPackagesAvailable(string[] packageNames, UserHandle user, bool replacing);
-
-            public abstract void OnPackagesUnavailable(string[] packageNames, UserHandle user, bool replacing);
-        }
 
         public partial class ShortcutQuery : Java.Lang.Object
         {

@@ -60,7 +60,7 @@ namespace Android.Content
 
         public string GetAction(int index) => actions[index];
 
-        /// <summary>Stand-in of match(): the action is listed, every category of the intent is listed, and the scheme and type fit.</summary>
+        /// <summary>Stand-in of match(): the action is listed, every category of the intent is listed, and the data's scheme and the type fit.</summary>
         public bool Matches(Intent intent)
         {
             if (intent?.Action == null || !actions.Contains(intent.Action))
@@ -71,7 +71,8 @@ namespace Android.Content
                         return false;
             string data = intent.Data?.ToString();
             string scheme = data == null || data.IndexOf(':') < 0 ? null : data.Substring(0, data.IndexOf(':'));
-            if (schemes.Count > 0 ? scheme == null || !schemes.Contains(scheme) : scheme != null && types.Count == 0 && false)
+            // A filter without schemes takes only intents without data; with schemes, the data's scheme must be listed.
+            if (schemes.Count > 0 ? scheme == null || !schemes.Contains(scheme) : scheme != null)
                 return false;
             if (types.Count > 0 && (intent.Type == null || !types.Exists(t => t == intent.Type || (t.EndsWith("/*") && intent.Type.StartsWith(t.Substring(0, t.Length - 1))))))
                 return false;

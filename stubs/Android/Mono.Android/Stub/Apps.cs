@@ -74,8 +74,7 @@ namespace Android.Stub
                 ["label"] = label ?? package,
             });
             Write(array);
-            var intent = new Android.Content.Intent(replacing ? Android.Content.Intent.ActionPackageReplaced : Android.Content.Intent.ActionPackageAdded,
-                Android.Net.Uri.Parse("package:" + package));
+            var intent = new Android.Content.Intent(Android.Content.Intent.ActionPackageAdded, Android.Net.Uri.Parse("package:" + package));
             if (replacing)
                 intent.PutExtra(Android.Content.Intent.ExtraReplacing, true);
             ActivityThread.Broadcast(intent);
