@@ -42,8 +42,6 @@ namespace Android.App
             set => intent = value;
         }
 
-        public Application Application => ApplicationContext as Application;
-
         public Window Window => window ??= (Window)Android.Stub.Instances.Create(typeof(Window), this);
 
         public IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
@@ -66,15 +64,7 @@ namespace Android.App
 
         public bool IsChangingConfigurations { get; internal set; }
 
-        public bool IsInMultiWindowMode => false;
-
-        public bool IsInPictureInPictureMode => false;
-
-        public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
-
         public View CurrentFocus => Window?.CurrentFocus;
-
-        public int TaskId => 1;
 
         public bool HasWindowFocus { get; internal set; }
 
@@ -89,13 +79,6 @@ namespace Android.App
         {
             contentView = view;
             Window?.SetContentView(view);
-        }
-
-        public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
-        {
-            if (view != null && @params != null)
-                view.LayoutParameters = @params;
-            SetContentView(view);
         }
 
         public virtual View FindViewById(int id) => Window?.FindViewById(id);
@@ -113,8 +96,6 @@ namespace Android.App
                 Android.Stub.MainThread.Post(action);
         }
 
-        public void RunOnUiThread(Java.Lang.IRunnable action) => RunOnUiThread(action.Run);
-
         public virtual void Finish()
         {
             if (IsFinishing)
@@ -123,21 +104,7 @@ namespace Android.App
             Android.Stub.ActivityThread.Finished(this);
         }
 
-        public void FinishAffinity() => Finish();
-
-        public void FinishAndRemoveTask() => Finish();
-
         public virtual void Recreate() => Android.Stub.ActivityThread.Recreate(this);
-
-        public bool MoveTaskToBack(bool nonRoot)
-        {
-            Android.Stub.Device.Send("intent", "moveTaskToBack " + ComponentName.FlattenToShortString());
-            return true;
-        }
-
-        public void OverridePendingTransition(int enterAnim, int exitAnim)
-        {
-        }
 
         public override void StartActivity(Intent intent) => StartActivity(intent, null);
 
@@ -147,9 +114,6 @@ namespace Android.App
 
         public virtual void StartActivityForResult(Intent intent, int requestCode, Bundle options) =>
             Android.Stub.ActivityThread.StartActivityFromApp(intent, requestCode, this);
-
-        public void StartIntentSenderForResult(IntentSender intent, int requestCode, Intent fillInIntent, ActivityFlags flagsMask, ActivityFlags flagsValues, int extraFlags) =>
-            StartIntentSenderForResult(intent, requestCode, fillInIntent, flagsMask, flagsValues, extraFlags, null);
 
         public void StartIntentSenderForResult(IntentSender intent, int requestCode, Intent fillInIntent, ActivityFlags flagsMask, ActivityFlags flagsValues, int extraFlags, Bundle options)
         {
@@ -178,22 +142,6 @@ namespace Android.App
         }
 
         public bool ShouldShowRequestPermissionRationale(string permission) => false;
-
-        public void RegisterForContextMenu(View view)
-        {
-        }
-
-        public void UnregisterForContextMenu(View view)
-        {
-        }
-
-        public void SetShowWhenLocked(bool showWhenLocked)
-        {
-        }
-
-        public void SetTurnScreenOn(bool turnScreenOn)
-        {
-        }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -296,29 +244,7 @@ namespace Android.App
             return false;
         }
 
-        public virtual bool OnKeyLongPress(Keycode keyCode, KeyEvent e) => false;
-
         public virtual bool DispatchKeyEvent(KeyEvent e) => Android.Stub.ActivityThread.DispatchKey(this, e);
-
-        public virtual void OnLowMemory()
-        {
-        }
-
-        public virtual void OnTrimMemory(TrimMemory level)
-        {
-        }
-
-        public virtual void OnMultiWindowModeChanged(bool isInMultiWindowMode)
-        {
-        }
-
-        public virtual void OnMultiWindowModeChanged(bool isInMultiWindowMode, Android.Content.Res.Configuration newConfig)
-        {
-        }
-
-        public virtual void OnPictureInPictureModeChanged(bool isInPictureInPictureMode)
-        {
-        }
 
         // The stand-in's ActivityThread calls the protected lifecycle through these.
         internal void PerformCreate(Bundle state) => OnCreate(state);
@@ -363,14 +289,4 @@ namespace Android.App
         FirstUser = 1,
     }
 
-    public enum TrimMemory
-    {
-        Complete = 80,
-        Moderate = 60,
-        Background = 40,
-        UiHidden = 20,
-        RunningCritical = 15,
-        RunningLow = 10,
-        RunningModerate = 5,
-    }
 }

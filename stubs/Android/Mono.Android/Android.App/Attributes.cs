@@ -10,18 +10,11 @@ namespace Android.App
         public string Name { get; set; }
         public string Label { get; set; }
         public string Theme { get; set; }
-        public string Icon { get; set; }
         public bool MainLauncher { get; set; }
         public bool Exported { get; set; }
         public bool StateNotNeeded { get; set; }
         public bool ClearTaskOnLaunch { get; set; }
-        public bool NoHistory { get; set; }
-        public bool ExcludeFromRecents { get; set; }
-        public bool ResizeableActivity { get; set; }
-        public bool HardwareAccelerated { get; set; }
-        public string TaskAffinity { get; set; }
         public Android.Content.PM.LaunchMode LaunchMode { get; set; }
-        public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
         public Android.Views.SoftInput WindowSoftInputMode { get; set; }
     }
@@ -56,10 +49,6 @@ namespace Android.App
 
         public string[] Actions { get; }
         public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
-        public string DataHost { get; set; }
-        public string DataMimeType { get; set; }
-        public int Priority { get; set; }
         public string Label { get; set; }
     }
 

@@ -14,7 +14,6 @@ namespace Android.App
         Message dismissMessage;
         IDialogInterfaceOnDismissListener dismissListener;
         IDialogInterfaceOnCancelListener cancelListener;
-        IDialogInterfaceOnShowListener showListener;
 
         public Dialog(Context context) : this(context, 0)
         {
@@ -23,7 +22,6 @@ namespace Android.App
         public Dialog(Context context, int themeResId)
         {
             Context = context;
-            ThemeResId = themeResId;
         }
 
         protected Dialog(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -31,8 +29,6 @@ namespace Android.App
         }
 
         public Context Context { get; }
-
-        internal int ThemeResId { get; }
 
         /// <summary>Stand-in: the view given to SetContentView.</summary>
         public View ContentView => contentView;
@@ -49,27 +45,17 @@ namespace Android.App
 
         public bool Cancelable { get; private set; } = true;
 
-        public bool CanceledOnTouchOutside { get; private set; } = true;
-
         public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
-
-        public Activity OwnerActivity { get; set; }
 
         public event EventHandler DismissEvent;
 
         public event EventHandler CancelEvent;
 
-        public event EventHandler ShowEvent;
-
         public void SetTitle(string title) => TitleText = title;
 
         public virtual void SetTitle(int titleId) => TitleText = Context?.GetString(titleId);
 
-        public void SetTitle(Java.Lang.ICharSequence title) => TitleText = title?.ToString();
-
         public void SetCancelable(bool flag) => Cancelable = flag;
-
-        public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
 
         public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null));
 
@@ -77,13 +63,6 @@ namespace Android.App
         {
             contentView = view;
             Window?.SetContentView(view);
-        }
-
-        public void SetContentView(View view, ViewGroup.LayoutParams @params)
-        {
-            if (view != null && @params != null)
-                view.LayoutParameters = @params;
-            SetContentView(view);
         }
 
         public View FindViewById(int id) => Window?.FindViewById(id);
@@ -95,8 +74,6 @@ namespace Android.App
         public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;
 
         public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => cancelListener = listener;
-
-        public void SetOnShowListener(IDialogInterfaceOnShowListener listener) => showListener = listener;
 
         void EnsureCreated()
         {
@@ -118,8 +95,6 @@ namespace Android.App
             if (Window?.DecorView != null)
                 Android.Stub.ViewTree.AddWindow(Window.DecorView, this);
             Android.Stub.Dialogs.Shown(this, TitleText, MessageText, Dismiss);
-            showListener?.OnShow(this);
-            ShowEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public virtual void Hide()

@@ -35,8 +35,6 @@ namespace Android.App
 
         public View View { get; internal set; }
 
-        public Bundle Arguments { get; set; }
-
         public bool RetainInstance { get; set; }
 
         public bool IsAdded { get; internal set; }
@@ -95,8 +93,6 @@ namespace Android.App
 
 
         public bool Cancelable { get; set; } = true;
-
-        public bool ShowsDialog { get; set; } = true;
 
         public DialogFragmentStyle Style { get; private set; }
 
@@ -173,8 +169,6 @@ namespace Android.App
             }
         }
 
-        public void DismissAllowingStateLoss() => Dismiss();
-
         public virtual void OnCancel(IDialogInterface dialog)
         {
         }
@@ -213,10 +207,5 @@ namespace Android.App
 
         internal void Removed(DialogFragment fragment) => fragments.Remove(fragment);
 
-        public IList<DialogFragment> Fragments => fragments.ToList();
-
-        public DialogFragment FindFragmentByTag(string tag) => fragments.LastOrDefault(f => f.Tag == tag);
-
-        public bool ExecutePendingTransactions() => false;
     }
 }

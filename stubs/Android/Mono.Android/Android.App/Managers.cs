@@ -19,10 +19,6 @@ namespace Android.App
             outInfo.LowMemory = outInfo.AvailMem <= outInfo.Threshold;
         }
 
-        public int MemoryClass => 256;
-
-        public bool IsLowRamDevice => false;
-
         public partial class MemoryInfo : Java.Lang.Object, Android.OS.IParcelable
         {
             public long AvailMem { get; set; }
@@ -40,10 +36,6 @@ namespace Android.App
         /// <summary>From device.json "keyguardSecure" (default false: no lock screen set).</summary>
         public bool IsKeyguardSecure => Android.Stub.Device.Setting("keyguardSecure")?.GetValue<bool>() ?? false;
 
-        public bool IsDeviceSecure => IsKeyguardSecure;
-
-        public bool IsKeyguardLocked => false;
-
         public Intent CreateConfirmDeviceCredentialIntent(string title, string description) =>
             IsKeyguardSecure ? new Intent("android.app.action.CONFIRM_DEVICE_CREDENTIAL").PutExtra("android.app.extra.TITLE", title) : null;
     }
@@ -52,9 +44,6 @@ namespace Android.App
     {
         public void ExpandNotificationsPanel() => Android.Stub.Device.Send("intent", "expand notifications panel");
 
-        public void CollapsePanels()
-        {
-        }
     }
 
     public partial class WallpaperManager : Java.Lang.Object
@@ -77,8 +66,6 @@ namespace Android.App
 
         public Android.Graphics.Drawables.Drawable Drawable => drawable;
 
-        public Android.Graphics.Drawables.Drawable PeekDrawable() => drawable;
-
         public void SetBitmap(Android.Graphics.Bitmap value)
         {
             bitmap = value;
@@ -91,11 +78,8 @@ namespace Android.App
             drawable = null;
         }
 
-        public void Clear() => ClearWallpaper();
-
         public WallpaperColors GetWallpaperColors(WallpaperManagerFlags which) => null;
 
-        public WallpaperInfo WallpaperInfo => null;
     }
 
     [Flags]
@@ -143,12 +127,4 @@ namespace Android.App
         }
     }
 
-    public sealed partial class WallpaperInfo : Java.Lang.Object, Android.OS.IParcelable
-    {
-        public string PackageName { get; internal set; }
-
-        public string ServiceName { get; internal set; }
-
-        public ComponentName Component => new ComponentName(PackageName, ServiceName);
-    }
 }

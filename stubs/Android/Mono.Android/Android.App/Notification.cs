@@ -32,8 +32,6 @@ namespace Android.App
 
         public PendingIntent ContentIntent { get; set; }
 
-        public PendingIntent DeleteIntent { get; set; }
-
         public string Category { get; set; }
 
         public string ChannelId { get; set; }
@@ -77,11 +75,6 @@ namespace Android.App
         public partial class Builder : Java.Lang.Object
         {
             readonly Notification notification = new Notification();
-            readonly List<Action> actions = new List<Action>();
-
-            public Builder(Context context)
-            {
-            }
 
             public Builder(Context context, string channelId)
             {
@@ -92,25 +85,14 @@ namespace Android.App
 
             public Builder SetContentText(string text) { notification.Extras.PutString(ExtraText, text); return this; }
 
-            public Builder SetSubText(string text) { notification.Extras.PutString(ExtraSubText, text); return this; }
-
             public Builder SetSmallIcon(int icon) { notification.SmallIconId = icon; return this; }
 
             public Builder SetAutoCancel(bool autoCancel) { if (autoCancel) notification.Flags |= NotificationFlags.AutoCancel; return this; }
 
-            public Builder SetOngoing(bool ongoing) { if (ongoing) notification.Flags |= NotificationFlags.OngoingEvent; return this; }
-
             public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
-
-            public Builder SetCategory(string category) { notification.Category = category; return this; }
-
-            public Builder SetWhen(long when) { notification.When = when; return this; }
-
-            public Builder AddAction(Action action) { actions.Add(action); return this; }
 
             public Notification Build()
             {
-                notification.Actions = actions.ToArray();
                 return notification;
             }
         }
@@ -165,21 +147,6 @@ namespace Android.App
 
         public string Description { get; set; }
 
-        public bool CanShowBadge { get; set; }
-
-        public void SetShowBadge(bool showBadge) => CanShowBadge = showBadge;
-
-        public void EnableVibration(bool vibration)
-        {
-        }
-
-        public void EnableLights(bool lights)
-        {
-        }
-
-        public void SetSound(Android.Net.Uri sound, Java.Lang.Object audioAttributes)
-        {
-        }
     }
 
     public partial class NotificationManager : Java.Lang.Object
@@ -188,20 +155,10 @@ namespace Android.App
         static readonly Dictionary<(string, int), Notification> active = new Dictionary<(string, int), Notification>();
         static InterruptionFilter filter = InterruptionFilter.All;
 
-        public NotificationManager()
-        {
-        }
-
         public void CreateNotificationChannel(NotificationChannel channel)
         {
             lock (channels)
                 channels[channel.Id] = channel;
-        }
-
-        public NotificationChannel GetNotificationChannel(string channelId)
-        {
-            lock (channels)
-                return channels.TryGetValue(channelId, out var channel) ? channel : null;
         }
 
         public void Notify(int id, Notification notification) => Notify(null, id, notification);
@@ -213,27 +170,11 @@ namespace Android.App
             Android.Stub.Device.Send("notification", notification.ToString());
         }
 
-        public void Cancel(int id) => Cancel(null, id);
-
-        public void Cancel(string tag, int id)
-        {
-            lock (active)
-                active.Remove((tag, id));
-        }
-
-        public void CancelAll()
-        {
-            lock (active)
-                active.Clear();
-        }
-
         /// <summary>Stand-in: the notifications the app posted and did not cancel.</summary>
         public IReadOnlyList<Notification> Posted
         {
             get { lock (active) return active.Values.ToList(); }
         }
-
-        public bool AreNotificationsEnabled() => !Android.Stub.ContextImpl.IsDenied("android.permission.POST_NOTIFICATIONS");
 
         /// <summary>Granted unless device.json's "deniedPermissions" lists android.permission.ACCESS_NOTIFICATION_POLICY.</summary>
         public bool IsNotificationPolicyAccessGranted => !Android.Stub.ContextImpl.IsDenied("android.permission.ACCESS_NOTIFICATION_POLICY");

@@ -1,4 +1,4 @@
-// Stand-in of Mono.Android: Android.App.PendingIntent; sending it starts or broadcasts its intent.
+// Stand-in of Mono.Android: Android.App.PendingIntent; sending it starts its activity intent.
 using Android.Content;
 
 namespace Android.App
@@ -6,56 +6,26 @@ namespace Android.App
     public sealed partial class PendingIntent : Java.Lang.Object, Android.OS.IParcelable
     {
         readonly Context context;
-        readonly int kind;
 
-        PendingIntent(Context context, Intent intent, int kind)
+        PendingIntent(Context context, Intent intent)
         {
             this.context = context;
             Intent = intent;
-            this.kind = kind;
         }
 
         /// <summary>Stand-in: the intent it holds.</summary>
         public Intent Intent { get; }
 
-        public string CreatorPackage => context?.PackageName;
-
         public IntentSender IntentSender => new IntentSender(this);
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, intent, 0);
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, intent);
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags, Android.OS.Bundle options) => new PendingIntent(context, intent, 0);
-
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, intent, 1);
-
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, intent, 2);
-
-        public void Send()
-        {
-            switch (kind)
-            {
-                case 1: (context ?? Android.Stub.ContextImpl.Instance).SendBroadcast(Intent); break;
-                case 2: (context ?? Android.Stub.ContextImpl.Instance).StartService(Intent); break;
-                default: (context ?? Android.Stub.ContextImpl.Instance).StartActivity(Intent); break;
-            }
-        }
+        public void Send() => (context ?? Android.Stub.ContextImpl.Instance).StartActivity(Intent);
 
         public void Send(Android.OS.Bundle options) => Send();
 
-        public void Send(Context context, Result code, Intent intent) => Send();
-
-        public void Send(Context context, int code, Intent intent, IOnFinished onFinished, Android.OS.Handler handler, string requiredPermission, Android.OS.Bundle options) => Send();
-
-        public void Cancel()
-        {
-        }
-
         public override string ToString() => "PendingIntent{" + Intent + "}";
 
-        public partial interface IOnFinished : Android.Runtime.IJavaObject
-        {
-            void OnSendFinished(PendingIntent pendingIntent, Intent intent, int resultCode, string resultData, Android.OS.Bundle resultExtras);
-        }
     }
 
     [System.Flags]

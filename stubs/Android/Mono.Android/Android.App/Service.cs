@@ -11,8 +11,6 @@ namespace Android.App
         {
         }
 
-        public Application Application => ApplicationContext as Application;
-
         public virtual void OnCreate()
         {
         }
@@ -22,22 +20,10 @@ namespace Android.App
         /// <summary>Abstract on Android; here a plain virtual (no binding), so that framework services of the stand-in need not override it.</summary>
         public virtual Android.OS.IBinder OnBind(Android.Content.Intent intent) => null;
 
-        public virtual bool OnUnbind(Android.Content.Intent intent) => false;
-
         public virtual void OnDestroy()
         {
         }
 
-        public void StopSelf() => StopService(new Android.Content.Intent(this, GetType()));
-
-        public void StartForeground(int id, Notification notification)
-        {
-            Android.Stub.Device.Send("notification", "foreground " + notification);
-        }
-
-        public void StopForeground(bool removeNotification)
-        {
-        }
     }
 
     public enum StartCommandResult

@@ -13,32 +13,16 @@ namespace Android.Content.PM
 
         public IList<UserHandle> Profiles => new List<UserHandle> { UserHandle.Owner };
 
-        public bool HasShortcutHostPermission => true;
-
         /// <summary>The launchable activities of a package (all packages when null) for the user.</summary>
         public IList<LauncherActivityInfo> GetActivityList(string packageName, UserHandle user) =>
             Android.Stub.Apps.Installed.Where(a => packageName == null || a.Package == packageName)
                 .Select(a => new LauncherActivityInfo(a, user ?? UserHandle.Owner)).ToList();
-
-        public LauncherActivityInfo ResolveActivity(Intent intent, UserHandle user)
-        {
-            var pkg = intent?.Component?.PackageName ?? intent?.Package;
-            return GetActivityList(pkg, user).FirstOrDefault(a => intent?.Component == null || a.ComponentName.Equals(intent.Component));
-        }
-
-        public bool IsPackageEnabled(string packageName, UserHandle user) => Android.Stub.Apps.Find(packageName) != null;
-
-        public bool IsActivityEnabled(ComponentName component, UserHandle user) =>
-            Android.Stub.Apps.Installed.Any(a => a.Package == component?.PackageName && a.Activity == component.ClassName);
 
         public void StartMainActivity(ComponentName component, UserHandle user, Android.Graphics.Rect sourceBounds, Bundle opts)
         {
             var intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).SetComponent(component).SetFlags(ActivityFlags.NewTask);
             Android.Stub.Device.Send("intent", intent.ToString());
         }
-
-        public void StartAppDetailsActivity(ComponentName component, UserHandle user, Android.Graphics.Rect sourceBounds, Bundle opts) =>
-            Android.Stub.Device.Send("intent", "android.settings.APPLICATION_DETAILS_SETTINGS package:" + component?.PackageName);
 
         public IList<ShortcutInfo> GetShortcuts(ShortcutQuery query, UserHandle user)
         {
@@ -49,16 +33,11 @@ namespace Android.Content.PM
                     continue;
                 foreach (var (id, label) in app.Shortcuts)
                 {
-                    if (query?.ShortcutIds != null && !query.ShortcutIds.Contains(id))
-                        continue;
                     result.Add(new ShortcutInfo(id, app.Package, label, new ComponentName(app.Package, app.Activity), user ?? UserHandle.Owner));
                 }
             }
             return result;
         }
-
-        public void StartShortcut(ShortcutInfo shortcut, Android.Graphics.Rect sourceBounds, Bundle startActivityOptions) =>
-            Android.Stub.Device.Send("intent", "shortcut " + shortcut.Package + "/" + shortcut.Id);
 
         /// <summary>Records the shortcut started; ActivityNotFoundException when apps.json has no such shortcut.</summary>
         public void StartShortcut(string packageName, string shortcutId, Android.Graphics.Rect sourceBounds, Bundle startActivityOptions, UserHandle user)
@@ -71,31 +50,18 @@ namespace Android.Content.PM
 
         public Android.Graphics.Drawables.Drawable GetShortcutBadgedIconDrawable(ShortcutInfo shortcut, int density) => DevicePackageManager.PlaceholderIcon();
 
-        public Android.Graphics.Drawables.Drawable GetShortcutIconDrawable(ShortcutInfo shortcut, int density) => DevicePackageManager.PlaceholderIcon();
-
-        public void PinShortcuts(string packageName, IList<string> shortcutIds, UserHandle user)
-        {
-        }
-
         public PinItemRequest GetPinItemRequest(Intent intent) => intent?.GetParcelableExtra(ExtraPinItemRequest) as PinItemRequest;
 
         public partial class ShortcutQuery : Java.Lang.Object
         {
             internal string Package { get; private set; }
 
-            internal IList<string> ShortcutIds { get; private set; }
-
             internal LauncherAppsShortcutQueryFlags Flags { get; private set; }
 
             public ShortcutQuery SetPackage(string packageName) { Package = packageName; return this; }
 
-            public ShortcutQuery SetShortcutIds(IList<string> ids) { ShortcutIds = ids; return this; }
-
             public ShortcutQuery SetQueryFlags(LauncherAppsShortcutQueryFlags flags) { Flags = flags; return this; }
 
-            public ShortcutQuery SetActivity(ComponentName activity) => this;
-
-            public ShortcutQuery SetChangedSince(long changedSince) => this;
         }
 
         public sealed partial class PinItemRequest : Java.Lang.Object, IParcelable
@@ -119,7 +85,6 @@ namespace Android.Content.PM
                 return true;
             }
 
-            public bool Accept(Bundle options) => Accept();
         }
     }
 
@@ -137,8 +102,6 @@ namespace Android.Content.PM
 
         public string Label => app.Label;
 
-        public Java.Lang.ICharSequence LabelFormatted => new Java.Lang.String(app.Label);
-
         public UserHandle User { get; }
 
         public ApplicationInfo ApplicationInfo => new DevicePackageManager().GetApplicationInfo(app.Package, 0);
@@ -146,10 +109,6 @@ namespace Android.Content.PM
         public ActivityInfo ActivityInfo => new ActivityInfo { Name = app.Activity, PackageName = app.Package, NonLocalizedLabel = app.Label, ApplicationInfo = ApplicationInfo };
 
         public string Name => app.Activity;
-
-        public long FirstInstallTime => 0;
-
-        public Android.Graphics.Drawables.Drawable GetIcon(int density) => DevicePackageManager.PlaceholderIcon();
 
         public Android.Graphics.Drawables.Drawable GetBadgedIcon(int density) => DevicePackageManager.PlaceholderIcon();
     }
@@ -179,8 +138,6 @@ namespace Android.Content.PM
         public UserHandle UserHandle { get; }
 
         public bool IsEnabled => true;
-
-        public bool IsPinned { get; internal set; }
 
         public bool IsDynamic => true;
 

@@ -12,8 +12,6 @@ namespace Android.Content.PM
 
         public int Icon { get; set; }
 
-        public int LabelRes { get; set; }
-
         public Java.Lang.ICharSequence NonLocalizedLabelFormatted { get; set; }
 
         public string NonLocalizedLabel
@@ -21,8 +19,6 @@ namespace Android.Content.PM
             get => NonLocalizedLabelFormatted?.ToString();
             set => NonLocalizedLabelFormatted = value == null ? null : new Java.Lang.String(value);
         }
-
-        public Android.OS.Bundle MetaData { get; set; }
 
         public string LoadLabel(PackageManager pm) => NonLocalizedLabel ?? Name ?? PackageName;
 
@@ -37,8 +33,6 @@ namespace Android.Content.PM
 
         public bool Enabled { get; set; } = true;
 
-        public bool Exported { get; set; } = true;
-
         public string ProcessName { get; set; }
     }
 
@@ -50,43 +44,14 @@ namespace Android.Content.PM
 
         public string SourceDir { get; set; }
 
-        public string ClassName { get; set; }
-
         public bool Enabled { get; set; } = true;
 
         public string ProcessName { get; set; }
 
-        public int TargetSdkVersion { get; set; } = 34;
-
-        public int Uid { get; set; }
-
-        public ApplicationCategories Category { get; set; } = ApplicationCategories.Undefined;
-    }
-
-    public enum ApplicationCategories
-    {
-        Undefined = -1,
-        Game = 0,
-        Audio = 1,
-        Video = 2,
-        Image = 3,
-        Social = 4,
-        News = 5,
-        Maps = 6,
-        Productivity = 7,
     }
 
     public partial class ActivityInfo : ComponentInfo, Android.OS.IParcelable
     {
-        public LaunchMode LaunchMode { get; set; }
-
-        public ScreenOrientation ScreenOrientation { get; set; } = ScreenOrientation.Unspecified;
-
-        public string TargetActivity { get; set; }
-
-        public string TaskAffinity { get; set; }
-
-        public int Theme { get; set; }
     }
 
     public partial class PackageInfo : Java.Lang.Object, Android.OS.IParcelable
@@ -99,28 +64,17 @@ namespace Android.Content.PM
 
         public long LongVersionCode { get; set; }
 
-        public long FirstInstallTime { get; set; }
-
-        public long LastUpdateTime { get; set; }
-
         public ApplicationInfo ApplicationInfo { get; set; }
 
-        public IList<ActivityInfo> Activities { get; set; }
-
-        public IList<string> RequestedPermissions { get; set; }
     }
 
     public partial class ResolveInfo : Java.Lang.Object, Android.OS.IParcelable
     {
         public ActivityInfo ActivityInfo { get; set; }
 
-        public int Priority { get; set; }
-
         public bool IsDefault { get; set; }
 
         public string LoadLabel(PackageManager pm) => ActivityInfo?.LoadLabel(pm);
-
-        public Java.Lang.ICharSequence LoadLabelFormatted(PackageManager pm) => ActivityInfo?.LoadLabelFormatted(pm);
 
         public Android.Graphics.Drawables.Drawable LoadIcon(PackageManager pm) => ActivityInfo?.LoadIcon(pm);
     }

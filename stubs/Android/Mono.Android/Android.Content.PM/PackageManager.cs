@@ -24,10 +24,6 @@ namespace Android.Content.PM
 
         public abstract PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags);
 
-        public abstract IList<ApplicationInfo> GetInstalledApplications(PackageInfoFlags flags);
-
-        public abstract IList<PackageInfo> GetInstalledPackages(PackageInfoFlags flags);
-
         public abstract string GetApplicationLabel(ApplicationInfo info);
 
         public abstract Android.Graphics.Drawables.Drawable GetApplicationIcon(string packageName);
@@ -37,8 +33,6 @@ namespace Android.Content.PM
         public abstract Android.Content.Res.Resources GetResourcesForApplication(string packageName);
 
         public abstract Android.Content.Res.Resources GetResourcesForApplication(ApplicationInfo info);
-
-        public Java.Lang.ICharSequence GetApplicationLabelFormatted(ApplicationInfo info) => new Java.Lang.String(GetApplicationLabel(info));
 
         public partial class NameNotFoundException : Android.Util.AndroidException
         {
@@ -155,12 +149,6 @@ namespace Android.Content.PM
                 ApplicationInfo = info,
             };
         }
-
-        public override IList<ApplicationInfo> GetInstalledApplications(PackageInfoFlags flags) =>
-            Android.Stub.Apps.Installed.Select(AppInfoOf).ToList();
-
-        public override IList<PackageInfo> GetInstalledPackages(PackageInfoFlags flags) =>
-            Android.Stub.Apps.Installed.Select(a => GetPackageInfo(a.Package, flags)).ToList();
 
         public override string GetApplicationLabel(ApplicationInfo info) => info?.NonLocalizedLabel ?? info?.PackageName;
 

@@ -8,20 +8,8 @@ namespace Android.Content
         public ClipData PrimaryClip
         {
             get => current;
-            set
-            {
-                current = value;
-                PrimaryClipChanged?.Invoke(this, System.EventArgs.Empty);
-            }
+            set => current = value;
         }
-
-        public bool HasPrimaryClip => current != null;
-
-        public ClipDescription PrimaryClipDescription => current?.Description;
-
-        public event System.EventHandler PrimaryClipChanged;
-
-        public void ClearPrimaryClip() => PrimaryClip = null;
 
         public string Text
         {
@@ -46,17 +34,11 @@ namespace Android.Content
 
         public Item GetItemAt(int index) => index >= 0 && index < items.Count ? items[index] : null;
 
-        public void AddItem(Item item) => items.Add(item);
-
         public static ClipData NewPlainText(string label, string text) =>
             new ClipData(label, new[] { ClipDescription.MimetypeTextPlain }, new Item(text));
 
-        public static ClipData NewPlainText(Java.Lang.ICharSequence label, Java.Lang.ICharSequence text) => NewPlainText(label?.ToString(), text?.ToString());
-
         public static ClipData NewUri(ContentResolver resolver, string label, Android.Net.Uri uri) =>
             new ClipData(label, new[] { "text/uri-list" }, new Item(uri));
-
-        public static ClipData NewRawUri(string label, Android.Net.Uri uri) => new ClipData(label, new[] { "text/uri-list" }, new Item(uri));
 
         public partial class Item : Java.Lang.Object
         {
@@ -70,18 +52,10 @@ namespace Android.Content
                 Uri = uri;
             }
 
-            public Item(Intent intent)
-            {
-                Intent = intent;
-            }
-
             public string Text { get; }
 
             public Android.Net.Uri Uri { get; }
 
-            public Intent Intent { get; }
-
-            public string CoerceToText(Context context) => Text ?? Uri?.ToString() ?? Intent?.ToUri(IntentUriType.None);
         }
     }
 
@@ -99,10 +73,5 @@ namespace Android.Content
 
         public string Label { get; }
 
-        public int MimeTypeCount => mimeTypes.Length;
-
-        public string GetMimeType(int index) => mimeTypes[index];
-
-        public bool HasMimeType(string mimeType) => System.Array.Exists(mimeTypes, m => m == mimeType || (mimeType.EndsWith("/*") && m.StartsWith(mimeType.Substring(0, mimeType.Length - 1))));
     }
 }

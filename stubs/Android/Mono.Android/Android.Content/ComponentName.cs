@@ -11,10 +11,6 @@ namespace Android.Content
             ClassName = cls;
         }
 
-        public ComponentName(Context pkg, string cls) : this(pkg.PackageName, cls)
-        {
-        }
-
         public ComponentName(Context pkg, Type cls) : this(pkg.PackageName, JavaNameOf(cls))
         {
         }

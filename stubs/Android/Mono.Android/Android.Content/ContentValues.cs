@@ -12,18 +12,6 @@ namespace Android.Content
 
         public void Put(string key, int value) => Values[key] = value;
 
-        public void Put(string key, long value) => Values[key] = value;
-
-        public void Put(string key, bool value) => Values[key] = value;
-
-        public void Put(string key, float value) => Values[key] = value;
-
-        public void Put(string key, double value) => Values[key] = value;
-
-        public void Put(string key, byte[] value) => Values[key] = value;
-
-        public void PutNull(string key) => Values[key] = null;
-
         public bool ContainsKey(string key) => Values.ContainsKey(key);
 
         /// <summary>The value of a column as a Java object (strings and numbers wrapped), or null.</summary>
@@ -33,8 +21,6 @@ namespace Android.Content
                 return null;
             return value as Java.Lang.Object ?? (value is string s ? new Java.Lang.String(s) : new Java.Lang.JavaValue(value));
         }
-
-        public string GetAsString(string key) => Values.TryGetValue(key, out var v) ? v?.ToString() : null;
 
         public int Size() => Values.Count;
 

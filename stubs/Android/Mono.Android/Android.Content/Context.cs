@@ -13,7 +13,6 @@ namespace Android.Content
         public const string AudioService = "audio";
         public const string BatteryService = "batterymanager";
         public const string BluetoothService = "bluetooth";
-        public const string CameraService = "camera";
         public const string ClipboardService = "clipboard";
         public const string ConnectivityService = "connectivity";
         public const string DevicePolicyService = "device_policy";
@@ -143,10 +142,6 @@ namespace Android.Content
         public string GetString(int resId) => Resources.GetString(resId);
 
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-
-        public string GetText(int resId) => Resources.GetString(resId);
-
-        public Java.Lang.ICharSequence GetTextFormatted(int resId) => new Java.Lang.String(Resources.GetString(resId));
 
         /// <summary>The service name of a manager type, for GetSystemService(Class).</summary>
         static string ServiceNameOf(Type type)

@@ -37,11 +37,6 @@ namespace Android.Content
         void OnShow(IDialogInterface dialog);
     }
 
-    public partial interface IDialogInterfaceOnKeyListener : Android.Runtime.IJavaObject
-    {
-        bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e);
-    }
-
     public partial class DialogClickEventArgs : EventArgs
     {
         public DialogClickEventArgs(int which)

@@ -17,61 +17,30 @@ namespace Android.Content
         public const string ActionPickActivity = "android.intent.action.PICK_ACTIVITY";
         public const string ActionInsert = "android.intent.action.INSERT";
         public const string ActionCall = "android.intent.action.CALL";
-        public const string ActionDial = "android.intent.action.DIAL";
-        public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
         public const string ActionChooser = "android.intent.action.CHOOSER";
-        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
         public const string ActionCreateShortcut = "android.intent.action.CREATE_SHORTCUT";
         public const string ActionVoiceCommand = "android.intent.action.VOICE_COMMAND";
         public const string ActionInstallPackage = "android.intent.action.INSTALL_PACKAGE";
         public const string ActionUninstallPackage = "android.intent.action.UNINSTALL_PACKAGE";
         public const string ActionPackageAdded = "android.intent.action.PACKAGE_ADDED";
         public const string ActionPackageRemoved = "android.intent.action.PACKAGE_REMOVED";
-        public const string ActionPackageChanged = "android.intent.action.PACKAGE_CHANGED";
-        public const string ActionPackageReplaced = "android.intent.action.PACKAGE_REPLACED";
         public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
-        public const string ActionScreenOn = "android.intent.action.SCREEN_ON";
-        public const string ActionScreenOff = "android.intent.action.SCREEN_OFF";
-        public const string ActionUserPresent = "android.intent.action.USER_PRESENT";
-        public const string ActionTimeTick = "android.intent.action.TIME_TICK";
-        public const string ActionTimeChanged = "android.intent.action.TIME_SET";
-        public const string ActionTimezoneChanged = "android.intent.action.TIMEZONE_CHANGED";
-        public const string ActionDateChanged = "android.intent.action.DATE_CHANGED";
-        public const string ActionHeadsetPlug = "android.intent.action.HEADSET_PLUG";
-        public const string ActionPowerConnected = "android.intent.action.ACTION_POWER_CONNECTED";
-        public const string ActionPowerDisconnected = "android.intent.action.ACTION_POWER_DISCONNECTED";
-        public const string ActionAirplaneModeChanged = "android.intent.action.AIRPLANE_MODE";
-        public const string ActionConfigurationChanged = "android.intent.action.CONFIGURATION_CHANGED";
-        public const string ActionWallpaperChanged = "android.intent.action.WALLPAPER_CHANGED";
-        public const string ActionMediaMounted = "android.intent.action.MEDIA_MOUNTED";
-        public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
-        public const string ActionCloseSystemDialogs = "android.intent.action.CLOSE_SYSTEM_DIALOGS";
-        public const string ActionAllApps = "android.intent.action.ALL_APPS";
 
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryHome = "android.intent.category.HOME";
-        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
-        public const string CategoryOpenable = "android.intent.category.OPENABLE";
 
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
         public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraStream = "android.intent.extra.STREAM";
-        public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraReturnResult = "android.intent.extra.RETURN_RESULT";
         public const string ExtraShortcutIntent = "android.intent.extra.shortcut.INTENT";
         public const string ExtraShortcutName = "android.intent.extra.shortcut.NAME";
         public const string ExtraShortcutIcon = "android.intent.extra.shortcut.ICON";
         public const string ExtraShortcutIconResource = "android.intent.extra.shortcut.ICON_RESOURCE";
-        public const string ExtraPackageName = "android.intent.extra.PACKAGE_NAME";
         public const string ExtraReplacing = "android.intent.extra.REPLACING";
-        public const string ExtraUid = "android.intent.extra.UID";
-        public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
-        public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
 
         readonly List<string> categories = new List<string>();
         Bundle extras;
@@ -96,17 +65,6 @@ namespace Android.Content
             Component = new ComponentName(packageContext, type);
         }
 
-        public Intent(Context packageContext, Java.Lang.Class cls)
-        {
-            Component = new ComponentName(packageContext, cls);
-        }
-
-        public Intent(string action, Android.Net.Uri uri, Context packageContext, Type type) : this(packageContext, type)
-        {
-            Action = action;
-            Data = uri;
-        }
-
         public Intent(Intent o)
         {
             if (o == null)
@@ -120,8 +78,6 @@ namespace Android.Content
             categories.AddRange(o.categories);
             if (o.extras != null)
                 extras = new Bundle(o.extras);
-            Selector = o.Selector;
-            SourceBounds = o.SourceBounds;
         }
 
         protected Intent(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -141,10 +97,6 @@ namespace Android.Content
         public string Package { get; set; }
 
         public ActivityFlags Flags { get; set; }
-
-        public Intent Selector { get; set; }
-
-        public Android.Graphics.Rect SourceBounds { get; set; }
 
         public ClipData ClipData { get; set; }
 
@@ -195,18 +147,6 @@ namespace Android.Content
             return this;
         }
 
-        public Intent SetClassName(Context packageContext, string className)
-        {
-            Component = new ComponentName(packageContext.PackageName, className);
-            return this;
-        }
-
-        public Intent SetClass(Context packageContext, Type type)
-        {
-            Component = new ComponentName(packageContext, type);
-            return this;
-        }
-
         public Intent SetPackage(string packageName)
         {
             Package = packageName;
@@ -232,11 +172,7 @@ namespace Android.Content
             return this;
         }
 
-        public void RemoveCategory(string category) => categories.Remove(category);
-
         public bool HasCategory(string category) => categories.Contains(category);
-
-        public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 
         public Intent PutExtra(string name, string value) { Store.PutString(name, value); return this; }
 
@@ -248,61 +184,15 @@ namespace Android.Content
 
         public Intent PutExtra(string name, float value) { Store.PutFloat(name, value); return this; }
 
-        public Intent PutExtra(string name, double value) { Store.PutDouble(name, value); return this; }
-
-        public Intent PutExtra(string name, string[] value) { Store.PutStringArray(name, value); return this; }
-
-        public Intent PutExtra(string name, int[] value) { Store.PutIntArray(name, value); return this; }
-
         public Intent PutExtra(string name, IParcelable value) { Store.PutParcelable(name, value); return this; }
-
-        public Intent PutExtra(string name, IParcelable[] value) { Store.PutParcelableArray(name, value); return this; }
-
-        public Intent PutExtra(string name, Bundle value) { Store.PutBundle(name, value); return this; }
-
-        public Intent PutExtra(string name, Java.IO.ISerializable value) { Store.PutSerializable(name, value); return this; }
-
-        public Intent PutExtra(string name, Java.Lang.ICharSequence value) { Store.PutCharSequence(name, value); return this; }
-
-        public Intent PutExtras(Bundle extras) { Store.PutAll(extras); return this; }
-
-        public Intent PutExtras(Intent src) { if (src?.extras != null) Store.PutAll(src.extras); return this; }
 
         public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value) { Store.PutParcelableArrayList(name, value); return this; }
 
-        public Intent PutStringArrayListExtra(string name, IList<string> value) { Store.PutStringArrayList(name, value); return this; }
-
-        public void RemoveExtra(string name) => extras?.Remove(name);
-
         public string GetStringExtra(string name) => extras?.GetString(name);
-
-        public bool GetBooleanExtra(string name, bool defaultValue) => extras == null ? defaultValue : extras.GetBoolean(name, defaultValue);
 
         public int GetIntExtra(string name, int defaultValue) => extras == null ? defaultValue : extras.GetInt(name, defaultValue);
 
-        public long GetLongExtra(string name, long defaultValue) => extras == null ? defaultValue : extras.GetLong(name, defaultValue);
-
-        public float GetFloatExtra(string name, float defaultValue) => extras == null ? defaultValue : extras.GetFloat(name, defaultValue);
-
-        public double GetDoubleExtra(string name, double defaultValue) => extras == null ? defaultValue : extras.GetDouble(name, defaultValue);
-
-        public string[] GetStringArrayExtra(string name) => extras?.GetStringArray(name);
-
-        public IList<string> GetStringArrayListExtra(string name) => extras?.GetStringArrayList(name);
-
-        public Java.Lang.ICharSequence GetCharSequenceExtra(string name) => extras?.GetCharSequenceFormatted(name);
-
         public Java.Lang.Object GetParcelableExtra(string name) => extras?.GetParcelable(name);
-
-        public Java.Lang.Object GetParcelableExtra(string name, Java.Lang.Class clazz) => extras?.GetParcelable(name);
-
-        public IParcelable[] GetParcelableArrayExtra(string name) => extras?.GetParcelableArray(name);
-
-        public IList<T> GetParcelableArrayListExtra<T>(string name) where T : class => extras?.GetParcelableArrayList<T>(name);
-
-        public Bundle GetBundleExtra(string name) => extras?.GetBundle(name);
-
-        public Java.IO.ISerializable GetSerializableExtra(string name) => extras?.GetSerializable(name);
 
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm)
         {
@@ -314,13 +204,6 @@ namespace Android.Content
 
         public Java.Lang.Object Clone() => new Intent(this);
 
-        public Intent CloneFilter()
-        {
-            var copy = new Intent { Action = Action, Data = Data, Type = Type, Component = Component, Package = Package };
-            copy.categories.AddRange(categories);
-            return copy;
-        }
-
         public static Intent CreateChooser(Intent target, string title)
         {
             var chooser = new Intent(ActionChooser);
@@ -328,16 +211,6 @@ namespace Android.Content
             if (title != null)
                 chooser.PutExtra(ExtraTitle, title);
             return chooser;
-        }
-
-        public static Intent CreateChooser(Intent target, Java.Lang.ICharSequence title) => CreateChooser(target, title?.ToString());
-
-        public static Intent MakeMainActivity(ComponentName mainActivity)
-        {
-            var intent = new Intent(ActionMain);
-            intent.Component = mainActivity;
-            intent.AddCategory(CategoryLauncher);
-            return intent;
         }
 
         /// <summary>Reads an intent written by ToUri (the "intent:...#Intent;...;end" form) or a plain URI (an ACTION_VIEW of it).</summary>
@@ -452,9 +325,6 @@ namespace Android.Content
             public string PackageName { get; set; }
 
             public string ResourceName { get; set; }
-
-            public static ShortcutIconResource FromContext(Context context, int resourceId) =>
-                new ShortcutIconResource { PackageName = context.PackageName, ResourceName = resourceId.ToString() };
 
             public override string ToString() => ResourceName;
         }

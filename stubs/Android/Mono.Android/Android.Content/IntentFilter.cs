@@ -19,13 +19,6 @@ namespace Android.Content
             AddAction(action);
         }
 
-        public IntentFilter(string action, string dataType) : this(action)
-        {
-            AddDataType(dataType);
-        }
-
-        public int Priority { get; set; }
-
         public void AddAction(string action)
         {
             if (action != null && !actions.Contains(action))
@@ -53,12 +46,6 @@ namespace Android.Content
         public bool HasAction(string action) => actions.Contains(action);
 
         public bool HasCategory(string category) => categories.Contains(category);
-
-        public bool HasDataScheme(string scheme) => schemes.Contains(scheme);
-
-        public int CountActions() => actions.Count;
-
-        public string GetAction(int index) => actions[index];
 
         /// <summary>Stand-in of match(): the action is listed, every category of the intent is listed, and the data's scheme and the type fit.</summary>
         public bool Matches(Intent intent)

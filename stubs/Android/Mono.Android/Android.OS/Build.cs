@@ -32,25 +32,11 @@ namespace Android.OS
 
         public static string Model => Value("model", "Stand-in Device");
 
-        public static string Brand => Value("brand", "generic");
-
-        public static string Device => Value("device", "standin");
-
-        public static string Product => Value("product", "standin");
-
-        public static string Hardware => Value("hardware", "standin");
-
         public partial class VERSION : Java.Lang.Object
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.UpsideDownCake;
 
-            public static string Release => "14";
-
-            public static string Sdk => "34";
         }
 
-        public partial class VERSION_CODES : Java.Lang.Object
-        {
-        }
     }
 }

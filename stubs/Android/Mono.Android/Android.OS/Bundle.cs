@@ -62,19 +62,13 @@ namespace Android.OS
 
         public void PutLong(string key, long value) => Values[key] = value;
 
-        public long GetLong(string key) => GetLong(key, 0L);
-
         public long GetLong(string key, long defaultValue) => GetValue(key) is int i ? i : Read(key, defaultValue);
 
         public void PutBoolean(string key, bool value) => Values[key] = value;
 
-        public bool GetBoolean(string key) => Read(key, false);
-
         public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
 
         public void PutDouble(string key, double value) => Values[key] = value;
-
-        public double GetDouble(string key) => Read(key, 0.0);
 
         public double GetDouble(string key, double defaultValue) => Read(key, defaultValue);
 
@@ -84,15 +78,6 @@ namespace Android.OS
 
         public void PutIntArray(string key, int[] value) => Values[key] = value;
 
-        public int[] GetIntArray(string key) => Read<int[]>(key, null);
-
-        public void PutLongArray(string key, long[] value) => Values[key] = value;
-
-        public long[] GetLongArray(string key) => Read<long[]>(key, null);
-
-        public void PutBooleanArray(string key, bool[] value) => Values[key] = value;
-
-        public bool[] GetBooleanArray(string key) => Read<bool[]>(key, null);
     }
 
     public sealed partial class Bundle : BaseBundle, IParcelable
@@ -117,38 +102,18 @@ namespace Android.OS
 
         public void PutFloat(string key, float value) => Values[key] = value;
 
-        public float GetFloat(string key) => Read(key, 0f);
-
         public float GetFloat(string key, float defaultValue) => Read(key, defaultValue);
 
-        public void PutChar(string key, char value) => Values[key] = value;
-
-        public char GetChar(string key) => Read(key, '\0');
-
-        public void PutByte(string key, sbyte value) => Values[key] = value;
-
-        public void PutShort(string key, short value) => Values[key] = value;
-
         public void PutCharSequence(string key, Java.Lang.ICharSequence value) => Values[key] = value;
-
-        public void PutCharSequence(string key, string value) => Values[key] = value;
 
         public Java.Lang.ICharSequence GetCharSequenceFormatted(string key) =>
             GetValue(key) is Java.Lang.ICharSequence sequence ? sequence : (GetValue(key) is string s ? new Java.Lang.String(s) : null);
 
         public string GetCharSequence(string key) => GetValue(key)?.ToString();
 
-        public string GetCharSequence(string key, string defaultValue) => ContainsKey(key) ? GetCharSequence(key) : defaultValue;
-
-        public void PutCharSequenceArray(string key, Java.Lang.ICharSequence[] value) => Values[key] = value;
-
         public void PutParcelable(string key, IParcelable value) => Values[key] = value;
 
         public Java.Lang.Object GetParcelable(string key) => GetValue(key) as Java.Lang.Object;
-
-        public T GetParcelable<T>(string key) where T : class => GetValue(key) as T;
-
-        public Java.Lang.Object GetParcelable(string key, Java.Lang.Class clazz) => GetValue(key) as Java.Lang.Object;
 
         public void PutParcelableArray(string key, IParcelable[] value) => Values[key] = value;
 
@@ -163,8 +128,6 @@ namespace Android.OS
 
         public IList<string> GetStringArrayList(string key) => Read<IList<string>>(key, null);
 
-        public void PutIntegerArrayList(string key, IList<Java.Lang.Integer> value) => Values[key] = value;
-
         public void PutSerializable(string key, Java.IO.ISerializable value) => Values[key] = value;
 
         public Java.IO.ISerializable GetSerializable(string key) => GetValue(key) as Java.IO.ISerializable;
@@ -172,14 +135,6 @@ namespace Android.OS
         public void PutBundle(string key, Bundle value) => Values[key] = value;
 
         public Bundle GetBundle(string key) => GetValue(key) as Bundle;
-
-        public void PutByteArray(string key, byte[] value) => Values[key] = value;
-
-        public byte[] GetByteArray(string key) => Read<byte[]>(key, null);
-
-        public void PutFloatArray(string key, float[] value) => Values[key] = value;
-
-        public float[] GetFloatArray(string key) => Read<float[]>(key, null);
 
         public override string ToString() => "Bundle[{" + string.Join(", ", Values.Select(p => p.Key + "=" + p.Value)) + "}]";
     }
@@ -192,7 +147,4 @@ namespace Android.OS
     {
     }
 
-    public partial class Binder : Java.Lang.Object, IBinder
-    {
-    }
 }

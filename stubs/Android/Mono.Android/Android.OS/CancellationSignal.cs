@@ -17,10 +17,5 @@ namespace Android.OS
             CancelEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        public void ThrowIfCanceled()
-        {
-            if (IsCanceled)
-                throw new OperationCanceledException();
-        }
     }
 }

@@ -9,14 +9,6 @@ namespace Android.OS
 
         public static string DirectoryDocuments => "Documents";
 
-        public static string DirectoryPictures => "Pictures";
-
-        public static string DirectoryMusic => "Music";
-
-        public static string DirectoryMovies => "Movies";
-
-        public static string DirectoryDcim => "DCIM";
-
         static Java.IO.File Folder(params string[] parts)
         {
             var dir = Android.Stub.Device.PathOf(parts);
@@ -27,8 +19,6 @@ namespace Android.OS
         public static Java.IO.File ExternalStorageDirectory => Folder("sdcard");
 
         public static Java.IO.File DataDirectory => Folder("data");
-
-        public static Java.IO.File RootDirectory => Folder("system");
 
         public static string ExternalStorageState => MediaMounted;
 

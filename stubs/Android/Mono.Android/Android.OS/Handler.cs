@@ -6,9 +6,6 @@ namespace Android.OS
 {
     public partial class Handler : Java.Lang.Object
     {
-        readonly ICallback callback;
-        readonly Action<Message> handler;
-
         public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper)
         {
         }
@@ -16,21 +13,6 @@ namespace Android.OS
         public Handler(Looper looper)
         {
             Looper = looper ?? Looper.MainLooper;
-        }
-
-        public Handler(Looper looper, ICallback callback) : this(looper)
-        {
-            this.callback = callback;
-        }
-
-        public Handler(ICallback callback) : this()
-        {
-            this.callback = callback;
-        }
-
-        public Handler(Action<Message> handler) : this()
-        {
-            this.handler = handler;
         }
 
         protected Handler(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -50,12 +32,6 @@ namespace Android.OS
 
         public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostAtTime(r, MessageQueue.Now + Math.Max(0, delayMillis));
 
-        public bool PostDelayed(Java.Lang.IRunnable r, Java.Lang.Object token, long delayMillis)
-        {
-            Queue.Enqueue(r.Run, MessageQueue.Now + Math.Max(0, delayMillis), this, r, token);
-            return true;
-        }
-
         public bool PostAtTime(Action action, long uptimeMillis)
         {
             Queue.Enqueue(action, uptimeMillis, this, action);
@@ -68,38 +44,16 @@ namespace Android.OS
             return true;
         }
 
-        public bool PostAtFrontOfQueue(Action action)
-        {
-            Queue.Enqueue(action, long.MinValue, this, action);
-            return true;
-        }
-
         public void RemoveCallbacks(Action action) => Queue.Remove(this, action, null);
 
         public void RemoveCallbacks(Java.Lang.IRunnable r) => Queue.Remove(this, r, null);
 
-        public void RemoveCallbacks(Java.Lang.IRunnable r, Java.Lang.Object token) => Queue.Remove(this, r, token);
-
         /// <summary>Removes the queued work and messages whose token is the given one, or all of them when it is null.</summary>
         public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Queue.Remove(this, null, token);
-
-        public void RemoveMessages(int what) => Queue.Remove(this, null, null, what);
-
-        public void RemoveMessages(int what, Java.Lang.Object obj) => Queue.Remove(this, null, obj, what);
-
-        public bool HasMessages(int what) => Queue.Has(this, what, null);
-
-        public bool HasMessages(int what, Java.Lang.Object obj) => Queue.Has(this, what, obj);
 
         public Message ObtainMessage() => new Message { Target = this };
 
         public Message ObtainMessage(int what) => new Message { Target = this, What = what };
-
-        public Message ObtainMessage(int what, Java.Lang.Object obj) => new Message { Target = this, What = what, Obj = obj };
-
-        public Message ObtainMessage(int what, int arg1, int arg2) => new Message { Target = this, What = what, Arg1 = arg1, Arg2 = arg2 };
-
-        public Message ObtainMessage(int what, int arg1, int arg2, Java.Lang.Object obj) => new Message { Target = this, What = what, Arg1 = arg1, Arg2 = arg2, Obj = obj };
 
         public bool SendMessage(Message msg) => SendMessageAtTime(msg, MessageQueue.Now);
 
@@ -112,22 +66,11 @@ namespace Android.OS
             return true;
         }
 
-        public bool SendEmptyMessage(int what) => SendMessage(ObtainMessage(what));
-
-        public bool SendEmptyMessageDelayed(int what, long delayMillis) => SendMessageDelayed(ObtainMessage(what), delayMillis);
-
         public virtual void DispatchMessage(Message msg)
         {
             if (msg.Callback != null)
             {
                 msg.Callback.Run();
-                return;
-            }
-            if (callback != null && callback.HandleMessage(msg))
-                return;
-            if (handler != null)
-            {
-                handler(msg);
                 return;
             }
             HandleMessage(msg);
@@ -137,10 +80,6 @@ namespace Android.OS
         {
         }
 
-        public partial interface ICallback : Android.Runtime.IJavaObject
-        {
-            bool HandleMessage(Message msg);
-        }
     }
 
     public sealed partial class Message : Java.Lang.Object
@@ -159,10 +98,5 @@ namespace Android.OS
 
         public Bundle Data { get; set; } = new Bundle();
 
-        public static Message Obtain() => new Message();
-
-        public static Message Obtain(Handler h, int what) => new Message { Target = h, What = what };
-
-        public void SendToTarget() => Target?.SendMessage(this);
     }
 }

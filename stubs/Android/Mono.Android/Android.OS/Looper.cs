@@ -34,10 +34,5 @@ namespace Android.OS
             return System.Threading.Thread.CurrentThread == main.Queue.Thread ? main : null;
         }
 
-        public static void Prepare()
-        {
-        }
-
-        public bool IsCurrentThread => System.Threading.Thread.CurrentThread == Queue.Thread;
     }
 }

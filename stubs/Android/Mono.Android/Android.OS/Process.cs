@@ -7,14 +7,6 @@ namespace Android.OS
     {
         public static UserHandle MyUserHandle() => UserHandle.Owner;
 
-        public static int MyPid() => System.Environment.ProcessId;
-
-        public static int MyUid() => 10000;
-
-        public static void KillProcess(int pid)
-        {
-            Android.Stub.Device.Send("intent", "kill process " + pid);
-        }
     }
 
     public sealed partial class UserHandle : Java.Lang.Object, IParcelable
@@ -43,10 +35,5 @@ namespace Android.OS
 
         public long GetSerialNumberForUser(UserHandle user) => user?.Identifier ?? -1;
 
-        public UserHandle GetUserForSerialNumber(long serialNumber) => serialNumber == 0 ? UserHandle.Owner : null;
-
-        public bool IsUserUnlocked => true;
-
-        public bool IsQuietModeEnabled(UserHandle user) => false;
     }
 }

@@ -9,34 +9,14 @@ namespace Android.OS
 
         public StatFs(string path)
         {
-            Restat(path);
             drive = new DriveInfo(Path.GetFullPath(path));
-        }
-
-        public void Restat(string path)
-        {
-        }
-
-        DriveInfo Drive
-        {
-            get
-            {
-                return drive;
-            }
         }
 
         public long BlockSizeLong => 4096;
 
-        public long BlockCountLong => TotalBytes / BlockSizeLong;
+        public long BlockCountLong => drive.TotalSize / BlockSizeLong;
 
-        public long AvailableBlocksLong => AvailableBytes / BlockSizeLong;
+        public long AvailableBlocksLong => drive.AvailableFreeSpace / BlockSizeLong;
 
-        public long FreeBlocksLong => FreeBytes / BlockSizeLong;
-
-        public long TotalBytes => Drive.TotalSize;
-
-        public long AvailableBytes => Drive.AvailableFreeSpace;
-
-        public long FreeBytes => Drive.TotalFreeSpace;
     }
 }

@@ -5,8 +5,5 @@ namespace Android.OS
     {
         public static long UptimeMillis() => Android.Stub.MessageQueue.Now;
 
-        public static long ElapsedRealtime() => System.Environment.TickCount64;
-
-        public static void Sleep(long ms) => System.Threading.Thread.Sleep((int)ms);
     }
 }
