@@ -288,5 +288,4 @@ namespace Android.App
         Ok = -1,
         FirstUser = 1,
     }
-
 }

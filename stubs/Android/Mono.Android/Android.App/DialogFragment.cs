@@ -39,8 +39,6 @@ namespace Android.App
 
         public bool IsAdded { get; internal set; }
 
-        public bool IsVisible => IsAdded && View != null;
-
         public Android.Content.Res.Resources Resources => Activity?.Resources;
 
         public string GetString(int resId) => Activity?.GetString(resId);
@@ -206,6 +204,5 @@ namespace Android.App
         }
 
         internal void Removed(DialogFragment fragment) => fragments.Remove(fragment);
-
     }
 }

@@ -43,7 +43,6 @@ namespace Android.App
     public partial class StatusBarManager : Java.Lang.Object
     {
         public void ExpandNotificationsPanel() => Android.Stub.Device.Send("intent", "expand notifications panel");
-
     }
 
     public partial class WallpaperManager : Java.Lang.Object
@@ -79,7 +78,6 @@ namespace Android.App
         }
 
         public WallpaperColors GetWallpaperColors(WallpaperManagerFlags which) => null;
-
     }
 
     [Flags]
@@ -126,5 +124,4 @@ namespace Android.App
                 Android.Graphics.ColorObject.ValueOf(Argb(255, ar + (255 - ar) / 3, ag + (255 - ag) / 3, ab + (255 - ab) / 3)));
         }
     }
-
 }

@@ -146,7 +146,6 @@ namespace Android.App
         public NotificationImportance Importance { get; set; }
 
         public string Description { get; set; }
-
     }
 
     public partial class NotificationManager : Java.Lang.Object

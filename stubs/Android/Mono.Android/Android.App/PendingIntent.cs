@@ -25,7 +25,6 @@ namespace Android.App
         public void Send(Android.OS.Bundle options) => Send();
 
         public override string ToString() => "PendingIntent{" + Intent + "}";
-
     }
 
     [System.Flags]

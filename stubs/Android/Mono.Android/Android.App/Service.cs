@@ -23,7 +23,6 @@ namespace Android.App
         public virtual void OnDestroy()
         {
         }
-
     }
 
     public enum StartCommandResult

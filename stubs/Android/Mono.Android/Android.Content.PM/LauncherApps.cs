@@ -61,7 +61,6 @@ namespace Android.Content.PM
             public ShortcutQuery SetPackage(string packageName) { Package = packageName; return this; }
 
             public ShortcutQuery SetQueryFlags(LauncherAppsShortcutQueryFlags flags) { Flags = flags; return this; }
-
         }
 
         public sealed partial class PinItemRequest : Java.Lang.Object, IParcelable
@@ -84,7 +83,6 @@ namespace Android.Content.PM
                 Accepted = true;
                 return true;
             }
-
         }
     }
 

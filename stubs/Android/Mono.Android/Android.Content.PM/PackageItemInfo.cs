@@ -12,17 +12,9 @@ namespace Android.Content.PM
 
         public int Icon { get; set; }
 
-        public Java.Lang.ICharSequence NonLocalizedLabelFormatted { get; set; }
-
-        public string NonLocalizedLabel
-        {
-            get => NonLocalizedLabelFormatted?.ToString();
-            set => NonLocalizedLabelFormatted = value == null ? null : new Java.Lang.String(value);
-        }
+        public string NonLocalizedLabel { get; set; }
 
         public string LoadLabel(PackageManager pm) => NonLocalizedLabel ?? Name ?? PackageName;
-
-        public Java.Lang.ICharSequence LoadLabelFormatted(PackageManager pm) => new Java.Lang.String(LoadLabel(pm));
 
         public Android.Graphics.Drawables.Drawable LoadIcon(PackageManager pm) => pm.GetApplicationIcon(PackageName);
     }
@@ -47,7 +39,6 @@ namespace Android.Content.PM
         public bool Enabled { get; set; } = true;
 
         public string ProcessName { get; set; }
-
     }
 
     public partial class ActivityInfo : ComponentInfo, Android.OS.IParcelable
@@ -65,7 +56,6 @@ namespace Android.Content.PM
         public long LongVersionCode { get; set; }
 
         public ApplicationInfo ApplicationInfo { get; set; }
-
     }
 
     public partial class ResolveInfo : Java.Lang.Object, Android.OS.IParcelable

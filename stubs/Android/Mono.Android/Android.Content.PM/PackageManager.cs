@@ -28,18 +28,10 @@ namespace Android.Content.PM
 
         public abstract Android.Graphics.Drawables.Drawable GetApplicationIcon(string packageName);
 
-        public abstract Android.Graphics.Drawables.Drawable GetApplicationIcon(ApplicationInfo info);
-
         public abstract Android.Content.Res.Resources GetResourcesForApplication(string packageName);
-
-        public abstract Android.Content.Res.Resources GetResourcesForApplication(ApplicationInfo info);
 
         public partial class NameNotFoundException : Android.Util.AndroidException
         {
-            public NameNotFoundException()
-            {
-            }
-
             public NameNotFoundException(string name) : base(name)
             {
             }
@@ -160,8 +152,6 @@ namespace Android.Content.PM
             return PlaceholderIcon();
         }
 
-        public override Android.Graphics.Drawables.Drawable GetApplicationIcon(ApplicationInfo info) => GetApplicationIcon(info?.PackageName);
-
         internal static Android.Graphics.Drawables.Drawable PlaceholderIcon() =>
             Android.Stub.Instances.Create("Android.Graphics.Drawables.ColorDrawable", Android.Stub.ContextImpl.Instance) as Android.Graphics.Drawables.Drawable;
 
@@ -171,7 +161,5 @@ namespace Android.Content.PM
                 throw new NameNotFoundException(packageName);
             return Android.Stub.ContextImpl.Instance.Resources;
         }
-
-        public override Android.Content.Res.Resources GetResourcesForApplication(ApplicationInfo info) => GetResourcesForApplication(info?.PackageName);
     }
 }

@@ -12,6 +12,5 @@ namespace Android.Content
         }
 
         public abstract void OnReceive(Context context, Intent intent);
-
     }
 }

@@ -55,7 +55,6 @@ namespace Android.Content
             public string Text { get; }
 
             public Android.Net.Uri Uri { get; }
-
         }
     }
 
@@ -72,6 +71,5 @@ namespace Android.Content
         }
 
         public string Label { get; }
-
     }
 }

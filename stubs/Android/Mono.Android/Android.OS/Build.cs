@@ -35,8 +35,6 @@ namespace Android.OS
         public partial class VERSION : Java.Lang.Object
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.UpsideDownCake;
-
         }
-
     }
 }

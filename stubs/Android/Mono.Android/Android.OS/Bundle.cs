@@ -11,8 +11,6 @@ namespace Android.OS
 
         public int Size() => Values.Count;
 
-        public bool IsEmpty => Values.Count == 0;
-
         public bool ContainsKey(string key) => key != null && Values.ContainsKey(key);
 
         public ICollection<string> KeySet() => Values.Keys.ToList();
@@ -67,17 +65,6 @@ namespace Android.OS
         public void PutBoolean(string key, bool value) => Values[key] = value;
 
         public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
-
-        public void PutDouble(string key, double value) => Values[key] = value;
-
-        public double GetDouble(string key, double defaultValue) => Read(key, defaultValue);
-
-        public void PutStringArray(string key, string[] value) => Values[key] = value;
-
-        public string[] GetStringArray(string key) => Read<string[]>(key, null);
-
-        public void PutIntArray(string key, int[] value) => Values[key] = value;
-
     }
 
     public sealed partial class Bundle : BaseBundle, IParcelable
@@ -104,37 +91,11 @@ namespace Android.OS
 
         public float GetFloat(string key, float defaultValue) => Read(key, defaultValue);
 
-        public void PutCharSequence(string key, Java.Lang.ICharSequence value) => Values[key] = value;
-
-        public Java.Lang.ICharSequence GetCharSequenceFormatted(string key) =>
-            GetValue(key) is Java.Lang.ICharSequence sequence ? sequence : (GetValue(key) is string s ? new Java.Lang.String(s) : null);
-
-        public string GetCharSequence(string key) => GetValue(key)?.ToString();
-
         public void PutParcelable(string key, IParcelable value) => Values[key] = value;
 
         public Java.Lang.Object GetParcelable(string key) => GetValue(key) as Java.Lang.Object;
 
-        public void PutParcelableArray(string key, IParcelable[] value) => Values[key] = value;
-
-        public IParcelable[] GetParcelableArray(string key) => Read<IParcelable[]>(key, null);
-
         public void PutParcelableArrayList(string key, IList<IParcelable> value) => Values[key] = value;
-
-        public IList<T> GetParcelableArrayList<T>(string key) where T : class =>
-            (GetValue(key) as System.Collections.IEnumerable)?.Cast<object>().OfType<T>().ToList();
-
-        public void PutStringArrayList(string key, IList<string> value) => Values[key] = value;
-
-        public IList<string> GetStringArrayList(string key) => Read<IList<string>>(key, null);
-
-        public void PutSerializable(string key, Java.IO.ISerializable value) => Values[key] = value;
-
-        public Java.IO.ISerializable GetSerializable(string key) => GetValue(key) as Java.IO.ISerializable;
-
-        public void PutBundle(string key, Bundle value) => Values[key] = value;
-
-        public Bundle GetBundle(string key) => GetValue(key) as Bundle;
 
         public override string ToString() => "Bundle[{" + string.Join(", ", Values.Select(p => p.Key + "=" + p.Value)) + "}]";
     }
@@ -146,5 +107,4 @@ namespace Android.OS
     public partial interface IBinder : Android.Runtime.IJavaObject
     {
     }
-
 }

@@ -16,6 +16,5 @@ namespace Android.OS
             IsCanceled = true;
             CancelEvent?.Invoke(this, EventArgs.Empty);
         }
-
     }
 }

@@ -26,11 +26,13 @@ namespace Android.OS
 
         public bool Post(Action action) => PostAtTime(action, MessageQueue.Now);
 
-        public bool Post(Java.Lang.IRunnable r) => PostAtTime(r, MessageQueue.Now);
+        public bool Post(Java.Lang.IRunnable r)
+        {
+            Queue.Enqueue(r.Run, MessageQueue.Now, this, r);
+            return true;
+        }
 
         public bool PostDelayed(Action action, long delayMillis) => PostAtTime(action, MessageQueue.Now + Math.Max(0, delayMillis));
-
-        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostAtTime(r, MessageQueue.Now + Math.Max(0, delayMillis));
 
         public bool PostAtTime(Action action, long uptimeMillis)
         {
@@ -38,22 +40,10 @@ namespace Android.OS
             return true;
         }
 
-        public bool PostAtTime(Java.Lang.IRunnable r, long uptimeMillis)
-        {
-            Queue.Enqueue(r.Run, uptimeMillis, this, r);
-            return true;
-        }
-
         public void RemoveCallbacks(Action action) => Queue.Remove(this, action, null);
-
-        public void RemoveCallbacks(Java.Lang.IRunnable r) => Queue.Remove(this, r, null);
 
         /// <summary>Removes the queued work and messages whose token is the given one, or all of them when it is null.</summary>
         public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Queue.Remove(this, null, token);
-
-        public Message ObtainMessage() => new Message { Target = this };
-
-        public Message ObtainMessage(int what) => new Message { Target = this, What = what };
 
         public bool SendMessage(Message msg) => SendMessageAtTime(msg, MessageQueue.Now);
 
@@ -79,16 +69,11 @@ namespace Android.OS
         public virtual void HandleMessage(Message msg)
         {
         }
-
     }
 
     public sealed partial class Message : Java.Lang.Object
     {
         public int What { get; set; }
-
-        public int Arg1 { get; set; }
-
-        public int Arg2 { get; set; }
 
         public Java.Lang.Object Obj { get; set; }
 
@@ -97,6 +82,5 @@ namespace Android.OS
         public Java.Lang.IRunnable Callback { get; set; }
 
         public Bundle Data { get; set; } = new Bundle();
-
     }
 }

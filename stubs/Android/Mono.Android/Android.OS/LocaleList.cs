@@ -14,8 +14,6 @@ namespace Android.OS
 
         public int Size() => list.Length;
 
-        public bool IsEmpty => list.Length == 0;
-
         public Java.Util.Locale Get(int index) => index >= 0 && index < list.Length ? list[index] : null;
 
         public override string ToString() => "[" + string.Join(",", (object[])list) + "]";

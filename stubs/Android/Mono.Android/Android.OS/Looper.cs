@@ -33,6 +33,5 @@ namespace Android.OS
             var main = MainLooper;
             return System.Threading.Thread.CurrentThread == main.Queue.Thread ? main : null;
         }
-
     }
 }

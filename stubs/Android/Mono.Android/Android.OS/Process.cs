@@ -6,7 +6,6 @@ namespace Android.OS
     public partial class Process : Java.Lang.Object
     {
         public static UserHandle MyUserHandle() => UserHandle.Owner;
-
     }
 
     public sealed partial class UserHandle : Java.Lang.Object, IParcelable
@@ -34,6 +33,5 @@ namespace Android.OS
         public IList<UserHandle> UserProfiles => new List<UserHandle> { UserHandle.Owner };
 
         public long GetSerialNumberForUser(UserHandle user) => user?.Identifier ?? -1;
-
     }
 }

@@ -17,6 +17,5 @@ namespace Android.OS
         public long BlockCountLong => drive.TotalSize / BlockSizeLong;
 
         public long AvailableBlocksLong => drive.AvailableFreeSpace / BlockSizeLong;
-
     }
 }

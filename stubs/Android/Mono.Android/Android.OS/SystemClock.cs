@@ -4,6 +4,5 @@ namespace Android.OS
     public sealed partial class SystemClock : Java.Lang.Object
     {
         public static long UptimeMillis() => Android.Stub.MessageQueue.Now;
-
     }
 }

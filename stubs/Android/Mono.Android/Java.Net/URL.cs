@@ -19,8 +19,6 @@ namespace Java.Net
 
         public string Host => uri.Host;
 
-        public string Protocol => uri.Scheme;
-
         public string Path => uri.AbsolutePath;
 
         public Stream OpenStream()

@@ -42,18 +42,6 @@ namespace Java.Security
                 return alias != null && keys.TryGetValue(alias, out var key) ? key : null;
         }
 
-        public bool ContainsAlias(string alias)
-        {
-            lock (keys)
-                return alias != null && keys.ContainsKey(alias);
-        }
-
-        public void DeleteEntry(string alias)
-        {
-            lock (keys)
-                keys.Remove(alias);
-        }
-
         /// <summary>Stand-in: stores a generated key under its alias.</summary>
         internal static void Store(string type, string alias, IKey key)
         {
@@ -69,10 +57,6 @@ namespace Java.Security
 
     public partial class GeneralSecurityException : Java.Lang.Exception
     {
-        public GeneralSecurityException()
-        {
-        }
-
         public GeneralSecurityException(string message) : base(message)
         {
         }
@@ -80,10 +64,6 @@ namespace Java.Security
 
     public partial class InvalidKeyException : GeneralSecurityException
     {
-        public InvalidKeyException()
-        {
-        }
-
         public InvalidKeyException(string message) : base(message)
         {
         }

@@ -38,10 +38,6 @@ namespace Java.Util
 
         public int Get(CalendarField field) => Get((int)field);
 
-        public void Set(CalendarField field, int value) => Set((int)field, value);
-
-        public void Add(CalendarField field, int amount) => Add((int)field, amount);
-
         public int Get(int field) => field switch
         {
             Year => time.Year,
@@ -58,20 +54,6 @@ namespace Java.Util
             _ => 0,
         };
 
-        public void Set(int field, int value)
-        {
-            time = field switch
-            {
-                Year => time.AddYears(value - time.Year),
-                Month => time.AddMonths(value - (time.Month - 1)),
-                DayOfMonth => time.AddDays(value - time.Day),
-                HourOfDay => time.AddHours(value - time.Hour),
-                Minute => time.AddMinutes(value - time.Minute),
-                Second => time.AddSeconds(value - time.Second),
-                _ => time,
-            };
-        }
-
         /// <summary>Sets year, month (0-based) and day; time of day is kept.</summary>
         public void Set(int year, int month, int date)
         {
@@ -82,20 +64,6 @@ namespace Java.Util
         {
             time = new DateTime(year, 1, 1, 0, 0, 0, time.Millisecond, time.Kind).AddMonths(month).AddDays(date - 1)
                 .AddHours(hourOfDay).AddMinutes(minute).AddSeconds(second);
-        }
-
-        public void Add(int field, int amount)
-        {
-            time = field switch
-            {
-                Year => time.AddYears(amount),
-                Month => time.AddMonths(amount),
-                DayOfMonth or DayOfWeek => time.AddDays(amount),
-                HourOfDay => time.AddHours(amount),
-                Minute => time.AddMinutes(amount),
-                Second => time.AddSeconds(amount),
-                _ => time,
-            };
         }
     }
 
@@ -126,34 +94,12 @@ namespace Java.Util
     {
         readonly CultureInfo culture;
 
-        public Locale(string language)
-        {
-            culture = new CultureInfo(language);
-        }
-
-        public Locale(string language, string country)
-        {
-            culture = new CultureInfo(language + "-" + country);
-        }
-
         Locale(CultureInfo culture)
         {
             this.culture = culture;
         }
 
         public static Locale Default => new Locale(CultureInfo.CurrentCulture);
-
-        public static Locale Us => new Locale("en", "US");
-
-        public static Locale English => new Locale("en");
-
-        public string Language => culture.TwoLetterISOLanguageName;
-
-        public string Country => culture.Name.Contains('-') ? culture.Name.Substring(culture.Name.IndexOf('-') + 1) : "";
-
-        public string DisplayName => culture.DisplayName;
-
-        public string DisplayLanguage => culture.Parent.DisplayName;
 
         public string ToLanguageTag() => culture.Name;
 
@@ -170,13 +116,5 @@ namespace Java.Util
         }
 
         public static TimeZone Default => new TimeZone(TimeZoneInfo.Local);
-
-        public string ID => zone.Id;
-
-        public string DisplayName => zone.DisplayName;
-
-        public int RawOffset => (int)zone.BaseUtcOffset.TotalMilliseconds;
-
-        public int GetOffset(long date) => (int)zone.GetUtcOffset(DateTimeOffset.FromUnixTimeMilliseconds(date)).TotalMilliseconds;
     }
 }

@@ -54,10 +54,6 @@ namespace Javax.Crypto
 
         public void Init(Java.Security.Spec.IAlgorithmParameterSpec @params) => spec = @params;
 
-        public void Init(int keySize)
-        {
-        }
-
         static T Read<T>(object source, string name, T fallback)
         {
             var property = source?.GetType().GetProperty(name);
@@ -97,8 +93,6 @@ namespace Javax.Crypto
 
         /// <summary>When the device credential was last confirmed (stand-in; set when the credential screen answers OK).</summary>
         public static DateTime? LastAuthenticated { get; set; }
-
-        public byte[] GetIV() => new byte[16];
 
         public void Init(CipherMode opmode, Java.Security.IKey key)
         {
