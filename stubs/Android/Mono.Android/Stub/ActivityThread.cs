@@ -52,9 +52,19 @@ namespace Android.Stub
                     previous.PerformPause();
                 lock (stack)
                     stack.Add(activity);
-                activity.PerformCreate(null);
-                activity.PerformStart();
-                activity.PerformResume();
+                try
+                {
+                    activity.PerformCreate(null);
+                    activity.PerformStart();
+                    activity.PerformResume();
+                }
+                catch
+                {
+                    // The app crashed while starting: the activity is gone.
+                    lock (stack)
+                        stack.Remove(activity);
+                    throw;
+                }
                 ShowWindow(activity);
                 if (previous != null)
                     previous.PerformStop();

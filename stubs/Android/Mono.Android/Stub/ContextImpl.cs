@@ -56,12 +56,17 @@ namespace Android.Stub
         Android.Content.PM.PackageManager packageManager;
         bool creatingInflater;
 
+        static bool listening;
+
         ContextImpl()
         {
             // A stand-in service may ask the device for a system broadcast (Device.BroadcastRequested, when the
             // device has that event): it is delivered to the registered receivers like SendBroadcast.
+            if (listening)
+                return;
+            listening = true;
             var requested = typeof(Device).GetEvent("BroadcastRequested");
-            requested?.AddEventHandler(null, new Action<string>(action => Deliver(new Intent(action))));
+            requested?.AddEventHandler(null, new Action<string>(action => Instance.Deliver(new Intent(action))));
         }
 
         /// <summary>The device's one base context.</summary>
