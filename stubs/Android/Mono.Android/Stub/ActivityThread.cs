@@ -10,7 +10,7 @@ using Android.Views;
 
 namespace Android.Stub
 {
-    public static class ActivityThread
+    public static partial class ActivityThread
     {
         static readonly List<Activity> stack = new List<Activity>();
 

@@ -7,7 +7,7 @@ using System.Xml.Linq;
 
 namespace Android.Stub
 {
-    public static class AppManifest
+    public static partial class AppManifest
     {
         static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
         static XDocument document;

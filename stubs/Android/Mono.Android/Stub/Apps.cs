@@ -9,9 +9,9 @@ using System.Text.Json.Nodes;
 
 namespace Android.Stub
 {
-    public static class Apps
+    public static partial class Apps
     {
-        public sealed class App
+        public sealed partial class App
         {
             public string Package;
             public string Activity;

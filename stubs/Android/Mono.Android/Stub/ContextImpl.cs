@@ -8,7 +8,7 @@ using Android.Content;
 
 namespace Android.Stub
 {
-    public sealed class ContextImpl : Context
+    public sealed partial class ContextImpl : Context
     {
         static ContextImpl instance;
         static readonly object gate = new object();

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Android.Stub
 {
-    public static class Dialogs
+    public static partial class Dialogs
     {
         sealed class Button
         {

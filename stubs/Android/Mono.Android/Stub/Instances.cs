@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace Android.Stub
 {
-    public static class Instances
+    public static partial class Instances
     {
         /// <summary>A loaded type by full name, or null.</summary>
         public static Type FindType(string fullName)

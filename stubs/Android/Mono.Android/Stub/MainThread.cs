@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace Android.Stub
 {
-    public static class MainThread
+    public static partial class MainThread
     {
         static MessageQueue Queue => Android.OS.Looper.MainLooper.Queue;
 

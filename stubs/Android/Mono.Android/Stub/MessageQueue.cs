@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace Android.Stub
 {
-    public sealed class MessageQueue
+    public sealed partial class MessageQueue
     {
         sealed class Entry
         {
@@ -136,7 +136,7 @@ namespace Android.Stub
     }
 
     /// <summary>The SynchronizationContext of a looper thread: awaits started there come back to it.</summary>
-    public sealed class LooperSynchronizationContext : SynchronizationContext
+    public sealed partial class LooperSynchronizationContext : SynchronizationContext
     {
         readonly MessageQueue queue;
 

@@ -2,7 +2,7 @@
 // another package; it is the device's context under that package's name.
 namespace Android.Stub
 {
-    public sealed class PackageContext : Android.Content.ContextWrapper
+    public sealed partial class PackageContext : Android.Content.ContextWrapper
     {
         readonly string packageName;
 

@@ -10,7 +10,7 @@ using Android.Content;
 
 namespace Android.Stub
 {
-    public sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
+    public sealed partial class SharedPreferences : Java.Lang.Object, ISharedPreferences
     {
         static readonly Dictionary<string, SharedPreferences> open = new Dictionary<string, SharedPreferences>();
 
