@@ -215,8 +215,11 @@ namespace Android.App
         {
         }
 
+        /// <summary>Finishes the activity; a root launcher activity is only moved back (not finished), as since Android 12.</summary>
         public virtual void OnBackPressed()
         {
+            if (Android.Stub.ActivityThread.IsRootLauncher(this))
+                return;
             Finish();
         }
 

@@ -26,6 +26,16 @@ namespace Android.Stub
             get { lock (stack) return stack.ToList(); }
         }
 
+        /// <summary>True for the bottom activity when it was started as MAIN with LAUNCHER or HOME.</summary>
+        internal static bool IsRootLauncher(Activity activity)
+        {
+            lock (stack)
+                if (stack.Count == 0 || stack[0] != activity)
+                    return false;
+            var intent = activity.Intent;
+            return intent?.Action == Intent.ActionMain && (intent.HasCategory(Intent.CategoryLauncher) || intent.HasCategory(Intent.CategoryHome));
+        }
+
         /// <summary>The view the current activity gave to SetContentView (for dumps).</summary>
         public static View ContentView => Current?.ContentView;
 
