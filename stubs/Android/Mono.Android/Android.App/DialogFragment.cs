@@ -89,7 +89,6 @@ namespace Android.App
         {
         }
 
-
         public bool Cancelable { get; set; } = true;
 
         public DialogFragmentStyle Style { get; private set; }

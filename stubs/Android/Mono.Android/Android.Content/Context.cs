@@ -77,8 +77,6 @@ namespace Android.Content
 
         public abstract Java.Lang.Object GetSystemService(string name);
 
-        public Java.Lang.Object GetSystemService(Java.Lang.Class serviceClass) => GetSystemService(ServiceNameOf(serviceClass?.Type));
-
         public abstract void StartActivity(Intent intent);
 
         public abstract void StartActivity(Intent intent, Android.OS.Bundle options);
@@ -142,17 +140,6 @@ namespace Android.Content
         public string GetString(int resId) => Resources.GetString(resId);
 
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-
-        /// <summary>The service name of a manager type, for GetSystemService(Class).</summary>
-        static string ServiceNameOf(Type type)
-        {
-            if (type == null)
-                return null;
-            foreach (var pair in Android.Stub.ContextImpl.ServiceTypes)
-                if (pair.Value == type.FullName)
-                    return pair.Key;
-            return type.FullName;
-        }
     }
 
     public partial class ContextWrapper : Context

@@ -88,8 +88,6 @@ namespace Android.Content
 
         public Android.Net.Uri Data { get; set; }
 
-        public string DataString => Data?.ToString();
-
         public string Type { get; set; }
 
         public ComponentName Component { get; set; }

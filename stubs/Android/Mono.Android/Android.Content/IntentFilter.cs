@@ -8,7 +8,6 @@ namespace Android.Content
         readonly List<string> actions = new List<string>();
         readonly List<string> categories = new List<string>();
         readonly List<string> schemes = new List<string>();
-        readonly List<string> types = new List<string>();
 
         public IntentFilter()
         {
@@ -37,17 +36,11 @@ namespace Android.Content
                 schemes.Add(scheme);
         }
 
-        public void AddDataType(string type)
-        {
-            if (type != null && !types.Contains(type))
-                types.Add(type);
-        }
-
         public bool HasAction(string action) => actions.Contains(action);
 
         public bool HasCategory(string category) => categories.Contains(category);
 
-        /// <summary>Stand-in of match(): the action is listed, every category of the intent is listed, and the data's scheme and the type fit.</summary>
+        /// <summary>Stand-in of match(): the action is listed, every category of the intent is listed, and the data's scheme fits.</summary>
         public bool Matches(Intent intent)
         {
             if (intent?.Action == null || !actions.Contains(intent.Action))
@@ -60,8 +53,6 @@ namespace Android.Content
             string scheme = data == null || data.IndexOf(':') < 0 ? null : data.Substring(0, data.IndexOf(':'));
             // A filter without schemes takes only intents without data; with schemes, the data's scheme must be listed.
             if (schemes.Count > 0 ? scheme == null || !schemes.Contains(scheme) : scheme != null)
-                return false;
-            if (types.Count > 0 && (intent.Type == null || !types.Exists(t => t == intent.Type || (t.EndsWith("/*") && intent.Type.StartsWith(t.Substring(0, t.Length - 1))))))
                 return false;
             return true;
         }

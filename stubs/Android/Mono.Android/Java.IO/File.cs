@@ -20,17 +20,9 @@ namespace Java.IO
             path = string.IsNullOrEmpty(parent) ? child : System.IO.Path.Combine(parent, child);
         }
 
-        public File(File parent, string child) : this(parent?.Path, child)
-        {
-        }
-
         public string Path => path;
 
         public string AbsolutePath => System.IO.Path.GetFullPath(path);
-
-        public string CanonicalPath => System.IO.Path.GetFullPath(path);
-
-        public File AbsoluteFile => new File(AbsolutePath);
 
         public string Name => System.IO.Path.GetFileName(path.TrimEnd('/', '\\'));
 
@@ -44,23 +36,9 @@ namespace Java.IO
 
         public bool IsFile => System.IO.File.Exists(path);
 
-        public bool IsHidden => Name.StartsWith(".");
-
-        public bool CanRead() => Exists();
-
-        public bool CanWrite() => Exists();
-
         public long Length() => IsFile ? new FileInfo(path).Length : 0;
 
         public long LastModified() => Exists() ? new System.DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds() : 0;
-
-        public bool Mkdir()
-        {
-            if (Exists() || !Directory.Exists(Parent ?? ""))
-                return false;
-            Directory.CreateDirectory(path);
-            return true;
-        }
 
         public bool Mkdirs()
         {
@@ -116,12 +94,6 @@ namespace Java.IO
         public System.Threading.Tasks.Task<File[]> ListFilesAsync() => System.Threading.Tasks.Task.Run(ListFiles);
 
         public File[] ListFiles() => IsDirectory ? Directory.EnumerateFileSystemEntries(path).Select(p => new File(p)).ToArray() : null;
-
-        public long FreeSpace => new DriveInfo(AbsolutePath).TotalFreeSpace;
-
-        public long TotalSpace => new DriveInfo(AbsolutePath).TotalSize;
-
-        public long UsableSpace => new DriveInfo(AbsolutePath).AvailableFreeSpace;
 
         public override string ToString() => path;
 

@@ -34,10 +34,6 @@ namespace Java.IO
             writer = new System.IO.StreamWriter(file.Path, append);
         }
 
-        public FileWriter(string fileName) : this(new File(fileName))
-        {
-        }
-
         public override void Write(string str)
         {
             lock (writer)
@@ -61,7 +57,5 @@ namespace Java.IO
     {
         /// <summary>Stand-in: the path of the open file, when it is one.</summary>
         public string Path { get; set; }
-
-        public bool Valid() => Path != null && System.IO.File.Exists(Path);
     }
 }

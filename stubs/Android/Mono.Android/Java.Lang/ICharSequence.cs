@@ -19,11 +19,6 @@ namespace Java.Lang
     {
         readonly string value;
 
-        public String()
-        {
-            value = "";
-        }
-
         public String(string value)
         {
             this.value = value ?? "";

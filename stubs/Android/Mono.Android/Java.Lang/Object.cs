@@ -16,8 +16,6 @@ namespace Java.Lang
 
         public IntPtr Handle => IntPtr.Zero;
 
-        public Class Class => Class.FromType(GetType());
-
         public void Dispose()
         {
             Dispose(true);
@@ -46,19 +44,9 @@ namespace Java.Lang
             return new[] { (T)(object)this };
         }
 
-        public virtual string ToString(bool unused) => ToString();
-
         public static implicit operator Object(string value) => value == null ? null : new String(value);
 
         public static implicit operator Object(int value) => new JavaValue(value);
-
-        public static implicit operator Object(long value) => new JavaValue(value);
-
-        public static implicit operator Object(bool value) => new JavaValue(value);
-
-        public static implicit operator Object(float value) => new JavaValue(value);
-
-        public static implicit operator Object(double value) => new JavaValue(value);
 
         public static explicit operator string(Object value) => value?.ToString();
 
@@ -70,14 +58,6 @@ namespace Java.Lang
         }
 
         public static explicit operator int(Object value) => Unbox<int>(value);
-
-        public static explicit operator long(Object value) => Unbox<long>(value);
-
-        public static explicit operator bool(Object value) => Unbox<bool>(value);
-
-        public static explicit operator float(Object value) => Unbox<float>(value);
-
-        public static explicit operator double(Object value) => Unbox<double>(value);
 
         sealed class JavaArray : Object
         {

@@ -10,8 +10,6 @@ namespace Java.Lang
             this.thread = thread;
         }
 
-        public static Thread CurrentThread() => new Thread(System.Threading.Thread.CurrentThread);
-
         public string Name => thread.Name;
 
         public long Id => thread.ManagedThreadId;

@@ -14,8 +14,6 @@ namespace Java.Lang
         public Throwable(string message, System.Exception inner) : base(message, inner)
         {
         }
-
-        public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e?.Message, e);
     }
 
     public partial class Exception : Throwable
