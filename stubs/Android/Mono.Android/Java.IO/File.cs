@@ -36,6 +36,8 @@ namespace Java.IO
 
         public bool IsFile => System.IO.File.Exists(path);
 
+        public bool CanWrite() => Exists();
+
         public long Length() => IsFile ? new FileInfo(path).Length : 0;
 
         public long LastModified() => Exists() ? new System.DateTimeOffset(System.IO.File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds() : 0;
