@@ -74,7 +74,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         void BillingServicePrivate()
         {
             Android.Util.Log.Info(TAG, "Inside BillingServicePrivate");
-            billingClient = BillingClient.NewBuilder(this.MainActivity).SetListener(this).EnablePendingPurchases().Build();
+            billingClient = BillingClient.NewBuilder(this.MainActivity).SetListener(this).EnablePendingPurchases(PendingPurchasesParams.NewBuilder().EnableOneTimeProducts().Build()).Build();
 
             StartConnection();
         }

@@ -1,5 +1,5 @@
 // Stand-in of Google Play Billing (Android.BillingClient.Api): ProductDetails with its offers. The
-// stand-in store describes any product id it is asked about: title = id, a plain price.
+// stand-in store describes any product id it is asked about: title and description = id, a plain price.
 using System.Collections.Generic;
 
 namespace Android.BillingClient.Api
@@ -16,6 +16,7 @@ namespace Android.BillingClient.Api
             ProductId = productId;
             ProductType = productType;
             Title = productId;
+            Description = productId;
             if (productType == BillingClient.ProductType.Subs)
             {
                 var phase = new PricingPhase(PlainPrice);
@@ -35,6 +36,8 @@ namespace Android.BillingClient.Api
         public string ProductType { get; }
 
         public string Title { get; }
+
+        public string Description { get; }
 
         /// <summary>The offers of a subscription; null for a one-time product.</summary>
         public IList<SubscriptionOfferDetails> GetSubscriptionOfferDetails()

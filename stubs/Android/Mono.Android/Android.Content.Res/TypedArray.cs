@@ -64,18 +64,18 @@ namespace Android.Content.Res
             return float.TryParse(ResolvePlain(raw), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value) ? value : defValue;
         }
 
-        public int GetColor(int index, int defValue)
+        public Android.Graphics.Color GetColor(int index, int defValue)
         {
             string raw = Raw(index);
             if (raw == null)
-                return defValue;
+                return new Android.Graphics.Color(defValue);
             try
             {
-                return resources.ResolveColorArgb(raw);
+                return new Android.Graphics.Color(resources.ResolveColorArgb(raw));
             }
             catch (Resources.NotFoundException)
             {
-                return defValue;
+                return new Android.Graphics.Color(defValue);
             }
         }
 

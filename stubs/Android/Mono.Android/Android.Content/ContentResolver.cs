@@ -534,6 +534,15 @@ namespace Android.Content
             return new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         }
 
+        /// <summary>The file behind a uri, as OpenInputStream finds it; FileNotFoundException otherwise.</summary>
+        public Android.Content.Res.AssetFileDescriptor OpenAssetFileDescriptor(Android.Net.Uri uri, string mode)
+        {
+            string file = FileOf(uri);
+            if (file == null || !File.Exists(file))
+                throw new FileNotFoundException("No content provider or file: " + uri, file);
+            return new Android.Content.Res.AssetFileDescriptor(new Java.IO.FileDescriptor { Path = file });
+        }
+
         /// <summary>A thumbnail of an image (media row, file uri or path), scaled to fit the size; throws
         /// FileNotFoundException when there is no such image, as Android does.</summary>
         public Android.Graphics.Bitmap LoadThumbnail(Android.Net.Uri uri, Android.Util.Size size, Android.OS.CancellationSignal signal)

@@ -32,6 +32,8 @@ namespace Android.Graphics
 
         public static Task<Bitmap> DecodeFileAsync(string pathName, Options opts) => Task.Run(() => DecodeFile(pathName, opts));
 
+        public static Bitmap DecodeFileDescriptor(Java.IO.FileDescriptor fd, Rect outPadding, Options opts) => fd?.Path == null ? null : DecodeFile(fd.Path, opts);
+
         public static Bitmap DecodeStream(Stream stream) => DecodeStream(stream, null, null);
 
         public static Bitmap DecodeStream(Stream stream, Rect outPadding, Options opts)

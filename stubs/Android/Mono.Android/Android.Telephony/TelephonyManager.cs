@@ -25,7 +25,7 @@ namespace Android.Telephony
         MessageWaitingIndicator = 4,
         CallForwardingIndicator = 8,
         CellLocation = 16,
-        CallStateChanged = 32,
+        CallState = 32,
         DataConnectionState = 64,
         DataActivity = 128,
         SignalStrengths = 256,
@@ -59,7 +59,7 @@ namespace Android.Telephony
                 else
                     Listeners[listener] = events;
             }
-            if ((events & PhoneStateListenerFlags.CallStateChanged) != 0)
+            if ((events & PhoneStateListenerFlags.CallState) != 0)
                 listener.OnCallStateChanged(CallState, Text("phoneNumber") ?? "");
             if ((events & PhoneStateListenerFlags.SignalStrengths) != 0)
                 listener.OnSignalStrengthsChanged(new SignalStrength());

@@ -99,6 +99,8 @@ namespace Android.Views
 
         public virtual int Id { get; set; } = NoId;
 
+        public virtual int NextFocusForwardId { get; set; } = NoId;
+
         public virtual Java.Lang.Object Tag { get; set; }
 
         readonly Dictionary<int, Java.Lang.Object> keyedTags = new Dictionary<int, Java.Lang.Object>();
