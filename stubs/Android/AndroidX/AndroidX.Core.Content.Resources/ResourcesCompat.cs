@@ -2,7 +2,6 @@
 // Resources.
 using Android.Content;
 using Android.Graphics;
-using AndroidX.StandIn;
 
 namespace AndroidX.Core.Content.Resources
 {

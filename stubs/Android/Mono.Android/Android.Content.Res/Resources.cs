@@ -339,50 +339,35 @@ namespace Android.Content.Res
 
         public virtual Drawable GetDrawable(int id) => GetDrawable(id, null);
 
-        /// <summary>A placeholder: a ColorDrawable of a color resource, a transparent one for anything else.</summary>
+        /// <summary>The drawable of a drawable file (shape, selector, image...) or a ColorDrawable of a color resource.</summary>
         public virtual Drawable GetDrawable(int id, Theme theme)
         {
             if (ResourceTable.NameOf(id) == null)
                 throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
-            int argb = 0;
             if (ResourceTable.TypeOf(id) == "color")
-                argb = ResolveColorArgb(RawText(Find(id, "color")));
-            return ColorDrawableOf(new Color(argb));
+                return new ColorDrawable(new Color(ResolveColorArgb(RawText(Find(id, "color")))));
+            return DrawableResources.Load(id) ?? throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
         }
 
-        /// <summary>Stand-in: a drawable attribute value (@drawable/x, @color/x, #color) as a placeholder drawable.</summary>
+        /// <summary>Stand-in: a drawable attribute value (@drawable/x, @color/x, #color) as its drawable.</summary>
         internal Drawable ResolveDrawable(string value)
         {
             if (value == null || value == "@null")
                 return null;
-            int argb = 0;
+            if (value.StartsWith("@drawable/", StringComparison.Ordinal) || value.StartsWith("@mipmap/", StringComparison.Ordinal))
+                return DrawableResources.Load(ResourceTable.IdOfReference(value));
             try
             {
-                if (value.StartsWith("#", StringComparison.Ordinal) || value.StartsWith("@color/", StringComparison.Ordinal) || value.StartsWith("@android:color/", StringComparison.Ordinal))
-                    argb = ResolveColorArgb(value);
+                return new ColorDrawable(new Color(ResolveColorArgb(value)));
             }
             catch (NotFoundException)
             {
+                return new ColorDrawable(new Color(0));
             }
-            return ColorDrawableOf(new Color(argb));
         }
 
-        /// <summary>Stand-in: a ColorDrawable of the color (found by name, so that Android.Graphics.Drawables owns it),
-        /// or null when that type is not there.</summary>
-        internal static Drawable ColorDrawableOf(Color color)
-        {
-            var type = typeof(Resources).Assembly.GetType("Android.Graphics.Drawables.ColorDrawable", false);
-            if (type == null)
-                return null;
-            try
-            {
-                return Activator.CreateInstance(type, color) as Drawable;
-            }
-            catch (MissingMethodException)
-            {
-                return null;
-            }
-        }
+        /// <summary>Stand-in: a ColorDrawable of the color.</summary>
+        internal static Drawable ColorDrawableOf(Color color) => new ColorDrawable(color);
 
         // ---------------------------------------------------------------- ids and files
 
@@ -406,6 +391,8 @@ namespace Android.Content.Res
 
         /// <summary>The file of an xml/, menu/ or layout/ resource as a compiled parser gives it: references as "@id"
         /// (decimal), attribute names without namespace prefix, no namespace declarations.</summary>
+        public virtual Android.Graphics.Typeface GetFont(int id) => Android.Graphics.Typeface.CreateFromFile(FileOf(id));
+
         public virtual XmlReader GetXml(int id)
         {
             string path = FileOf(id);
