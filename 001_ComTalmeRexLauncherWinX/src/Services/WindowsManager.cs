@@ -21,7 +21,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         {
             get
             {
-                var desktop = MainActivity.FindViewById<DesktopView>(Resource.Id.desktop_view);
+                var desktop = MainActivity.FindViewById<DesktopView>(Resource.Id.desktopView);
 
                 return desktop.Width;
                 
@@ -32,7 +32,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         {
             get
             {
-                var desktop = MainActivity.FindViewById<DesktopView>(Resource.Id.desktop_view);
+                var desktop = MainActivity.FindViewById<DesktopView>(Resource.Id.desktopView);
 
                 var taskBarDebitThickness = (MainActivity.LauncherSettings.HideTaskBar || MainActivity.LauncherSettings.IsTaskbarVertical)  ?  0 :  MainActivity.LauncherSettings.TaskbarThickness;
 
@@ -59,7 +59,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
 
                     newWindow.SetLocation(windowLocation, false);
 
-                    var desktop = MainActivity.FindViewById<DesktopView>(Resource.Id.desktop_view);
+                    var desktop = MainActivity.FindViewById<DesktopView>(Resource.Id.desktopView);
                     desktop.AddView(newWindow);
                     await newWindow.AddScenarioViewAsync(windowType, windowId, input);
 
@@ -97,7 +97,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
 
                 windowsList[windowsViewLayout.WindowType].Remove(windowsViewLayout);
 
-                var desktop = MainActivity.FindViewById<DesktopView>(Resource.Id.desktop_view);
+                var desktop = MainActivity.FindViewById<DesktopView>(Resource.Id.desktopView);
 
                 if (desktop != null)
                 {

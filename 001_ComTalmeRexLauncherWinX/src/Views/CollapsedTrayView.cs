@@ -46,7 +46,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             batteryButton = FindViewById<LinearLayout>(Resource.Id.layoutCollapsedTrayButtonBattery);
             // The shared OnButtonClickAsync handler tells buttons apart by this Tag, so each Tag
             // must match the flyout view id.
-            batteryButton.Tag = Resource.Id.wxFlyoutBatteryView;
+            batteryButton.Tag = Resource.Id.PowerDialog;
             batteryButton.ConfigureAsyncButtonHandlers(WindowsTaskBarLayoutBase.OnButtonClickAsync);
 
             bluetoothButton = FindViewById<CustomFontTextView>(Resource.Id.layoutCollapsedTrayButtonBluetooth);
@@ -54,19 +54,19 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             bluetoothButton.ConfigureAsyncButtonHandlers(WindowsTaskBarLayoutBase.OnBluetoothButtonClick);
 
             contactsButton = FindViewById<CustomFontTextView>(Resource.Id.layoutCollapsedTrayButtonContacts);
-            contactsButton.Tag = Resource.Id.wxFlyoutContactsView;
+            contactsButton.Tag = Resource.Id.PeopleDialog;
             contactsButton.ConfigureAsyncButtonHandlers(WindowsTaskBarLayoutBase.OnButtonClickAsync);
 
             cellSignalButton = FindViewById<CustomFontTextView>(Resource.Id.layoutCollapsedTrayButtonCell);
-            cellSignalButton.Tag = Resource.Id.wxFlyoutCellInfoView;
+            cellSignalButton.Tag = Resource.Id.CellSignalDialog;
             cellSignalButton.ConfigureAsyncButtonHandlers(WindowsTaskBarLayoutBase.OnButtonClickAsync);
 
             volumeButton = FindViewById<CustomFontTextView>(Resource.Id.layoutCollapsedTrayButtonVolume);
-            volumeButton.Tag = Resource.Id.wxFlyoutVolumeView;
+            volumeButton.Tag = Resource.Id.VolumeDialog;
             volumeButton.ConfigureAsyncButtonHandlers(WindowsTaskBarLayoutBase.OnButtonClickAsync);
 
             wifiButton = FindViewById<CustomFontTextView>(Resource.Id.layoutCollapsedTrayButtonWifi);
-            wifiButton.Tag = Resource.Id.wxFlyoutWiFiView;
+            wifiButton.Tag = Resource.Id.WifiDialog;
             wifiButton.ConfigureAsyncButtonHandlers(WindowsTaskBarLayoutBase.OnButtonClickAsync);
 
             //Remove icons that need special permissions not available

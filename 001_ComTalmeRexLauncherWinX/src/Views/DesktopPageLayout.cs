@@ -81,7 +81,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 else if(view as AppControlBase is AppControlBase appControl)
                 {
                     MainActivityBase mainActivityInstance = MainActivityBase.MainActivityInstance;
-                    DesktopView mainDesktopView = mainActivityInstance.FindViewById<DesktopView>(Resource.Id.mainDesktopView);
+                    DesktopView mainDesktopView = mainActivityInstance.FindViewById<DesktopView>(Resource.Id.desktopView);
                     // The active desktop is set to this page before any add so that shortcuts or
                     // apps land on the page that received the drop.
                     mainDesktopView.UpdateActiveDesktopForDragAndDrop(this.PageIndex);

@@ -1977,7 +1977,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 this.positionSet = new HashSet<int>();
                 this.mainActivity = MainActivity.MainActivityInstance;
-                this.desktopView = this.mainActivity.FindViewById<DesktopView>(Resource.Id.desktop);
+                this.desktopView = this.mainActivity.FindViewById<DesktopView>(Resource.Id.desktopView);
             }
 
             /// <summary>

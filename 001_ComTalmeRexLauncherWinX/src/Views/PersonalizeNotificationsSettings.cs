@@ -127,7 +127,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 await ShowPressEffectAsync(button);
                 // Makes the quick action view visible and returns it; the cast assumes the view
                 // under that id is a QuickActionViewLayout.
-                var view = UpdateDynamicViewsVisibility(MainActivity, Resource.Id.QuickActionView, out _, true);
+                var view = UpdateDynamicViewsVisibility(MainActivity, Resource.Id.NotificationOverlayMenu, out _, true);
                 var quickActionView = (QuickActionViewLayout)view;
                 quickActionView.OnResizeButtonClicked(button, EventArgs.Empty);
             }

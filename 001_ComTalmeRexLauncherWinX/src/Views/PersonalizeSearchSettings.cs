@@ -89,7 +89,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 		{
 			// The returned view is cast to SearchViewLayout, so the search_view id must resolve to
 			// that type or the cast throws.
-			var result = BaseUtilities.UpdateDynamicViewsVisibility(MainActivity, Resource.Id.search_view, out var shouldFocusKeyboard, true);
+			var result = BaseUtilities.UpdateDynamicViewsVisibility(MainActivity, Resource.Id.SearchDialog, out var shouldFocusKeyboard, true);
 			var searchView = (SearchViewLayout)result;
 			searchView.OnResizeButtonClicked(sender, e);
 		}

@@ -243,7 +243,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         /// </summary>
         private void ResizeStartPannelButton_Click(object sender, System.EventArgs e)
         {
-            var startPanelLayoutId = MainActivity.LauncherSettings.IsWindows11Mode ? Resource.Id.windows11_StartView : Resource.Id.windows_StartView;
+            var startPanelLayoutId = MainActivity.LauncherSettings.IsWindows11Mode ? Resource.Id.StartMenu_X_Win11 : Resource.Id.StartMenu_X_Win10;
             // The start view is cast to WindowsStartViewLayoutBase; this cast throws if the found
             // layout is of another type.
             var startView = BaseUtilities.UpdateDynamicViewsVisibility(MainActivity, startPanelLayoutId, out _, true);

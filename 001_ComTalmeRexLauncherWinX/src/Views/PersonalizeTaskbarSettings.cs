@@ -148,7 +148,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // The resize action goes to whichever taskbar view matches the current mode, Windows
             // 11 or Windows 10.
-            var dynamicViewId = MainActivity.LauncherSettings.IsWindows11Mode ? Resource.Id.win11TaskbarView : Resource.Id.win10TaskbarView;
+            var dynamicViewId = MainActivity.LauncherSettings.IsWindows11Mode ? Resource.Id.StartMenu_X_Win11 : Resource.Id.StartMenu_X_Win10;
             // show is passed so a taskbar view that is already visible stays visible for the
             // resize. The returned view is cast to WindowsStartViewLayoutBase, so
             // both taskbar views must derive from it.

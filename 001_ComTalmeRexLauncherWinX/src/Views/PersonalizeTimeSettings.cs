@@ -178,7 +178,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // Makes the time view visible and fetches it so its resize mode can be triggered from
             // this page.
-            View view = BaseUtilities.UpdateDynamicViewsVisibility(this.MainActivity, Resource.Id.timeViewLayout, out _, true);            
+            View view = BaseUtilities.UpdateDynamicViewsVisibility(this.MainActivity, Resource.Id.CalendarDialog, out _, true);            
             TimeViewLayout timeViewLayout = (TimeViewLayout)view;
             timeViewLayout.OnButtonClicked(TimeViewLayout.ResizeButtonId);
         }

@@ -456,14 +456,14 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         public static void DisableEvents()
         {
             var quickActionViewLayout =
-                MainActivityBase.MainActivityInstance.FindViewById<QuickActionViewLayout>(Com.TalmeRex.Launcher.WinX.Resource.Id.quickActionViewLayout);
+                MainActivityBase.MainActivityInstance.FindViewById<QuickActionViewLayout>(Com.TalmeRex.Launcher.WinX.Resource.Id.NotificationOverlayMenu);
             quickActionViewLayout.DisableCheckStateChangeEvents();
         }
 
         public static void EnableEvents()
         {
             var quickActionViewLayout =
-                MainActivityBase.MainActivityInstance.FindViewById<QuickActionViewLayout>(Com.TalmeRex.Launcher.WinX.Resource.Id.quickActionViewLayout);
+                MainActivityBase.MainActivityInstance.FindViewById<QuickActionViewLayout>(Com.TalmeRex.Launcher.WinX.Resource.Id.NotificationOverlayMenu);
             quickActionViewLayout.EnableCheckStateChangeEvents();
         }
 
@@ -793,7 +793,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.locationMenuButton);
                         break;
                     case CellInfoButtonId:
-                        await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.cellInfoMenuButton);
+                        await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.CellSignalDialog);
                         break;
                     case AddWidgetButtonId:
                         ((MainActivity)this.MainActivityBase).WindowsTaskBar.SelectWidget();
@@ -839,13 +839,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         this.ToggleDoNotDisturbFeature(buttonControl);
                         break;
                     case WifiButtonId:
-                        await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.wifiMenuButton);
+                        await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.WifiDialog);
                         break;
                     case VolumeControlButtonId:
-                        await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.volumeMenuButton);
+                        await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.VolumeDialog);
                         break;
                     case BatteryControlButtonId:
-                        await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.batteryMenuButton);
+                        await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.PowerDialog);
                         break;
                     case MemoryControlButtonId:
                         await WindowsTaskBarLayoutBase.OnButtonClickAsync(Resource.Id.memoryMenuButton);

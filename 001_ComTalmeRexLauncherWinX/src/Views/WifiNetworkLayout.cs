@@ -82,7 +82,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // The network panel is hidden before the system wireless settings open, so it is not
             // left open over them.
-            var wifiViewLayout = ((MainActivity) Context).FindViewById<WifiViewLayout>(Resource.Id.wifiViewLayout);
+            var wifiViewLayout = ((MainActivity) Context).FindViewById<WifiViewLayout>(Resource.Id.WifiDialog);
             wifiViewLayout.Visibility = ViewStates.Gone;
             ((MainActivity) Context).TryStartActivityForResult(new Intent(Settings.ActionWifiSettings), 0,
                 Resource.String.wifiSettingsUnavailable, nameof(ConnectButton_Click), true);

@@ -328,7 +328,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             Log.Info(TAG, "Inside Initialize");
             this.MainActivity = (MainActivity)mainActivity;
-            this.desktopView = this.MainActivity.FindViewById<DesktopView>(Resource.Id.DesktopView);
+            this.desktopView = this.MainActivity.FindViewById<DesktopView>(Resource.Id.desktopView);
             this.useDesktopAffinity = this.MainActivity.LauncherSettings.UseDesktopAffinityForNativeWindows && this.MainActivity.LauncherSettings.SplitDesktopView;
             this.hingeWidth = this.MainActivity.LauncherSettings.HingeWidth;
             this.desktopWidth = this.desktopView.GetRealDesktopWidth(useDesktopAffinity);

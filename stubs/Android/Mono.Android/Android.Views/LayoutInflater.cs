@@ -90,6 +90,9 @@ namespace Android.Views
                 var attrs = new XmlAttributeSet(child);
                 View view = CreateViewFromTag(child, attrs);
                 var @params = parent.GenerateLayoutParams(attrs);
+                // Stand-in: the params are set before the children, as an <include> does, so that a
+                // view's OnFinishInflate finds them.
+                view.LayoutParameters = @params;
                 InflateChildrenAndFinish(child, view);
                 parent.AddView(view, @params);
             }
@@ -114,6 +117,7 @@ namespace Android.Views
             ViewGroup.LayoutParams @params = includeAttrs.GetFrameworkValue("layout_width") != null && includeAttrs.GetFrameworkValue("layout_height") != null
                 ? parent.GenerateLayoutParams(includeAttrs)
                 : parent.GenerateLayoutParams(attrs);
+            view.LayoutParameters = @params;
             InflateChildrenAndFinish(element, view);
             int includeId = includeAttrs.GetIdAttributeResourceValue(View.NoId);
             if (includeId != View.NoId)
