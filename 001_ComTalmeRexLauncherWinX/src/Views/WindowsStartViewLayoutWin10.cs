@@ -100,7 +100,7 @@ public class WindowsStartViewLayoutWin10 : WindowsStartViewLayoutBase
             this.alphabetGridScrollView.Visibility = ViewStates.Gone;
             this.SetAlphabetRowScrollViewVisibility(!expand);
 
-            var alphabetGridLayout = this.FindViewById<LinearLayout>(Resource.Id.alphabetGridLayout)!;
+            var alphabetGridLayout = this.FindViewById<GridLayout>(Resource.Id.alphabetGridLayout)!;
             alphabetGridLayout.Visibility = expand ? ViewStates.Gone : ViewStates.Visible;
 
             var param = this.optionButtonsLayout.LayoutParameters!;

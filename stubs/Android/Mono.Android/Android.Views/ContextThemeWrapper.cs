@@ -10,5 +10,15 @@ namespace Android.Views
         protected ContextThemeWrapper(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
+
+        LayoutInflater inflater;
+
+        /// <summary>The layout inflater of this context (views it inflates get this context, e.g. the activity).</summary>
+        public override Java.Lang.Object GetSystemService(string name)
+        {
+            if (name == LayoutInflaterService)
+                return inflater ??= LayoutInflater.From(this);
+            return base.GetSystemService(name);
+        }
     }
 }
