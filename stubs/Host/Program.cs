@@ -83,12 +83,13 @@ namespace LauncherHost
             }
         }
 
-        /// <summary>Runs one command; false for quit.</summary>
+        /// <summary>Runs one command; false for quit. Each command is echoed first as "> command".</summary>
         public static bool Execute(string line, TextWriter output)
         {
             var words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
             if (words.Count == 0)
                 return true;
+            output.WriteLine("> " + line.Trim());
             switch (words[0])
             {
                 case "quit":
@@ -97,8 +98,25 @@ namespace LauncherHost
                     output.Write(MainThread.Run(ViewTree.DumpAll));
                     break;
                 case "tap":
-                    View view = FindTarget(words);
+                    View view = FindTarget(words, 1);
                     MainThread.Run(() => ViewTree.Tap(view));
+                    break;
+                case "longtap":
+                    View pressed = FindTarget(words, 1);
+                    MainThread.Run(() => ViewTree.LongTap(pressed));
+                    break;
+                case "type":
+                    View field = FindTarget(words, 1);
+                    string text = string.Join(' ', words.Skip(2));
+                    MainThread.Run(() => ViewTree.Type(field, text));
+                    break;
+                case "drag":
+                    View source = FindTarget(words, 1), target = FindTarget(words, 2);
+                    MainThread.Run(() => ViewTree.Drag(source, target));
+                    break;
+                case "swipe":
+                    var (dx, dy) = words[1] switch { "left" => (-600f, 0f), "right" => (600f, 0f), "up" => (0f, -600f), _ => (0f, 600f) };
+                    MainThread.Run(() => ViewTree.Swipe(ActivityThread.ContentView, dx, dy));
                     break;
                 case "key":
                     string[] parts = words[1].Split('+');
@@ -109,6 +127,33 @@ namespace LauncherHost
                     else
                         ActivityThread.Key(Enum.Parse<Keycode>(name, true), ctrl);
                     break;
+                case "menu":
+                    string item = words[1];
+                    if (!MainThread.Run(() => ViewTree.ChooseMenuItem(item)))
+                        MainThread.Run(() => Dialogs.Press(item));
+                    break;
+                case "result":
+                    var code = words[1].Equals("OK", StringComparison.OrdinalIgnoreCase) ? Result.Ok : Result.Canceled;
+                    Android.Content.Intent data = null;
+                    if (words.Count > 2)
+                        data = new Android.Content.Intent().SetData(words[2].Contains("://") ? Android.Net.Uri.Parse(words[2]) : Android.Net.Uri.FromFile(new Java.IO.File(words[2])));
+                    ActivityThread.Result(code, data);
+                    break;
+                case "notify":
+                    MainThread.Run(() => Notifications.Post(words[1], words[2], words[3]));
+                    break;
+                case "install":
+                    MainThread.Run(() => Apps.Install(words[1], words.Count > 2 ? words[2] : words[1]));
+                    break;
+                case "uninstall":
+                    MainThread.Run(() => Apps.Uninstall(words[1]));
+                    break;
+                case "broadcast":
+                    ActivityThread.Broadcast(new Android.Content.Intent(words[1]));
+                    break;
+                case "wait":
+                    Thread.Sleep(int.Parse(words[1]));
+                    break;
                 default:
                     output.WriteLine("error: unknown command " + words[0]);
                     return true;
@@ -117,13 +162,19 @@ namespace LauncherHost
             return true;
         }
 
-        /// <summary>The view that a command names: an id name or a text, optionally followed by #N for the N-th match.</summary>
-        static View FindTarget(List<string> words)
+        /// <summary>The view that a command names: an id name or a text, optionally with #N (ID#N or "Text" #N) for the N-th match.</summary>
+        static View FindTarget(List<string> words, int index)
         {
-            if (words.Count < 2)
+            if (words.Count <= index)
                 throw new ArgumentException(words[0] + " needs an id or a \"text\"");
-            int nth = words.Count > 2 && words[2].StartsWith('#') ? int.Parse(words[2].Substring(1)) : 1;
-            return MainThread.Run(() => ViewTree.Find(words[1], nth)) ?? throw new ArgumentException("no visible view " + words[1]);
+            string name = words[index];
+            int nth = 1;
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+                name = name.Substring(0, hash);
+            else if (!(words.Count > index + 1 && words[index + 1].StartsWith('#') && int.TryParse(words[index + 1].Substring(1), out nth)))
+                nth = 1;
+            return MainThread.Run(() => ViewTree.Find(name, nth)) ?? throw new ArgumentException("no visible view " + words[index]);
         }
     }
 }
