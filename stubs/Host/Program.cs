@@ -140,7 +140,10 @@ namespace LauncherHost
                     ActivityThread.Result(code, data);
                     break;
                 case "notify":
-                    MainThread.Run(() => Notifications.Post(words[1], words[2], words[3]));
+                    if (words.Count > 4)
+                        MainThread.Run(() => Notifications.Post(words[1], words[2], words[3], words[4]));
+                    else
+                        MainThread.Run(() => Notifications.Post(words[1], words[2], words[3]));
                     break;
                 case "install":
                     MainThread.Run(() => Apps.Install(words[1], words.Count > 2 ? words[2] : words[1]));

@@ -1,5 +1,5 @@
 // Stand-in of MAUI Essentials (Android part): Microsoft.Maui.Devices.Flashlight. It keeps whether the
-// torch is on.
+// torch is on; switching it is recorded as what leaves the app ("torch: on" / "torch: off").
 using System.Threading.Tasks;
 
 namespace Microsoft.Maui.Devices
@@ -12,12 +12,14 @@ namespace Microsoft.Maui.Devices
         public static Task TurnOnAsync()
         {
             IsOn = true;
+            Android.Stub.Device.Send("torch", "on");
             return Task.CompletedTask;
         }
 
         public static Task TurnOffAsync()
         {
             IsOn = false;
+            Android.Stub.Device.Send("torch", "off");
             return Task.CompletedTask;
         }
     }

@@ -92,6 +92,19 @@ namespace Android.Content.PM
                     result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = name, PackageName = OwnPackage, ApplicationInfo = OwnInfo() } });
                 return result;
             }
+            // The device's Settings app answers the system settings screens (android.settings.*), its clock app the alarms.
+            // The default-home chooser (HOME_SETTINGS) is not offered: the launcher is the device's only home app.
+            if (intent.Component == null && intent.Package == null && intent.Action != null && intent.Action.StartsWith("android.settings.", System.StringComparison.Ordinal)
+                && intent.Action != "android.settings.HOME_SETTINGS")
+            {
+                result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "com.android.settings.Settings", PackageName = "com.android.settings" }, IsDefault = true });
+                return result;
+            }
+            if (intent.Component == null && intent.Package == null && intent.Action == "android.intent.action.SHOW_ALARMS")
+            {
+                result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "com.android.deskclock.DeskClock", PackageName = "com.android.deskclock" }, IsDefault = true });
+                return result;
+            }
             if (intent.Action == Intent.ActionMain || intent.Component != null || intent.Package != null)
             {
                 foreach (var app in Android.Stub.Apps.Installed)

@@ -459,6 +459,8 @@ namespace Android.Content
 
         static object Plain(object value) => value switch
         {
+            Java.Lang.JavaValue wrapped => Plain(wrapped.Value),
+            Java.Lang.String text => text.ToString(),
             int i => (long)i,
             short s => (long)s,
             bool b => b ? 1L : 0L,

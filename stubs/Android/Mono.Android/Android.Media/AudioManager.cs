@@ -100,7 +100,12 @@ namespace Android.Media
         {
             Seed();
             lock (Sync)
+            {
+                // Out of Normal the ringer mutes the ring and notification streams; their levels are kept for Normal.
+                if (ringerMode != RingerMode.Normal && (streamType == Stream.Ring || streamType == Stream.Notification))
+                    return 0;
                 return volumes.TryGetValue(streamType, out int v) ? v : 0;
+            }
         }
 
         public int GetStreamMaxVolume(Stream streamType)

@@ -1,5 +1,5 @@
 // Part of the Android stand-in, not of Android: the device's notification list. The host (command
-// `notify PACKAGE "title" "text"`) or a test posts notifications here; each running
+// `notify PACKAGE "title" "text" [uri]`) or a test posts notifications here; each running
 // NotificationListenerService instance (they register when created) gets OnNotificationPosted /
 // OnNotificationRemoved, and GetActiveNotifications lists what is posted and not removed.
 using System;
@@ -60,6 +60,15 @@ namespace Android.Stub
         public static StatusBarNotification Post(string package, string title, string text)
         {
             return Post(package, NewNotification(title, text), null, 0);
+        }
+
+        /// <summary>Posts a notification whose tap opens the uri (its content intent: ACTION_VIEW of the uri in the package).</summary>
+        public static StatusBarNotification Post(string package, string title, string text, string uri)
+        {
+            var notification = NewNotification(title, text);
+            var open = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(uri)).SetPackage(package);
+            notification.ContentIntent = Android.App.PendingIntent.GetActivity(null, 0, open, Android.App.PendingIntentFlags.Immutable);
+            return Post(package, notification, null, 0);
         }
 
         /// <summary>Posts a ready notification (e.g. one the app built with Notification.Builder); id 0 picks a new id.

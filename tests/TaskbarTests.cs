@@ -1,0 +1,317 @@
+using System.Text.Json.Nodes;
+
+namespace Com.TalmeRex.Launcher.WinX.Tests
+{
+    // J25-J38: the taskbar, its flyouts, the quick-action tray and the notification centre, each
+    // through MainActivity started as the host starts it. The classes run in parallel.
+    static class Taskbar
+    {
+        public const string DeviceJson = """
+            {"battery": {"level": 0.8, "state": "Charging", "saver": false},
+             "wifi": {"enabled": true, "connected": "Home", "scan": [
+                {"ssid": "Home", "level": -50, "capabilities": "[WPA2-PSK-CCMP][ESS]"},
+                {"ssid": "Cafe", "level": -70, "capabilities": "[ESS]"}]},
+             "telephony": {"operator": "Carrier", "signalLevel": 3, "networkType": "LTE", "roaming": false, "callState": "idle"},
+             "audio": {"ring": 5, "music": 7, "notification": 5, "system": 5, "ringerMode": "normal"},
+             "location": {"latitude": 48.1, "longitude": 11.5, "altitude": 520},
+             "contacts": [{"id": 1, "name": "Alice", "phone": "123", "starred": 1}, {"id": 2, "name": "Bob", "phone": "456"}],
+             "calendar": {"calendars": [{"id": 1, "name": "Personal"}], "events": []},
+             "settings": {"secure": {"enabled_notification_listeners": "com.talmerex.launcher.winx/Com.TalmeRex.Launcher.WinX.Services.LauncherNotificationListenerService"}}}
+            """;
+
+        /// <summary>A device with two apps and device.json; settings, when given, are the saved launcher settings.</summary>
+        public static string Device(string settings = null)
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
+            File.WriteAllText(Path.Combine(device, "device.json"), DeviceJson);
+            if (settings != null)
+            {
+                Directory.CreateDirectory(Path.Combine(device, "data", "shared_prefs"));
+                File.WriteAllText(Prefs(device), new JsonObject { ["settings"] = settings }.ToJsonString());
+            }
+            return device;
+        }
+
+        public static string Prefs(string device) => Path.Combine(device, "data", "shared_prefs", "MainActivity.json");
+
+        public static JsonNode Pref(string device, string key) => JsonNode.Parse(File.ReadAllText(Prefs(device)))[key];
+
+        /// <summary>The line of a dump that holds this id.</summary>
+        public static string Line(string dump, string id) => dump.Split('\n').FirstOrDefault(l => l.Contains("#" + id + " ") || l.EndsWith("#" + id)) ?? "";
+    }
+
+    public class TaskbarTests
+    {
+        [Fact]
+        public void TaskbarButtonsOpenTheirPanelsPegsFollowWindowsAndHomeTwiceShowsTheDesktop()
+        {
+            string device = Taskbar.Device("""{"showBluetoothButton":true}""");
+
+            var output = HostSession.Run(device, "dump", "tap WifiButton", "dump", "tap BatteryButton", "dump", "tap BatteryButton", "dump",
+                "tap BluetoothButton", "tap \"This PC\"", "dump", "tap windowPegIcon", "dump", "tap windowPegIcon", "dump", "key HOME", "key HOME", "dump");
+
+            Assert.Contains(DateTime.Now.ToString("HH:"), Taskbar.Line(output[1], "TimeButton"));
+            Assert.Contains("\"80%\"", Taskbar.Line(output[1], "BatteryButtonTextView"));
+            Assert.Contains("#WifiDialog", output[3]);
+            Assert.Contains("#PowerDialog", output[5]);
+            Assert.DoesNotContain("#WifiDialog", output[5]);
+            Assert.DoesNotContain("#PowerDialog", output[7]);
+            Assert.Contains("intent: android.settings.BLUETOOTH_SETTINGS", output[8]);
+            Assert.Contains("WindowPegControl", output[10]);
+            Assert.Contains("WindowsViewLayout", output[10]);
+            Assert.DoesNotContain("WindowsViewLayout", output[12]);
+            Assert.Contains("WindowsViewLayout", output[14]);
+            Assert.DoesNotContain("WindowsViewLayout", output[17]);
+            Assert.Contains("WindowPegControl", output[17]);
+        }
+
+        [Fact]
+        public void AppsPinnedToTheTaskbarAndStartAreSavedMovedAndUnpinned()
+        {
+            string device = Taskbar.Device();
+
+            var output = HostSession.Run(device, "tap WindowsFontIconButton", "longtap \"Mail\"", "tap \"Pin to taskbar\"",
+                "longtap \"Camera\"", "tap \"Pin to taskbar\"", "longtap \"Camera\"", "tap \"Pin to start\"", "key BACK",
+                "longtap Camera", "tap \"Move left\"", "longtap Mail", "tap \"Unpin from taskbar\"", "tap Camera");
+
+            Assert.Contains("1 apps pinned to start", output[7]);
+            Assert.Contains("Unpin from taskbar", output[9]);
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[13]);
+            var taskbar = Taskbar.Pref(device, "pinnedToTaskBarApps").AsArray().Select(a => a.GetValue<string>()).ToList();
+            Assert.Single(taskbar);
+            Assert.Contains("\"com.example.camera\"", taskbar[0]);
+            var tiles = Taskbar.Pref(device, "pinnedApps").AsArray();
+            Assert.Contains("\"com.example.camera\"", Assert.Single(tiles).GetValue<string>());
+        }
+    }
+
+    public class TrayFlyoutTests
+    {
+        [Fact]
+        public void WifiFlyoutListsTheScanShowsTheConnectedNetworkAndOpensSettings()
+        {
+            string device = Taskbar.Device();
+
+            var output = HostSession.Run(device, "tap WifiButton", "dump", "tap \"Cafe\"", "tap wifiConnectButton",
+                "tap WifiButton", "tap wifiToggleButton", "tap airplaneModeButton");
+
+            Assert.Contains("\"Connected, Password protected\"", output[2]);
+            Assert.Contains("#ssidTextView \"Cafe\"", output[2]);
+            Assert.Contains("\"Open\"", output[2]);
+            Assert.Contains("intent: android.settings.WIFI_SETTINGS", output[4]);
+            Assert.Contains("intent: android.settings.panel.action.WIFI", output[6]);
+            Assert.Contains("intent: android.settings.AIRPLANE_MODE_SETTINGS", output[7]);
+        }
+
+        [Fact]
+        public void BatteryFlyoutShowsLevelAndStateAfterItsRefreshAndOpensSaverSettings()
+        {
+            string device = Taskbar.Device();
+
+            var output = HostSession.Run(device, "tap BatteryButton", "wait 10500", "dump", "tap powerSaverButton");
+
+            Assert.Contains("\"80%\"", Taskbar.Line(output[3], "batteryValue"));
+            Assert.Contains("\"Charging\"", Taskbar.Line(output[3], "chargingState"));
+            Assert.Contains("intent: android.settings.BATTERY_SAVER_SETTINGS", output[4]);
+        }
+
+        [Fact]
+        public void CellFlyoutShowsCarrierSignalAndCallState()
+        {
+            string device = Taskbar.Device("""{"showCellSignalButton":true}""");
+
+            var output = HostSession.Run(device, "tap CellSignalButton", "wait 10500", "dump", "tap phoneStrengthText");
+
+            Assert.Contains("\"Carrier\"", Taskbar.Line(output[3], "networkCarrierName"));
+            Assert.Contains("\"Idle\"", Taskbar.Line(output[3], "callStateText"));
+            Assert.Contains("\"Good signal\"", output[3]);
+            Assert.Contains("intent: android.settings.AIRPLANE_MODE_SETTINGS", output[4]);
+        }
+
+        [Fact]
+        public void LanguagesFlyoutListsTheSupportedLanguagesAndOpensLocaleSettings()
+        {
+            string device = Taskbar.Device();
+
+            var output = HostSession.Run(device, "tap QuickActionOptionsButton", "tap \"Languages\"", "dump", "tap changeLanguageSettings");
+
+            Assert.Contains("#languagesMenuButton", output[3]);
+            Assert.Contains("\"English\"", output[3]);
+            Assert.Contains("\"German\"", output[3]);
+            Assert.Contains("intent: android.settings.LOCALE_SETTINGS", output[4]);
+        }
+
+        [Fact]
+        public void CollapsedTrayHidesTheTrayButtonsAndItsButtonsOpenTheirFlyouts()
+        {
+            string device = Taskbar.Device("""{"collapseSystemTray":true}""");
+
+            var output = HostSession.Run(device, "dump", "tap ShowHiddenTrayButtons", "dump", "tap layoutCollapsedTrayButtonWifi", "dump",
+                "tap ShowHiddenTrayButtons", "tap layoutCollapsedTrayButtonContacts", "dump");
+
+            Assert.DoesNotContain("#WifiButton", output[1]);
+            Assert.Contains("#layoutCollapsedTrayButtonWifi", output[3]);
+            Assert.Contains("#WifiDialog", output[5]);
+            Assert.DoesNotContain("#CollapsedSystemTrayDialog", output[5]);
+            Assert.Contains("#PeopleDialog", output[8]);
+        }
+    }
+
+    public class SlowFlyoutTests
+    {
+        [Fact]
+        public void LocationFlyoutShowsTheDevicePositionAfterItsRefresh()
+        {
+            string device = Taskbar.Device();
+
+            var output = HostSession.Run(device, "tap QuickActionOptionsButton", "tap \"Location\"", "wait 30500", "dump");
+
+            Assert.Contains("\"Latitude: 48.1\"", output[4]);
+            Assert.Contains("\"Longitude: 11.5\"", output[4]);
+            Assert.Contains("\"Altitude: 520.00 m (1,706.04 ft)\"", output[4]);
+        }
+
+        [Fact]
+        public void MemoryFlyoutShowsRamAndTheDrivesOfTheDeviceFolder()
+        {
+            string device = Taskbar.Device();
+            var drive = new DriveInfo(Path.GetPathRoot(device));
+
+            var output = HostSession.Run(device, "tap QuickActionOptionsButton", "tap \"Memory\"", "dump", "tap diskSpaceSettingsButton");
+
+            Assert.Contains("\"RAM\"", output[3]);
+            Assert.Contains("\"Internal storage (C:)\"", output[3]);
+            Assert.Contains($"free of {drive.TotalSize / 1024.0 / 1024 / 1024:0.00} GB", output[3]);
+            Assert.Contains("intent: android.settings.MEMORY_CARD_SETTINGS", output[4]);
+        }
+    }
+
+    public class PanelTests
+    {
+        [Fact]
+        public void VolumeFlyoutSwitchesRingerModesKeepsAndRestoresLevelsAndSetsDoNotDisturb()
+        {
+            string device = Taskbar.Device();
+
+            var output = HostSession.Run(device, "tap VolumeButton", "wait 1500", "dump", "tap vibrateRadioButton", "wait 1500", "dump",
+                "tap normalRadioButton", "wait 1500", "dump", "tap switchView", "wait 1500", "dump");
+
+            string ringer(string dump) => dump.Split('\n').SkipWhile(l => !l.Contains("\"Ringer\"")).First(l => l.Contains("#volumeBar"));
+            Assert.Contains("[5/7]", ringer(output[3]));
+            Assert.Contains("[7/15]", output[3]);
+            Assert.Contains("\"Normal\" [checked]", output[3]);
+            Assert.Contains("\"Vibrate\" [checked]", output[6]);
+            Assert.Contains("[0/7]", ringer(output[6]));
+            Assert.Contains("\"Normal\" [checked]", output[9]);
+            Assert.Contains("[5/7]", ringer(output[9]));
+            Assert.Contains("\"ringerVolume\":5", Taskbar.Pref(device, "settings").GetValue<string>());
+            Assert.Contains("\"Do Not Disturb is on\"", output[12]);
+        }
+
+        [Fact]
+        public void ClockFlyoutShowsTheMonthAndTheDayEventsAndOpensAlarmsCalendarAndNewEvent()
+        {
+            // A user who had turned on events in the calendar for the "Personal" calendar.
+            string device = Taskbar.Device("""{"showEventsInCalendar":true,"selectedCalendars":[1]}""");
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            File.WriteAllText(Path.Combine(device, "device.json"), Taskbar.DeviceJson.Replace("\"events\": []",
+                $"\"events\": [{{\"id\": 1, \"calendarId\": 1, \"title\": \"Dentist\", \"start\": \"{today}T10:00\"}}, {{\"id\": 2, \"calendarId\": 1, \"title\": \"Gym\", \"start\": \"{today}T18:00\"}}]"));
+
+            var output = HostSession.Run(device, "tap TimeButton", "wait 1000", $"tap \"{DateTime.Today.Day}\"", "dump",
+                "tap TimeTextView", "tap DateView", "tap indicators_add_event", "tap \"Dentist / Personal\"");
+
+            Assert.Contains($"\"{DateTime.Today:MMMM yyyy}\"", output[4]);
+            Assert.Contains("\"Dentist / Personal\"", output[4]);
+            Assert.Contains("\"Gym / Personal\"", output[4]);
+            Assert.Matches("#TimeTextView \"\\d\\d:\\d\\d:\\d\\d\"", output[4]);
+            Assert.Contains("intent: android.intent.action.SHOW_ALARMS", output[5]);
+            Assert.Contains("intent: android.intent.action.VIEW content://com.android.calendar/time/", output[6]);
+            Assert.Contains("intent: android.intent.action.EDIT type=vnd.android.cursor.item/event", output[7]);
+            Assert.Contains("intent: android.intent.action.VIEW content://com.android.calendar/events/1", output[8]);
+        }
+
+        [Fact]
+        public void ContactsFlyoutListsFiltersFavouritesAddsEditsAndDeletesAfterConfirming()
+        {
+            string device = Taskbar.Device();
+
+            var output = HostSession.Run(device, "tap ContactsButton", "dump", "tap FavoriteContactsButton", "dump",
+                "tap FavoriteContactsButton", "longtap \"Bob\"", "tap \"Add to favorites\"", "tap FavoriteContactsButton", "dump",
+                "longtap \"Bob\"", "tap \"Edit\"", "tap ContactsViewAddNewContactButton",
+                "longtap \"Alice\"", "tap \"Delete\"", "tap cancel_button", "dump",
+                "longtap \"Alice\"", "tap \"Delete\"", "tap ok_button", "dump");
+
+            Assert.Contains("\"Alice\"", output[2]);
+            Assert.Contains("\"Bob\"", output[2]);
+            Assert.Contains("\"Alice\"", output[4]);
+            Assert.DoesNotContain("\"Bob\"", output[4]);
+            Assert.Contains("\"Bob\"", output[9]);
+            Assert.Contains("intent: android.intent.action.EDIT content://com.android.contacts/contacts/lookup/lookup2/2", output[11]);
+            Assert.Contains("intent: android.intent.action.INSERT", output[12]);
+            Assert.Contains("dialog: ConfirmationDialog", output[14]);
+            Assert.Contains("\"Alice\"", output[16]);
+            Assert.DoesNotContain("\"Alice\"", output[20]);
+            Assert.Contains("\"Bob\"", output[20]);
+        }
+    }
+
+    public class ActionCentreTests
+    {
+        [Fact]
+        public void EveryQuickActionTileActsAndTheEditedSelectionIsSaved()
+        {
+            string device = Taskbar.Device("""{"selectedQuickActions":[1,4,5,6,7,9,10,16,11,12,13,14,15,17,18,19,20,8]}""");
+            File.WriteAllText(Path.Combine(device, "device.json"), Taskbar.DeviceJson.TrimEnd()[..^1] +
+                ""","nfc": {"enabled": true}, "features": ["android.hardware.telephony", "android.hardware.wifi", "android.hardware.bluetooth", "android.hardware.camera.flash"]}""");
+            var tiles = new (string Tile, string Result)[]
+            {
+                ("Bluetooth", "intent: android.settings.BLUETOOTH_SETTINGS"), ("Mobile hotspot", "com.android.settings/.TetherSettings"),
+                ("Show status bar", "intent: expand notifications panel"), ("Airplane mode", "intent: android.settings.AIRPLANE_MODE_SETTINGS"),
+                ("0%", "intent: android.settings.DISPLAY_SETTINGS"), ("NFC", "intent: android.settings.panel.action.NFC"),
+                ("Data usage", "intent: android.settings.DATA_USAGE_SETTINGS"), ("Flashlight", "torch: on"),
+                ("Location", "#locationMenuButton"), ("Cellular", "#CellSignalDialog"), ("Languages", "#languagesMenuButton"),
+                ("Memory", "#memoryMenuButton"), ("Wi-Fi", "#WifiDialog"), ("Volume", "#VolumeDialog"), ("Battery", "#PowerDialog"),
+                ("Contacts", "#PeopleDialog"),
+            };
+            var commands = new List<string> { "tap QuickActionOptionsButton", "tap \"Do not disturb\"", "tap VolumeButton", "wait 1500", "dump" };
+            foreach (var (tile, _) in tiles)
+                commands.AddRange(new[] { "key BACK", "tap QuickActionOptionsButton", $"tap \"{tile}\"", "dump" });
+            commands.AddRange(new[] { "key BACK", "tap QuickActionOptionsButton", "tap editQuickActionsButton", "tap unselectButton#2",
+                "tap doneEditingQuickActionsButton" });
+
+            var output = HostSession.Run(device, commands.ToArray());
+
+            Assert.Contains("\"Do Not Disturb is on\"", output[5]);
+            for (int i = 0; i < tiles.Length; i++)
+                Assert.True(output[8 + 4 * i].Contains(tiles[i].Result) || output[9 + 4 * i].Contains(tiles[i].Result), tiles[i].Tile);
+            var saved = JsonNode.Parse(Taskbar.Pref(device, "settings").GetValue<string>())["selectedQuickActions"].AsArray().Select(n => (int)n).ToList();
+            Assert.DoesNotContain(4, saved);
+            Assert.Contains(13, saved);
+            string restarted = HostSession.Run(device, "tap QuickActionOptionsButton", "dump")[2];
+            Assert.Contains("\"Wi-Fi\"", restarted);
+            Assert.DoesNotContain("\"Bluetooth\"", restarted);
+        }
+
+        [Fact]
+        public void NotificationsShowInTheCentreOpenTheirIntentAndAreClearedOneAppOrAll()
+        {
+            string device = Taskbar.Device();
+
+            var output = HostSession.Run(device, "notify com.example.mail \"Hello\" \"First mail\" \"mail://inbox/1\"",
+                "notify com.example.mail \"Again\" \"Second mail\" \"mail://inbox/2\"", "notify com.example.camera \"Photo\" \"Saved\"",
+                "notify android \"System\" \"Hidden\"", "wait 3500", "tap QuickActionOptionsButton", "dump",
+                "tap notificationFirstRow#2", "tap notificationFirstRow#1", "tap closeButton1", "wait 3500", "dump",
+                "tap clearAllNotificationsButton", "wait 3500", "dump");
+
+            Assert.Contains("\"Again : Second mail\"", output[7]);
+            Assert.Contains("\"Photo : Saved\"", output[7]);
+            Assert.DoesNotContain("Hidden", output[7]);
+            Assert.Contains("intent: android.intent.action.VIEW mail://inbox/2 com.example.mail", output[8]);
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[9]);
+            Assert.DoesNotContain("\"Photo : Saved\"", output[12]);
+            Assert.Contains("#appNameLabel1 \"Mail\"", output[12]);
+            Assert.DoesNotContain("#contentLabel1", output[15]);
+            Assert.Contains("#notificationEmptyMessage", output[15]);
+        }
+    }
+}
