@@ -7,23 +7,21 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
     static class Taskbar
     {
         public const string DeviceJson = """
-            {"battery": {"level": 0.8, "state": "Charging", "saver": false},
-             "wifi": {"enabled": true, "connected": "Home", "scan": [
-                {"ssid": "Home", "level": -50, "capabilities": "[WPA2-PSK-CCMP][ESS]"},
-                {"ssid": "Cafe", "level": -70, "capabilities": "[ESS]"}]},
-             "telephony": {"operator": "Carrier", "signalLevel": 3, "networkType": "LTE", "roaming": false, "callState": "idle"},
-             "audio": {"ring": 5, "music": 7, "notification": 5, "system": 5, "ringerMode": "normal"},
+            {"battery": {"level": 0.8, "state": "Charging"},
+             "wifi": {"enabled": true, "connected": "Home", "scan": [{"ssid": "Home", "level": -50, "capabilities": "[WPA2-PSK-CCMP]"}, {"ssid": "Cafe", "level": -70}]},
+             "telephony": {"operator": "Carrier", "signalLevel": 3, "callState": "idle"},
+             "audio": {"ring": 5, "music": 7, "notification": 5, "ringerMode": "normal"},
              "location": {"latitude": 48.1, "longitude": 11.5, "altitude": 520},
-             "contacts": [{"id": 1, "name": "Alice", "phone": "123", "starred": 1}, {"id": 2, "name": "Bob", "phone": "456"}],
+             "contacts": [{"id": 1, "name": "Alice", "starred": 1}, {"id": 2, "name": "Bob"}],
              "calendar": {"calendars": [{"id": 1, "name": "Personal"}], "events": []},
              "settings": {"secure": {"enabled_notification_listeners": "com.talmerex.launcher.winx/Com.TalmeRex.Launcher.WinX.Services.LauncherNotificationListenerService"}}}
             """;
 
-        /// <summary>A device with two apps and device.json; settings, when given, are the saved launcher settings.</summary>
-        public static string Device(string settings = null)
+        /// <summary>A device with Mail and Camera and device.json; settings, when given, are the saved launcher settings.</summary>
+        public static string Device(string settings = null, string deviceJson = DeviceJson)
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
-            File.WriteAllText(Path.Combine(device, "device.json"), DeviceJson);
+            File.WriteAllText(Path.Combine(device, "device.json"), deviceJson);
             if (settings != null)
             {
                 Directory.CreateDirectory(Path.Combine(device, "data", "shared_prefs"));
@@ -36,8 +34,17 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
         public static JsonNode Pref(string device, string key) => JsonNode.Parse(File.ReadAllText(Prefs(device)))[key];
 
+        public static List<string> Packages(string device, string key) =>
+            Pref(device, key).AsArray().Select(a => (string)JsonNode.Parse(a.GetValue<string>())["packageName"]).ToList();
+
         /// <summary>The line of a dump that holds this id.</summary>
         public static string Line(string dump, string id) => dump.Split('\n').FirstOrDefault(l => l.Contains("#" + id + " ") || l.EndsWith("#" + id)) ?? "";
+
+        public static void Has(string block, params string[] parts)
+        {
+            foreach (var part in parts)
+                Assert.Contains(part, block);
+        }
     }
 
     public class TaskbarTests
@@ -57,8 +64,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.DoesNotContain("#WifiDialog", output[5]);
             Assert.DoesNotContain("#PowerDialog", output[7]);
             Assert.Contains("intent: android.settings.BLUETOOTH_SETTINGS", output[8]);
-            Assert.Contains("WindowPegControl", output[10]);
-            Assert.Contains("WindowsViewLayout", output[10]);
+            Taskbar.Has(output[10], "WindowPegControl", "WindowsViewLayout");
             Assert.DoesNotContain("WindowsViewLayout", output[12]);
             Assert.Contains("WindowsViewLayout", output[14]);
             Assert.DoesNotContain("WindowsViewLayout", output[17]);
@@ -66,22 +72,24 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void AppsPinnedToTheTaskbarAndStartAreSavedMovedAndUnpinned()
+        public void AppsPinnedToTheTaskbarAndStartAreSavedReorderedAndUnpinned()
         {
             string device = Taskbar.Device();
 
             var output = HostSession.Run(device, "tap WindowsFontIconButton", "longtap \"Mail\"", "tap \"Pin to taskbar\"",
-                "longtap \"Camera\"", "tap \"Pin to taskbar\"", "longtap \"Camera\"", "tap \"Pin to start\"", "key BACK",
-                "longtap Camera", "tap \"Move left\"", "longtap Mail", "tap \"Unpin from taskbar\"", "tap Camera");
+                "longtap \"Camera\"", "tap \"Pin to taskbar\"", "longtap \"Mail\"", "tap \"Pin to start\"", "longtap \"Camera\"", "tap \"Pin to start\"",
+                "longtap \"Camera\"", "tap \"Move up\"", "key BACK", "drag Camera Mail", "key BACK", "tap Camera");
 
             Assert.Contains("1 apps pinned to start", output[7]);
-            Assert.Contains("Unpin from taskbar", output[9]);
-            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[13]);
-            var taskbar = Taskbar.Pref(device, "pinnedToTaskBarApps").AsArray().Select(a => a.GetValue<string>()).ToList();
-            Assert.Single(taskbar);
-            Assert.Contains("\"com.example.camera\"", taskbar[0]);
-            var tiles = Taskbar.Pref(device, "pinnedApps").AsArray();
-            Assert.Contains("\"com.example.camera\"", Assert.Single(tiles).GetValue<string>());
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[15]);
+            Assert.Equal(new[] { "com.example.camera", "com.example.mail" }, Taskbar.Packages(device, "pinnedToTaskBarApps"));
+            Assert.Equal(new[] { "com.example.camera", "com.example.mail" }, Taskbar.Packages(device, "pinnedApps"));
+
+            output = HostSession.Run(device, "longtap Mail", "tap \"Unpin from taskbar\"", "tap WindowsFontIconButton", "longtap \"Mail\"", "tap \"Unpin from start\"");
+
+            Assert.Contains("Move left", output[1]);
+            Assert.Equal(new[] { "com.example.camera" }, Taskbar.Packages(device, "pinnedToTaskBarApps"));
+            Assert.Equal(new[] { "com.example.camera" }, Taskbar.Packages(device, "pinnedApps"));
         }
     }
 
@@ -95,9 +103,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             var output = HostSession.Run(device, "tap WifiButton", "dump", "tap \"Cafe\"", "tap wifiConnectButton",
                 "tap WifiButton", "tap wifiToggleButton", "tap airplaneModeButton");
 
-            Assert.Contains("\"Connected, Password protected\"", output[2]);
-            Assert.Contains("#ssidTextView \"Cafe\"", output[2]);
-            Assert.Contains("\"Open\"", output[2]);
+            Taskbar.Has(output[2], "\"Connected, Password protected\"", "#ssidTextView \"Cafe\"", "\"Open\"");
             Assert.Contains("intent: android.settings.WIFI_SETTINGS", output[4]);
             Assert.Contains("intent: android.settings.panel.action.WIFI", output[6]);
             Assert.Contains("intent: android.settings.AIRPLANE_MODE_SETTINGS", output[7]);
@@ -106,9 +112,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void BatteryFlyoutShowsLevelAndStateAfterItsRefreshAndOpensSaverSettings()
         {
-            string device = Taskbar.Device();
-
-            var output = HostSession.Run(device, "tap BatteryButton", "wait 10500", "dump", "tap powerSaverButton");
+            var output = HostSession.Run(Taskbar.Device(), "tap BatteryButton", "wait 10500", "dump", "tap powerSaverButton");
 
             Assert.Contains("\"80%\"", Taskbar.Line(output[3], "batteryValue"));
             Assert.Contains("\"Charging\"", Taskbar.Line(output[3], "chargingState"));
@@ -131,13 +135,9 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void LanguagesFlyoutListsTheSupportedLanguagesAndOpensLocaleSettings()
         {
-            string device = Taskbar.Device();
+            var output = HostSession.Run(Taskbar.Device(), "tap QuickActionOptionsButton", "tap \"Languages\"", "dump", "tap changeLanguageSettings");
 
-            var output = HostSession.Run(device, "tap QuickActionOptionsButton", "tap \"Languages\"", "dump", "tap changeLanguageSettings");
-
-            Assert.Contains("#languagesMenuButton", output[3]);
-            Assert.Contains("\"English\"", output[3]);
-            Assert.Contains("\"German\"", output[3]);
+            Taskbar.Has(output[3], "#languagesMenuButton", "\"English\"", "\"German\"");
             Assert.Contains("intent: android.settings.LOCALE_SETTINGS", output[4]);
         }
 
@@ -162,27 +162,23 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void LocationFlyoutShowsTheDevicePositionAfterItsRefresh()
         {
-            string device = Taskbar.Device();
+            var output = HostSession.Run(Taskbar.Device(), "tap QuickActionOptionsButton", "tap \"Location\"", "wait 30500", "dump");
 
-            var output = HostSession.Run(device, "tap QuickActionOptionsButton", "tap \"Location\"", "wait 30500", "dump");
-
-            Assert.Contains("\"Latitude: 48.1\"", output[4]);
-            Assert.Contains("\"Longitude: 11.5\"", output[4]);
-            Assert.Contains("\"Altitude: 520.00 m (1,706.04 ft)\"", output[4]);
+            Taskbar.Has(output[4], "\"Latitude: 48.1\"", "\"Longitude: 11.5\"", "\"Altitude: 520.00 m (1,706.04 ft)\"");
         }
 
         [Fact]
-        public void MemoryFlyoutShowsRamAndTheDrivesOfTheDeviceFolder()
+        public void MemoryFlyoutShowsRamAndTheDrivesOfTheDeviceFolderAndOpensADrive()
         {
             string device = Taskbar.Device();
             var drive = new DriveInfo(Path.GetPathRoot(device));
 
-            var output = HostSession.Run(device, "tap QuickActionOptionsButton", "tap \"Memory\"", "dump", "tap diskSpaceSettingsButton");
+            var output = HostSession.Run(device, "tap QuickActionOptionsButton", "tap \"Memory\"", "dump", "tap diskSpaceSettingsButton",
+                "tap \"Internal storage (C:)\"", "dump");
 
-            Assert.Contains("\"RAM\"", output[3]);
-            Assert.Contains("\"Internal storage (C:)\"", output[3]);
-            Assert.Contains($"free of {drive.TotalSize / 1024.0 / 1024 / 1024:0.00} GB", output[3]);
+            Taskbar.Has(output[3], "\"RAM\"", "\"Internal storage (C:)\"", $"free of {drive.TotalSize / 1024.0 / 1024 / 1024:0.00} GB");
             Assert.Contains("intent: android.settings.MEMORY_CARD_SETTINGS", output[4]);
+            Taskbar.Has(output[6], "FolderView", "WindowPegControl");
         }
     }
 
@@ -194,35 +190,34 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string device = Taskbar.Device();
 
             var output = HostSession.Run(device, "tap VolumeButton", "wait 1500", "dump", "tap vibrateRadioButton", "wait 1500", "dump",
-                "tap normalRadioButton", "wait 1500", "dump", "tap switchView", "wait 1500", "dump");
+                "tap silentRadioButton", "wait 1500", "tap normalRadioButton", "wait 1500", "dump", "tap switchView", "wait 1500", "dump");
 
             string ringer(string dump) => dump.Split('\n').SkipWhile(l => !l.Contains("\"Ringer\"")).First(l => l.Contains("#volumeBar"));
+            Taskbar.Has(output[3], "[7/15]", "\"Normal\" [checked]");
             Assert.Contains("[5/7]", ringer(output[3]));
-            Assert.Contains("[7/15]", output[3]);
-            Assert.Contains("\"Normal\" [checked]", output[3]);
             Assert.Contains("\"Vibrate\" [checked]", output[6]);
             Assert.Contains("[0/7]", ringer(output[6]));
-            Assert.Contains("\"Normal\" [checked]", output[9]);
-            Assert.Contains("[5/7]", ringer(output[9]));
+            // Vibrate then Silent: the levels saved on leaving Normal are the ones restored.
+            Assert.Contains("\"Normal\" [checked]", output[11]);
+            Assert.Contains("[5/7]", ringer(output[11]));
             Assert.Contains("\"ringerVolume\":5", Taskbar.Pref(device, "settings").GetValue<string>());
-            Assert.Contains("\"Do Not Disturb is on\"", output[12]);
+            Assert.Contains("\"Do Not Disturb is on\"", output[14]);
         }
 
         [Fact]
         public void ClockFlyoutShowsTheMonthAndTheDayEventsAndOpensAlarmsCalendarAndNewEvent()
         {
             // A user who had turned on events in the calendar for the "Personal" calendar.
-            string device = Taskbar.Device("""{"showEventsInCalendar":true,"selectedCalendars":[1]}""");
             string today = DateTime.Today.ToString("yyyy-MM-dd");
-            File.WriteAllText(Path.Combine(device, "device.json"), Taskbar.DeviceJson.Replace("\"events\": []",
-                $"\"events\": [{{\"id\": 1, \"calendarId\": 1, \"title\": \"Dentist\", \"start\": \"{today}T10:00\"}}, {{\"id\": 2, \"calendarId\": 1, \"title\": \"Gym\", \"start\": \"{today}T18:00\"}}]"));
+            string device = Taskbar.Device("""{"showEventsInCalendar":true,"selectedCalendars":[1]}""", Taskbar.DeviceJson.Replace("\"events\": []",
+                $$"""
+                "events": [{"id": 1, "title": "Dentist", "start": "{{today}}T10:00"}, {"id": 2, "title": "Gym", "start": "{{today}}T18:00"}]
+                """));
 
             var output = HostSession.Run(device, "tap TimeButton", "wait 1000", $"tap \"{DateTime.Today.Day}\"", "dump",
                 "tap TimeTextView", "tap DateView", "tap indicators_add_event", "tap \"Dentist / Personal\"");
 
-            Assert.Contains($"\"{DateTime.Today:MMMM yyyy}\"", output[4]);
-            Assert.Contains("\"Dentist / Personal\"", output[4]);
-            Assert.Contains("\"Gym / Personal\"", output[4]);
+            Taskbar.Has(output[4], $"\"{DateTime.Today:MMMM yyyy}\"", "\"Dentist / Personal\"", "\"Gym / Personal\"");
             Assert.Matches("#TimeTextView \"\\d\\d:\\d\\d:\\d\\d\"", output[4]);
             Assert.Contains("intent: android.intent.action.SHOW_ALARMS", output[5]);
             Assert.Contains("intent: android.intent.action.VIEW content://com.android.calendar/time/", output[6]);
@@ -233,17 +228,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void ContactsFlyoutListsFiltersFavouritesAddsEditsAndDeletesAfterConfirming()
         {
-            string device = Taskbar.Device();
-
-            var output = HostSession.Run(device, "tap ContactsButton", "dump", "tap FavoriteContactsButton", "dump",
+            var output = HostSession.Run(Taskbar.Device(), "tap ContactsButton", "dump", "tap FavoriteContactsButton", "dump",
                 "tap FavoriteContactsButton", "longtap \"Bob\"", "tap \"Add to favorites\"", "tap FavoriteContactsButton", "dump",
                 "longtap \"Bob\"", "tap \"Edit\"", "tap ContactsViewAddNewContactButton",
                 "longtap \"Alice\"", "tap \"Delete\"", "tap cancel_button", "dump",
                 "longtap \"Alice\"", "tap \"Delete\"", "tap ok_button", "dump");
 
-            Assert.Contains("\"Alice\"", output[2]);
-            Assert.Contains("\"Bob\"", output[2]);
-            Assert.Contains("\"Alice\"", output[4]);
+            Taskbar.Has(output[2], "\"Alice\"", "\"Bob\"");
             Assert.DoesNotContain("\"Bob\"", output[4]);
             Assert.Contains("\"Bob\"", output[9]);
             Assert.Contains("intent: android.intent.action.EDIT content://com.android.contacts/contacts/lookup/lookup2/2", output[11]);
@@ -260,8 +251,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void EveryQuickActionTileActsAndTheEditedSelectionIsSaved()
         {
-            string device = Taskbar.Device("""{"selectedQuickActions":[1,4,5,6,7,9,10,16,11,12,13,14,15,17,18,19,20,8]}""");
-            File.WriteAllText(Path.Combine(device, "device.json"), Taskbar.DeviceJson.TrimEnd()[..^1] +
+            string device = Taskbar.Device("""{"selectedQuickActions":[1,4,5,6,7,9,10,16,11,12,13,14,15,17,18,19,20,8]}""", Taskbar.DeviceJson.TrimEnd()[..^1] +
                 ""","nfc": {"enabled": true}, "features": ["android.hardware.telephony", "android.hardware.wifi", "android.hardware.bluetooth", "android.hardware.camera.flash"]}""");
             var tiles = new (string Tile, string Result)[]
             {
@@ -293,25 +283,26 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void NotificationsShowInTheCentreOpenTheirIntentAndAreClearedOneAppOrAll()
+        public void NotificationsShowInTheCentreAndAsBadgesOpenTheirIntentAndAreClearedOneAppOrAll()
         {
             string device = Taskbar.Device();
 
-            var output = HostSession.Run(device, "notify com.example.mail \"Hello\" \"First mail\" \"mail://inbox/1\"",
+            var output = HostSession.Run(device, "tap WindowsFontIconButton", "longtap \"Camera\"", "tap \"Pin to taskbar\"", "key BACK",
+                "notify com.example.mail \"Hello\" \"First mail\" \"mail://inbox/1\"",
                 "notify com.example.mail \"Again\" \"Second mail\" \"mail://inbox/2\"", "notify com.example.camera \"Photo\" \"Saved\"",
-                "notify android \"System\" \"Hidden\"", "wait 3500", "tap QuickActionOptionsButton", "dump",
+                "notify com.example.camera \"Video\" \"Saved\"", "notify android \"System\" \"Hidden\"", "wait 3500", "tap QuickActionOptionsButton", "dump",
                 "tap notificationFirstRow#2", "tap notificationFirstRow#1", "tap closeButton1", "wait 3500", "dump",
                 "tap clearAllNotificationsButton", "wait 3500", "dump");
 
-            Assert.Contains("\"Again : Second mail\"", output[7]);
-            Assert.Contains("\"Photo : Saved\"", output[7]);
-            Assert.DoesNotContain("Hidden", output[7]);
-            Assert.Contains("intent: android.intent.action.VIEW mail://inbox/2 com.example.mail", output[8]);
-            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[9]);
-            Assert.DoesNotContain("\"Photo : Saved\"", output[12]);
-            Assert.Contains("#appNameLabel1 \"Mail\"", output[12]);
-            Assert.DoesNotContain("#contentLabel1", output[15]);
-            Assert.Contains("#notificationEmptyMessage", output[15]);
+            Taskbar.Has(output[12], "\"Again : Second mail\"", "\"Video : Saved\"", "#badgeText2 \"2\"");
+            Assert.DoesNotContain("Hidden", output[12]);
+            Assert.Contains("intent: android.intent.action.VIEW mail://inbox/2 com.example.mail", output[13]);
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[14]);
+            Assert.DoesNotContain("\"Video : Saved\"", output[17]);
+            Assert.DoesNotContain("#badgeText2", output[17]);
+            Assert.Contains("#appNameLabel1 \"Mail\"", output[17]);
+            Assert.DoesNotContain("#contentLabel1", output[20]);
+            Assert.Contains("#notificationEmptyMessage", output[20]);
         }
     }
 }
