@@ -17,7 +17,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
         /// <summary>Starts the launcher on the device, runs the commands and quits: element 0 is what the
         /// start printed, element i what command i printed.</summary>
-        public static List<string> Run(string device, params string[] commands)
+        public static List<string> Run(string device, params string[] commands) => Run(device, new Dictionary<string, string>(), commands);
+
+        /// <summary>As Run, with these environment variables for the host (e.g. LAUNCHER_WEB_BASE).</summary>
+        public static List<string> Run(string device, Dictionary<string, string> environment, params string[] commands)
         {
             var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "LauncherHost.dll")}\" --device \"{device}\"")
             {
@@ -25,6 +28,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
+            foreach (var (name, value) in environment)
+                start.Environment[name] = value;
             using var process = Process.Start(start);
             var errors = process.StandardError.ReadToEndAsync();
             foreach (var command in commands.Append("quit"))

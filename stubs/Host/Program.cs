@@ -20,6 +20,10 @@ namespace LauncherHost
                 return 2;
             }
             Device.Sent += line => Console.WriteLine(line);
+            // The device's network is this machine: without a replacement server named by LAUNCHER_WEB_BASE,
+            // the app's outside web addresses go to a closed loopback port.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LAUNCHER_WEB_BASE")))
+                Environment.SetEnvironmentVariable("LAUNCHER_WEB_BASE", "http://127.0.0.1:9");
             if (Start(args[deviceArg + 1], out string error) == null)
             {
                 Console.Error.WriteLine(error);

@@ -397,7 +397,7 @@ public class SearchViewLayout : DynamicViewLayoutBase, SearchView.IOnQueryTextLi
             string google_suggest_url =
                 $"https://suggestqueries.google.com/complete/search?output=toolbar&hl={currentCultureName}&q={e.Argument}";
 
-            HttpWebRequest request = (HttpWebRequest) WebRequest.Create(new Uri(google_suggest_url));
+            HttpWebRequest request = (HttpWebRequest) WebRequest.Create(new Uri(BaseUtilities.WebUrl(google_suggest_url)));
             request.ContentType = "application/json";
             request.Method = "GET";
 

@@ -166,7 +166,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
 				EmailContent emailContent = new EmailContent(toEmailAddress, fromEmailAddress, fromEmailName, emailTitle, emailMessage);
 				string serializedEmailContent = JsonConvert.SerializeObject(emailContent);
 				HttpContent httpContent = new StringContent(serializedEmailContent, Encoding.UTF8, "application/json");
-				HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(SendgridSendEmailPostEndpoint, httpContent);
+				HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(BaseUtilities.WebUrl(SendgridSendEmailPostEndpoint), httpContent);
 				string ReasonPhrase = httpResponseMessage.ReasonPhrase;
 				string txtBlockText = await httpResponseMessage.Content.ReadAsStringAsync();
 			}

@@ -420,7 +420,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                     return null;
                 }
 
-                URL url = new URL(urlString);
+                URL url = new URL(BaseUtilities.WebUrl(urlString));
                 Bitmap image = await BitmapFactory.DecodeStreamAsync(url.OpenStream());
                 return image;
             }

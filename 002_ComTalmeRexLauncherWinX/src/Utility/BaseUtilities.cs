@@ -557,6 +557,21 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             return $"{sizeInTb} TB";
         }
 
+        /// <summary>
+        /// An outside web address as the app calls it: unchanged, or, when the LAUNCHER_WEB_BASE setting names a
+        /// replacement server, the same host and path on that server (base/host/path?query).
+        /// </summary>
+        public static string WebUrl(string url)
+        {
+            string webBase = System.Environment.GetEnvironmentVariable("LAUNCHER_WEB_BASE");
+            if (string.IsNullOrEmpty(webBase))
+            {
+                return url;
+            }
+            var uri = new Uri(url);
+            return webBase.TrimEnd('/') + "/" + uri.Host + uri.PathAndQuery;
+        }
+
         public static async Task<T> ReadJsonFromServerAsync<T>(string url, bool bypassCertValidation = false) where T : new()
         {
             HttpClientHandler clientHandler = new HttpClientHandler();
@@ -568,7 +583,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             cts.CancelAfter(TimeSpan.FromSeconds(15));
 
             using HttpClient client = new HttpClient(clientHandler);
-            HttpResponseMessage response = await client.GetAsync(url, cts.Token);
+            HttpResponseMessage response = await client.GetAsync(WebUrl(url), cts.Token);
             response.EnsureSuccessStatusCode();
             string jsonString = await response.Content.ReadAsStringAsync();
 
