@@ -52,10 +52,11 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void TaskbarButtonsOpenTheirPanelsPegsFollowWindowsAndHomeTwiceShowsTheDesktop()
         {
-            string device = Taskbar.Device("""{"showBluetoothButton":true}""");
+            string device = Taskbar.Device("""{"showBluetoothButton":true,"showRecentAppsOnTaskbar":true,"recentviewAppsCount":4}""");
 
             var output = HostSession.Run(device, "dump", "tap WifiButton", "dump", "tap BatteryButton", "dump", "tap BatteryButton", "dump",
-                "tap BluetoothButton", "tap \"This PC\"", "dump", "tap windowPegIcon", "dump", "tap windowPegIcon", "dump", "key HOME", "key HOME", "dump");
+                "tap BluetoothButton", "tap \"This PC\"", "dump", "tap windowPegIcon", "dump", "tap windowPegIcon", "dump", "key HOME", "key HOME", "dump",
+                "tap WindowsFontIconButton", "tap \"Mail\"", "key HOME", "dump");
 
             Assert.Contains(DateTime.Now.ToString("HH:"), Taskbar.Line(output[1], "TimeButton"));
             Assert.Contains("\"80%\"", Taskbar.Line(output[1], "BatteryButtonTextView"));
@@ -69,6 +70,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("WindowsViewLayout", output[14]);
             Assert.DoesNotContain("WindowsViewLayout", output[17]);
             Assert.Contains("WindowPegControl", output[17]);
+            Assert.DoesNotContain("PinnedAppControl", output[17]);
+            Assert.Contains("PinnedAppControl", output[21]);
         }
 
         [Fact]
@@ -215,7 +218,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 """));
 
             var output = HostSession.Run(device, "tap TimeButton", "wait 1000", $"tap \"{DateTime.Today.Day}\"", "dump",
-                "tap TimeTextView", "tap DateView", "tap indicators_add_event", "tap \"Dentist / Personal\"");
+                "tap TimeTextView", "tap DateView", "tap indicators_add_event", "tap \"Dentist / Personal\"", "tap indicators_date_settings", "wait 1500", "dump");
 
             Taskbar.Has(output[4], $"\"{DateTime.Today:MMMM yyyy}\"", "\"Dentist / Personal\"", "\"Gym / Personal\"");
             Assert.Matches("#TimeTextView \"\\d\\d:\\d\\d:\\d\\d\"", output[4]);
@@ -223,6 +226,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("intent: android.intent.action.VIEW content://com.android.calendar/time/", output[6]);
             Assert.Contains("intent: android.intent.action.EDIT type=vnd.android.cursor.item/event", output[7]);
             Assert.Contains("intent: android.intent.action.VIEW content://com.android.calendar/events/1", output[8]);
+            Taskbar.Has(output[11], "#window_logo", "PersonalizeTimeSettings");
         }
 
         [Fact]
