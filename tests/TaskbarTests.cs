@@ -307,6 +307,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("#appNameLabel1 \"Mail\"", output[17]);
             Assert.DoesNotContain("#contentLabel1", output[20]);
             Assert.Contains("#notificationEmptyMessage", output[20]);
+
+            // Without notification access the centre offers the switch to the access settings instead.
+            output = HostSession.Run(Taskbar.Device(deviceJson: "{}"), "tap QuickActionOptionsButton", "tap switchView");
+            Assert.Contains("intent: android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS", output[2]);
         }
     }
 }
