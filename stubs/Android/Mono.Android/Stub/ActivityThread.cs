@@ -191,12 +191,14 @@ namespace Android.Stub
             return new KeyEvent(action, keyCode);
         }
 
-        /// <summary>Default key dispatch of an activity: an open dialog of it gets the key first, then OnKeyDown / OnKeyUp
-        /// (Activity's own OnKeyUp turns a tracked BACK into OnBackPressed).</summary>
+        /// <summary>Default key dispatch of an activity: an open dialog of it gets the key first, then the focused view of
+        /// its content, then OnKeyDown / OnKeyUp (Activity's own OnKeyUp turns a tracked BACK into OnBackPressed).</summary>
         internal static bool DispatchKey(Activity activity, KeyEvent e)
         {
             if (Dialogs.Current is Dialog dialog && dialog.IsShowing)
                 return e.Action == KeyEventActions.Down ? dialog.OnKeyDown(e.KeyCode, e) || e.KeyCode == Keycode.Back : dialog.OnKeyUp(e.KeyCode, e);
+            if (activity.ContentView is ViewGroup content && content.FindFocus() is View focused && focused != content && focused.DispatchKeyEvent(e))
+                return true;
             if (e.Action == KeyEventActions.Down)
                 return activity.OnKeyDown(e.KeyCode, e);
             return activity.OnKeyUp(e.KeyCode, e);
