@@ -103,6 +103,11 @@ namespace Android.Content.PM
                     result.Add(new ResolveInfo { ActivityInfo = ActivityOf(app), IsDefault = true });
                 }
             }
+            else
+            {
+                foreach (var app in Android.Stub.Apps.Installed.Where(a => a.Actions.Contains(intent.Action)))
+                    result.Add(new ResolveInfo { ActivityInfo = ActivityOf(app), IsDefault = true });
+            }
             return result;
         }
 
