@@ -10,6 +10,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
     // Issue 5: every layout and menu that the code uses inflates, and holds every id that the code looks up
     // there with the type the code expects. ResourceLayoutTests.txt was generated once from the code's
     // FindViewById<T>(Resource.Id.x) lookups and menu handlers.
+    [Collection(InProcessLauncher.Name)]
     public class ResourceLayoutTests
     {
         [Fact]
@@ -26,6 +27,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 else if (line.StartsWith("menu "))
                     MainThread.Run(() => CheckMenu(activity, parts[1].Split('|'), parts.Skip(2), problems));
             }
+            InProcessLauncher.Stop();
             Assert.True(problems.Count == 0, string.Join("\n", problems));
         }
 

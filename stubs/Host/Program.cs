@@ -107,7 +107,8 @@ namespace LauncherHost
                     break;
                 case "longtap":
                     View pressed = FindTarget(words, 1);
-                    MainThread.Run(() => ViewTree.LongTap(pressed));
+                    // The finger lifts where it pressed: a drag that the long press started ends there, without a drop.
+                    MainThread.Run(() => { ViewTree.LongTap(pressed); Android.Views.DragEvent.CancelCurrent(); });
                     break;
                 case "type":
                     View field = FindTarget(words, 1);
