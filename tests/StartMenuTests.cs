@@ -44,25 +44,29 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         public void Win10StartMenuListsAppsAtoZLaunchesThemAndHasItsButtons()
         {
             string device = HostSession.NewDevice(Apps);
-            var output = HostSession.Run(device, "tap WindowsFontIconButton", "dump", "tap \"Camera\"", "tap \"C\" #2", "dump",
+            var output = HostSession.Run(device, "install com.example.notes \"Notes\"", "wait 3500", "tap WindowsFontIconButton", "dump",
+                "tap dismissButton", "tap \"Camera\"", "tap \"C\" #2", "dump",
                 "tap resizeButton", "tap rightButton1", "tap rightButton1", "tap closeDialog1", "tap powerButton", "key BACK",
                 "tap WindowsFontIconButton", "tap settingsButton", "tap WindowsFontIconButton", "tap personalizeButton", "dump",
                 "tap \"Premium\"", "tap radioWin11Style");
-            string menu = Between(output[2], "#StartMenu_X_Win10", "window:");
-            Assert.Matches(AtoZ, menu);
+            string menu = Between(output[4], "#StartMenu_X_Win10", "window:");
+            Assert.Matches(AtoZ + ".*#labelId \"N\".*#label1 \"Notes\"", menu);
+            Assert.Matches("(?s)#labelId \"Recently installed\".*#dismissButton.*#label1 \"Notes\".*#labelId \"B\"", menu);
             Assert.Matches("#userNameView \"Good [a-z]+, User\"", menu);
             foreach (var button in new[] { "#powerButton", "#personalizeButton", "#settingsButton", "#resizeButton", "#editUserInfoIcon" })
                 Assert.Contains(button, menu);
-            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[3]);
-            // A letter header opens the A-Z index.
-            Assert.Matches("(?s)#alphabetGridLayout.*\"B\".*\"C\".*\"M\"", Between(output[5], "#StartMenu_X_Win10", "window:"));
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[6]);
+            // A letter header opens the A-Z index; the dismissed fresh apps are gone.
+            menu = Between(output[8], "#StartMenu_X_Win10", "window:");
+            Assert.Matches("(?s)#alphabetGridLayout.*\"B\".*\"C\".*\"M\".*\"N\"", menu);
+            Assert.DoesNotContain("Recently installed", menu);
             Assert.Equal(328, (int)Settings(device)["startViewWidth"]);
-            Assert.Contains("Power options", output[10]);
-            Assert.Contains("intent: android.settings.SETTINGS", output[13]);
-            Assert.Matches("#window_logo \"[^\"]*Personalize\"", output[16]);
-            Assert.DoesNotContain("#StartMenu_X_Win10", output[16]);
+            Assert.Contains("Power options", output[13]);
+            Assert.Contains("intent: android.settings.SETTINGS", output[16]);
+            Assert.Matches("#window_logo \"[^\"]*Personalize\"", output[19]);
+            Assert.DoesNotContain("#StartMenu_X_Win10", output[19]);
             // Without a purchase the Win11 style asks for one and the style stays Win10.
-            Assert.Contains("dialog: ConfirmationDialog", output[18]);
+            Assert.Contains("dialog: ConfirmationDialog", output[21]);
             Assert.Equal(1, (int)Settings(device)["launcherStyle"]);
         }
 

@@ -210,11 +210,15 @@ namespace Android.Content
 
         public override void SendBroadcast(Intent intent) => Base.SendBroadcast(intent);
 
-        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Base.RegisterReceiver(receiver, filter);
+        // A receiver gets the context that registered it (e.g. the activity) in OnReceive.
+        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) =>
+            Base is Android.Stub.ContextImpl device ? device.Register(receiver, filter, this) : Base.RegisterReceiver(receiver, filter);
 
-        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ActivityFlags flags) => Base.RegisterReceiver(receiver, filter, flags);
+        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ActivityFlags flags) =>
+            Base is Android.Stub.ContextImpl device ? device.Register(receiver, filter, this) : Base.RegisterReceiver(receiver, filter, flags);
 
-        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ReceiverFlags flags) => Base.RegisterReceiver(receiver, filter, flags);
+        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ReceiverFlags flags) =>
+            Base is Android.Stub.ContextImpl device ? device.Register(receiver, filter, this) : Base.RegisterReceiver(receiver, filter, flags);
 
         public override void UnregisterReceiver(BroadcastReceiver receiver) => Base.UnregisterReceiver(receiver);
 
