@@ -143,7 +143,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "tap CortanaButton", "type searchEditText ma", "wait 1000", "dump", "tap \"mail merge\"", "tap \"Search with Bing\"",
                 "tap voiceSearchButton", "tap closeButton", "tap CortanaButton", "dump",
                 "tap searchSettingsButton", "tap \"Show suggestions\"", "tap \"Clear search history\"", "tap CortanaButton",
-                "type searchEditText ma", "wait 1000", "dump");
+                "type searchEditText ma", "wait 1000", "dump", "tap moveDotsButton", "tap rightButton2", "tap closeDialog2");
             string panel = Between(output[4], "#SearchDialog", "#searchEditTextLayout");
             Assert.Contains("#label1 \"Mail\"", panel);
             Assert.DoesNotContain("\"Camera\"", panel);
@@ -153,6 +153,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("#shortcutDescription \"mail merge\"", Between(output[10], "#querySuggestionsContainer", "#searchEditTextLayout"));
             // Suggestions off and history cleared: nothing is offered.
             Assert.DoesNotContain("#shortcutDescription", Between(output[17], "#querySuggestionsLayout", "#searchEditTextLayout"));
+            Assert.Equal(364, (int)Settings(device)["searchViewWidth"]);
         }
 
         [Fact]
