@@ -1,0 +1,112 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+
+namespace Com.TalmeRex.Launcher.WinX.Tests
+{
+    // J48 the FTP drive (against Debian's pyftpdlib), J49 the OneDrive drive (against stubs/DriveServer).
+    public class DriveTests
+    {
+        /// <summary>Debian's pyftpdlib on port 21 (the code's FTP client always uses the default port) of the
+        /// first free loopback address, serving ROOT to one user; stopped on Dispose.</summary>
+        sealed class FtpServer : IDisposable
+        {
+            public readonly string Address, Root = Directory.CreateTempSubdirectory("ftp").FullName;
+            readonly Process process;
+
+            public FtpServer(string user, string password)
+            {
+                for (int n = 1; Address == null; n++)
+                {
+                    string address = "127.0.0." + n;
+                    try { new TcpListener(IPAddress.Parse(address), 21).Stop(); var l = new TcpListener(IPAddress.Parse(address), 21); l.Start(); l.Stop(); Address = address; }
+                    catch (SocketException) when (n < 50) { }
+                }
+                process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i {Address} -p 21 -w -d \"{Root}\" -u {user} -P {password}")
+                { RedirectStandardError = true, RedirectStandardOutput = true });
+                process.ErrorDataReceived += (_, _) => { };
+                process.BeginErrorReadLine();
+                for (int waited = 0; ; waited += 100)
+                {
+                    try { using var probe = new TcpClient(Address, 21); return; }
+                    catch (SocketException) when (waited < 10000) { Thread.Sleep(100); }
+                }
+            }
+
+            public void Dispose()
+            {
+                process.Kill();
+                process.WaitForExit();
+            }
+        }
+
+        static string Dialog(string dump) => dump[dump.IndexOf("window: Dialog")..];
+
+        [Fact]
+        public void FtpDriveIsSetUpValidatedBrowsedUploadedDownloadedDeletedAndSignedOut()
+        {
+            using var ftp = new FtpServer("anna", "s3cret");
+            File.WriteAllText(Path.Combine(ftp.Root, "a.txt"), "a");
+            Directory.CreateDirectory(Path.Combine(ftp.Root, "old"));
+            File.WriteAllText(Path.Combine(ftp.Root, "old", "x.txt"), "x");
+            Directory.CreateDirectory(Path.Combine(ftp.Root, "docs"));
+            File.WriteAllText(Path.Combine(ftp.Root, "docs", "b.txt"), "remote b");
+
+            string device = HostSession.NewDevice();
+            string documents = Path.Combine(device, "sdcard", "Documents");
+            Directory.CreateDirectory(Path.Combine(documents, "upfolder"));
+            Directory.CreateDirectory(Path.Combine(documents, "inbox"));
+            File.WriteAllText(Path.Combine(documents, "up1.txt"), "local 1");
+            File.WriteAllText(Path.Combine(documents, "upfolder", "in.txt"), "local in");
+
+            string[] field(int n, string value) => new[] { $"tap editValueButton#{n}", $"type editValueText {value}", $"tap editValueButton#{n}" };
+            var commands = new List<string> {
+                "tap \"This PC\"", "tap \"Files memory container\"", "tap \"FTP drive\"", "wait 500", "dump",   // 5: not set up
+                "tap ok_button", "wait 500" };                                                                   // 6: opens Personalize
+            commands.AddRange(field(1, " FTP://" + ftp.Address));
+            commands.AddRange(field(2, "anna"));
+            commands.AddRange(field(3, "wrong"));
+            commands.AddRange(new[] { "tap validateFtpConnection", "wait 5000", "tap validationResultsIcon", "dump" });
+            int wrongPassword = commands.Count;   // output[i] is what command i - 1 printed
+            commands.Add("tap ok_button");
+            commands.AddRange(field(3, "s3cret"));
+            commands.AddRange(new[] { "tap validateFtpConnection", "wait 1500", "tap validationResultsIcon", "dump" });
+            int validated = commands.Count;
+            commands.Add("tap ok_button");
+            int browse = commands.Count + 3;
+            commands.AddRange(new[] { "tap \"FTP drive\"", "wait 1000", "dump",                                  // browse: the root
+                "longtap \"a.txt\"", "tap \"Delete\"", "tap ok_button", "wait 800",
+                "longtap \"old\"", "tap \"Delete\"", "tap ok_button", "wait 800",
+                "tap \"This PC\"", "wait 300", "tap \"Documents\"", "wait 500",                                   // a second window: C:
+                "longtap \"up1.txt\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 1000",
+                "longtap \"upfolder\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 1500",
+                "tap \"docs\"", "wait 800", "dump",
+                "longtap \"b.txt\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 1000",
+                "tap signoutFtpAccount", "tap ok_button", "wait 300", "dump" });
+            var output = HostSession.Run(device, commands.ToArray());
+
+            Assert.Contains("\"Could not connect to the FTP server.\"", Dialog(output[5]));
+            Assert.Contains("530", Dialog(output[wrongPassword]));        // the server's own answer to the wrong password
+            Assert.Contains("\"Connected to the FTP server.\"", Dialog(output[validated]));
+            Assert.Contains("\"docs\"", output[browse]);
+            Assert.Contains("\"a.txt\"", output[browse]);
+            Assert.Equal(new[] { "docs" }, Directory.GetFileSystemEntries(ftp.Root).Select(Path.GetFileName));
+            string docs = output[commands.IndexOf("tap \"docs\"") + 3];
+            Assert.Contains("\"up1.txt\"", docs);
+            Assert.Contains("\"upfolder\"", docs);
+            Assert.Equal("local 1", File.ReadAllText(Path.Combine(ftp.Root, "docs", "up1.txt")));
+            Assert.Equal("local in", File.ReadAllText(Path.Combine(ftp.Root, "docs", "upfolder", "in.txt")));
+            Assert.Equal("remote b", File.ReadAllText(Path.Combine(documents, "inbox", "b.txt")));
+
+            // The settings keep host, user and password encrypted, and sign-out empties them.
+            string prefs = File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json"));
+            Assert.DoesNotContain("s3cret", prefs);
+            Assert.DoesNotContain("anna", prefs);
+            Assert.DoesNotContain(ftp.Address, prefs);
+            Assert.Contains("\"anna\"", output[validated]);
+            string signedOut = output[^2];
+            Assert.DoesNotContain("\"anna\"", signedOut);
+            Assert.DoesNotContain(ftp.Address, signedOut);
+        }
+    }
+}
