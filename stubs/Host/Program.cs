@@ -50,6 +50,7 @@ namespace LauncherHost
             Type activityType = FindLauncherActivity(out error);
             if (activityType == null)
                 return null;
+            Com.TalmeRex.Launcher.WinX.FileExplorer.OneDriveService.SignIn = new MicrosoftSignIn();
             Activity activity = ActivityThread.Launch(activityType);
             for (int waited = 0; ActivityThread.ContentView == null && waited < 30000; waited += 100)
                 Thread.Sleep(100);

@@ -42,6 +42,12 @@ public class OneDriveService : IDisposable
     private readonly HttpClient httpClient = new();
     private bool disposedValue;
 
+    /// <summary>
+    /// The Microsoft sign-in to use instead of MSAL's interactive one, when the device provides
+    /// one (it hands the token and the account); null signs in through MSAL.
+    /// </summary>
+    public static IMicrosoftSignIn? SignIn { get; set; }
+
     public OneDriveService(MainActivityBase mainActivity)
     {
         this.mainActivity = mainActivity;
@@ -73,6 +79,10 @@ public class OneDriveService : IDisposable
     {
         try
         {
+            if (SignIn != null)
+            {
+                return await SignIn.GetAccountAsync();
+            }
             var accounts = await GetMsalClient().GetAccountsAsync();
             return accounts.FirstOrDefault();
         }
@@ -102,6 +112,10 @@ public class OneDriveService : IDisposable
 
     private async Task<string?> GetAccessTokenAsync(bool interactiveIfNeeded)
     {
+        if (SignIn != null)
+        {
+            return await SignIn.GetTokenAsync(interactiveIfNeeded);
+        }
         var client = GetMsalClient();
         var account = (await client.GetAccountsAsync()).FirstOrDefault();
         if (account != null)
@@ -135,6 +149,11 @@ public class OneDriveService : IDisposable
     {
         try
         {
+            if (SignIn != null)
+            {
+                await SignIn.SignOutAsync();
+                return;
+            }
             var client = GetMsalClient();
             foreach (var account in await client.GetAccountsAsync())
             {
@@ -937,4 +956,15 @@ public class OneDriveService : IDisposable
         Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
+}
+
+/// <summary>
+/// A Microsoft sign-in that keeps one account: the account signed in, if any; its access token,
+/// signing in first when interactive (null when that does not complete); and signing out.
+/// </summary>
+public interface IMicrosoftSignIn
+{
+    Task<IAccount?> GetAccountAsync();
+    Task<string?> GetTokenAsync(bool interactive);
+    Task SignOutAsync();
 }
