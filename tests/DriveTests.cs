@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
@@ -31,6 +32,26 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                     try { using var probe = new TcpClient(Address, 21); return; }
                     catch (SocketException) when (waited < 10000) { Thread.Sleep(100); }
                 }
+            }
+
+            public void Dispose()
+            {
+                process.Kill();
+                process.WaitForExit();
+            }
+        }
+
+        /// <summary>stubs/DriveServer on a free loopback port, serving ROOT to the bearer of TOKEN; stopped on Dispose.</summary>
+        sealed class DriveServer : IDisposable
+        {
+            public readonly string Url, Root = Directory.CreateTempSubdirectory("drive").FullName;
+            readonly Process process;
+
+            public DriveServer(string token)
+            {
+                process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DriveServer.dll")}\" --root \"{Root}\" --token {token}")
+                { RedirectStandardOutput = true });
+                Url = process.StandardOutput.ReadLine().Split(' ')[1];
             }
 
             public void Dispose()
@@ -107,6 +128,61 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string signedOut = output[^2];
             Assert.DoesNotContain("\"anna\"", signedOut);
             Assert.DoesNotContain(ftp.Address, signedOut);
+        }
+
+        [Fact]
+        public void OneDriveIsRegisteredBrowsedFilledFromAndToCAndSignedOut()
+        {
+            using var drive = new DriveServer("good-token");
+            File.WriteAllText(Path.Combine(drive.Root, "one.txt"), "one");
+            Directory.CreateDirectory(Path.Combine(drive.Root, "docs"));
+            File.WriteAllText(Path.Combine(drive.Root, "docs", "two.txt"), "remote two");
+            string device = HostSession.NewDevice();
+            string documents = Path.Combine(device, "sdcard", "Documents");
+            Directory.CreateDirectory(Path.Combine(documents, "inbox"));
+            File.WriteAllText(Path.Combine(documents, "up.txt"), "local up");
+            string[] fileExplorerSettings = { "tap WindowsFontIconButton", "tap personalizeButton", "wait 300", "tap \"File explorer\"", "wait 300" };
+            string[] openOneDrive = { "tap \"This PC\"", "wait 300", "tap \"Files memory container\"", "tap \"OneDrive\"", "wait 1000" };
+
+            // No Microsoft account on the device: the sign-in is cancelled and the register button stays.
+            var cancelled = HostSession.Run(device, fileExplorerSettings.Concat(new[] { "tap registerOneDriveAccount", "wait 500", "dump" }).ToArray());
+            Assert.Contains("signin: Microsoft account: cancelled", cancelled[6]);
+            Assert.Contains("#registerOneDriveAccount", cancelled[8]);
+            Assert.DoesNotContain("#signoutOneDriveAccount", cancelled[8]);
+
+            // The drive's address is the app's own setting; the account's token is one the drive refuses.
+            string prefsFile = Path.Combine(device, "data", "shared_prefs", "MainActivity.json");
+            var prefs = JsonNode.Parse(File.ReadAllText(prefsFile));
+            var agnostic = JsonNode.Parse((string)prefs["agnosticSettings"]);
+            agnostic["oneDriveGraphBaseUrl"] = drive.Url + "/v1.0";
+            prefs["agnosticSettings"] = agnostic.ToJsonString();
+            File.WriteAllText(prefsFile, prefs.ToJsonString());
+            void account(string token) => File.WriteAllText(Path.Combine(device, "device.json"), $"{{\"microsoftAccount\":{{\"username\":\"anna@example.com\",\"token\":\"{token}\"}}}}");
+            account("expired-token");
+            var refused = HostSession.Run(device, openOneDrive.Append("dump").ToArray());
+            Assert.Contains("signin: Microsoft account: anna@example.com", refused[4]);
+            Assert.Contains("toast: The launcher has no permission to open OneDrive.", refused[4]);
+            Assert.DoesNotContain("\"one.txt\"", refused[6]);
+
+            account("good-token");
+            var output = HostSession.Run(device, fileExplorerSettings.Concat(openOneDrive).Concat(new[] { "dump",
+                "tap \"This PC\"", "wait 300", "tap \"Documents\"", "wait 300",
+                "longtap \"up.txt\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 1000",
+                "longtap \"one.txt\"", "tap \"Delete\"", "tap ok_button", "wait 800",
+                "tap \"docs\"", "wait 800", "dump",
+                "longtap \"two.txt\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 1000",
+                "tap signoutOneDriveAccount", "wait 500", "dump" }).ToArray());
+            string browsed = output[11];
+            Assert.Contains("#signoutOneDriveAccount", browsed);
+            Assert.Contains("\"anna@example.com\"", browsed);
+            Assert.Contains("\"docs\"", browsed);
+            Assert.Contains("\"one.txt\"", browsed);
+            Assert.Contains("\"up.txt\"", output[^10]);
+            Assert.Equal("local up", File.ReadAllText(Path.Combine(drive.Root, "docs", "up.txt")));
+            Assert.False(File.Exists(Path.Combine(drive.Root, "one.txt")));
+            Assert.Equal("remote two", File.ReadAllText(Path.Combine(documents, "inbox", "two.txt")));
+            Assert.Contains("#registerOneDriveAccount", output[^2]);
+            Assert.DoesNotContain("#signoutOneDriveAccount", output[^2]);
         }
     }
 }

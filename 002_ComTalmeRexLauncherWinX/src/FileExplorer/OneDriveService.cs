@@ -273,7 +273,8 @@ public class OneDriveService : IDisposable
             JObject? page = await GetJsonAsync(url, ct, interactiveIfNeeded);
             if (page == null)
             {
-                break;
+                // A refused or failed page is a failure of the listing, not an empty folder.
+                throw new HttpRequestException($"Listing {drivePath} failed");
             }
             if (page["value"] is JArray items)
             {
