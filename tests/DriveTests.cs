@@ -8,30 +8,36 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
     // J48 the FTP drive (against Debian's pyftpdlib), J49 the OneDrive drive (against stubs/DriveServer).
     public class DriveTests
     {
-        /// <summary>Debian's pyftpdlib on port 21 (the code's FTP client always uses the default port) of the
-        /// first free loopback address, serving ROOT to one user; stopped on Dispose.</summary>
-        sealed class FtpServer : IDisposable
+        /// <summary>A server process serving a new folder, Root; stopped on Dispose.</summary>
+        sealed class Server : IDisposable
         {
-            public readonly string Address, Root = Directory.CreateTempSubdirectory("ftp").FullName;
-            readonly Process process;
+            public readonly string Root = Directory.CreateTempSubdirectory("drive").FullName;
+            public string Address, Url;
+            Process process;
 
-            public FtpServer(string user, string password)
+            /// <summary>Debian's pyftpdlib on port 21 (the code's FTP client always uses the default port) of
+            /// the first loopback address where that port is free.</summary>
+            public static Server Ftp(string user, string password)
             {
-                for (int n = 1; Address == null; n++)
-                {
-                    string address = "127.0.0." + n;
-                    try { new TcpListener(IPAddress.Parse(address), 21).Stop(); var l = new TcpListener(IPAddress.Parse(address), 21); l.Start(); l.Stop(); Address = address; }
+                var server = new Server();
+                for (int n = 1; server.Address == null; n++)
+                    try { var probe = new TcpListener(IPAddress.Parse("127.0.0." + n), 21); probe.Start(); probe.Stop(); server.Address = "127.0.0." + n; }
                     catch (SocketException) when (n < 50) { }
-                }
-                process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i {Address} -p 21 -w -d \"{Root}\" -u {user} -P {password}")
-                { RedirectStandardError = true, RedirectStandardOutput = true });
-                process.ErrorDataReceived += (_, _) => { };
-                process.BeginErrorReadLine();
+                server.process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i {server.Address} -p 21 -w -d \"{server.Root}\" -u {user} -P {password}") { RedirectStandardError = true });
+                server.process.ErrorDataReceived += (_, _) => { };
+                server.process.BeginErrorReadLine();
                 for (int waited = 0; ; waited += 100)
-                {
-                    try { using var probe = new TcpClient(Address, 21); return; }
+                    try { using var client = new TcpClient(server.Address, 21); return server; }
                     catch (SocketException) when (waited < 10000) { Thread.Sleep(100); }
-                }
+            }
+
+            /// <summary>stubs/DriveServer on a free loopback port, for the bearer of the token.</summary>
+            public static Server Drive(string token)
+            {
+                var server = new Server();
+                server.process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DriveServer.dll")}\" --root \"{server.Root}\" --token {token}") { RedirectStandardOutput = true });
+                server.Url = server.process.StandardOutput.ReadLine().Split(' ')[1];
+                return server;
             }
 
             public void Dispose()
@@ -41,32 +47,26 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             }
         }
 
-        /// <summary>stubs/DriveServer on a free loopback port, serving ROOT to the bearer of TOKEN; stopped on Dispose.</summary>
-        sealed class DriveServer : IDisposable
+        /// <summary>The app's own setting OneDriveGraphBaseUrl, saved after a first start, points at the drive.</summary>
+        static void PointOneDriveAt(string device, Server drive)
         {
-            public readonly string Url, Root = Directory.CreateTempSubdirectory("drive").FullName;
-            readonly Process process;
-
-            public DriveServer(string token)
-            {
-                process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DriveServer.dll")}\" --root \"{Root}\" --token {token}")
-                { RedirectStandardOutput = true });
-                Url = process.StandardOutput.ReadLine().Split(' ')[1];
-            }
-
-            public void Dispose()
-            {
-                process.Kill();
-                process.WaitForExit();
-            }
+            string prefsFile = Path.Combine(device, "data", "shared_prefs", "MainActivity.json");
+            var prefs = JsonNode.Parse(File.ReadAllText(prefsFile));
+            var agnostic = JsonNode.Parse((string)prefs["agnosticSettings"]);
+            agnostic["oneDriveGraphBaseUrl"] = drive.Url + "/v1.0";
+            prefs["agnosticSettings"] = agnostic.ToJsonString();
+            File.WriteAllText(prefsFile, prefs.ToJsonString());
         }
+
+        static void Account(string device, string token) =>
+            File.WriteAllText(Path.Combine(device, "device.json"), $"{{\"microsoftAccount\":{{\"username\":\"anna@example.com\",\"token\":\"{token}\"}}}}");
 
         static string Dialog(string dump) => dump[dump.IndexOf("window: Dialog")..];
 
         [Fact]
         public void FtpDriveIsSetUpValidatedBrowsedUploadedDownloadedDeletedAndSignedOut()
         {
-            using var ftp = new FtpServer("anna", "s3cret");
+            using var ftp = Server.Ftp("anna", "s3cret");
             File.WriteAllText(Path.Combine(ftp.Root, "a.txt"), "a");
             Directory.CreateDirectory(Path.Combine(ftp.Root, "old"));
             File.WriteAllText(Path.Combine(ftp.Root, "old", "x.txt"), "x");
@@ -99,10 +99,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "longtap \"a.txt\"", "tap \"Delete\"", "tap ok_button", "wait 800",
                 "longtap \"old\"", "tap \"Delete\"", "tap ok_button", "wait 800",
                 "tap \"This PC\"", "wait 300", "tap \"Documents\"", "wait 500",                                   // a second window: C:
-                "longtap \"up1.txt\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 1000",
-                "longtap \"upfolder\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 1500",
+                "longtap \"up1.txt\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 2000",
+                "longtap \"upfolder\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 2000",
                 "tap \"docs\"", "wait 800", "dump",
-                "longtap \"b.txt\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 1000",
+                "longtap \"b.txt\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 2000",
                 "tap signoutFtpAccount", "tap ok_button", "wait 300", "dump" });
             var output = HostSession.Run(device, commands.ToArray());
 
@@ -133,7 +133,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void OneDriveIsRegisteredBrowsedFilledFromAndToCAndSignedOut()
         {
-            using var drive = new DriveServer("good-token");
+            using var drive = Server.Drive("good-token");
             File.WriteAllText(Path.Combine(drive.Root, "one.txt"), "one");
             Directory.CreateDirectory(Path.Combine(drive.Root, "docs"));
             File.WriteAllText(Path.Combine(drive.Root, "docs", "two.txt"), "remote two");
@@ -151,26 +151,20 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.DoesNotContain("#signoutOneDriveAccount", cancelled[8]);
 
             // The drive's address is the app's own setting; the account's token is one the drive refuses.
-            string prefsFile = Path.Combine(device, "data", "shared_prefs", "MainActivity.json");
-            var prefs = JsonNode.Parse(File.ReadAllText(prefsFile));
-            var agnostic = JsonNode.Parse((string)prefs["agnosticSettings"]);
-            agnostic["oneDriveGraphBaseUrl"] = drive.Url + "/v1.0";
-            prefs["agnosticSettings"] = agnostic.ToJsonString();
-            File.WriteAllText(prefsFile, prefs.ToJsonString());
-            void account(string token) => File.WriteAllText(Path.Combine(device, "device.json"), $"{{\"microsoftAccount\":{{\"username\":\"anna@example.com\",\"token\":\"{token}\"}}}}");
-            account("expired-token");
+            PointOneDriveAt(device, drive);
+            Account(device, "expired-token");
             var refused = HostSession.Run(device, openOneDrive.Append("dump").ToArray());
             Assert.Contains("signin: Microsoft account: anna@example.com", refused[4]);
             Assert.Contains("toast: The launcher has no permission to open OneDrive.", refused[4]);
             Assert.DoesNotContain("\"one.txt\"", refused[6]);
 
-            account("good-token");
+            Account(device, "good-token");
             var output = HostSession.Run(device, fileExplorerSettings.Concat(openOneDrive).Concat(new[] { "dump",
                 "tap \"This PC\"", "wait 300", "tap \"Documents\"", "wait 300",
-                "longtap \"up.txt\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 1000",
+                "longtap \"up.txt\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 2000",
                 "longtap \"one.txt\"", "tap \"Delete\"", "tap ok_button", "wait 800",
                 "tap \"docs\"", "wait 800", "dump",
-                "longtap \"two.txt\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 1000",
+                "longtap \"two.txt\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 2000",
                 "tap signoutOneDriveAccount", "wait 500", "dump" }).ToArray());
             string browsed = output[11];
             Assert.Contains("#signoutOneDriveAccount", browsed);
@@ -183,6 +177,43 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Equal("remote two", File.ReadAllText(Path.Combine(documents, "inbox", "two.txt")));
             Assert.Contains("#registerOneDriveAccount", output[^2]);
             Assert.DoesNotContain("#signoutOneDriveAccount", output[^2]);
+        }
+
+        [Fact]
+        public void OneDriveSharesMovesWithinAndCopiesLargeFilesAndFoldersBothWays()
+        {
+            using var drive = Server.Drive("good-token");
+            File.WriteAllText(Path.Combine(drive.Root, "one.txt"), "one");
+            Directory.CreateDirectory(Path.Combine(drive.Root, "archive"));
+            Directory.CreateDirectory(Path.Combine(drive.Root, "docs"));
+            string device = HostSession.NewDevice();
+            string documents = Path.Combine(device, "sdcard", "Documents");
+            Directory.CreateDirectory(Path.Combine(documents, "inbox"));
+            Directory.CreateDirectory(Path.Combine(documents, "photos", "sub"));
+            File.WriteAllText(Path.Combine(documents, "photos", "sub", "b.txt"), "b");
+            byte[] big = new byte[5 * 1024 * 1024 + 7];   // above the simple-upload limit: sent in chunks
+            new Random(1).NextBytes(big);
+            File.WriteAllBytes(Path.Combine(documents, "big.bin"), big);
+            HostSession.Run(device);
+            PointOneDriveAt(device, drive);
+            Account(device, "good-token");
+
+            var output = HostSession.Run(device, "tap \"This PC\"", "wait 300", "tap \"Files memory container\"", "tap \"OneDrive\"", "wait 1000",
+                "longtap \"one.txt\"", "tap \"Share\"", "wait 800",                                          // 7
+                "longtap \"one.txt\"", "tap \"Cut\"", "longtap \"archive\"", "tap \"Paste\"", "wait 2000",
+                "tap \"This PC\"", "wait 300", "tap \"Files memory container\"", "wait 500", "dump",          // 18
+                "tap \"Documents\"", "wait 500",
+                "longtap \"big.bin\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 3000",
+                "longtap \"photos\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 2500",
+                "longtap \"archive\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 2500");
+
+            Assert.Contains(drive.Url + "/share/view/one.txt", output[7]);
+            Assert.Equal("one", File.ReadAllText(Path.Combine(drive.Root, "archive", "one.txt")));
+            Assert.False(File.Exists(Path.Combine(drive.Root, "one.txt")));
+            Assert.Contains("MB free of 5120 MB", output[18]);
+            Assert.Equal(big, File.ReadAllBytes(Path.Combine(drive.Root, "docs", "big.bin")));
+            Assert.Equal("b", File.ReadAllText(Path.Combine(drive.Root, "docs", "photos", "sub", "b.txt")));
+            Assert.Equal("one", File.ReadAllText(Path.Combine(documents, "inbox", "archive", "one.txt")));
         }
     }
 }
