@@ -194,11 +194,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             byte[] big = new byte[5 * 1024 * 1024 + 7];   // above the simple-upload limit: sent in chunks
             new Random(1).NextBytes(big);
             File.WriteAllBytes(Path.Combine(documents, "big.bin"), big);
-            HostSession.Run(device);
-            PointOneDriveAt(device, drive);
             Account(device, "good-token");
 
-            var output = HostSession.Run(device, "tap \"This PC\"", "wait 300", "tap \"Files memory container\"", "tap \"OneDrive\"", "wait 1000",
+            // Without the app's own setting, the Graph address goes through LAUNCHER_WEB_BASE.
+            var output = HostSession.Run(device, new Dictionary<string, string> { ["LAUNCHER_WEB_BASE"] = drive.Url }, "tap \"This PC\"", "wait 300", "tap \"Files memory container\"", "tap \"OneDrive\"", "wait 1000",
                 "longtap \"one.txt\"", "tap \"Share\"", "wait 800",                                          // 7
                 "longtap \"one.txt\"", "tap \"Cut\"", "longtap \"archive\"", "tap \"Paste\"", "wait 2000",
                 "tap \"This PC\"", "wait 300", "tap \"Files memory container\"", "wait 500", "dump",          // 18

@@ -15,11 +15,12 @@ using Newtonsoft.Json.Linq;
 namespace Com.TalmeRex.Launcher.WinX.FileExplorer;
 
 /// <summary>
-/// The OneDrive drive of the signed-in Microsoft account. Sign-in goes through MSAL (one account
-/// at a time); every drive action is a Microsoft Graph drive REST call over one HttpClient. The
-/// Graph address is the launcher-agnostic setting OneDriveGraphBaseUrl, the public endpoint (through
-/// BaseUtilities.WebUrl) when it is empty. Paths are explorer paths: the drive's own folder name, then the path inside the
-/// drive, e.g. "OneDrive/docs/a.txt"; items listed here carry the path inside the drive.
+/// The OneDrive drive of the signed-in Microsoft account. Sign-in goes through MSAL, or SignIn when
+/// set (one account at a time); every drive action is a Microsoft Graph drive REST call over one
+/// HttpClient. The Graph address is the launcher-agnostic setting OneDriveGraphBaseUrl, the public
+/// endpoint (through BaseUtilities.WebUrl) when it is empty. Paths are explorer paths: the drive's
+/// own folder name, then the path inside the drive, e.g. "OneDrive/docs/a.txt"; items listed here
+/// carry the path inside the drive.
 /// </summary>
 public class OneDriveService : IDisposable
 {
