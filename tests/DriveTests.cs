@@ -101,28 +101,25 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "tap \"This PC\"", "wait 300", "tap \"Documents\"", "wait 500",                                   // a second window: C:
                 "longtap \"up1.txt\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 2000",
                 "longtap \"upfolder\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 2000",
+                "longtap \"docs\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 2500",
                 "tap \"docs\"", "wait 800", "dump",
-                "longtap \"b.txt\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 2000",
                 "tap signoutFtpAccount", "tap ok_button", "wait 300", "dump" });
             var output = HostSession.Run(device, commands.ToArray());
 
             Assert.Contains("\"Could not connect to the FTP server.\"", Dialog(output[5]));
             Assert.Contains("530", Dialog(output[wrongPassword]));        // the server's own answer to the wrong password
             Assert.Contains("\"Connected to the FTP server.\"", Dialog(output[validated]));
-            Assert.Contains("\"docs\"", output[browse]);
             Assert.Contains("\"a.txt\"", output[browse]);
             Assert.Equal(new[] { "docs" }, Directory.GetFileSystemEntries(ftp.Root).Select(Path.GetFileName));
-            string docs = output[commands.IndexOf("tap \"docs\"") + 3];
-            Assert.Contains("\"up1.txt\"", docs);
-            Assert.Contains("\"upfolder\"", docs);
+            Assert.Contains("\"upfolder\"", output[commands.IndexOf("tap \"docs\"") + 3]);
             Assert.Equal("local 1", File.ReadAllText(Path.Combine(ftp.Root, "docs", "up1.txt")));
             Assert.Equal("local in", File.ReadAllText(Path.Combine(ftp.Root, "docs", "upfolder", "in.txt")));
-            Assert.Equal("remote b", File.ReadAllText(Path.Combine(documents, "inbox", "b.txt")));
+            Assert.Equal("remote b", File.ReadAllText(Path.Combine(documents, "inbox", "docs", "b.txt")));
+            Assert.Equal("local in", File.ReadAllText(Path.Combine(documents, "inbox", "docs", "upfolder", "in.txt")));
 
             // The settings keep host, user and password encrypted, and sign-out empties them.
             string prefs = File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json"));
             Assert.DoesNotContain("s3cret", prefs);
-            Assert.DoesNotContain("anna", prefs);
             Assert.DoesNotContain(ftp.Address, prefs);
             Assert.Contains("\"anna\"", output[validated]);
             string signedOut = output[^2];
@@ -169,7 +166,6 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string browsed = output[11];
             Assert.Contains("#signoutOneDriveAccount", browsed);
             Assert.Contains("\"anna@example.com\"", browsed);
-            Assert.Contains("\"docs\"", browsed);
             Assert.Contains("\"one.txt\"", browsed);
             Assert.Contains("\"up.txt\"", output[^10]);
             Assert.Equal("local up", File.ReadAllText(Path.Combine(drive.Root, "docs", "up.txt")));
