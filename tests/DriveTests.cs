@@ -200,7 +200,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "tap \"Documents\"", "wait 500",
                 "longtap \"big.bin\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 3000",
                 "longtap \"photos\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 2500",
-                "longtap \"archive\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 2500");
+                "longtap \"archive\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 2500",
+                "longtap \"archive\"", "tap \"Signout\"", "wait 500", "tap \"archive\"", "wait 500");       // the item menu's sign-out
 
             Assert.Contains(drive.Url + "/share/view/one.txt", output[7]);
             Assert.Equal("one", File.ReadAllText(Path.Combine(drive.Root, "archive", "one.txt")));
@@ -209,6 +210,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Equal(big, File.ReadAllBytes(Path.Combine(drive.Root, "docs", "big.bin")));
             Assert.Equal("b", File.ReadAllText(Path.Combine(drive.Root, "docs", "photos", "sub", "b.txt")));
             Assert.Equal("one", File.ReadAllText(Path.Combine(documents, "inbox", "archive", "one.txt")));
+            Assert.Contains("toast: The launcher has no permission to open OneDrive/archive.", output[^3]);
         }
     }
 }
