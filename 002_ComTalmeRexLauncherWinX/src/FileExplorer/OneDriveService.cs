@@ -15,11 +15,12 @@ using Newtonsoft.Json.Linq;
 namespace Com.TalmeRex.Launcher.WinX.FileExplorer;
 
 /// <summary>
-/// The OneDrive drive of the signed-in Microsoft account. Sign-in goes through MSAL (one account
-/// at a time); every drive action is a Microsoft Graph drive REST call over one HttpClient. The
-/// Graph address is the launcher-agnostic setting OneDriveGraphBaseUrl, the public endpoint when
-/// it is empty. Paths are explorer paths: the drive's own folder name, then the path inside the
-/// drive, e.g. "OneDrive/docs/a.txt"; items listed here carry the path inside the drive.
+/// The OneDrive drive of the signed-in Microsoft account. Sign-in goes through MSAL, or SignIn when
+/// set (one account at a time); every drive action is a Microsoft Graph drive REST call over one
+/// HttpClient. The Graph address is the launcher-agnostic setting OneDriveGraphBaseUrl, the public
+/// endpoint (through BaseUtilities.WebUrl) when it is empty. Paths are explorer paths: the drive's
+/// own folder name, then the path inside the drive, e.g. "OneDrive/docs/a.txt"; items listed here
+/// carry the path inside the drive.
 /// </summary>
 public class OneDriveService : IDisposable
 {
@@ -42,6 +43,12 @@ public class OneDriveService : IDisposable
     private readonly HttpClient httpClient = new();
     private bool disposedValue;
 
+    /// <summary>
+    /// The Microsoft sign-in to use instead of MSAL's interactive one, when the device provides
+    /// one (it hands the token and the account); null signs in through MSAL.
+    /// </summary>
+    public static IMicrosoftSignIn? SignIn { get; set; }
+
     public OneDriveService(MainActivityBase mainActivity)
     {
         this.mainActivity = mainActivity;
@@ -54,7 +61,7 @@ public class OneDriveService : IDisposable
         get
         {
             string url = mainActivity?.LauncherAgnosticSettings?.OneDriveGraphBaseUrl;
-            return (string.IsNullOrEmpty(url) ? DefaultGraphBaseUrl : url).TrimEnd('/');
+            return (string.IsNullOrEmpty(url) ? BaseUtilities.WebUrl(DefaultGraphBaseUrl) : url).TrimEnd('/');
         }
     }
 
@@ -73,6 +80,10 @@ public class OneDriveService : IDisposable
     {
         try
         {
+            if (SignIn != null)
+            {
+                return await SignIn.GetAccountAsync();
+            }
             var accounts = await GetMsalClient().GetAccountsAsync();
             return accounts.FirstOrDefault();
         }
@@ -102,6 +113,10 @@ public class OneDriveService : IDisposable
 
     private async Task<string?> GetAccessTokenAsync(bool interactiveIfNeeded)
     {
+        if (SignIn != null)
+        {
+            return await SignIn.GetTokenAsync(interactiveIfNeeded);
+        }
         var client = GetMsalClient();
         var account = (await client.GetAccountsAsync()).FirstOrDefault();
         if (account != null)
@@ -135,6 +150,11 @@ public class OneDriveService : IDisposable
     {
         try
         {
+            if (SignIn != null)
+            {
+                await SignIn.SignOutAsync();
+                return;
+            }
             var client = GetMsalClient();
             foreach (var account in await client.GetAccountsAsync())
             {
@@ -254,7 +274,8 @@ public class OneDriveService : IDisposable
             JObject? page = await GetJsonAsync(url, ct, interactiveIfNeeded);
             if (page == null)
             {
-                break;
+                // A refused or failed page is a failure of the listing, not an empty folder.
+                throw new HttpRequestException($"Listing {drivePath} failed");
             }
             if (page["value"] is JArray items)
             {
@@ -937,4 +958,15 @@ public class OneDriveService : IDisposable
         Dispose(disposing: true);
         GC.SuppressFinalize(this);
     }
+}
+
+/// <summary>
+/// A Microsoft sign-in that keeps one account: the account signed in, if any; its access token,
+/// signing in first when interactive (null when that does not complete); and signing out.
+/// </summary>
+public interface IMicrosoftSignIn
+{
+    Task<IAccount?> GetAccountAsync();
+    Task<string?> GetTokenAsync(bool interactive);
+    Task SignOutAsync();
 }
