@@ -193,7 +193,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string device = Taskbar.Device();
 
             var output = HostSession.Run(device, "tap VolumeButton", "wait 1500", "dump", "tap vibrateRadioButton", "wait 1500", "dump",
-                "tap silentRadioButton", "wait 1500", "tap normalRadioButton", "wait 1500", "dump", "tap switchView", "wait 1500", "dump");
+                "tap silentRadioButton", "wait 1500", "tap normalRadioButton", "wait 1500", "dump", "tap switchView", "wait 1500", "dump",
+                "type volumeBar#3 10", "wait 1500", "dump");
 
             string ringer(string dump) => dump.Split('\n').SkipWhile(l => !l.Contains("\"Ringer\"")).First(l => l.Contains("#volumeBar"));
             Taskbar.Has(output[3], "[7/15]", "\"Normal\" [checked]");
@@ -205,6 +206,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("[5/7]", ringer(output[11]));
             Assert.Contains("\"ringerVolume\":5", Taskbar.Pref(device, "settings").GetValue<string>());
             Assert.Contains("\"Do Not Disturb is on\"", output[14]);
+            Assert.Contains("[10/15]", output[17]);
         }
 
         [Fact]

@@ -297,8 +297,8 @@ namespace Android.Stub
             view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down + 20 * (steps + 1), MotionEventActions.Up, x + dx, y + dy, location[0] + x + dx, location[1] + y + dy));
         }
 
-        /// <summary>Typing into the view: an EditText/TextView gets the text (TextChanged), a SearchView its query;
-        /// the view takes the focus first.</summary>
+        /// <summary>Typing into the view: an EditText/TextView gets the text (TextChanged), a SearchView its query, a
+        /// SeekBar a number as the user's drag of its thumb; the view takes the focus first.</summary>
         public static void Type(View view, string text)
         {
             view.RequestFocus();
@@ -309,6 +309,9 @@ namespace Android.Stub
                     break;
                 case TextView textView:
                     textView.Text = text;
+                    break;
+                case SeekBar seekBar when int.TryParse(text, out int progress):
+                    seekBar.UserSeek(progress);
                     break;
                 default:
                     throw new ArgumentException(view + " takes no text");
