@@ -273,13 +273,14 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             foreach (var (tile, _) in tiles)
                 commands.AddRange(new[] { "key BACK", "tap QuickActionOptionsButton", $"tap \"{tile}\"", "dump" });
             commands.AddRange(new[] { "key BACK", "tap QuickActionOptionsButton", "tap editQuickActionsButton", "tap unselectButton#2",
-                "tap doneEditingQuickActionsButton" });
+                "tap doneEditingQuickActionsButton", "tap autoBrightnessOnOffSwitch", "type brightnessBar 50", "dump" });
 
             var output = HostSession.Run(device, commands.ToArray());
 
             Assert.Contains("\"Do Not Disturb is on\"", output[5]);
             for (int i = 0; i < tiles.Length; i++)
                 Assert.True(output[8 + 4 * i].Contains(tiles[i].Result) || output[9 + 4 * i].Contains(tiles[i].Result), tiles[i].Tile);
+            Assert.Contains("#brightnessPercetageTextView \"49%\"", output[^2]);
             var saved = JsonNode.Parse(Taskbar.Pref(device, "settings").GetValue<string>())["selectedQuickActions"].AsArray().Select(n => (int)n).ToList();
             Assert.DoesNotContain(4, saved);
             Assert.Contains(13, saved);
