@@ -32,7 +32,7 @@ namespace Android.Content
             foreach (var attribute in type.GetCustomAttributes(false))
             {
                 var name = attribute.GetType().GetProperty("Name")?.GetValue(attribute) as string;
-                if (!string.IsNullOrEmpty(name) && attribute.GetType().Namespace == "Android.App")
+                if (!string.IsNullOrEmpty(name) && attribute.GetType().Namespace == "Android.App" && !(attribute is Android.App.MetaDataAttribute))
                     return name;
             }
             return type.FullName;
