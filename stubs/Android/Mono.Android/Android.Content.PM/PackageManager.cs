@@ -100,6 +100,9 @@ namespace Android.Content.PM
                         continue;
                     if (intent.Component != null && (app.Package != intent.Component.PackageName || app.Activity != intent.Component.ClassName))
                         continue;
+                    // A category other than LAUNCHER/DEFAULT (e.g. an icon pack's theme category) only matches apps that list it.
+                    if (intent.Categories?.Any(c => c != Intent.CategoryLauncher && c != Intent.CategoryDefault && !app.Categories.Contains(c)) == true)
+                        continue;
                     result.Add(new ResolveInfo { ActivityInfo = ActivityOf(app), IsDefault = true });
                 }
             }
@@ -159,7 +162,7 @@ namespace Android.Content.PM
         {
             if (packageName != OwnPackage && Android.Stub.Apps.Find(packageName) == null)
                 throw new NameNotFoundException(packageName);
-            return Android.Stub.ContextImpl.Instance.Resources;
+            return (Android.Content.Res.Resources)Android.Stub.PackageResources.Of(packageName) ?? Android.Stub.ContextImpl.Instance.Resources;
         }
     }
 }

@@ -55,6 +55,8 @@ namespace Android.Graphics
 
         public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id, Options opts)
         {
+            if (res is Android.Stub.PackageResources package)
+                return Finish(package.DecodeFile(id) ?? new Bitmap(1, 1, Bitmap.Config.Argb8888), opts);
             string file = ResourceFiles.Find(id);
             if (file == null)
                 return null;

@@ -1,5 +1,5 @@
 // Part of the Android stand-in, not of Android: the apps installed on the device, from the device folder's
-// apps.json: [{"package":"com.x","activity":"com.x.Main","label":"X","shortcuts":[{"id","label"}]}, ...]
+// apps.json: [{"package":"com.x","activity":"com.x.Main","label":"X","shortcuts":[{"id","label"}],"categories":[...]}, ...]
 // (missing = no apps). Install/Uninstall edit the file and broadcast PACKAGE_ADDED/REMOVED like the system.
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +17,7 @@ namespace Android.Stub
             public string Activity;
             public string Label;
             public List<(string Id, string Label)> Shortcuts = new List<(string, string)>();
+            public List<string> Categories = new List<string>();
         }
 
         /// <summary>The installed launchable apps, as apps.json lists them now.</summary>
@@ -41,6 +42,8 @@ namespace Android.Stub
                     if (node["shortcuts"] is JsonArray shortcuts)
                         foreach (var s in shortcuts)
                             app.Shortcuts.Add((s?["id"]?.ToString(), s?["label"]?.ToString() ?? s?["id"]?.ToString()));
+                    if (node["categories"] is JsonArray categories)
+                        app.Categories.AddRange(categories.Select(c => c?.ToString()));
                     if (app.Activity.StartsWith("."))
                         app.Activity = package + app.Activity;
                     list.Add(app);

@@ -1,5 +1,6 @@
 // Part of the Android stand-in, not of Android: the context Context.CreatePackageContext hands out for
-// another package; it is the device's context under that package's name.
+// another package; it is the device's context under that package's name, with the package's own resources
+// when the device folder has them.
 namespace Android.Stub
 {
     public sealed partial class PackageContext : Android.Content.ContextWrapper
@@ -12,5 +13,10 @@ namespace Android.Stub
         }
 
         public override string PackageName => packageName;
+
+        Android.Content.Res.Resources resources;
+
+        /// <summary>The package's own resources when the device folder has them (packages/PACKAGE/res), else the device's.</summary>
+        public override Android.Content.Res.Resources Resources => resources ??= (Android.Content.Res.Resources)PackageResources.Of(packageName) ?? base.Resources;
     }
 }
