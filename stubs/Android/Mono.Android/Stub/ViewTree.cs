@@ -297,8 +297,8 @@ namespace Android.Stub
             view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down + 20 * (steps + 1), MotionEventActions.Up, x + dx, y + dy, location[0] + x + dx, location[1] + y + dy));
         }
 
-        /// <summary>Typing into the view: an EditText/TextView gets the text (TextChanged), a SearchView its query;
-        /// the view takes the focus first.</summary>
+        /// <summary>Typing into the view: an EditText/TextView gets the text (TextChanged), a SearchView its query,
+        /// a SeekBar is dragged to the number; the view takes the focus first.</summary>
         public static void Type(View view, string text)
         {
             view.RequestFocus();
@@ -306,6 +306,9 @@ namespace Android.Stub
             {
                 case SearchView search:
                     search.SetQuery(text, false);
+                    break;
+                case SeekBar seekBar:
+                    seekBar.UserSeek(int.Parse(text, System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 case TextView textView:
                     textView.Text = text;
