@@ -155,8 +155,9 @@ namespace Android.Content.PM
             return PlaceholderIcon();
         }
 
+        /// <summary>A blank 48x48 bitmap icon: app icons are bitmaps (or adaptive icons) on a device.</summary>
         internal static Android.Graphics.Drawables.Drawable PlaceholderIcon() =>
-            Android.Stub.Instances.Create("Android.Graphics.Drawables.ColorDrawable", Android.Stub.ContextImpl.Instance) as Android.Graphics.Drawables.Drawable;
+            new Android.Graphics.Drawables.BitmapDrawable(null, Android.Graphics.Bitmap.CreateBitmap(48, 48, Android.Graphics.Bitmap.Config.Argb8888));
 
         public override Android.Content.Res.Resources GetResourcesForApplication(string packageName)
         {

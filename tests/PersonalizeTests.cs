@@ -1,0 +1,229 @@
+using System.Text.Json.Nodes;
+using Android.BillingClient.Api;
+using Android.Stub;
+using Com.TalmeRex.Launcher.WinX;
+using Com.TalmeRex.Launcher.WinX.Utility;
+
+namespace Com.TalmeRex.Launcher.WinX.Tests
+{
+    // J50-J55: the Personalize window (start menu > Personalize) and its ribbon pages.
+    public class PersonalizeTests
+    {
+        static readonly string[] Open = { "tap WindowsFontIconButton", "tap personalizeButton", "wait 300" };
+
+        static string[] Personalize(params string[] commands) => Open.Concat(commands).ToArray();
+
+        /// <summary>The saved settings of the device: settings and agnosticSettings merged (none saved: empty).</summary>
+        static JsonObject Settings(string device)
+        {
+            var prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json")));
+            var merged = prefs["settings"] is JsonNode saved ? JsonNode.Parse(saved.GetValue<string>()).AsObject() : new JsonObject();
+            if (prefs["agnosticSettings"] is JsonNode agnostic)
+                foreach (var entry in JsonNode.Parse(agnostic.GetValue<string>()).AsObject())
+                    merged[entry.Key] = entry.Value?.DeepClone();
+            return merged;
+        }
+
+        /// <summary>A device with Mail and Camera, an Apex icon pack (config_iconpack, appfilter mapping Mail)
+        /// and a theme app that is no icon pack.</summary>
+        internal static string DeviceWithIconPack()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
+            var apps = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "apps.json"))).AsArray();
+            foreach (var (package, label) in new[] { ("com.example.bluepack", "Blue Icons"), ("com.example.theme", "Plain Theme") })
+                apps.Add(new JsonObject { ["package"] = package, ["activity"] = package + ".Main", ["label"] = label, ["categories"] = new JsonArray("com.anddoes.launcher.THEME") });
+            File.WriteAllText(Path.Combine(device, "apps.json"), apps.ToJsonString());
+            string res = Path.Combine(device, "packages", "com.example.bluepack", "res");
+            Directory.CreateDirectory(Path.Combine(res, "values"));
+            Directory.CreateDirectory(Path.Combine(res, "xml"));
+            Directory.CreateDirectory(Path.Combine(res, "drawable"));
+            File.WriteAllText(Path.Combine(res, "values", "bools.xml"), "<resources><bool name=\"config_iconpack\">true</bool></resources>");
+            File.WriteAllText(Path.Combine(res, "xml", "appfilter.xml"),
+                "<resources><iconback img1=\"blue_back\" /><scale factor=\"0.8\" />" +
+                "<item component=\"ComponentInfo{com.example.mail/com.example.mail.Main}\" drawable=\"blue_mail\" /></resources>");
+            var mail = Android.Graphics.Bitmap.CreateBitmap(7, 5, Android.Graphics.Bitmap.Config.Argb8888);
+            using (var file = File.Create(Path.Combine(res, "drawable", "blue_mail.png")))
+                mail.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
+            File.Copy(Path.Combine(res, "drawable", "blue_mail.png"), Path.Combine(res, "drawable", "blue_back.png"));
+            return device;
+        }
+
+        [Fact]
+        public void J50_InstalledIconPackIsListedAndPickedPerAppIconChangeAsksToBuy()
+        {
+            string device = DeviceWithIconPack();
+
+            var output = HostSession.Run(device, Personalize("tap \"Notifications\"", "dump", "tap \"Blue Icons\"", "dump", "tap cancel_button",
+                "key BACK", "tap WindowsFontIconButton", "longtap \"Mail\"", "menu \"Pin to start\"", "longtap \"Mail\" #2", "menu \"Change icon\"", "dump", "tap ok_button"));
+
+            Assert.Contains("RadioButton \"Blue Icons\"", output[5]);
+            Assert.DoesNotContain("Plain Theme", output[5]);
+            Assert.Contains("RadioButton \"Blue Icons\" [checked]", output[7]);
+            Assert.Contains("\"The launcher needs to restart.\"", output[7]);
+            Assert.Equal("com.example.bluepack", Settings(device)["iconPackPackage"].GetValue<string>());
+            Assert.Contains("\"Would you like to buy the premium features?\"", output[15]);
+            Assert.Contains("dialog: PaymentDialog", output[16]);
+        }
+
+        [Fact]
+        public void J51_ThemeStyleSchemeAndColorAreSavedPremiumOnesFlipBack()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+
+            var output = HostSession.Run(device, Personalize("tap \"Win10 classic style\"", "tap \"Win11 style\"", "tap cancel_button",
+                "tap \"Light mode\"", "tap cancel_button", "tap \"Super dark mode\"", "tap cancel_button", "type settingsPageTransparencySlider 40",
+                "tap changeColorButton", "tap thumbnail#3", "tap ok_button", "dump"));
+
+            Assert.Contains("dialog: ConfirmationDialog", output[5]);
+            string page = output[15];
+            Assert.Contains("#settingsPageRadioWin10ClassicStyle \"Win10 classic style\" [checked]", page);
+            Assert.Contains("#settingsPageRadioWin11Style \"Win11 style\"\n", page);
+            Assert.Contains("#settingsPageRadioColorSchemeDarkMode \"Dark mode\" [checked]", page);
+            Assert.Contains("\"Transparency: 40%\"", page);
+            Assert.Contains("Switch #switchView \"Super dark mode\"\n", page);
+            var settings = Settings(device);
+            Assert.Equal(0, settings["launcherStyle"].GetValue<int>());
+            Assert.Equal(0, settings["colorScheme"].GetValue<int>());
+            Assert.False(settings["superDarkMode"].GetValue<bool>());
+            Assert.Equal(40, settings["transparency"].GetValue<int>());
+            Assert.NotEqual("#1F1F1F", settings["themeColor"].GetValue<string>());
+        }
+
+        [Fact]
+        public void J52_BackupWritesSevenFilesRestoreReadsThemResetClearsSwitchesSave()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            string backup = Path.Combine(device, "sdcard", "Documents", "WinXSettingsBackup");
+
+            var output = HostSession.Run(device, Personalize("tap \"Launcher\"", "tap restoreLauncherSettingsButton", "tap ok_button",
+                "tap backupLauncherDataButton", "tap \"Freeze apps layout\"", "tap \"Disable anim\"", "tap \"Make me admin\""));
+            Assert.Contains("No backup was found", output[6]);
+            Assert.Equal(new[] { "01288047.bk", "40E91F64.bk", "7F8AD13D.bk", "84DAEB41.bk", "A3EC4F2E.bk", "CB56C9B7.bk", "D6ABF106.bk" },
+                Directory.GetFiles(backup).Select(Path.GetFileName).Order().ToArray());
+            Assert.Contains("android.app.action.ADD_DEVICE_ADMIN", output[10]);
+            Assert.Contains("Com.TalmeRex.Launcher.WinX.Services.DeviceAdmin", output[10]);
+            Assert.True(Settings(device)["freezeLayout"].GetValue<bool>());
+            Assert.True(Settings(device)["disableAnimations"].GetValue<bool>());
+
+            HostSession.Run(device, Personalize("tap \"Launcher\"", "tap restoreLauncherSettingsButton", "tap ok_button", "wait 500"));
+            Assert.False(Settings(device)["freezeLayout"].GetValue<bool>());
+
+            HostSession.Run(device, Personalize("tap \"Desktop\"", "tap \"Dark app labels\"", "tap \"Launcher\"", "tap resetLauncherSettingsButton", "tap ok_button", "wait 500"));
+            Assert.False(Settings(device)["darkAppLabels"]?.GetValue<bool>() ?? false);
+        }
+
+        [Fact]
+        public void J53_PaymentDialogListsProductsAndUnpaidPremiumSwitchesFlipBack()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+
+            var output = HostSession.Run(device, Personalize("tap \"Premium\"", "tap \"Show events in calendar\"", "tap cancel_button",
+                "tap \"Use one drive for backup and restore\"", "tap cancel_button", "tap \"Show subscription button on start panel\"", "tap cancel_button",
+                "tap paymentButton", "dump", "tap \"com.talmerex.winx.sub.monthly ($1.99)\"", "tap OkButton", "dump"));
+
+            Assert.Contains("dialog: ConfirmationDialog", output[5]);
+            string payment = output[12];
+            foreach (var product in new[] { "com.talmerex.winx.sub.monthly", "com.talmerex.launcher.winx.subscription.annual.professional",
+                "com.talmerex.launcher.winx.inapp.professional", "com.talmerex.launcher.winx.inapp.donation" })
+                Assert.Contains("RadioButton \"" + product + " (", payment);
+            Assert.Contains("intent: billing flow com.talmerex.winx.sub.monthly", output[14]);
+            string page = output[15];
+            Assert.Contains("Switch #switchView \"Show events in calendar\"\n", page);
+            Assert.Contains("Switch #switchView \"Use one drive for backup and restore\"\n", page);
+            Assert.Contains("Switch #switchView \"Show subscription button on start panel\" [checked]", page);
+            Assert.False(Settings(device)["hasUserPaid"]?.GetValue<bool>() ?? false);
+        }
+
+        [Fact]
+        public void J54_DesktopStartPanelAndTaskbarPagesSaveAndApply()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+
+            var output = HostSession.Run(device, Personalize("tap \"Desktop\"", "type personalize_gridx_bar 3", "tap \"Show page marker\"",
+                "tap \"Start panel\"", "type control_pinnedAppsColumnsSeekbarView 1", "tap \"Show app search view\"",
+                "tap \"Taskbar\"", "type taskBarTransparencyProgressBar 8", "tap \"Hide taskbar\"", "dump"));
+
+            string screen = output[13];
+            Assert.Contains("\"Transparency: 40%\"", screen);
+            Assert.DoesNotContain("#pagerdotindicator", screen);
+            Assert.DoesNotContain("#windowsTaskBarHorizontal", screen);
+            var settings = Settings(device);
+            Assert.Equal(6, settings["cellsX"].GetValue<int>());
+            Assert.True(settings["hidePageMarker"].GetValue<bool>());
+            Assert.Equal(4, settings["tiledAppsColumnsCount"].GetValue<int>());
+            Assert.True(settings["hideAppSearchView"].GetValue<bool>());
+            Assert.Equal(40, settings["taskbarTransparency"].GetValue<int>());
+            Assert.True(settings["hideTaskBar"].GetValue<bool>());
+        }
+
+        [Fact]
+        public void J55_OtherPagesEachSaveTheirSetting()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            var pages = new (string Page, string Switch, string Setting)[]
+            {
+                ("Windows", "Switch enable double click", "enableDoubleClick"),
+                ("Gestures", "Enable gestures", "enableGestures"),
+                ("Keyboard", "Make context menu", "makeContextMenuAccessible"),
+                ("Colors", "Hide when no notification", "hideNotificationCenterWhenEmpty"),
+                ("Search", "Keep query text", "keepQueryText"),
+                ("File explorer", "Use system media view", "useSystemViewerForMediaFiles"),
+                ("Apps", "Lock widgets", "lockWidgets"),
+                ("Pages", "Make monday start of the week", "mondayAsFirstCalendarDay"),
+                ("Ultimate", "Split desktop view", "splitDesktopView"),
+            };
+
+            HostSession.Run(device, Personalize(pages.SelectMany(p => new[] { $"tap \"{p.Page}\"", $"tap \"{p.Switch}\"" }).ToArray()));
+
+            var settings = Settings(device);
+            Assert.All(pages, p => Assert.True(settings[p.Setting].GetValue<bool>(), p.Setting));
+        }
+    }
+
+    [CollectionDefinition("In-process host", DisableParallelization = true)]
+    public class InProcessHostCollection
+    {
+    }
+
+    // A test's own purchase (the billing stand-in's test call) opens the premium gates; the picked pack themes icons.
+    [Collection("In-process host")]
+    public class PersonalizePaidTests
+    {
+        [Fact]
+        public async Task PaidUserGetsWin11WithRestartPromptAndThePackThemesIcons()
+        {
+            string device = PersonalizeTests.DeviceWithIconPack();
+            HostSession.Run(device, "tap WindowsFontIconButton", "tap personalizeButton", "tap \"Notifications\"", "tap \"Blue Icons\"");
+            var sent = new List<string>();
+            Device.Sent += sent.Add;
+            BillingStandIn.AddPurchaseForTest("com.talmerex.launcher.winx.inapp.professional");
+            try
+            {
+                Assert.NotNull(LauncherHost.Program.Start(device, out string error));
+                var activity = MainActivityBase.MainActivityInstance;
+                for (int waited = 0; !activity.LauncherSettings.HasUserPaid && waited < 10000; waited += 100)
+                    Thread.Sleep(100);
+                Assert.True(activity.LauncherSettings.HasUserPaid);
+
+                var output = new StringWriter();
+                foreach (var command in new[] { "tap WindowsFontIconButton", "tap personalizeButton", "tap \"Win11 style\"", "dump" })
+                    LauncherHost.Program.Execute(command, output);
+                Assert.Contains("\"Win11 style\" [checked]", output.ToString());
+                Assert.Contains(sent, line => line.StartsWith("dialog: ConfirmationDialog"));
+                Assert.Equal(LauncherStyle.Win11, activity.LauncherSettings.LauncherStyle);
+
+                Assert.True(activity.IconPackService.IsOperational);
+                var apps = activity.AppService.GetAllInstalledApps();
+                var mail = await activity.AppService.LoadIcon(apps.Single(a => a.PackageName == "com.example.mail"));
+                Assert.Equal((7, 5), (mail.IntrinsicWidth, mail.IntrinsicHeight));
+                Assert.NotNull(await activity.AppService.LoadIcon(apps.Single(a => a.PackageName == "com.example.camera")));
+            }
+            finally
+            {
+                Device.Sent -= sent.Add;
+                BillingStandIn.ClearPurchasesForTest();
+                MainThread.Run(ActivityThread.Stop);
+            }
+        }
+    }
+}
