@@ -24,28 +24,42 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             return merged;
         }
 
-        /// <summary>A device with Mail and Camera, an Apex icon pack (config_iconpack, appfilter mapping Mail)
-        /// and a theme app that is no icon pack.</summary>
+        /// <summary>A device with Mail and Camera, the Apex icon pack "Blue Icons" (config_iconpack, an appfilter
+        /// mapping Mail to a 7x5 icon) and a theme app that is no icon pack; two more packs are only installed: one maps
+        /// Camera by a bare "package/class" to a 3x3 icon, one has a malformed scale.</summary>
         internal static string DeviceWithIconPack()
         {
-            string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"), ("com.example.barepack", "Bare"), ("com.example.badpack", "Bad"));
             var apps = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "apps.json"))).AsArray();
             foreach (var (package, label) in new[] { ("com.example.bluepack", "Blue Icons"), ("com.example.theme", "Plain Theme") })
                 apps.Add(new JsonObject { ["package"] = package, ["activity"] = package + ".Main", ["label"] = label, ["categories"] = new JsonArray("com.anddoes.launcher.THEME") });
             File.WriteAllText(Path.Combine(device, "apps.json"), apps.ToJsonString());
-            string res = Path.Combine(device, "packages", "com.example.bluepack", "res");
+            WritePack(device, "com.example.bluepack", "<iconback img1=\"icon_b\" /><scale factor=\"0.8\" /><item component=\"ComponentInfo{com.example.mail/com.example.mail.Main}\" drawable=\"icon_a\" />", 7, 5);
+            WritePack(device, "com.example.barepack", "<item component=\"com.example.camera/com.example.camera.Main\" drawable=\"icon_a\" />", 3, 3);
+            WritePack(device, "com.example.badpack", "<item component=\"com.example.camera/com.example.camera.Main\" drawable=\"icon_a\" /><scale factor=\"big\" />", 3, 3);
+            return device;
+        }
+
+        static void WritePack(string device, string package, string appfilter, int width, int height)
+        {
+            string res = Path.Combine(device, "packages", package, "res");
             Directory.CreateDirectory(Path.Combine(res, "values"));
             Directory.CreateDirectory(Path.Combine(res, "xml"));
-            Directory.CreateDirectory(Path.Combine(res, "drawable"));
             File.WriteAllText(Path.Combine(res, "values", "bools.xml"), "<resources><bool name=\"config_iconpack\">true</bool></resources>");
-            File.WriteAllText(Path.Combine(res, "xml", "appfilter.xml"),
-                "<resources><iconback img1=\"blue_back\" /><scale factor=\"0.8\" />" +
-                "<item component=\"ComponentInfo{com.example.mail/com.example.mail.Main}\" drawable=\"blue_mail\" /></resources>");
-            var mail = Android.Graphics.Bitmap.CreateBitmap(7, 5, Android.Graphics.Bitmap.Config.Argb8888);
-            using (var file = File.Create(Path.Combine(res, "drawable", "blue_mail.png")))
-                mail.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
-            File.Copy(Path.Combine(res, "drawable", "blue_mail.png"), Path.Combine(res, "drawable", "blue_back.png"));
-            return device;
+            File.WriteAllText(Path.Combine(res, "xml", "appfilter.xml"), "<resources>" + appfilter + "</resources>");
+            WritePng(Path.Combine(res, "drawable", "icon_a.png"), width, height);
+            WritePng(Path.Combine(res, "drawable", "icon_b.png"), 9, 9, unchecked((int)0xFF0000FF));
+        }
+
+        static void WritePng(string path, int width, int height, int color = 0)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using var file = File.Create(path);
+            var bitmap = Android.Graphics.Bitmap.CreateBitmap(width, height, Android.Graphics.Bitmap.Config.Argb8888);
+            for (int x = 0; x < width; x++)
+                for (int y = 0; y < height; y++)
+                    bitmap.SetPixel(x, y, color);
+            bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
         }
 
         [Fact]
@@ -66,27 +80,31 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J51_ThemeStyleSchemeAndColorAreSavedPremiumOnesFlipBack()
+        public void J51_ThemeStyleSchemeColorAndStartIconAreSavedPremiumOnesFlipBack()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            string picture = Path.Combine(device, "sdcard", "Pictures", "star.png");
+            WritePng(picture, 20, 20);
 
             var output = HostSession.Run(device, Personalize("tap \"Win10 classic style\"", "tap \"Win11 style\"", "tap cancel_button",
                 "tap \"Light mode\"", "tap cancel_button", "tap \"Super dark mode\"", "tap cancel_button", "type settingsPageTransparencySlider 40",
-                "tap changeColorButton", "tap thumbnail#3", "tap ok_button", "dump"));
+                "tap changeColorButton", "tap thumbnail#3", "tap ok_button", "tap changeIconButton", "result CANCELED", "tap changeIconButton", "result OK " + picture, "dump"));
 
             Assert.Contains("dialog: ConfirmationDialog", output[5]);
-            string page = output[15];
+            string page = output[19];
             Assert.Contains("#settingsPageRadioWin10ClassicStyle \"Win10 classic style\" [checked]", page);
             Assert.Contains("#settingsPageRadioWin11Style \"Win11 style\"\n", page);
             Assert.Contains("#settingsPageRadioColorSchemeDarkMode \"Dark mode\" [checked]", page);
             Assert.Contains("\"Transparency: 40%\"", page);
             Assert.Contains("Switch #switchView \"Super dark mode\"\n", page);
+            Assert.Contains("intent: android.intent.action.CHOOSER", output[15]);
             var settings = Settings(device);
             Assert.Equal(0, settings["launcherStyle"].GetValue<int>());
             Assert.Equal(0, settings["colorScheme"].GetValue<int>());
             Assert.False(settings["superDarkMode"].GetValue<bool>());
             Assert.Equal(40, settings["transparency"].GetValue<int>());
             Assert.NotEqual("#1F1F1F", settings["themeColor"].GetValue<string>());
+            Assert.StartsWith("iVBOR", settings["startButtonIcon"].GetValue<string>());
         }
 
         [Fact]
@@ -216,7 +234,14 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 var apps = activity.AppService.GetAllInstalledApps();
                 var mail = await activity.AppService.LoadIcon(apps.Single(a => a.PackageName == "com.example.mail"));
                 Assert.Equal((7, 5), (mail.IntrinsicWidth, mail.IntrinsicHeight));
-                Assert.NotNull(await activity.AppService.LoadIcon(apps.Single(a => a.PackageName == "com.example.camera")));
+                var camera = apps.Single(a => a.PackageName == "com.example.camera");
+                // Camera has no mapping: its own (blank) icon is shrunk onto the pack's opaque blue iconback.
+                var themed = ((Android.Graphics.Drawables.BitmapDrawable)await activity.AppService.LoadIcon(camera)).Bitmap;
+                Assert.Equal(unchecked((int)0xFF0000FF), themed.GetPixel(0, 0));
+                // Another pack previewed for one app: a bare "package/class" component maps; a malformed scale fails the pack.
+                Assert.Equal(3, activity.IconPackService.FetchBitmapFromIconPack("com.example.barepack", camera, camera.LauncherActivityInfo).Width);
+                Assert.Null(activity.IconPackService.FetchBitmapFromIconPack("com.example.badpack", camera, camera.LauncherActivityInfo));
+                Assert.True(activity.IconPackService.IsOperational);
             }
             finally
             {
