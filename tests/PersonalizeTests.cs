@@ -159,9 +159,11 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
             var output = HostSession.Run(device, Personalize("tap \"Desktop\"", "type personalize_gridx_bar 3", "tap \"Show page marker\"",
                 "tap \"Start panel\"", "type control_pinnedAppsColumnsSeekbarView 1", "tap \"Show app search view\"",
+                "tap editValueButton", "type editValueText \"\"", "tap editValueButton", "type editValueText Robin", "tap editValueButton",
                 "tap \"Taskbar\"", "type taskBarTransparencyProgressBar 8", "tap \"Hide taskbar\"", "dump"));
 
-            string screen = output[13];
+            Assert.Contains("toast: The name cannot be empty.", output[12]);
+            string screen = output[18];
             Assert.Contains("\"Transparency: 40%\"", screen);
             Assert.DoesNotContain("#pagerdotindicator", screen);
             Assert.DoesNotContain("#windowsTaskBarHorizontal", screen);
@@ -172,6 +174,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.True(settings["hideAppSearchView"].GetValue<bool>());
             Assert.Equal(40, settings["taskbarTransparency"].GetValue<int>());
             Assert.True(settings["hideTaskBar"].GetValue<bool>());
+            Assert.Equal("Robin", settings["userProfileName"].GetValue<string>());
         }
 
         [Fact]
@@ -224,11 +227,16 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 Assert.True(activity.LauncherSettings.HasUserPaid);
 
                 var output = new StringWriter();
-                foreach (var command in new[] { "tap WindowsFontIconButton", "tap personalizeButton", "tap \"Win11 style\"", "dump" })
+                foreach (var command in new[] { "tap WindowsFontIconButton", "tap personalizeButton", "tap \"Win11 style\"", "dump", "tap cancel_button",
+                    "tap changeColorButton", "tap thumbnail#3", "tap ok_button" })
                     LauncherHost.Program.Execute(command, output);
                 Assert.Contains("\"Win11 style\" [checked]", output.ToString());
                 Assert.Contains(sent, line => line.StartsWith("dialog: ConfirmationDialog"));
                 Assert.Equal(LauncherStyle.Win11, activity.LauncherSettings.LauncherStyle);
+                // The new theme colour recolours the live taskbar.
+                var taskbar = (Android.Graphics.Drawables.ColorDrawable)MainThread.Run(() => ViewTree.Find("windowsTaskBarHorizontal")).Background;
+                Assert.Equal(activity.LauncherSettings.ThemeColor, $"#{taskbar.Color.R:X2}{taskbar.Color.G:X2}{taskbar.Color.B:X2}");
+                Assert.NotEqual("#1F1F1F", activity.LauncherSettings.ThemeColor);
 
                 Assert.True(activity.IconPackService.IsOperational);
                 var apps = activity.AppService.GetAllInstalledApps();
