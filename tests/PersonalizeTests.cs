@@ -135,17 +135,18 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
 
-            var output = HostSession.Run(device, Personalize("tap \"Premium\"", "tap \"Show events in calendar\"", "tap cancel_button",
-                "tap \"Use one drive for backup and restore\"", "tap cancel_button", "tap \"Show subscription button on start panel\"", "tap cancel_button",
-                "tap paymentButton", "dump", "tap \"com.talmerex.winx.sub.monthly ($1.99)\"", "tap OkButton", "dump"));
+            // The start panel's subscription button, a product and OK; again, and "Features" opens the Premium page.
+            var output = HostSession.Run(device, "tap WindowsFontIconButton", "tap paymentButton", "dump", "tap \"com.talmerex.winx.sub.monthly ($1.99)\"",
+                "tap OkButton", "tap paymentButton", "tap PaymentsFeatureButton", "tap \"Show events in calendar\"", "tap cancel_button",
+                "tap \"Use one drive for backup and restore\"", "tap cancel_button", "tap \"Show subscription button on start panel\"", "tap cancel_button", "dump");
 
-            Assert.Contains("dialog: ConfirmationDialog", output[5]);
-            string payment = output[12];
             foreach (var product in new[] { "com.talmerex.winx.sub.monthly", "com.talmerex.launcher.winx.subscription.annual.professional",
                 "com.talmerex.launcher.winx.inapp.professional", "com.talmerex.launcher.winx.inapp.donation" })
-                Assert.Contains("RadioButton \"" + product + " (", payment);
-            Assert.Contains("intent: billing flow com.talmerex.winx.sub.monthly", output[14]);
-            string page = output[15];
+                Assert.Contains("RadioButton \"" + product + " (", output[3]);
+            Assert.Contains("intent: billing flow com.talmerex.winx.sub.monthly", output[5]);
+            Assert.Contains("dialog: ConfirmationDialog", output[8]);
+            string page = output[14];
+            Assert.Contains("PersonalizePremiumSettings", page);
             Assert.Contains("Switch #switchView \"Show events in calendar\"\n", page);
             Assert.Contains("Switch #switchView \"Use one drive for backup and restore\"\n", page);
             Assert.Contains("Switch #switchView \"Show subscription button on start panel\" [checked]", page);

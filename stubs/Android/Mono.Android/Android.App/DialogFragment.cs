@@ -149,21 +149,26 @@ namespace Android.App
             if (!IsAdded || dismissing)
                 return;
             dismissing = true;
-            try
+            Dialog?.Dismiss();
+            // As on a device, removing the fragment is a transaction that runs after the current message: the code
+            // that called Dismiss finishes before the fragment's view is destroyed.
+            Android.Stub.MainThread.Post(() =>
             {
-                OnPause();
-                OnStop();
-                Dialog?.Dismiss();
-                OnDestroyView();
-                OnDestroy();
-                OnDetach();
-                IsAdded = false;
-                FragmentManager?.Removed(this);
-            }
-            finally
-            {
-                dismissing = false;
-            }
+                try
+                {
+                    OnPause();
+                    OnStop();
+                    OnDestroyView();
+                    OnDestroy();
+                    OnDetach();
+                    IsAdded = false;
+                    FragmentManager?.Removed(this);
+                }
+                finally
+                {
+                    dismissing = false;
+                }
+            });
         }
 
         public virtual void OnCancel(IDialogInterface dialog)
