@@ -51,7 +51,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             WritePng(Path.Combine(res, "drawable", "icon_b.png"), 9, 9, unchecked((int)0xFF0000FF));
         }
 
-        static void WritePng(string path, int width, int height, int color = 0)
+        internal static void WritePng(string path, int width, int height, int color = 0)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             using var file = File.Create(path);
@@ -227,18 +227,6 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                     Thread.Sleep(100);
                 Assert.True(activity.LauncherSettings.HasUserPaid);
 
-                var output = new StringWriter();
-                foreach (var command in new[] { "tap WindowsFontIconButton", "tap personalizeButton", "tap \"Win11 style\"", "dump", "tap cancel_button",
-                    "tap changeColorButton", "tap thumbnail#3", "tap ok_button" })
-                    LauncherHost.Program.Execute(command, output);
-                Assert.Contains("\"Win11 style\" [checked]", output.ToString());
-                Assert.Contains(sent, line => line.StartsWith("dialog: ConfirmationDialog"));
-                Assert.Equal(LauncherStyle.Win11, activity.LauncherSettings.LauncherStyle);
-                // The new theme colour recolours the live taskbar.
-                var taskbar = (Android.Graphics.Drawables.ColorDrawable)MainThread.Run(() => ViewTree.Find("windowsTaskBarHorizontal")).Background;
-                Assert.Equal(activity.LauncherSettings.ThemeColor, $"#{taskbar.Color.R:X2}{taskbar.Color.G:X2}{taskbar.Color.B:X2}");
-                Assert.NotEqual("#1F1F1F", activity.LauncherSettings.ThemeColor);
-
                 Assert.True(activity.IconPackService.IsOperational);
                 var apps = activity.AppService.GetAllInstalledApps();
                 var mail = await activity.AppService.LoadIcon(apps.Single(a => a.PackageName == "com.example.mail"));
@@ -251,6 +239,28 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 Assert.Equal(3, activity.IconPackService.FetchBitmapFromIconPack("com.example.barepack", camera, camera.LauncherActivityInfo).Width);
                 Assert.Null(activity.IconPackService.FetchBitmapFromIconPack("com.example.badpack", camera, camera.LauncherActivityInfo));
                 Assert.True(activity.IconPackService.IsOperational);
+
+                var output = new StringWriter();
+                // The gate is open: one app's icon changed to a picked image is stored as its custom icon.
+                string picture = Path.Combine(device, "sdcard", "star.png");
+                PersonalizeTests.WritePng(picture, 20, 20);
+                foreach (var command in new[] { "tap WindowsFontIconButton", "longtap \"Mail\"", "menu \"Pin to start\"", "longtap \"Mail\" #2",
+                    "menu \"Change icon\"", "tap \"Manual icon change\"", "tap selectAppIconFromImage", "result OK " + picture, "tap cancel_button", "tap cancel_button" })
+                    LauncherHost.Program.Execute(command, output);
+                Assert.Contains(sent, line => line.StartsWith("dialog: IconChangeDialog"));
+                Assert.Equal(20, activity.AppService.GetAppsCustomMetadata().GetDrawable(apps.Single(a => a.PackageName == "com.example.mail")).Width);
+                sent.Clear();
+
+                foreach (var command in new[] { "tap personalizeButton", "tap \"Win11 style\"", "dump", "tap cancel_button",
+                    "tap changeColorButton", "tap thumbnail#3", "tap ok_button" })
+                    LauncherHost.Program.Execute(command, output);
+                Assert.Contains("\"Win11 style\" [checked]", output.ToString());
+                Assert.Contains(sent, line => line.StartsWith("dialog: ConfirmationDialog"));
+                Assert.Equal(LauncherStyle.Win11, activity.LauncherSettings.LauncherStyle);
+                // The new theme colour recolours the live taskbar.
+                var taskbar = (Android.Graphics.Drawables.ColorDrawable)MainThread.Run(() => ViewTree.Find("windowsTaskBarHorizontal")).Background;
+                Assert.Equal(activity.LauncherSettings.ThemeColor, $"#{taskbar.Color.R:X2}{taskbar.Color.G:X2}{taskbar.Color.B:X2}");
+                Assert.NotEqual("#1F1F1F", activity.LauncherSettings.ThemeColor);
             }
             finally
             {
