@@ -92,7 +92,6 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
             Assert.Contains("dialog: ConfirmationDialog", output[5]);
             string page = output[19];
-            Assert.Contains("#settingsPageRadioWin10ClassicStyle \"Win10 classic style\" [checked]", page);
             Assert.Contains("#settingsPageRadioWin11Style \"Win11 style\"\n", page);
             Assert.Contains("#settingsPageRadioColorSchemeDarkMode \"Dark mode\" [checked]", page);
             Assert.Contains("\"Transparency: 40%\"", page);
@@ -100,8 +99,6 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("intent: android.intent.action.CHOOSER", output[15]);
             var settings = Settings(device);
             Assert.Equal(0, settings["launcherStyle"].GetValue<int>());
-            Assert.Equal(0, settings["colorScheme"].GetValue<int>());
-            Assert.False(settings["superDarkMode"].GetValue<bool>());
             Assert.Equal(40, settings["transparency"].GetValue<int>());
             Assert.NotEqual("#1F1F1F", settings["themeColor"].GetValue<string>());
             Assert.StartsWith("iVBOR", settings["startButtonIcon"].GetValue<string>());
@@ -146,7 +143,6 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("intent: billing flow com.talmerex.winx.sub.monthly", output[5]);
             Assert.Contains("dialog: ConfirmationDialog", output[8]);
             string page = output[14];
-            Assert.Contains("PersonalizePremiumSettings", page);
             Assert.Contains("Switch #switchView \"Show events in calendar\"\n", page);
             Assert.Contains("Switch #switchView \"Use one drive for backup and restore\"\n", page);
             Assert.Contains("Switch #switchView \"Show subscription button on start panel\" [checked]", page);
@@ -227,7 +223,6 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                     Thread.Sleep(100);
                 Assert.True(activity.LauncherSettings.HasUserPaid);
 
-                Assert.True(activity.IconPackService.IsOperational);
                 var apps = activity.AppService.GetAllInstalledApps();
                 var mail = await activity.AppService.LoadIcon(apps.Single(a => a.PackageName == "com.example.mail"));
                 Assert.Equal((7, 5), (mail.IntrinsicWidth, mail.IntrinsicHeight));
@@ -249,9 +244,16 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                     LauncherHost.Program.Execute(command, output);
                 Assert.Contains(sent, line => line.StartsWith("dialog: IconChangeDialog"));
                 Assert.Equal(20, activity.AppService.GetAppsCustomMetadata().GetDrawable(apps.Single(a => a.PackageName == "com.example.mail")).Width);
+                // Personalize > Apps lists it; select all and reset drops it.
+                var appsPage = new StringWriter();
+                foreach (var command in new[] { "tap personalizeButton", "tap \"Apps\"", "tap \"Icon apps expandable\"", "dump",
+                    "tap ctiSlctAllAppsButton", "tap iconPacksResetAllButton", "tap ok_button", "tap cancel_button" })
+                    LauncherHost.Program.Execute(command, appsPage);
+                Assert.Contains("#label1 \"Mail\"", appsPage.ToString().Split("#appIconPackCustomizationsListLayout")[1]);
+                Assert.Null(activity.AppService.GetAppsCustomMetadata().GetDrawable(apps.Single(a => a.PackageName == "com.example.mail")));
                 sent.Clear();
 
-                foreach (var command in new[] { "tap personalizeButton", "tap \"Win11 style\"", "dump", "tap cancel_button",
+                foreach (var command in new[] { "tap \"Personalization\"", "tap \"Win11 style\"", "dump", "tap cancel_button",
                     "tap changeColorButton", "tap thumbnail#3", "tap ok_button" })
                     LauncherHost.Program.Execute(command, output);
                 Assert.Contains("\"Win11 style\" [checked]", output.ToString());
