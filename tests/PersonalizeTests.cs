@@ -198,13 +198,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
     }
 
-    [CollectionDefinition("In-process host", DisableParallelization = true)]
-    public class InProcessHostCollection
-    {
-    }
-
     // A test's own purchase (the billing stand-in's test call) opens the premium gates; the picked pack themes icons.
-    [Collection("In-process host")]
+    [Collection(InProcessLauncher.Name)]
     public class PersonalizePaidTests
     {
         [Fact]
@@ -217,7 +212,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             BillingStandIn.AddPurchaseForTest("com.talmerex.launcher.winx.inapp.professional");
             try
             {
+                // The app keeps its app and icon pack services across starts in one process; this test's device
+                // gets new ones, as after a restore.
                 Assert.NotNull(LauncherHost.Program.Start(device, out string error));
+                MainActivityBase.MainActivityInstance.AppServiceNeedsDisposingBeforeRestart = true;
+                MainActivityBase.MainActivityInstance.IconPackServiceNeedsDisposingBeforeRestart = true;
+                InProcessLauncher.Stop();
+                Assert.NotNull(LauncherHost.Program.Start(device, out error));
                 var activity = MainActivityBase.MainActivityInstance;
                 for (int waited = 0; !activity.LauncherSettings.HasUserPaid && waited < 10000; waited += 100)
                     Thread.Sleep(100);
@@ -268,7 +269,9 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             {
                 Device.Sent -= sent.Add;
                 BillingStandIn.ClearPurchasesForTest();
-                MainThread.Run(ActivityThread.Stop);
+                MainActivityBase.MainActivityInstance.AppServiceNeedsDisposingBeforeRestart = true;
+                MainActivityBase.MainActivityInstance.IconPackServiceNeedsDisposingBeforeRestart = true;
+                InProcessLauncher.Stop();
             }
         }
     }

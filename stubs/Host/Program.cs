@@ -54,6 +54,7 @@ namespace LauncherHost
             Type activityType = FindLauncherActivity(out error);
             if (activityType == null)
                 return null;
+            Com.TalmeRex.Launcher.WinX.FileExplorer.OneDriveService.SignIn = new MicrosoftSignIn();
             Activity activity = ActivityThread.Launch(activityType);
             for (int waited = 0; ActivityThread.ContentView == null && waited < 30000; waited += 100)
                 Thread.Sleep(100);
@@ -107,7 +108,8 @@ namespace LauncherHost
                     break;
                 case "longtap":
                     View pressed = FindTarget(words, 1);
-                    MainThread.Run(() => ViewTree.LongTap(pressed));
+                    // The finger lifts where it pressed: a drag that the long press started ends there, without a drop.
+                    MainThread.Run(() => { ViewTree.LongTap(pressed); Android.Views.DragEvent.CancelCurrent(); });
                     break;
                 case "type":
                     View field = FindTarget(words, 1);
