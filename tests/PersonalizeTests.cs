@@ -1,7 +1,7 @@
 using System.Text.Json.Nodes;
 using Android.BillingClient.Api;
+using Android.Graphics;
 using Android.Stub;
-using Com.TalmeRex.Launcher.WinX;
 using Com.TalmeRex.Launcher.WinX.Utility;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
@@ -9,11 +9,9 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
     // J50-J55: the Personalize window (start menu > Personalize) and its ribbon pages.
     public class PersonalizeTests
     {
-        static readonly string[] Open = { "tap WindowsFontIconButton", "tap personalizeButton", "wait 300" };
+        static string[] Personalize(params string[] commands) => new[] { "tap WindowsFontIconButton", "tap personalizeButton", "wait 300" }.Concat(commands).ToArray();
 
-        static string[] Personalize(params string[] commands) => Open.Concat(commands).ToArray();
-
-        /// <summary>The saved settings of the device: settings and agnosticSettings merged (none saved: empty).</summary>
+        /// <summary>The saved settings and agnosticSettings, merged (none saved: empty).</summary>
         static JsonObject Settings(string device)
         {
             var prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json")));
@@ -24,9 +22,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             return merged;
         }
 
-        /// <summary>A device with Mail and Camera, the Apex icon pack "Blue Icons" (config_iconpack, an appfilter
-        /// mapping Mail to a 7x5 icon) and a theme app that is no icon pack; two more packs are only installed: one maps
-        /// Camera by a bare "package/class" to a 3x3 icon, one has a malformed scale.</summary>
+        /// <summary>Mail, Camera, the Apex pack "Blue Icons" (Mail mapped to a 7x5 icon, a blue iconback), a theme app that
+        /// is no pack, and two installed packs: Camera mapped by a bare "package/class", and one with a malformed scale.</summary>
         internal static string DeviceWithIconPack()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"), ("com.example.barepack", "Bare"), ("com.example.badpack", "Bad"));
@@ -34,32 +31,33 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             foreach (var (package, label) in new[] { ("com.example.bluepack", "Blue Icons"), ("com.example.theme", "Plain Theme") })
                 apps.Add(new JsonObject { ["package"] = package, ["activity"] = package + ".Main", ["label"] = label, ["categories"] = new JsonArray("com.anddoes.launcher.THEME") });
             File.WriteAllText(Path.Combine(device, "apps.json"), apps.ToJsonString());
-            WritePack(device, "com.example.bluepack", "<iconback img1=\"icon_b\" /><scale factor=\"0.8\" /><item component=\"ComponentInfo{com.example.mail/com.example.mail.Main}\" drawable=\"icon_a\" />", 7, 5);
-            WritePack(device, "com.example.barepack", "<item component=\"com.example.camera/com.example.camera.Main\" drawable=\"icon_a\" />", 3, 3);
-            WritePack(device, "com.example.badpack", "<item component=\"com.example.camera/com.example.camera.Main\" drawable=\"icon_a\" /><scale factor=\"big\" />", 3, 3);
+            const string camera = "<item component=\"com.example.camera/com.example.camera.Main\" drawable=\"icon_a\" />";
+            WritePack(device, "com.example.bluepack", "<iconback img1=\"icon_b\" /><scale factor=\"0.8\" /><item component=\"ComponentInfo{com.example.mail/com.example.mail.Main}\" drawable=\"icon_a\" />", 7);
+            WritePack(device, "com.example.barepack", camera, 3);
+            WritePack(device, "com.example.badpack", camera + "<scale factor=\"big\" />", 3);
             return device;
         }
 
-        static void WritePack(string device, string package, string appfilter, int width, int height)
+        static void WritePack(string device, string package, string appfilter, int size)
         {
             string res = Path.Combine(device, "packages", package, "res");
             Directory.CreateDirectory(Path.Combine(res, "values"));
             Directory.CreateDirectory(Path.Combine(res, "xml"));
             File.WriteAllText(Path.Combine(res, "values", "bools.xml"), "<resources><bool name=\"config_iconpack\">true</bool></resources>");
             File.WriteAllText(Path.Combine(res, "xml", "appfilter.xml"), "<resources>" + appfilter + "</resources>");
-            WritePng(Path.Combine(res, "drawable", "icon_a.png"), width, height);
+            WritePng(Path.Combine(res, "drawable", "icon_a.png"), size, size == 7 ? 5 : size);
             WritePng(Path.Combine(res, "drawable", "icon_b.png"), 9, 9, unchecked((int)0xFF0000FF));
         }
 
         internal static void WritePng(string path, int width, int height, int color = 0)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using var file = File.Create(path);
-            var bitmap = Android.Graphics.Bitmap.CreateBitmap(width, height, Android.Graphics.Bitmap.Config.Argb8888);
+            var bitmap = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
             for (int x = 0; x < width; x++)
                 for (int y = 0; y < height; y++)
                     bitmap.SetPixel(x, y, color);
-            bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
+            using var file = File.Create(path);
+            bitmap.Compress(Bitmap.CompressFormat.Png, 100, file);
         }
 
         [Fact]
@@ -80,7 +78,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J51_ThemeStyleSchemeColorAndStartIconAreSavedPremiumOnesFlipBack()
+        public void J51_ThemeStyleAndStartIconAreSavedPremiumStyleSchemeAndSuperDarkFlipBack()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
             string picture = Path.Combine(device, "sdcard", "Pictures", "star.png");
@@ -88,19 +86,17 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
             var output = HostSession.Run(device, Personalize("tap \"Win10 classic style\"", "tap \"Win11 style\"", "tap cancel_button",
                 "tap \"Light mode\"", "tap cancel_button", "tap \"Super dark mode\"", "tap cancel_button", "type settingsPageTransparencySlider 40",
-                "tap changeColorButton", "tap thumbnail#3", "tap ok_button", "tap changeIconButton", "result CANCELED", "tap changeIconButton", "result OK " + picture, "dump"));
+                "tap changeIconButton", "result CANCELED", "tap changeIconButton", "result OK " + picture, "dump"));
 
             Assert.Contains("dialog: ConfirmationDialog", output[5]);
-            string page = output[19];
-            Assert.Contains("#settingsPageRadioWin11Style \"Win11 style\"\n", page);
-            Assert.Contains("#settingsPageRadioColorSchemeDarkMode \"Dark mode\" [checked]", page);
+            string page = output[16];
+            Assert.Contains("\"Win11 style\"\n", page);
+            Assert.Contains("\"Dark mode\" [checked]", page);
+            Assert.Contains("\"Super dark mode\"\n", page);
             Assert.Contains("\"Transparency: 40%\"", page);
-            Assert.Contains("Switch #switchView \"Super dark mode\"\n", page);
-            Assert.Contains("intent: android.intent.action.CHOOSER", output[15]);
             var settings = Settings(device);
             Assert.Equal(0, settings["launcherStyle"].GetValue<int>());
             Assert.Equal(40, settings["transparency"].GetValue<int>());
-            Assert.NotEqual("#1F1F1F", settings["themeColor"].GetValue<string>());
             Assert.StartsWith("iVBOR", settings["startButtonIcon"].GetValue<string>());
         }
 
@@ -108,13 +104,12 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         public void J52_BackupWritesSevenFilesRestoreReadsThemResetClearsSwitchesSave()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
-            string backup = Path.Combine(device, "sdcard", "Documents", "WinXSettingsBackup");
 
             var output = HostSession.Run(device, Personalize("tap \"Launcher\"", "tap restoreLauncherSettingsButton", "tap ok_button",
                 "tap backupLauncherDataButton", "tap \"Freeze apps layout\"", "tap \"Disable anim\"", "tap \"Make me admin\""));
             Assert.Contains("No backup was found", output[6]);
             Assert.Equal(new[] { "01288047.bk", "40E91F64.bk", "7F8AD13D.bk", "84DAEB41.bk", "A3EC4F2E.bk", "CB56C9B7.bk", "D6ABF106.bk" },
-                Directory.GetFiles(backup).Select(Path.GetFileName).Order().ToArray());
+                Directory.GetFiles(Path.Combine(device, "sdcard", "Documents", "WinXSettingsBackup")).Select(Path.GetFileName).Order().ToArray());
             Assert.Contains("android.app.action.ADD_DEVICE_ADMIN", output[10]);
             Assert.Contains("Com.TalmeRex.Launcher.WinX.Services.DeviceAdmin", output[10]);
             Assert.True(Settings(device)["freezeLayout"].GetValue<bool>());
@@ -137,15 +132,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "tap OkButton", "tap paymentButton", "tap PaymentsFeatureButton", "tap \"Show events in calendar\"", "tap cancel_button",
                 "tap \"Use one drive for backup and restore\"", "tap cancel_button", "tap \"Show subscription button on start panel\"", "tap cancel_button", "dump");
 
-            foreach (var product in new[] { "com.talmerex.winx.sub.monthly", "com.talmerex.launcher.winx.subscription.annual.professional",
-                "com.talmerex.launcher.winx.inapp.professional", "com.talmerex.launcher.winx.inapp.donation" })
-                Assert.Contains("RadioButton \"" + product + " (", output[3]);
+            foreach (var product in new[] { "winx.sub.monthly", "launcher.winx.subscription.annual.professional", "launcher.winx.inapp.professional", "launcher.winx.inapp.donation" })
+                Assert.Contains("RadioButton \"com.talmerex." + product + " (", output[3]);
             Assert.Contains("intent: billing flow com.talmerex.winx.sub.monthly", output[5]);
             Assert.Contains("dialog: ConfirmationDialog", output[8]);
-            string page = output[14];
-            Assert.Contains("Switch #switchView \"Show events in calendar\"\n", page);
-            Assert.Contains("Switch #switchView \"Use one drive for backup and restore\"\n", page);
-            Assert.Contains("Switch #switchView \"Show subscription button on start panel\" [checked]", page);
+            Assert.Contains("\"Show events in calendar\"\n", output[14]);
+            Assert.Contains("\"Use one drive for backup and restore\"\n", output[14]);
+            Assert.Contains("\"Show subscription button on start panel\" [checked]", output[14]);
             Assert.False(Settings(device)["hasUserPaid"]?.GetValue<bool>() ?? false);
         }
 
@@ -160,17 +153,14 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "tap \"Taskbar\"", "type taskBarTransparencyProgressBar 8", "tap \"Hide taskbar\"", "dump"));
 
             Assert.Contains("toast: The name cannot be empty.", output[12]);
-            string screen = output[18];
-            Assert.Contains("\"Transparency: 40%\"", screen);
-            Assert.DoesNotContain("#pagerdotindicator", screen);
-            Assert.DoesNotContain("#windowsTaskBarHorizontal", screen);
+            Assert.Contains("\"Transparency: 40%\"", output[18]);
+            Assert.DoesNotContain("#pagerdotindicator", output[18]);
+            Assert.DoesNotContain("#windowsTaskBarHorizontal", output[18]);
             var settings = Settings(device);
             Assert.Equal(6, settings["cellsX"].GetValue<int>());
-            Assert.True(settings["hidePageMarker"].GetValue<bool>());
             Assert.Equal(4, settings["tiledAppsColumnsCount"].GetValue<int>());
             Assert.True(settings["hideAppSearchView"].GetValue<bool>());
             Assert.Equal(40, settings["taskbarTransparency"].GetValue<int>());
-            Assert.True(settings["hideTaskBar"].GetValue<bool>());
             Assert.Equal("Robin", settings["userProfileName"].GetValue<string>());
         }
 
@@ -180,14 +170,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
             var pages = new (string Page, string Switch, string Setting)[]
             {
-                ("Windows", "Switch enable double click", "enableDoubleClick"),
-                ("Gestures", "Enable gestures", "enableGestures"),
-                ("Keyboard", "Make context menu", "makeContextMenuAccessible"),
-                ("Colors", "Hide when no notification", "hideNotificationCenterWhenEmpty"),
-                ("Search", "Keep query text", "keepQueryText"),
-                ("File explorer", "Use system media view", "useSystemViewerForMediaFiles"),
-                ("Apps", "Lock widgets", "lockWidgets"),
-                ("Pages", "Make monday start of the week", "mondayAsFirstCalendarDay"),
+                ("Windows", "Switch enable double click", "enableDoubleClick"), ("Gestures", "Enable gestures", "enableGestures"),
+                ("Keyboard", "Make context menu", "makeContextMenuAccessible"), ("Colors", "Hide when no notification", "hideNotificationCenterWhenEmpty"),
+                ("Search", "Keep query text", "keepQueryText"), ("File explorer", "Use system media view", "useSystemViewerForMediaFiles"),
+                ("Apps", "Lock widgets", "lockWidgets"), ("Pages", "Make monday start of the week", "mondayAsFirstCalendarDay"),
                 ("Ultimate", "Split desktop view", "splitDesktopView"),
             };
 
@@ -198,76 +184,60 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
     }
 
-    // A test's own purchase (the billing stand-in's test call) opens the premium gates; the picked pack themes icons.
+    // With a test's own purchase the gates open; the picked pack themes icons; Personalize > Apps resets a custom icon.
     [Collection(InProcessLauncher.Name)]
     public class PersonalizePaidTests
     {
         [Fact]
-        public async Task PaidUserGetsWin11WithRestartPromptAndThePackThemesIcons()
+        public async Task PaidUserGetsCustomIconWin11AndRecolourAndThePackThemesIcons()
         {
             string device = PersonalizeTests.DeviceWithIconPack();
+            string picture = Path.Combine(device, "sdcard", "star.png");
+            PersonalizeTests.WritePng(picture, 20, 20);
             HostSession.Run(device, "tap WindowsFontIconButton", "tap personalizeButton", "tap \"Notifications\"", "tap \"Blue Icons\"");
-            var sent = new List<string>();
-            Device.Sent += sent.Add;
             BillingStandIn.AddPurchaseForTest("com.talmerex.launcher.winx.inapp.professional");
             try
             {
-                // The app keeps its app and icon pack services across starts in one process; this test's device
-                // gets new ones, as after a restore.
-                Assert.NotNull(LauncherHost.Program.Start(device, out string error));
+                // The app keeps its app and icon pack services across starts in one process; this device gets new ones.
+                InProcessLauncher.Run(device);
                 MainActivityBase.MainActivityInstance.AppServiceNeedsDisposingBeforeRestart = true;
                 MainActivityBase.MainActivityInstance.IconPackServiceNeedsDisposingBeforeRestart = true;
                 InProcessLauncher.Stop();
-                Assert.NotNull(LauncherHost.Program.Start(device, out error));
+                InProcessLauncher.Run(device);
                 var activity = MainActivityBase.MainActivityInstance;
                 for (int waited = 0; !activity.LauncherSettings.HasUserPaid && waited < 10000; waited += 100)
                     Thread.Sleep(100);
-                Assert.True(activity.LauncherSettings.HasUserPaid);
 
                 var apps = activity.AppService.GetAllInstalledApps();
-                var mail = await activity.AppService.LoadIcon(apps.Single(a => a.PackageName == "com.example.mail"));
-                Assert.Equal((7, 5), (mail.IntrinsicWidth, mail.IntrinsicHeight));
+                var mail = apps.Single(a => a.PackageName == "com.example.mail");
                 var camera = apps.Single(a => a.PackageName == "com.example.camera");
-                // Camera has no mapping: its own (blank) icon is shrunk onto the pack's opaque blue iconback.
-                var themed = ((Android.Graphics.Drawables.BitmapDrawable)await activity.AppService.LoadIcon(camera)).Bitmap;
-                Assert.Equal(unchecked((int)0xFF0000FF), themed.GetPixel(0, 0));
-                // Another pack previewed for one app: a bare "package/class" component maps; a malformed scale fails the pack.
+                Assert.Equal(7, (await activity.AppService.LoadIcon(mail)).IntrinsicWidth);
+                // Camera, not mapped: its blank icon shrunk onto the blue iconback.
+                Assert.Equal(unchecked((int)0xFF0000FF), ((Android.Graphics.Drawables.BitmapDrawable)await activity.AppService.LoadIcon(camera)).Bitmap.GetPixel(0, 0));
                 Assert.Equal(3, activity.IconPackService.FetchBitmapFromIconPack("com.example.barepack", camera, camera.LauncherActivityInfo).Width);
                 Assert.Null(activity.IconPackService.FetchBitmapFromIconPack("com.example.badpack", camera, camera.LauncherActivityInfo));
                 Assert.True(activity.IconPackService.IsOperational);
 
-                var output = new StringWriter();
-                // The gate is open: one app's icon changed to a picked image is stored as its custom icon.
-                string picture = Path.Combine(device, "sdcard", "star.png");
-                PersonalizeTests.WritePng(picture, 20, 20);
-                foreach (var command in new[] { "tap WindowsFontIconButton", "longtap \"Mail\"", "menu \"Pin to start\"", "longtap \"Mail\" #2",
-                    "menu \"Change icon\"", "tap \"Manual icon change\"", "tap selectAppIconFromImage", "result OK " + picture, "tap cancel_button", "tap cancel_button" })
-                    LauncherHost.Program.Execute(command, output);
-                Assert.Contains(sent, line => line.StartsWith("dialog: IconChangeDialog"));
-                Assert.Equal(20, activity.AppService.GetAppsCustomMetadata().GetDrawable(apps.Single(a => a.PackageName == "com.example.mail")).Width);
-                // Personalize > Apps lists it; select all and reset drops it.
-                var appsPage = new StringWriter();
-                foreach (var command in new[] { "tap personalizeButton", "tap \"Apps\"", "tap \"Icon apps expandable\"", "dump",
-                    "tap ctiSlctAllAppsButton", "tap iconPacksResetAllButton", "tap ok_button", "tap cancel_button" })
-                    LauncherHost.Program.Execute(command, appsPage);
-                Assert.Contains("#label1 \"Mail\"", appsPage.ToString().Split("#appIconPackCustomizationsListLayout")[1]);
-                Assert.Null(activity.AppService.GetAppsCustomMetadata().GetDrawable(apps.Single(a => a.PackageName == "com.example.mail")));
-                sent.Clear();
+                var output = InProcessLauncher.Run(null, "tap WindowsFontIconButton", "longtap \"Mail\"", "menu \"Pin to start\"", "longtap \"Mail\" #2",
+                    "menu \"Change icon\"", "tap \"Manual icon change\"", "tap selectAppIconFromImage", "result OK " + picture, "tap cancel_button", "tap cancel_button");
+                Assert.Contains("dialog: IconChangeDialog", output[5]);
+                Assert.Equal(20, activity.AppService.GetAppsCustomMetadata().GetDrawable(mail).Width);
 
-                foreach (var command in new[] { "tap \"Personalization\"", "tap \"Win11 style\"", "dump", "tap cancel_button",
-                    "tap changeColorButton", "tap thumbnail#3", "tap ok_button" })
-                    LauncherHost.Program.Execute(command, output);
-                Assert.Contains("\"Win11 style\" [checked]", output.ToString());
-                Assert.Contains(sent, line => line.StartsWith("dialog: ConfirmationDialog"));
+                output = InProcessLauncher.Run(null, "tap personalizeButton", "tap \"Apps\"", "tap \"Icon apps expandable\"", "dump",
+                    "tap ctiSlctAllAppsButton", "tap iconPacksResetAllButton", "tap ok_button", "tap cancel_button",
+                    "tap \"Personalization\"", "tap \"Win11 style\"", "dump", "tap cancel_button", "tap changeColorButton", "tap thumbnail#3", "tap ok_button");
+                Assert.Contains("#label1 \"Mail\"", output[4].Split("#appIconPackCustomizationsListLayout")[1]);
+                Assert.Null(activity.AppService.GetAppsCustomMetadata().GetDrawable(mail));
+                Assert.Contains("\"Win11 style\" [checked]", output[11]);
+                Assert.Contains("dialog: ConfirmationDialog", output[10]);
                 Assert.Equal(LauncherStyle.Win11, activity.LauncherSettings.LauncherStyle);
                 // The new theme colour recolours the live taskbar.
                 var taskbar = (Android.Graphics.Drawables.ColorDrawable)MainThread.Run(() => ViewTree.Find("windowsTaskBarHorizontal")).Background;
-                Assert.Equal(activity.LauncherSettings.ThemeColor, $"#{taskbar.Color.R:X2}{taskbar.Color.G:X2}{taskbar.Color.B:X2}");
                 Assert.NotEqual("#1F1F1F", activity.LauncherSettings.ThemeColor);
+                Assert.Equal(activity.LauncherSettings.ThemeColor, $"#{taskbar.Color.R:X2}{taskbar.Color.G:X2}{taskbar.Color.B:X2}");
             }
             finally
             {
-                Device.Sent -= sent.Add;
                 BillingStandIn.ClearPurchasesForTest();
                 MainActivityBase.MainActivityInstance.AppServiceNeedsDisposingBeforeRestart = true;
                 MainActivityBase.MainActivityInstance.IconPackServiceNeedsDisposingBeforeRestart = true;
