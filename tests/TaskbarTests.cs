@@ -210,25 +210,17 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void ClockFlyoutShowsTheMonthAndTheDayEventsAndOpensAlarmsCalendarAndNewEvent()
+        public void ClockFlyoutShowsTheMonthAndOpensAlarmsCalendarAndItsSettings()
         {
-            // A user who had turned on events in the calendar for the "Personal" calendar.
-            string today = DateTime.Today.ToString("yyyy-MM-dd");
-            string device = Taskbar.Device("""{"showEventsInCalendar":true,"selectedCalendars":[1]}""", Taskbar.DeviceJson.Replace("\"events\": []",
-                $$"""
-                "events": [{"id": 1, "title": "Dentist", "start": "{{today}}T10:00"}, {"id": 2, "title": "Gym", "start": "{{today}}T18:00"}]
-                """));
+            // Events in the calendar are premium (J53): an unpaid user sees the month without them.
+            var output = HostSession.Run(Taskbar.Device(), "tap TimeButton", "wait 1000", $"tap \"{DateTime.Today.Day}\"", "dump",
+                "tap TimeTextView", "tap DateView", "tap indicators_date_settings", "wait 1500", "dump");
 
-            var output = HostSession.Run(device, "tap TimeButton", "wait 1000", $"tap \"{DateTime.Today.Day}\"", "dump",
-                "tap TimeTextView", "tap DateView", "tap indicators_add_event", "tap \"Dentist / Personal\"", "tap indicators_date_settings", "wait 1500", "dump");
-
-            Taskbar.Has(output[4], $"\"{DateTime.Today:MMMM yyyy}\"", "\"Dentist / Personal\"", "\"Gym / Personal\"");
+            Taskbar.Has(output[4], $"\"{DateTime.Today:MMMM yyyy}\"");
             Assert.Matches("#TimeTextView \"\\d\\d:\\d\\d:\\d\\d\"", output[4]);
             Assert.Contains("intent: android.intent.action.SHOW_ALARMS", output[5]);
             Assert.Contains("intent: android.intent.action.VIEW content://com.android.calendar/time/", output[6]);
-            Assert.Contains("intent: android.intent.action.EDIT type=vnd.android.cursor.item/event", output[7]);
-            Assert.Contains("intent: android.intent.action.VIEW content://com.android.calendar/events/1", output[8]);
-            Taskbar.Has(output[11], "#window_logo", "PersonalizeTimeSettings");
+            Taskbar.Has(output[9], "#window_logo", "PersonalizeTimeSettings");
         }
 
         [Fact]
