@@ -27,6 +27,9 @@ namespace AndroidX.ViewPager2.Widget
         int pagePosition = -1;
         int currentItem;
         bool populatePosted;
+        // Whether the callbacks were told of the first page of the current adapter (Android tells it on the
+        // first layout, also when it is page 0).
+        bool firstSelectionTold;
 
         public ViewPager2(Context context) : base(context)
         {
@@ -56,6 +59,7 @@ namespace AndroidX.ViewPager2.Widget
                 RemovePage();
                 adapter = value;
                 currentItem = 0;
+                firstSelectionTold = false;
                 if (adapter != null)
                     RequestPopulate();
             }
@@ -80,8 +84,9 @@ namespace AndroidX.ViewPager2.Widget
             item = Math.Clamp(item, 0, adapter.ItemCount - 1);
             if (item == currentItem && pagePosition == item)
                 return;
-            bool changed = item != currentItem;
+            bool changed = item != currentItem || !firstSelectionTold;
             currentItem = item;
+            firstSelectionTold = true;
             if (smoothScroll)
                 DispatchScrollStateChanged(ScrollStateSettling);
             if (changed)
@@ -173,6 +178,12 @@ namespace AndroidX.ViewPager2.Widget
             {
                 populatePosted = false;
                 Populate();
+                if (!firstSelectionTold && page != null)
+                {
+                    firstSelectionTold = true;
+                    foreach (var callback in callbacks.ToArray())
+                        callback.OnPageSelected(currentItem);
+                }
             });
         }
 

@@ -197,6 +197,10 @@ namespace Android.Stub
         {
             if (Dialogs.Current is Dialog dialog && dialog.IsShowing)
                 return e.Action == KeyEventActions.Down ? dialog.OnKeyDown(e.KeyCode, e) || e.KeyCode == Keycode.Back : dialog.OnKeyUp(e.KeyCode, e);
+            // As on Android, the window's focused view gets the key first (a text field takes Enter).
+            var decor = activity.Window?.DecorView;
+            if (decor?.FindFocus() != null && decor.DispatchKeyEvent(e))
+                return true;
             if (e.Action == KeyEventActions.Down)
                 return activity.OnKeyDown(e.KeyCode, e);
             return activity.OnKeyUp(e.KeyCode, e);
