@@ -1314,7 +1314,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
                     if (selectedApps.Count == 1)
                     {
-                        if (selectedApps[0].AppType == AppType.Folder)
+                        if (selectedApps[0].AppType == AppType.SystemFolder)
                         {
                             zipButtonVisible = true;
                         }
