@@ -16,8 +16,14 @@ namespace Java.Lang
 
         public IntPtr Handle => IntPtr.Zero;
 
+        bool peerDisposed;
+
+        /// <summary>As on Android, only the first call disposes the peer; later calls do nothing.</summary>
         public void Dispose()
         {
+            if (peerDisposed)
+                return;
+            peerDisposed = true;
             Dispose(true);
             GC.SuppressFinalize(this);
         }

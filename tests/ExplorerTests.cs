@@ -1,0 +1,170 @@
+using System.IO.Compression;
+using System.Text.RegularExpressions;
+using Com.TalmeRex.Launcher.WinX.FileExplorer;
+using Xunit;
+
+namespace Com.TalmeRex.Launcher.WinX.Tests
+{
+    // Issue 10: windows (J44), browsing folders (J45), file operations and the recycle bin (J46) and the
+    // media viewer (J47), each from the host's start on files made under the device's sdcard/.
+    public class ExplorerTests
+    {
+        static string NewDevice(params (string Path, string Text)[] files)
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            foreach (var (path, text) in files)
+            {
+                string full = Path.Combine(device, "sdcard", path);
+                if (text == null)
+                {
+                    Directory.CreateDirectory(full);
+                    continue;
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(full));
+                File.WriteAllText(full, text);
+            }
+            return device;
+        }
+
+        /// <summary>The item labels of the folder windows in a dump, in order (desktop icons left out).</summary>
+        static List<string> Items(string dump) =>
+            Regex.Matches(dump.Substring(Math.Max(0, dump.IndexOf("WindowsViewLayout"))), "#label1 \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToList();
+
+        static string Settings(string device) => File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json")).Replace("\\u0022", "\"");
+
+        [Fact]
+        public void J44_WindowMinimisesToItsPegMaximisesIsReusedAndBackClosesIt()
+        {
+            string device = NewDevice(("Documents/a.txt", "a"));
+            var output = HostSession.Run(device,
+                "tap \"This PC\"", "tap minimize_button", "dump", "tap windowPegIcon", "tap expand_compress_button",
+                "tap \"This PC\"", "dump", "key BACK", "dump");
+
+            Assert.DoesNotContain("WindowsViewLayout", output[3]);
+            Assert.Contains("WindowPegControl", output[3]);
+            Assert.Single(Regex.Matches(output[7], "WindowsViewLayout"));
+            Assert.Contains("#window_logo \" This PC\"", output[7]);
+            Assert.Contains("\\\"FolderView\\\":{\\\"windowLocation\\\":12", Settings(device));
+            Assert.DoesNotContain("WindowsViewLayout", output[9]);
+            Assert.DoesNotContain("WindowPegControl", output[9]);
+        }
+
+        [Fact]
+        public void J45_BrowsesFoldersWithBackForwardUpAndPicturesThroughTheMediaStore()
+        {
+            string device = NewDevice(("Documents/a.txt", "a"), ("Documents/b.txt", "b"), ("Documents/Sub/c.txt", "c"),
+                ("Pictures/p1.png", "png"), ("Pictures/p2.png", "png"));
+            var output = HostSession.Run(device,
+                "tap \"This PC\"", "dump", "tap \"Documents\"", "dump", "tap \"Sub\"", "dump", "tap \"Back\"", "dump",
+                "tap \"Forward\"", "tap \"Up\"", "dump", "tap \"Up\"", "tap \"Up\"", "tap \"Pictures\"", "tap label1#5", "dump");
+
+            Assert.Contains("Documents", Items(output[2]));
+            Assert.Equal(new[] { "Sub", "a.txt", "b.txt" }, Items(output[4]));
+            Assert.Contains("\"Internal storage (C:)\"", output[4]);
+            Assert.Contains("\"3 items\"", output[4]);
+            Assert.Equal(new[] { "c.txt" }, Items(output[6]));
+            Assert.Equal(new[] { "Sub", "a.txt", "b.txt" }, Items(output[8]));
+            Assert.Equal(new[] { "Sub", "a.txt", "b.txt" }, Items(output[11]));
+            Assert.Equal(new[] { "p1.png", "p2.png" }, Items(output[16]).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void J46_NewRenameCopyDeleteToBinRestoreAndEmptyBin()
+        {
+            string device = NewDevice(("Documents/a.txt", "a"), ("Documents/b.txt", "b"));
+            string docs = Path.Combine(device, "sdcard", "Documents");
+            var output = HostSession.Run(device,
+                "tap \"This PC\"", "tap \"Documents\"",
+                "longtap \"b.txt\"", "menu \"Rename\"", "type editText1#6 c.txt", "key ENTER",
+                "longtap \"a.txt\"", "menu \"Rename\"", "type editText1#5 \"\"", "key ENTER",
+                "tap \"New\"", "menu \"Folder\"", "tap \"New\"", "menu \"Text document\"", "tap \"New\"", "menu \"Word document\"",
+                "tap \"New\"", "menu \"Spreadsheet\"", "tap \"New\"", "menu \"Presentation\"",
+                "longtap \"c.txt\"", "menu \"Copy\"", "tap \"New folder\"", "tap \"Paste\"", "tap \"Back\"",
+                "longtap \"c.txt\"", "menu \"Delete\"", "tap ok_button",
+                "tap \"Recycle bin\"", "longtap \"c.txt\"", "menu \"Open file location\"", "dump", "tap ok_button",
+                "longtap \"c.txt\"", "menu \"Restore\"", "tap ok_button");
+
+            Assert.Contains("toast: The folder name cannot be empty.", output[10]);
+            Assert.Equal("b", File.ReadAllText(Path.Combine(docs, "c.txt")));
+            Assert.False(File.Exists(Path.Combine(docs, "b.txt")));
+            Assert.Equal("b", File.ReadAllText(Path.Combine(docs, "New folder", "c.txt")));
+            Assert.Equal("New Text File", File.ReadAllText(Path.Combine(docs, "New file.txt")));
+            foreach (var (name, part) in new[] { ("New file.docx", "word/document.xml"), ("New file.xlsx", "xl/workbook.xml"), ("New file.pptx", "ppt/presentation.xml") })
+            {
+                using var zip = ZipFile.OpenRead(Path.Combine(docs, name));
+                Assert.NotNull(zip.GetEntry(part));
+            }
+            Assert.Contains("#dialogMessage \"Internal storage (C:)/Documents/c.txt\"", output[32]);
+            Assert.True(File.Exists(Path.Combine(docs, "c.txt")));
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(device, "data", "Recycle Bin")));
+
+            output = HostSession.Run(device,
+                "tap \"This PC\"", "tap \"Documents\"", "longtap \"c.txt\"", "menu \"Delete\"", "tap cancel_button",
+                "longtap \"a.txt\"", "menu \"Delete\"", "tap ok_button", "tap \"Recycle bin\"", "dump",
+                "tap \"Empty recycle bin\"", "tap ok_button");
+
+            Assert.True(File.Exists(Path.Combine(docs, "c.txt")));
+            Assert.False(File.Exists(Path.Combine(docs, "a.txt")));
+            Assert.Contains("a.txt", Items(output[10]));
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(device, "data", "Recycle Bin")));
+        }
+
+        [Fact]
+        public void J47_ViewerSavesEditedTextShowsImagesAndPlaysAudio()
+        {
+            string device = NewDevice(("Documents/a.txt", "hello"), ("Documents/b.txt", "world"));
+            WriteWav(Path.Combine(device, "sdcard", "Music", "one.wav"), 2.5);
+            WriteWav(Path.Combine(device, "sdcard", "Music", "two.wav"), 2.5);
+            var output = HostSession.Run(device,
+                "tap \"This PC\"", "tap \"Documents\"", "tap \"a.txt\"", "dump",
+                "type mediaviewer_notepad_view changed text", "tap \"Save\"", "tap \"Next\"", "dump", "key BACK", "key BACK",
+                "tap \"This PC\"", "tap \"Music\"", "tap label1#5", "tap \"one.wav\"", "dump",
+                "tap mediaplaybackcontrol_playstop_button", "wait 1200", "dump");
+
+            Assert.Contains("#mediaviewer_notepad_view \"hello\"", output[4]);
+            Assert.Equal("changed text", File.ReadAllText(Path.Combine(device, "sdcard", "Documents", "a.txt")));
+            Assert.Contains("#mediaviewer_notepad_view \"world\"", output[8]);
+            Assert.Contains("#window_logo \" one.wav\"", output[15]);
+            Assert.Contains("#mediaplaybackcontrol_total_play_time \"00:02\"", output[15]);
+            Assert.Matches("#mediaplaybackcontrol_current_play_time \"00:0[12]\"", output[18]);
+        }
+
+        static void WriteWav(string path, double seconds)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            int rate = 8000, samples = (int)(rate * seconds);
+            using var writer = new BinaryWriter(File.Create(path));
+            writer.Write("RIFF".ToCharArray()); writer.Write(36 + samples); writer.Write("WAVEfmt ".ToCharArray());
+            writer.Write(16); writer.Write((short)1); writer.Write((short)1); writer.Write(rate); writer.Write(rate); writer.Write((short)1); writer.Write((short)8);
+            writer.Write("data".ToCharArray()); writer.Write(samples); writer.Write(Enumerable.Repeat((byte)128, samples).ToArray());
+        }
+
+        [Fact]
+        public void NavigationHistoryDropsTheStepsAheadWhenANewStepIsAdded()
+        {
+            var manager = new NavigationManager();
+            Assert.Null(manager.MoveBack());
+            foreach (var name in new[] { "A", "B", "C" })
+                manager.AddNavigationStep(new NavigationStep(Utility.StorageMediaType.Files, "w", name, name));
+            Assert.Equal("B", manager.MoveBack().FolderName);
+            Assert.Equal("A", manager.MoveBack().FolderName);
+            Assert.Null(manager.MoveBack());
+            manager.AddNavigationStep(new NavigationStep(Utility.StorageMediaType.Files, "w", "D", "D"));
+            Assert.False(manager.CanMoveForward);
+            Assert.Equal("A", manager.MoveBack().FolderName);
+            Assert.Equal("D", manager.MoveForward().FolderName);
+        }
+
+        [Fact]
+        public void MimeTypesComeFromTheExtensionOnly()
+        {
+            Assert.Equal("image/png", MimeHelper.GetMimeType("/sdcard/Pictures/P1.PNG"));
+            Assert.Equal("audio/mpeg", MimeHelper.GetMimeType("content://x/song.mp3?id=3"));
+            Assert.Equal("application/octet-stream", MimeHelper.GetMimeType("README"));
+            Assert.True(MimeHelper.IsTextFile("a.txt"));
+            Assert.False(MimeHelper.IsTextFile("a.csv"));
+            Assert.True(MimeHelper.IsMediaFile("clip.mp4"));
+            Assert.False(MimeHelper.IsMediaFile("book.pdf"));
+        }
+    }
+}
