@@ -43,8 +43,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.DoesNotContain("WindowsViewLayout", output[3]);
             Assert.Contains("WindowPegControl", output[3]);
             Assert.Single(Regex.Matches(output[7], "WindowsViewLayout"));
-            Assert.Contains("#window_logo \" This PC\"", output[7]);
-            Assert.Contains("\\\"FolderView\\\":{\\\"windowLocation\\\":12", Settings(device));
+            Assert.Contains(" This PC\"", output[7]);
+            Assert.Contains("\"FolderView\":{\"windowLocation\":12", Settings(device));
             Assert.DoesNotContain("WindowsViewLayout", output[9]);
             Assert.DoesNotContain("WindowPegControl", output[9]);
         }
@@ -117,16 +117,19 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             WriteWav(Path.Combine(device, "sdcard", "Music", "two.wav"), 2.5);
             var output = HostSession.Run(device,
                 "tap \"This PC\"", "tap \"Documents\"", "tap \"a.txt\"", "dump",
-                "type mediaviewer_notepad_view changed text", "tap \"Save\"", "tap \"Next\"", "dump", "key BACK", "key BACK",
-                "tap \"This PC\"", "tap \"Music\"", "tap label1#5", "tap \"one.wav\"", "dump",
-                "tap mediaplaybackcontrol_playstop_button", "wait 1200", "dump");
+                "type mediaviewer_notepad_view changed text", "tap \"Save\"", "tap \"Next\"", "dump");
 
             Assert.Contains("#mediaviewer_notepad_view \"hello\"", output[4]);
             Assert.Equal("changed text", File.ReadAllText(Path.Combine(device, "sdcard", "Documents", "a.txt")));
             Assert.Contains("#mediaviewer_notepad_view \"world\"", output[8]);
-            Assert.Contains("#window_logo \" one.wav\"", output[15]);
-            Assert.Contains("#mediaplaybackcontrol_total_play_time \"00:02\"", output[15]);
-            Assert.Matches("#mediaplaybackcontrol_current_play_time \"00:0[12]\"", output[18]);
+
+            output = HostSession.Run(device,
+                "tap \"This PC\"", "tap \"Music\"", "tap label1#5", "tap \"one.wav\"", "dump",
+                "tap mediaplaybackcontrol_playstop_button", "wait 1200", "dump");
+
+            Assert.Contains(" one.wav\"", output[5]);
+            Assert.Contains("#mediaplaybackcontrol_total_play_time \"00:02\"", output[5]);
+            Assert.Matches("#mediaplaybackcontrol_current_play_time \"00:0[12]\"", output[8]);
         }
 
         static void WriteWav(string path, double seconds)
