@@ -1,6 +1,6 @@
 // Stand-in of AndroidX: AndroidX.ViewPager2.Widget.ViewPager2. It keeps its RecyclerView adapter and
 // current item, creates and binds the view holder of the current page only (its view is the one
-// child shown), turns a swipe into the next or previous page while user input is enabled, and tells
+// child shown; the last two pages left stay cached unrecycled, as in RecyclerView's view cache), turns a swipe into the next or previous page while user input is enabled, and tells
 // the registered callbacks when the page changes or scrolls. Nothing is drawn.
 using System;
 using System.Collections.Generic;
@@ -25,6 +25,9 @@ namespace AndroidX.ViewPager2.Widget
         AndroidX.RecyclerView.Widget.RecyclerView.Adapter adapter;
         AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder page;
         int pagePosition = -1;
+        // Pages left lately, not yet recycled (RecyclerView keeps two such views by default).
+        readonly List<(int Position, AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder Holder)> cache = new List<(int, AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder)>();
+        const int CacheSize = 2;
         int currentItem;
         bool populatePosted;
         // Whether the callbacks were told of the first page of the current adapter (Android tells it on the
@@ -198,7 +201,28 @@ namespace AndroidX.ViewPager2.Widget
             currentItem = Math.Clamp(currentItem, 0, adapter.ItemCount - 1);
             if (page != null && pagePosition == currentItem)
                 return;
-            RemovePage();
+            if (page != null)
+            {
+                this.RemoveView(page.ItemView);
+                cache.Add((pagePosition, page));
+                page = null;
+                pagePosition = -1;
+            }
+            int cached = cache.FindIndex(c => c.Position == currentItem);
+            if (cached >= 0)
+            {
+                page = cache[cached].Holder;
+                pagePosition = currentItem;
+                cache.RemoveAt(cached);
+                this.AddView(page.ItemView);
+                return;
+            }
+            while (cache.Count > CacheSize)
+            {
+                var oldest = cache[0].Holder;
+                cache.RemoveAt(0);
+                adapter.OnViewRecycled(oldest);
+            }
             int viewType = adapter.GetItemViewType(currentItem);
             var holder = adapter.OnCreateViewHolder(this, viewType);
             holder.ItemViewType = viewType;
@@ -210,6 +234,10 @@ namespace AndroidX.ViewPager2.Widget
 
         void RemovePage()
         {
+            var cachedHolders = cache.ToArray();
+            cache.Clear();
+            foreach (var (_, holder) in cachedHolders)
+                adapter?.OnViewRecycled(holder);
             if (page == null)
                 return;
             var old = page;
@@ -224,6 +252,7 @@ namespace AndroidX.ViewPager2.Widget
             if (disposing)
             {
                 callbacks.Clear();
+                cache.Clear();
                 page = null;
                 adapter = null;
             }

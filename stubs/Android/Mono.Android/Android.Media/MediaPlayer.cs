@@ -49,7 +49,7 @@ namespace Android.Media
 
         public void SetOnCompletionListener(IOnCompletionListener listener) => completionListener = listener;
 
-        void SetDataSource(string path)
+        internal void SetDataSource(string path)
         {
             if (state != State.Idle)
                 throw new InvalidOperationException("setDataSource called in state " + state);

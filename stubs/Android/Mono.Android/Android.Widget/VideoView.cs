@@ -1,5 +1,6 @@
-// Stand-in of Mono.Android: Android.Widget.VideoView. Nothing plays here: it keeps the file, the playing state and
-// the controller; StopPlayback ends it.
+// Stand-in of Mono.Android: Android.Widget.VideoView. Nothing is shown: it keeps the file and the controller and
+// plays through the MediaPlayer stand-in's clock (duration from the file size), so the completion listener is told
+// when the video ends; StopPlayback ends it.
 using System;
 using Android.Content;
 using Android.Util;
@@ -36,14 +37,48 @@ namespace Android.Widget
 
         public virtual void SetMediaController(MediaController controller) => MediaController = controller;
 
-        public virtual void SetOnCompletionListener(Android.Media.MediaPlayer.IOnCompletionListener l) => onCompletion = l;
+        public virtual void SetOnCompletionListener(Android.Media.MediaPlayer.IOnCompletionListener l)
+        {
+            onCompletion = l;
+            player?.SetOnCompletionListener(l);
+        }
 
-        public virtual bool IsPlaying { get; private set; }
+        Android.Media.MediaPlayer player;
 
-        public virtual void Start() => IsPlaying = VideoPath != null;
+        public virtual bool IsPlaying => player != null && player.IsPlaying;
 
-        public virtual void Pause() => IsPlaying = false;
+        public virtual void Start()
+        {
+            if (VideoPath == null)
+                return;
+            if (player == null)
+            {
+                var created = new Android.Media.MediaPlayer();
+                created.SetDataSource(VideoPath.StartsWith("content:") ? new Android.Content.ContentResolver(Context).FileOf(Android.Net.Uri.Parse(VideoPath)) ?? VideoPath : VideoPath);
+                try
+                {
+                    created.Prepare();
+                }
+                catch (System.IO.IOException)
+                {
+                    return;
+                }
+                created.SetOnCompletionListener(onCompletion);
+                player = created;
+            }
+            player.Start();
+        }
 
-        public virtual void StopPlayback() => IsPlaying = false;
+        public virtual void Pause()
+        {
+            if (IsPlaying)
+                player.Pause();
+        }
+
+        public virtual void StopPlayback()
+        {
+            player?.Release();
+            player = null;
+        }
     }
 }

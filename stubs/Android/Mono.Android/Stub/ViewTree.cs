@@ -94,7 +94,7 @@ namespace Android.Stub
 
         // ---------------------------------------------------------------- printing
 
-        /// <summary>One line per visible view, indented two spaces per depth: type, #idName, "text", [checked],
+        /// <summary>One line per visible view, indented two spaces per depth: type, #idName, "text", [selection a-b], [playing], [checked],
         /// [disabled], [selected].</summary>
         public static string Dump(View root)
         {
@@ -138,6 +138,10 @@ namespace Android.Stub
             string text = TextOf(view);
             if (text != null)
                 sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+            if (view is EditText edit && edit.SelectionEnd > edit.SelectionStart)
+                sb.Append(" [selection ").Append(edit.SelectionStart).Append('-').Append(edit.SelectionEnd).Append(']');
+            if (view is VideoView video && video.IsPlaying)
+                sb.Append(" [playing]");
             if (view is CompoundButton button && button.Checked)
                 sb.Append(" [checked]");
             if (view is ProgressBar bar)
