@@ -120,7 +120,13 @@ namespace LauncherHost
                     break;
                 case "swipe":
                     var (dx, dy) = words[1] switch { "left" => (-600f, 0f), "right" => (600f, 0f), "up" => (0f, -600f), _ => (0f, 600f) };
-                    MainThread.Run(() => ViewTree.Swipe(ActivityThread.ContentView, dx, dy));
+                    if (words.Count > 2)
+                    {
+                        View dragged = FindTarget(words, 2);
+                        MainThread.Run(() => ViewTree.DragAcross(dragged, dx, dy));
+                    }
+                    else
+                        MainThread.Run(() => ViewTree.Swipe(ActivityThread.ContentView, dx, dy));
                     break;
                 case "key":
                     string[] parts = words[1].Split('+');

@@ -301,6 +301,28 @@ namespace Android.Stub
             view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down + 20 * (steps + 1), MotionEventActions.Up, x + dx, y + dy, location[0] + x + dx, location[1] + y + dy));
         }
 
+        /// <summary>A finger drag across this view by (dx, dy) pixels: the down goes to the view, or to the nearest
+        /// ancestor that takes the touch (as a tap's does); that view gets the moves and the up.</summary>
+        public static void DragAcross(View view, float dx, float dy, int steps = 5)
+        {
+            long down = Environment.TickCount64;
+            View taker = null;
+            for (View v = view; v != null && taker == null; v = v.Parent as View)
+                if (v.DispatchTouchEventToSelf(EventAt(v, down, down, MotionEventActions.Down)))
+                    taker = v;
+            if (taker == null)
+                return;
+            var location = new int[2];
+            ScreenLocation(taker, location);
+            float x = taker.Width / 2f, y = taker.Height / 2f;
+            for (int i = 1; i <= steps; i++)
+            {
+                float mx = x + dx * i / steps, my = y + dy * i / steps;
+                taker.DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + 20 * i, MotionEventActions.Move, mx, my, location[0] + mx, location[1] + my));
+            }
+            taker.DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + 20 * (steps + 1), MotionEventActions.Up, x + dx, y + dy, location[0] + x + dx, location[1] + y + dy));
+        }
+
         /// <summary>Typing into the view: an EditText/TextView gets the text (TextChanged), a SearchView its query;
         /// the view takes the focus first.</summary>
         public static void Type(View view, string text)
