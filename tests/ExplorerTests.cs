@@ -33,20 +33,24 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         static string Settings(string device) => File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json")).Replace("\\u0022", "\"");
 
         [Fact]
-        public void J44_WindowMinimisesToItsPegMaximisesIsReusedAndBackClosesIt()
+        public void J44_WindowMinimisesToItsPegSnapsMovesIsReusedAndBackClosesIt()
         {
             string device = NewDevice(("Documents/a.txt", "a"));
             var output = HostSession.Run(device,
-                "tap \"This PC\"", "tap minimize_button", "dump", "tap windowPegIcon", "tap expand_compress_button",
+                "tap \"This PC\"", "tap minimize_button", "dump", "tap windowPegIcon",
+                "tap options_button", "menu \"Align\"", "tap iconTextViewId4#4",
                 "tap \"This PC\"", "dump", "key BACK", "dump");
 
             Assert.DoesNotContain("WindowsViewLayout", output[3]);
             Assert.Contains("WindowPegControl", output[3]);
-            Assert.Single(Regex.Matches(output[7], "WindowsViewLayout"));
-            Assert.Contains(" This PC\"", output[7]);
-            Assert.Contains("\"FolderView\":{\"windowLocation\":12", Settings(device));
-            Assert.DoesNotContain("WindowsViewLayout", output[9]);
-            Assert.DoesNotContain("WindowPegControl", output[9]);
+            Assert.Single(Regex.Matches(output[9], "WindowsViewLayout"));
+            Assert.Contains(" This PC\"", output[9]);
+            Assert.Contains("\"FolderView\":{\"windowLocation\":2,", Settings(device));
+            Assert.DoesNotContain("WindowsViewLayout", output[11]);
+            Assert.DoesNotContain("WindowPegControl", output[11]);
+
+            HostSession.Run(device, "tap \"This PC\"", "swipe down native_header_bar");
+            Assert.Matches("\"FolderView\":{\"windowLocation\":0,\"x1\":\\d+,\"x2\":\\d+,\"y1\":[1-9]", Settings(device));
         }
 
         [Fact]
@@ -110,18 +114,25 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J47_ViewerSavesEditedTextShowsImagesAndPlaysAudio()
+        public void J47_ViewerFindsSavesOnLeaveDeletesAndPlaysAudioAndVideo()
         {
-            string device = NewDevice(("Documents/a.txt", "hello"), ("Documents/b.txt", "world"));
+            string device = NewDevice(("Documents/a.txt", "hello world hello"), ("Documents/b.txt", "world"), ("Documents/c.pdf", "%PDF"),
+                ("Movies/clip.mp4", new string('v', 64000)));
+            string docs = Path.Combine(device, "sdcard", "Documents");
             WriteWav(Path.Combine(device, "sdcard", "Music", "one.wav"), 2.5);
             WriteWav(Path.Combine(device, "sdcard", "Music", "two.wav"), 2.5);
             var output = HostSession.Run(device,
-                "tap \"This PC\"", "tap \"Documents\"", "tap \"a.txt\"", "dump",
-                "type mediaviewer_notepad_view changed text", "tap \"Save\"", "tap \"Next\"", "dump");
+                "tap \"This PC\"", "tap \"Documents\"", "tap \"a.txt\"",
+                "tap \"Type here to search\"", "type EditTextSearch world", "tap OkButton", "dump",
+                "type mediaviewer_notepad_view changed text", "tap \"Next\"", "tap ok_button", "dump",
+                "tap \"Next\"", "dump", "tap \"Delete\"", "tap ok_button");
 
-            Assert.Contains("#mediaviewer_notepad_view \"hello\"", output[4]);
-            Assert.Equal("changed text", File.ReadAllText(Path.Combine(device, "sdcard", "Documents", "a.txt")));
-            Assert.Contains("#mediaviewer_notepad_view \"world\"", output[8]);
+            Assert.Contains("#mediaviewer_notepad_view \"hello world hello\" [selection 6-11]", output[7]);
+            Assert.Single(Regex.Matches(output[9], "dialog: ConfirmationDialog"));
+            Assert.Equal("changed text", File.ReadAllText(Path.Combine(docs, "a.txt")));
+            Assert.Contains("#mediaviewer_notepad_view \"world\"", output[11]);
+            Assert.Contains("MediaViewNotSupportedPage", output[13]);
+            Assert.False(File.Exists(Path.Combine(docs, "c.pdf")));
 
             output = HostSession.Run(device,
                 "tap \"This PC\"", "tap \"Music\"", "tap label1#5", "tap \"one.wav\"", "dump",
@@ -130,6 +141,14 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains(" one.wav\"", output[5]);
             Assert.Contains("#mediaplaybackcontrol_total_play_time \"00:02\"", output[5]);
             Assert.Matches("#mediaplaybackcontrol_current_play_time \"00:0[12]\"", output[8]);
+
+            output = HostSession.Run(device,
+                "tap \"This PC\"", "tap \"Videos\"", "tap label1#5", "tap \"clip.mp4\"", "dump", "tap \"Full screen\"", "dump", "key BACK", "dump");
+
+            Assert.Contains("VideoView #MediaViewerVideoView [playing]", output[5]);
+            Assert.DoesNotContain("windowsTaskBarHorizontal", output[7]);
+            Assert.Contains("exitFullscreenButton", output[7]);
+            Assert.Contains("windowsTaskBarHorizontal", output[9]);
         }
 
         static void WriteWav(string path, double seconds)
