@@ -54,22 +54,28 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J45_BrowsesFoldersWithBackForwardUpAndPicturesThroughTheMediaStore()
+        public void J45_BrowsesWithHistoryBreadcrumbSortSelectionViewStylesAndTheMediaStore()
         {
-            string device = NewDevice(("Documents/a.txt", "a"), ("Documents/b.txt", "b"), ("Documents/Sub/c.txt", "c"),
+            string device = NewDevice(("Documents/a.txt", "aaaa"), ("Documents/b.txt", "b"), ("Documents/Sub/c.txt", "c"),
                 ("Pictures/p1.png", "png"), ("Pictures/p2.png", "png"));
             var output = HostSession.Run(device,
                 "tap \"This PC\"", "dump", "tap \"Documents\"", "dump", "tap \"Sub\"", "dump", "tap \"Back\"", "dump",
-                "tap \"Forward\"", "tap \"Up\"", "dump", "tap \"Up\"", "tap \"Up\"", "tap \"Pictures\"", "tap label1#5", "dump");
+                "tap \"Forward\"", "tap \"Up\"", "dump", "tap filesheaderAsc", "tap selectalllink", "dump",
+                "tap \"Small icons\"", "menu \"Details\"", "dump", "tap \"Internal storage (C:)\"", "dump",
+                "tap \"Up\"", "tap \"Pictures\"", "tap label1#5", "dump");
 
             Assert.Contains("Documents", Items(output[2]));
             Assert.Equal(new[] { "Sub", "a.txt", "b.txt" }, Items(output[4]));
-            Assert.Contains("\"Internal storage (C:)\"", output[4]);
             Assert.Contains("\"3 items\"", output[4]);
             Assert.Equal(new[] { "c.txt" }, Items(output[6]));
             Assert.Equal(new[] { "Sub", "a.txt", "b.txt" }, Items(output[8]));
             Assert.Equal(new[] { "Sub", "a.txt", "b.txt" }, Items(output[11]));
-            Assert.Equal(new[] { "p1.png", "p2.png" }, Items(output[16]).OrderBy(x => x));
+            Assert.Equal(new[] { "Sub", "b.txt", "a.txt" }, Items(output[14]));
+            Assert.Contains("\"3 items | 3 selected\"", output[14]);
+            Assert.Contains("#sizeTextView \"4 Bytes\"", output[17]);
+            Assert.Contains("Pictures", Items(output[19]));
+            Assert.DoesNotContain("a.txt", Items(output[19]));
+            Assert.Equal(new[] { "p1.png", "p2.png" }, Items(output[23]).OrderBy(x => x));
         }
 
         [Fact]
