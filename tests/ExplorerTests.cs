@@ -110,12 +110,19 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
             output = HostSession.Run(device,
                 "tap \"This PC\"", "tap \"Documents\"", "longtap \"c.txt\"", "menu \"Delete\"", "tap cancel_button",
+                "longtap \"New file.txt\"", "menu \"Cut\"", "tap \"New folder\"", "tap \"Paste\"", "tap \"Up\"",
+                "longtap \"New folder\"", "menu \"Zip\"", "longtap \"New folder.zip\"", "menu \"Share\"",
+                "longtap \"New folder\"", "menu \"Delete\"", "tap ok_button", "longtap \"New folder.zip\"", "menu \"Unzip\"",
                 "longtap \"a.txt\"", "menu \"Delete\"", "tap ok_button", "tap \"Recycle bin\"", "dump",
                 "tap \"Empty recycle bin\"", "tap ok_button");
 
             Assert.True(File.Exists(Path.Combine(docs, "c.txt")));
+            Assert.False(File.Exists(Path.Combine(docs, "New file.txt")));
+            Assert.Contains("intent: android.intent.action.SEND_MULTIPLE " + Path.Combine(docs, "New folder.zip"), output[14]);
+            Assert.Equal("New Text File", File.ReadAllText(Path.Combine(docs, "New folder", "New file.txt")));
+            Assert.Equal("b", File.ReadAllText(Path.Combine(docs, "New folder", "c.txt")));
             Assert.False(File.Exists(Path.Combine(docs, "a.txt")));
-            Assert.Contains("a.txt", Items(output[10]));
+            Assert.Equal(new[] { "New folder", "a.txt" }, Items(output[24].Substring(output[24].LastIndexOf(" Recycle bin\""))).OrderBy(i => i, StringComparer.Ordinal));
             Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(device, "data", "Recycle Bin")));
         }
 
