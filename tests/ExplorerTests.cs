@@ -33,7 +33,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         static string Settings(string device) => File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json")).Replace("\\u0022", "\"");
 
         [Fact]
-        public void J44_WindowMinimisesToItsPegSnapsMovesIsReusedAndBackClosesIt()
+        public void J44_WindowMinimisesToItsPegSnapsMovesIsReusedBackClosesItAndShowDesktopMinimisesAll()
         {
             string device = NewDevice(("Documents/a.txt", "a"));
             var output = HostSession.Run(device,
@@ -49,7 +49,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.DoesNotContain("WindowsViewLayout", output[11]);
             Assert.DoesNotContain("WindowPegControl", output[11]);
 
-            HostSession.Run(device, "tap \"This PC\"", "swipe down native_header_bar");
+            output = HostSession.Run(device, "tap \"This PC\"", "swipe down native_header_bar", "tap \"Documents\"",
+                "longtap \"a.txt\"", "menu \"Create desktop shortcut\"", "longtap \"a.txt\" #2", "menu \"Find on desktop\"", "dump");
+            Assert.DoesNotContain("WindowsViewLayout", output[8]);
+            Assert.Contains("WindowPegControl", output[8]);
             Assert.Matches("\"FolderView\":{\"windowLocation\":0,\"x1\":\\d+,\"x2\":\\d+,\"y1\":[1-9]", Settings(device));
         }
 
