@@ -65,7 +65,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "tap \"This PC\"", "dump", "tap \"Documents\"", "dump", "tap \"Sub\"", "dump", "tap \"Back\"", "dump",
                 "tap \"Forward\"", "tap \"Up\"", "dump", "tap filesheaderAsc", "tap selectalllink", "dump",
                 "tap \"Small icons\"", "menu \"Details\"", "dump", "tap \"Internal storage (C:)\"", "dump",
-                "tap \"Up\"", "tap \"Pictures\"", "tap label1#5", "dump");
+                "tap \"Up\"", "tap \"Pictures\"", "tap label1#5", "dump", "tap \"Microsoft Office\"", "dump");
 
             Assert.Contains("Documents", Items(output[2]));
             Assert.Equal(new[] { "Sub", "a.txt", "b.txt" }, Items(output[4]));
@@ -79,6 +79,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("Pictures", Items(output[19]));
             Assert.DoesNotContain("a.txt", Items(output[19]));
             Assert.Equal(new[] { "p1.png", "p2.png" }, Items(output[23]).OrderBy(x => x));
+            Assert.Contains("Install Word", Items(output[25]));
         }
 
         [Fact]
