@@ -100,8 +100,16 @@ namespace Android.Content.PM
                         continue;
                     if (intent.Component != null && (app.Package != intent.Component.PackageName || app.Activity != intent.Component.ClassName))
                         continue;
+                    // A category other than LAUNCHER/DEFAULT (e.g. an icon pack's theme category) only matches apps that list it.
+                    if (intent.Categories?.Any(c => c != Intent.CategoryLauncher && c != Intent.CategoryDefault && !app.Categories.Contains(c)) == true)
+                        continue;
                     result.Add(new ResolveInfo { ActivityInfo = ActivityOf(app), IsDefault = true });
                 }
+            }
+            else
+            {
+                foreach (var app in Android.Stub.Apps.Installed.Where(a => a.Actions.Contains(intent.Action)))
+                    result.Add(new ResolveInfo { ActivityInfo = ActivityOf(app), IsDefault = true });
             }
             return result;
         }
@@ -152,14 +160,15 @@ namespace Android.Content.PM
             return PlaceholderIcon();
         }
 
+        /// <summary>A blank 48x48 bitmap icon: app icons are bitmaps (or adaptive icons) on a device.</summary>
         internal static Android.Graphics.Drawables.Drawable PlaceholderIcon() =>
-            Android.Stub.Instances.Create("Android.Graphics.Drawables.ColorDrawable", Android.Stub.ContextImpl.Instance) as Android.Graphics.Drawables.Drawable;
+            new Android.Graphics.Drawables.BitmapDrawable(null, Android.Graphics.Bitmap.CreateBitmap(48, 48, Android.Graphics.Bitmap.Config.Argb8888));
 
         public override Android.Content.Res.Resources GetResourcesForApplication(string packageName)
         {
             if (packageName != OwnPackage && Android.Stub.Apps.Find(packageName) == null)
                 throw new NameNotFoundException(packageName);
-            return Android.Stub.ContextImpl.Instance.Resources;
+            return (Android.Content.Res.Resources)Android.Stub.PackageResources.Of(packageName) ?? Android.Stub.ContextImpl.Instance.Resources;
         }
     }
 }
