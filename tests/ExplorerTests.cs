@@ -89,8 +89,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string docs = Path.Combine(device, "sdcard", "Documents");
             var output = HostSession.Run(device,
                 "tap \"This PC\"", "tap \"Documents\"",
-                "longtap \"b.txt\"", "menu \"Rename\"", "type editText1#6 c.txt", "key ENTER",
-                "longtap \"a.txt\"", "menu \"Rename\"", "type editText1#5 \"\"", "key ENTER",
+                "longtap \"b.txt\"", "menu \"Rename\"", "type editText1 c.txt", "key ENTER",
+                "longtap \"a.txt\"", "menu \"Rename\"", "type editText1 \"\"", "key ENTER",
                 "tap \"New\"", "menu \"Folder\"", "tap \"New\"", "menu \"Text document\"", "tap \"New\"", "menu \"Word document\"",
                 "tap \"New\"", "menu \"Spreadsheet\"", "tap \"New\"", "menu \"Presentation\"",
                 "longtap \"c.txt\"", "menu \"Copy\"", "tap \"New folder\"", "tap \"Paste\"", "tap \"Back\"",
