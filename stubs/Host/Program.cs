@@ -107,7 +107,7 @@ namespace LauncherHost
                     break;
                 case "longtap":
                     View pressed = FindTarget(words, 1);
-                    MainThread.Run(() => ViewTree.LongTap(pressed));
+                    Hold(pressed)(null);
                     break;
                 case "type":
                     View field = FindTarget(words, 1);
@@ -116,7 +116,7 @@ namespace LauncherHost
                     break;
                 case "drag":
                     View source = FindTarget(words, 1), target = FindTarget(words, 2);
-                    MainThread.Run(() => ViewTree.Drag(source, target));
+                    Hold(source)(target);
                     break;
                 case "swipe":
                     var (dx, dy) = words[1] switch { "left" => (-600f, 0f), "right" => (600f, 0f), "up" => (0f, -600f), _ => (0f, 600f) };
@@ -164,6 +164,16 @@ namespace LauncherHost
             }
             Settle();
             return true;
+        }
+
+        /// <summary>A finger held down on the view for a long press while the main thread runs on (the app's own
+        /// long-press timers fire); returns what lifts it (over a target view, or where it is).</summary>
+        static Action<View> Hold(View view)
+        {
+            var lift = MainThread.Run(() => ViewTree.PressDown(view, ViewTree.LongPressDuration));
+            Thread.Sleep(ViewTree.LongPressDuration);
+            MainThread.Idle();
+            return target => MainThread.Run(() => lift(target));
         }
 
         /// <summary>The view that a command names: an id name or a text, optionally with #N (ID#N or "Text" #N) for the N-th match.</summary>

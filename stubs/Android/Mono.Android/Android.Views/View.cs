@@ -574,7 +574,8 @@ namespace Android.Views
             }
         }
 
-        bool pressedForClick;
+        bool pressedForClick, longPressed;
+        long pressCount;
 
         public virtual bool DispatchTouchEvent(MotionEvent e) => DispatchTouchEventToSelf(e);
 
@@ -596,12 +597,20 @@ namespace Android.Views
             {
                 case MotionEventActions.Down:
                     pressedForClick = true;
+                    longPressed = false;
+                    long press = ++pressCount;
+                    // A finger still down after the long-press time makes a long press then, as on a device.
+                    Android.Stub.MainThread.Post(() =>
+                    {
+                        if (pressedForClick && press == pressCount && !longPressed && PerformLongClick())
+                            longPressed = true;
+                    }, LongPressTimeout);
                     break;
                 case MotionEventActions.Up:
                     if (pressedForClick)
                     {
                         pressedForClick = false;
-                        if (e.EventTime - e.DownTime >= LongPressTimeout && PerformLongClick())
+                        if (longPressed || (e.EventTime - e.DownTime >= LongPressTimeout && PerformLongClick()))
                             break;
                         PerformClick();
                     }

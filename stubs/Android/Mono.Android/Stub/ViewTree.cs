@@ -211,12 +211,18 @@ namespace Android.Stub
         /// <summary>A finger tap on the view: down and up go to the view, or to the nearest ancestor that takes the
         /// touch (touch listener or clickable); a list item that nothing takes clicks its list's item. True if a view
         /// took it.</summary>
-        public static bool Tap(View view) => Press(view, 50);
+        public static bool Tap(View view) => PressDown(view, 50)(null);
 
         /// <summary>A long press on the view (the up comes after the long-press time).</summary>
-        public static bool LongTap(View view) => Press(view, View.LongPressTimeout + 100);
+        public static bool LongTap(View view) => PressDown(view, LongPressDuration)(null);
 
-        static bool Press(View view, long duration)
+        /// <summary>How long a long press holds the finger down (ms).</summary>
+        public const int LongPressDuration = (int)View.LongPressTimeout + 100;
+
+        /// <summary>Puts a finger down on the view (see Tap) and returns what lifts it (over a target view when one
+        /// is given, see Lift), as if after duration ms; the host lets real time pass on the main thread in between,
+        /// so the app's own long-press timers run.</summary>
+        public static Func<View, bool> PressDown(View view, long duration)
         {
             long down = Environment.TickCount64;
             // The chain from the window's root down to the view; an ancestor that intercepts the down takes the touch.
@@ -236,17 +242,43 @@ namespace Android.Stub
             {
                 if (v.DispatchTouchEventToSelf(EventAt(v, down, down, MotionEventActions.Down)))
                 {
-                    v.DispatchTouchEventToSelf(EventAt(v, down, down + duration, MotionEventActions.Up));
-                    return true;
+                    View taker = v;
+                    return target => Lift(taker, view, down, duration, target);
                 }
                 if (v.Parent is AdapterView list && list.GetPositionForView(v) is int position && position != AdapterView.InvalidPosition)
                 {
                     if (duration > View.LongPressTimeout)
-                        return false;
-                    return list.PerformItemClick(v, position, list.GetItemIdAtPosition(position));
+                        return target => false;
+                    return target => list.PerformItemClick(v, position, list.GetItemIdAtPosition(position));
                 }
             }
-            return false;
+            return target => false;
+        }
+
+        /// <summary>Lifts the finger that went down on the view and that the taker took. With a target, the finger
+        /// first moves there (a few moves to the target's middle) and lifts over it. A drag that the press started
+        /// takes the rest of the touch: the taker gets a cancel, and the drag is dropped under the finger.</summary>
+        public static bool Lift(View taker, View view, long down, long duration, View target)
+        {
+            if (DragEvent.Current != null)
+            {
+                taker.DispatchTouchEventToSelf(EventAt(taker, down, down + duration, MotionEventActions.Cancel));
+                DragEvent.DropOn(target ?? view);
+                return true;
+            }
+            var end = EventAt(target ?? taker, down, down + duration, MotionEventActions.Up);
+            if (target != null)
+            {
+                var start = EventAt(taker, down, down + duration, MotionEventActions.Move);
+                for (int i = 1; i <= 5; i++)
+                {
+                    float rx = start.RawX + (end.RawX - start.RawX) * i / 5, ry = start.RawY + (end.RawY - start.RawY) * i / 5;
+                    taker.DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + duration + i * 20, MotionEventActions.Move, rx - start.RawX + start.GetX(), ry - start.RawY + start.GetY(), rx, ry));
+                }
+                end = MotionEvent.ObtainAt(down, down + duration + 120, MotionEventActions.Up, end.RawX - start.RawX + start.GetX(), end.RawY - start.RawY + start.GetY(), end.RawX, end.RawY);
+            }
+            taker.DispatchTouchEventToSelf(end);
+            return true;
         }
 
         /// <summary>A touch event at the middle of the view, with its screen position.</summary>
