@@ -256,7 +256,7 @@ namespace Android.Stub
         }
 
         /// <summary>Lifts the finger that went down on the view and that the taker took. With a target, the finger
-        /// first moves there (a few moves to the target's middle) and lifts over it. A drag that the press started
+        /// first moves there (from where it is, in a few moves, to the target's middle) and lifts over it. A drag that the press started
         /// takes the rest of the touch: the taker gets a cancel, and the drag is dropped under the finger.</summary>
         public static bool Lift(View taker, View view, long down, long duration, View target)
         {
@@ -270,7 +270,7 @@ namespace Android.Stub
             if (target != null)
             {
                 var start = EventAt(taker, down, down + duration, MotionEventActions.Move);
-                for (int i = 1; i <= 5; i++)
+                for (int i = 0; i <= 5; i++)
                 {
                     float rx = start.RawX + (end.RawX - start.RawX) * i / 5, ry = start.RawY + (end.RawY - start.RawY) * i / 5;
                     taker.DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + duration + i * 20, MotionEventActions.Move, rx - start.RawX + start.GetX(), ry - start.RawY + start.GetY(), rx, ry));

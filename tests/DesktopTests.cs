@@ -1,0 +1,120 @@
+using System.Text.Json.Nodes;
+
+namespace Com.TalmeRex.Launcher.WinX.Tests
+{
+    // J14-J24: the desktop, from the launcher's start in the host.
+    public class DesktopTests
+    {
+        static string Prefs(string device) => Path.Combine(device, "data", "shared_prefs", "MainActivity.json");
+
+        /// <summary>The saved desktop entries (desktopApps), by label.</summary>
+        static Dictionary<string, JsonNode> Desktop(string device) =>
+            JsonNode.Parse(File.ReadAllText(Prefs(device)))["desktopApps"].AsArray()
+                .Select(e => JsonNode.Parse(e.GetValue<string>())).GroupBy(e => (string)e["label"]).ToDictionary(g => g.Key, g => g.Last());
+
+        static readonly string[] AddMailAndCamera =
+        {
+            "wait 1000", "tap WindowsFontIconButton", "longtap \"Mail\"", "menu \"Add to desktop\"",
+            "longtap \"Camera\"", "menu \"Add to desktop\"", "key BACK",
+        };
+
+        [Fact]
+        public void LongPressOnTheDesktopShowsItsMenuWhoseNewFolderAddsAFolder()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+
+            var output = HostSession.Run(device, "longtap pagerdesktop", "menu \"New folder\"", "dump");
+
+            Assert.Contains("dialog: popup window:", output[1]);
+            Assert.Contains("Change background", output[1]);
+            // No activity picker and no widget picker on this device: their items are hidden.
+            Assert.DoesNotContain("Add shortcut", output[1]);
+            Assert.Contains("#label1 \"New folder\"", output[3]);
+            var folder = Desktop(device)["New folder"];
+            Assert.Equal(2, (int)folder["type"]);
+            Assert.True(Guid.TryParse((string)folder["packageName"], out _));
+        }
+
+        [Fact]
+        public void AppsDraggedOntoAFolderMoveIntoItAndTheFolderOpensInAWindow()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
+
+            var output = HostSession.Run(device, AddMailAndCamera.Concat(new[]
+            {
+                "longtap pagerdesktop", "menu \"New folder\"",
+                "drag \"Mail\" \"New folder\"", "drag \"Camera\" \"New folder\"", "dump",
+                "tap \"New folder\"", "dump",
+            }).ToArray());
+
+            var desktop = Desktop(device);
+            string folderId = (string)desktop["New folder"]["packageName"];
+            Assert.Equal(folderId, (string)desktop["Mail"]["parentId"]);
+            Assert.Equal(folderId, (string)desktop["Camera"]["parentId"]);
+            Assert.Null((string)desktop["New folder"]["parentId"]);
+            Assert.DoesNotContain("\"Mail\"", output[12].Split("WindowsTaskBar")[0]);
+            string window = output[14].Split("#window_logo")[1].Split("WindowsTaskBar")[0];
+            Assert.Contains("\"Mail\"", window);
+            Assert.Contains("\"Camera\"", window);
+        }
+
+        [Fact]
+        public void AFolderIsLockedWithTheDeviceCredentialAndOpensOnlyAfterIt()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            Assert.Contains("toast: The screen lock is off.", HostSession.Run(device, "wait 1000", "longtap \"Welcome\"", "menu \"Add folder security\"")[3]);
+            Assert.False((bool)Desktop(device)["Welcome"]["IsSecure"]);
+
+            File.WriteAllText(Path.Combine(device, "device.json"), "{\"keyguardSecure\":true}");
+            var output = HostSession.Run(device, "wait 1000", "longtap \"Welcome\"", "menu \"Add folder security\"", "result OK", "longtap \"Welcome\"");
+            Assert.Contains("intent: android.app.action.CONFIRM_DEVICE_CREDENTIAL", output[3]);
+            Assert.Contains("Remove folder security", output[5]);
+            Assert.True((bool)Desktop(device)["Welcome"]["IsSecure"]);
+
+            // A new start has no recent authentication: opening asks again; cancelled, the folder stays shut.
+            output = HostSession.Run(device, "tap \"Welcome\"", "result CANCELED", "dump", "tap \"Welcome\"", "result OK", "dump");
+            Assert.Contains("intent: android.app.action.CONFIRM_DEVICE_CREDENTIAL", output[1]);
+            Assert.DoesNotContain("\"Introduction\"", output[3]);
+            Assert.Contains("\"Introduction\"", output[6]);
+        }
+
+        [Fact]
+        public void IconsMoveToTheNextPageAndAreRemovedAndAFrozenLayoutBlocksBoth()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
+
+            var output = HostSession.Run(device, AddMailAndCamera.Concat(new[]
+            {
+                "longtap \"Mail\"", "menu \"Move to next desktop\"", "wait 1000",
+                "longtap \"Camera\"", "menu \"Remove from desktop\"", "dump",
+            }).ToArray());
+
+            var desktop = Desktop(device);
+            Assert.Equal(1, (int)desktop["Mail"]["desktopId"]);
+            Assert.False(desktop.ContainsKey("Camera"));
+            Assert.Equal(2, output[13].Split("#pagerdotindicator")[1].Split("WindowsTaskBar")[0].Split("ImageView").Length - 1);
+
+            // Freeze layout: the move back and a new folder are refused with a toast; nothing changes.
+            var prefs = JsonNode.Parse(File.ReadAllText(Prefs(device)));
+            prefs["settings"] = "{\"freezeLayout\":true}";
+            File.WriteAllText(Prefs(device), prefs.ToJsonString());
+            output = HostSession.Run(device, "wait 1000", "longtap \"Mail\"", "menu \"Move to previous desktop\"", "longtap pagerdesktop", "menu \"New folder\"");
+            Assert.Contains("toast:", output[3]);
+            Assert.Contains("toast:", output[5]);
+            desktop = Desktop(device);
+            Assert.Equal(1, (int)desktop["Mail"]["desktopId"]);
+            Assert.False(desktop.ContainsKey("New folder"));
+        }
+
+        [Fact]
+        public void TappingIconsLaunchesTheAppOrOpensTheLink()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
+
+            var output = HostSession.Run(device, AddMailAndCamera.Concat(new[] { "tap \"Camera\"", "tap \"Welcome\"", "tap \"Introduction\"" }).ToArray());
+
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[8]);
+            Assert.Contains("intent: android.intent.action.VIEW https://youtu.be/DxV63Qr2zio", output[10]);
+        }
+    }
+}
