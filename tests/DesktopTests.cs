@@ -116,5 +116,18 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[8]);
             Assert.Contains("intent: android.intent.action.VIEW https://youtu.be/DxV63Qr2zio", output[10]);
         }
+
+        [Fact]
+        public void ChangeBackgroundOpensPersonalizeWhereASolidColourSetsTheWallpaperAndIsSaved()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+
+            var output = HostSession.Run(device, "wait 1000", "longtap pagerdesktop", "menu \"Change background\"", "tap \"Background\"", "tap radioColor");
+
+            Assert.DoesNotContain("error", output[4]);
+            Assert.Contains("intent: set wallpaper bitmap", output[5]);
+            var settings = JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(Prefs(device)))["settings"]);
+            Assert.Equal(2, (int)settings["backgroundType"]);
+        }
     }
 }
