@@ -10,7 +10,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         /// <summary>The saved desktop entries (desktopApps), by label.</summary>
         static Dictionary<string, JsonNode> Desktop(string device) =>
             JsonNode.Parse(File.ReadAllText(Prefs(device)))["desktopApps"].AsArray()
-                .Select(e => JsonNode.Parse(e.GetValue<string>())).GroupBy(e => (string)e["label"]).ToDictionary(g => g.Key, g => g.Last());
+                .Select(e => JsonNode.Parse(e.GetValue<string>())).GroupBy(e => (string)e["label"] ?? (string)e["packageName"]).ToDictionary(g => g.Key, g => g.Last());
 
         static readonly string[] AddMailAndCamera =
         {
@@ -128,6 +128,26 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("intent: set wallpaper bitmap", output[5]);
             var settings = JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(Prefs(device)))["settings"]);
             Assert.Equal(2, (int)settings["backgroundType"]);
+        }
+
+        [Fact]
+        public void AWidgetPickedFromTheDevicesProvidersIsBoundConfiguredAndPlaced()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            File.WriteAllText(Path.Combine(device, "device.json"), "{\"widgets\":[" +
+                "{\"package\":\"com.example.clock\",\"class\":\"com.example.clock.ClockWidget\",\"label\":\"Clock\",\"minWidth\":110,\"minHeight\":40}," +
+                "{\"package\":\"com.example.mail\",\"class\":\"com.example.mail.InboxWidget\",\"label\":\"Inbox\",\"minWidth\":250,\"minHeight\":110,\"configure\":\"com.example.mail.InboxConfig\",\"bindAllowed\":true}]}");
+
+            var output = HostSession.Run(device, "wait 1000", "longtap pagerdesktop", "menu \"Add widget\"", "dump", "tap \"Clock\"", "result OK",
+                "longtap pagerdesktop", "menu \"Add widget\"", "tap \"Inbox\"", "result CANCELED", "dump");
+
+            Assert.Contains("#label \"Inbox\"", output[4]);
+            Assert.Contains("intent: android.appwidget.action.APPWIDGET_BIND", output[5]);
+            Assert.Contains("intent: android.appwidget.action.APPWIDGET_CONFIGURE com.example.mail/.InboxConfig", output[9]);
+            // The bound clock is placed; the inbox whose configuration was cancelled is not.
+            Assert.Single(output[11].Split('\n'), l => l.Contains("LauncherAppWidgetHostView"));
+            var widgets = Desktop(device).Values.Where(e => (int)e["type"] == 1).ToList();
+            Assert.Equal("com.example.clock", ((string)Assert.Single(widgets)["packageName"]).Split('#')[1]);
         }
     }
 }

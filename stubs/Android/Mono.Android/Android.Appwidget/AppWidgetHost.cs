@@ -76,7 +76,9 @@ namespace Android.Appwidget
             var info = AppWidgetManager.GetInstance(context).GetAppWidgetInfo(appWidgetId);
             if (info?.Configure == null)
                 throw new InvalidOperationException("Widget " + appWidgetId + " has no configuration activity");
-            Stub.Device.Send("intent", AppWidgetManager.ActionAppwidgetConfigure + " " + info.PackageName + " appWidgetId=" + appWidgetId + " requestCode=" + requestCode);
+            var intent = new Android.Content.Intent(AppWidgetManager.ActionAppwidgetConfigure).SetComponent(info.Configure);
+            intent.PutExtra(AppWidgetManager.ExtraAppwidgetId, appWidgetId);
+            Stub.ActivityThread.StartActivityFromApp(intent, requestCode, activity);
         }
     }
 }

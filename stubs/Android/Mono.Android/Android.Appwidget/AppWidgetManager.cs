@@ -44,7 +44,7 @@ namespace Android.Appwidget
         public bool BindAppWidgetIdIfAllowed(int appWidgetId, Android.OS.UserHandle user, Android.Content.ComponentName provider, Android.OS.Bundle options)
         {
             var info = InstalledProviders.FirstOrDefault(p => p.Matches(provider));
-            if (info == null || !info.BindAllowed)
+            if (info == null || !(info.BindAllowed || Consented.Contains(info.PackageName)))
                 return false;
             lock (Bound)
             {
@@ -55,13 +55,17 @@ namespace Android.Appwidget
             return true;
         }
 
-        /// <summary>Binds an allocated id as the system does after the user allowed it (ACTION_APPWIDGET_BIND answered OK);
-        /// for the host and tests.</summary>
+        /// <summary>Providers the user allowed the launcher to bind (ACTION_APPWIDGET_BIND answered OK): later binds pass.</summary>
+        static readonly HashSet<string> Consented = new HashSet<string>();
+
+        /// <summary>Binds an allocated id as the system does after the user allowed it (ACTION_APPWIDGET_BIND answered OK),
+        /// and lets the launcher bind that provider from then on; for the host and tests.</summary>
         public bool BindAfterUserConsent(int appWidgetId, string providerPackage)
         {
             var info = InstalledProviders.FirstOrDefault(p => p.PackageName == providerPackage);
             if (info == null)
                 return false;
+            Consented.Add(providerPackage);
             lock (Bound)
             {
                 if (!AppWidgetHost.Allocated.Contains(appWidgetId))

@@ -80,7 +80,8 @@ namespace Android.Content.PM
             ProcessName = OwnPackage,
         };
 
-        /// <summary>MAIN/LAUNCHER: one ResolveInfo per app of apps.json; MAIN/HOME: this launcher. An intent's package narrows the list.</summary>
+        /// <summary>MAIN/LAUNCHER: one ResolveInfo per app of apps.json; MAIN/HOME: this launcher; PICK_ACTIVITY and
+        /// APPWIDGET_PICK: the system's picker. An intent's package narrows the list.</summary>
         public override IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
         {
             var result = new List<ResolveInfo>();
@@ -90,6 +91,12 @@ namespace Android.Content.PM
             {
                 foreach (var name in Android.Stub.AppManifest.ActivitiesWith(Intent.ActionMain, Intent.CategoryHome))
                     result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = name, PackageName = OwnPackage, ApplicationInfo = OwnInfo() } });
+                return result;
+            }
+            // The system's own pickers (activity picker, widget picker) are always there.
+            if (intent.Component == null && (intent.Action == Intent.ActionPickActivity || intent.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetPick))
+            {
+                result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "com.android.settings.ActivityPicker", PackageName = "com.android.settings" }, IsDefault = true });
                 return result;
             }
             if (intent.Action == Intent.ActionMain || intent.Component != null || intent.Package != null)

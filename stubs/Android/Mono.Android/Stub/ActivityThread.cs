@@ -142,17 +142,25 @@ namespace Android.Stub
                 activity.PendingRequestIntent = null;
                 if (code == Android.App.Result.Ok)
                     SystemAnswered(request);
+                // The widget screens (bind, configure) answer with the widget's id, as they must.
+                if (data == null && (request?.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetBind || request?.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetConfigure))
+                    data = new Intent().PutExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetId, request.GetIntExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetId, -1));
                 activity.PerformActivityResult(requestCode, code, data);
             });
         }
 
-        /// <summary>What the system keeps when the user agrees on its screen: a confirmed credential, an enabled device admin.</summary>
+        /// <summary>What the system keeps when the user agrees on its screen: a confirmed credential, an enabled device admin,
+        /// a widget bound to its provider.</summary>
         static void SystemAnswered(Intent request)
         {
             switch (request?.Action)
             {
                 case "android.app.action.CONFIRM_DEVICE_CREDENTIAL":
                     Javax.Crypto.Cipher.LastAuthenticated = DateTime.UtcNow;
+                    break;
+                case Android.Appwidget.AppWidgetManager.ActionAppwidgetBind:
+                    if (request.GetParcelableExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetProvider) is ComponentName provider)
+                        Android.Appwidget.AppWidgetManager.GetInstance(null).BindAfterUserConsent(request.GetIntExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetId, -1), provider.PackageName);
                     break;
                 case Android.App.Admin.DevicePolicyManager.ActionAddDeviceAdmin:
                     if (request.GetParcelableExtra(Android.App.Admin.DevicePolicyManager.ExtraDeviceAdmin) is ComponentName admin)
