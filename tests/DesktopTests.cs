@@ -23,13 +23,20 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
 
-            var output = HostSession.Run(device, "longtap pagerdesktop", "menu \"New folder\"", "dump");
+            // A long press within a second of a page scroll (the start shows the first page) is no long press.
+            var output = HostSession.Run(device, "wait 1000", "longtap pagerdesktop", "menu \"New folder\"", "dump",
+                "wait 1000", "longtap pagerdesktop", "menu \"Hide taskbar\"", "wait 1000", "longtap pagerdesktop");
 
-            Assert.Contains("dialog: popup window:", output[1]);
-            Assert.Contains("Change background", output[1]);
-            // No activity picker and no widget picker on this device: their items are hidden.
-            Assert.DoesNotContain("Add shortcut", output[1]);
-            Assert.Contains("#label1 \"New folder\"", output[3]);
+            Assert.Contains("dialog: popup window:", output[2]);
+            Assert.Contains("Change background", output[2]);
+            Assert.Contains("Add widget", output[2]);
+            // Nothing cut: no paste. The taskbar shows: it can be hidden, and then shown again.
+            Assert.DoesNotContain("Paste", output[2]);
+            Assert.DoesNotContain("Show taskbar", output[2]);
+            Assert.Contains("#label1 \"New folder\"", output[4]);
+            Assert.Contains("toast:", output[7]);
+            Assert.Contains("Show taskbar", output[9]);
+            Assert.DoesNotContain("Hide taskbar", output[9]);
             var folder = Desktop(device)["New folder"];
             Assert.Equal(2, (int)folder["type"]);
             Assert.True(Guid.TryParse((string)folder["packageName"], out _));
@@ -148,6 +155,23 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Single(output[11].Split('\n'), l => l.Contains("LauncherAppWidgetHostView"));
             var widgets = Desktop(device).Values.Where(e => (int)e["type"] == 1).ToList();
             Assert.Equal("com.example.clock", ((string)Assert.Single(widgets)["packageName"]).Split('#')[1]);
+        }
+
+        [Fact]
+        public void AShortcutPickedThroughTheActivityPickerIsPlacedAndLaunches()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            File.WriteAllText(Path.Combine(device, "apps.json"), File.ReadAllText(Path.Combine(device, "apps.json"))
+                .Replace("\"label\":\"Mail\"", "\"label\":\"Mail\",\"shortcuts\":[{\"id\":\"compose\",\"label\":\"Compose\"}]"));
+
+            var output = HostSession.Run(device, "wait 1000", "longtap pagerdesktop", "menu \"Add shortcut\"", "result OK com.example.mail", "result OK",
+                "longtap pagerdesktop", "menu \"Add shortcut\"", "result CANCELED", "tap \"Compose\"");
+
+            Assert.Contains("intent: android.intent.action.PICK_ACTIVITY", output[3]);
+            Assert.Contains("intent: android.intent.action.CREATE_SHORTCUT com.example.mail/.Main", output[4]);
+            Assert.Contains("toast:", output[8]);
+            Assert.Contains("intent: android.intent.action.MAIN com.example.mail/.Main extras={shortcut_id=compose}", output[9]);
+            Assert.Single(Desktop(device).Values, e => (int)e["type"] == 4 || (string)e["label"] == "Compose");
         }
     }
 }

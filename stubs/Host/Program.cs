@@ -139,7 +139,9 @@ namespace LauncherHost
                 case "result":
                     var code = words[1].Equals("OK", StringComparison.OrdinalIgnoreCase) ? Result.Ok : Result.Canceled;
                     Android.Content.Intent data = null;
-                    if (words.Count > 2)
+                    if (words.Count > 2 && Apps.Find(words[2]) != null)
+                        data = new Android.Content.Intent().SetPackage(words[2]);
+                    else if (words.Count > 2)
                         data = new Android.Content.Intent().SetData(words[2].Contains("://") ? Android.Net.Uri.Parse(words[2]) : Android.Net.Uri.FromFile(new Java.IO.File(words[2])));
                     ActivityThread.Result(code, data);
                     break;

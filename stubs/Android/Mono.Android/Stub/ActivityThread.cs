@@ -142,11 +142,40 @@ namespace Android.Stub
                 activity.PendingRequestIntent = null;
                 if (code == Android.App.Result.Ok)
                     SystemAnswered(request);
+                if (code == Android.App.Result.Ok)
+                    data = PickerAnswer(request, data);
                 // The widget screens (bind, configure) answer with the widget's id, as they must.
                 if (data == null && (request?.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetBind || request?.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetConfigure))
                     data = new Intent().PutExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetId, request.GetIntExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetId, -1));
                 activity.PerformActivityResult(requestCode, code, data);
             });
+        }
+
+        /// <summary>What a picker hands back. The activity picker (PICK_ACTIVITY), answered with an app's package, gives
+        /// the intent it was asked for (EXTRA_INTENT) addressed to that app. An app's CREATE_SHORTCUT activity answers
+        /// with its first shortcut of apps.json (or the app itself): EXTRA_SHORTCUT_NAME and EXTRA_SHORTCUT_INTENT.</summary>
+        static Intent PickerAnswer(Intent request, Intent data)
+        {
+            switch (request?.Action)
+            {
+                case Intent.ActionPickActivity:
+                    var picked = data?.Package == null ? null : Apps.Find(data.Package);
+                    if (picked == null)
+                        return data;
+                    var asked = request.GetParcelableExtra(Intent.ExtraIntent) as Intent;
+                    return new Intent(asked?.Action ?? Intent.ActionMain).SetClassName(picked.Package, picked.Activity);
+                case Intent.ActionCreateShortcut:
+                    var app = request.Component == null ? null : Apps.Find(request.Component.PackageName);
+                    if (data != null || app == null)
+                        return data;
+                    var shortcut = app.Shortcuts.FirstOrDefault();
+                    var target = new Intent(Intent.ActionMain).SetClassName(app.Package, app.Activity);
+                    if (shortcut.Id != null)
+                        target.PutExtra("shortcut_id", shortcut.Id);
+                    return new Intent().PutExtra(Intent.ExtraShortcutName, shortcut.Label ?? app.Label).PutExtra(Intent.ExtraShortcutIntent, target);
+                default:
+                    return data;
+            }
         }
 
         /// <summary>What the system keeps when the user agrees on its screen: a confirmed credential, an enabled device admin,

@@ -18,6 +18,7 @@ namespace Android.Stub
             public object Callback;
             public object Token;
             public int What = -1;
+            public bool Delayed;
         }
 
         static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -42,7 +43,7 @@ namespace Android.Stub
         {
             lock (gate)
             {
-                var entry = new Entry { Due = due, Order = order++, Work = work, Owner = owner, Callback = callback, Token = token, What = what };
+                var entry = new Entry { Due = due, Order = order++, Work = work, Owner = owner, Callback = callback, Token = token, What = what, Delayed = due > Now };
                 int index = entries.Count;
                 while (index > 0 && entries[index - 1].Due > due)
                     index--;
@@ -101,10 +102,12 @@ namespace Android.Stub
                     {
                         if (entries.Count > 0)
                         {
+                            // Delayed work is due a whole millisecond past its time: Now is truncated, so it never
+                            // runs before its delay has really passed.
                             long wait = entries[0].Due - Now;
-                            if (wait <= 0)
+                            if (wait < 0 || (wait == 0 && !entries[0].Delayed))
                                 break;
-                            Monitor.Wait(gate, (int)Math.Min(wait, int.MaxValue));
+                            Monitor.Wait(gate, (int)Math.Clamp(wait, 1, int.MaxValue));
                         }
                         else
                         {
