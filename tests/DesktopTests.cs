@@ -125,16 +125,30 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void ChangeBackgroundOpensPersonalizeWhereASolidColourSetsTheWallpaperAndIsSaved()
+        public void TheBackgroundIsASolidColourAPickedImageOrTheBingImageOfTheWebReplacement()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
+            Directory.CreateDirectory(Path.Combine(device, "sdcard"));
+            File.WriteAllBytes(Path.Combine(device, "sdcard", "hills.png"), png);
+            using var web = new WebServerSession(Directory.CreateTempSubdirectory("web").FullName);
+            web.Serve("www.bing.com/HPImageArchive.aspx", "{\"images\":[{\"title\":\"Quiet hills\",\"urlBase\":\"/th?id=OHR.Hills\",\"fullstartdate\":\"202612140800\",\"copyright\":\"Hills (c) Someone\"}]}");
+            File.WriteAllBytes(Path.Combine(web.Root, "www.bing.com", "th"), png);
 
-            var output = HostSession.Run(device, "wait 1000", "longtap pagerdesktop", "menu \"Change background\"", "tap \"Background\"", "tap radioColor");
+            var output = HostSession.Run(device, new Dictionary<string, string> { ["LAUNCHER_WEB_BASE"] = web.BaseUrl },
+                "wait 1000", "longtap pagerdesktop", "menu \"Change background\"", "tap \"Background\"", "tap radioColor", "dump",
+                "tap radioSystemWallpaper", "tap selectWallpaperButton", "result CANCELED", "tap selectWallpaperButton", "result OK " + Path.Combine(device, "sdcard", "hills.png"),
+                "tap radioBingWallpaper", "wait 1000", "dump");
 
-            Assert.DoesNotContain("error", output[4]);
-            Assert.Contains("intent: set wallpaper bitmap", output[5]);
+            Assert.Contains("#desktopColorSettingControl", output[6]);
+            Assert.Contains("intent: android.intent.action.CHOOSER", output[8]);
+            Assert.DoesNotContain("wallpaper", output[9]);
+            Assert.Contains("intent: set wallpaper bitmap", output[11]);
+            Assert.Contains("intent: set wallpaper bitmap", output[12] + output[13]);
+            Assert.Contains("#bingWallPaperTitle \"Picture of the day: Quiet hills\"", output[14]);
             var settings = JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(Prefs(device)))["settings"]);
-            Assert.Equal(2, (int)settings["backgroundType"]);
+            Assert.Equal(3, (int)settings["backgroundType"]);
+            Assert.Equal("Hills (c) Someone", (string)settings["bingCopyright"]);
         }
 
         [Fact]
