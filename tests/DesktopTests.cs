@@ -187,5 +187,24 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("intent: android.intent.action.MAIN com.example.mail/.Main extras={shortcut_id=compose}", output[9]);
             Assert.Single(Desktop(device).Values, e => (int)e["type"] == 4 || (string)e["label"] == "Compose");
         }
+
+        [Fact]
+        public void APickedGifStartsTheLiveWallpaperServiceOnceTheSystemScreenIsConfirmed()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            Directory.CreateDirectory(Path.Combine(device, "sdcard"));
+            string gif = Path.Combine(device, "sdcard", "waves.gif");
+            File.WriteAllBytes(gif, Convert.FromBase64String("R0lGODlhAQABAIAAAP8AAP///yH5BAAAAAAALAAAAAABAAEAAAICRAEAOw=="));
+
+            var output = HostSession.Run(device, "wait 1000", "longtap pagerdesktop", "menu \"Change background\"", "tap \"Background\"",
+                "tap radioSystemWallpaper", "tap selectWallpaperButton", "result OK " + gif, "result OK", "wait 300");
+
+            Assert.Contains("intent: android.service.wallpaper.CHANGE_LIVE_WALLPAPER", output[7]);
+            Assert.DoesNotContain("set wallpaper bitmap", output[7]);
+            Assert.Contains("live wallpaper: com.talmerex.launcher.winx/Com.TalmeRex.Launcher.WinX.Services.LiveWallpaper.LiveWallpaperService", output[8]);
+            Assert.Contains("live wallpaper: frame drawn", output[8] + output[9]);
+            var settings = JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(Prefs(device)))["settings"]);
+            Assert.EndsWith("waves.gif", (string)settings["liveWallperSettings"]["filePath"]);
+        }
     }
 }

@@ -31,8 +31,11 @@ namespace Android.Content
         {
             foreach (var attribute in type.GetCustomAttributes(false))
             {
+                // Only a component's own attribute names it (not, say, its [MetaData]).
+                if (!(attribute is Android.App.ActivityAttribute || attribute is Android.App.ServiceAttribute || attribute is Android.App.BroadcastReceiverAttribute))
+                    continue;
                 var name = attribute.GetType().GetProperty("Name")?.GetValue(attribute) as string;
-                if (!string.IsNullOrEmpty(name) && attribute.GetType().Namespace == "Android.App")
+                if (!string.IsNullOrEmpty(name))
                     return name;
             }
             return type.FullName;

@@ -128,12 +128,18 @@ namespace Android.Stub
             return null;
         }
 
-        /// <summary>Delivers the answer of the app that was started for a result to the last pending request.</summary>
+        /// <summary>Delivers the answer of the app that was started for a result to the last pending request (or, when
+        /// none waits, the user's answer on the open live-wallpaper screen).</summary>
         public static void Result(Result code, Intent data = null)
         {
             MainThread.Run(() =>
             {
                 var activity = Activities.LastOrDefault(a => a.PendingRequestCode >= 0);
+                if (activity == null && LiveWallpapers.Shown != null)
+                {
+                    LiveWallpapers.Answer(code == Android.App.Result.Ok);
+                    return;
+                }
                 if (activity == null)
                     throw new InvalidOperationException("No activity waits for a result.");
                 int requestCode = activity.PendingRequestCode;
@@ -368,6 +374,8 @@ namespace Android.Stub
             if (intent == null)
                 throw new ArgumentNullException(nameof(intent));
             Device.Send("intent", intent.ToString());
+            if (intent.Action == LiveWallpapers.ActionChangeLiveWallpaper)
+                LiveWallpapers.Shown = intent;
             if (from != null && requestCode >= 0)
             {
                 from.PendingRequestCode = requestCode;
