@@ -93,13 +93,21 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             var output = HostSession.Run(device, AddMailAndCamera.Concat(new[]
             {
                 "longtap \"Mail\"", "menu \"Move to next desktop\"", "wait 1000",
-                "longtap \"Camera\"", "menu \"Remove from desktop\"", "dump",
+                "longtap \"Camera\"", "menu \"Remove from desktop\"",
+                "longtap \"Welcome\"", "menu \"Align or resize\"", "tap upButton2", "tap closeDialog2",
+                "longtap \"Microsoft Office\"", "menu \"Delete\"", "tap cancel_button", "longtap \"Microsoft Office\"", "menu \"Delete\"", "tap ok_button", "dump",
             }).ToArray());
 
             var desktop = Desktop(device);
             Assert.Equal(1, (int)desktop["Mail"]["desktopId"]);
             Assert.False(desktop.ContainsKey("Camera"));
-            Assert.Equal(2, output[13].Split("#pagerdotindicator")[1].Split("WindowsTaskBar")[0].Split("ImageView").Length - 1);
+            Assert.Equal(2, (int)desktop["Welcome"]["spanX"]);
+            Assert.Contains("dialog: ConfirmationDialog", output[18]);
+            Assert.DoesNotContain("error", output[20]);
+            // Deleted after the confirmation (not after the cancel), with the folder's content.
+            Assert.False(desktop.ContainsKey("Microsoft Office"));
+            Assert.False(desktop.ContainsKey("Install Word"));
+            Assert.Equal(2, output[23].Split("#pagerdotindicator")[1].Split("WindowsTaskBar")[0].Split("ImageView").Length - 1);
 
             // Freeze layout: the move back and a new folder are refused with a toast; nothing changes.
             var prefs = JsonNode.Parse(File.ReadAllText(Prefs(device)));
