@@ -19,6 +19,22 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         };
 
         [Fact]
+        public void TheFirstRunDesktopPlacesTheDefaultAppsAndOfficeAppsReplaceTheirInstallLinks()
+        {
+            string device = HostSession.NewDevice(("com.android.chrome", "Chrome"), ("com.android.settings", "Settings"), ("com.android.vending", "Play Store"));
+
+            string desktop = HostSession.Run(device, "dump", "install com.microsoft.office.word \"Word\"")[1].Split("WindowsTaskBar")[0];
+            foreach (var label in new[] { "Chrome", "Settings", "Play Store", "This PC", "Recycle bin", "Microsoft Office", "Welcome" })
+                Assert.Contains("#label1 \"" + label + "\"", desktop);
+            Assert.Single(desktop.Split("#pagerdotindicator")[1].Split('\n'), l => l.Trim() == "ImageView");
+
+            string office = HostSession.Run(device, "tap \"Microsoft Office\"", "dump")[2].Split("#window_logo")[1];
+            Assert.Contains("#label1 \"Word\"", office);
+            Assert.Contains("#label1 \"Install Excel\"", office);
+            Assert.DoesNotContain("Install Word", office);
+        }
+
+        [Fact]
         public void LongPressOnTheDesktopShowsItsMenuWhoseNewFolderAddsAFolder()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
