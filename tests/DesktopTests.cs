@@ -59,26 +59,26 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void AppsDraggedOntoAFolderMoveIntoItAndTheFolderOpensInAWindow()
+        public void AppsDraggedOrPastedIntoAFolderOpenInItsWindowAndMoveOutAgain()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
 
             var output = HostSession.Run(device, AddMailAndCamera.Concat(new[]
             {
-                "longtap pagerdesktop", "menu \"New folder\"",
-                "drag \"Mail\" \"New folder\"", "drag \"Camera\" \"New folder\"", "dump",
-                "tap \"New folder\"", "dump",
+                "longtap pagerdesktop", "menu \"New folder\"", "drag \"Mail\" \"New folder\"",
+                "longtap \"Camera\"", "menu \"Cut\"", "longtap \"New folder\"", "menu \"Paste\"", "dump",
+                "tap \"New folder\"", "dump", "longtap \"Mail\"", "menu \"Move out of folder\"", "tap \"Camera\"",
             }).ToArray());
 
-            var desktop = Desktop(device);
-            string folderId = (string)desktop["New folder"]["packageName"];
-            Assert.Equal(folderId, (string)desktop["Mail"]["parentId"]);
-            Assert.Equal(folderId, (string)desktop["Camera"]["parentId"]);
-            Assert.Null((string)desktop["New folder"]["parentId"]);
-            Assert.DoesNotContain("\"Mail\"", output[12].Split("WindowsTaskBar")[0]);
-            string window = output[14].Split("#window_logo")[1].Split("WindowsTaskBar")[0];
+            Assert.DoesNotContain("\"Mail\"", output[15].Split("WindowsTaskBar")[0]);
+            Assert.DoesNotContain("\"Camera\"", output[15].Split("WindowsTaskBar")[0]);
+            string window = output[17].Split("#window_logo")[1].Split("WindowsTaskBar")[0];
             Assert.Contains("\"Mail\"", window);
             Assert.Contains("\"Camera\"", window);
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[20]);
+            var desktop = Desktop(device);
+            Assert.Equal((string)desktop["New folder"]["packageName"], (string)desktop["Camera"]["parentId"]);
+            Assert.True(string.IsNullOrEmpty((string)desktop["Mail"]["parentId"]));
         }
 
         [Fact]
