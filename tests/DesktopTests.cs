@@ -1,4 +1,6 @@
 using System.Text.Json.Nodes;
+using Com.TalmeRex.Launcher.WinX.Data.App;
+using Com.TalmeRex.Launcher.WinX.Services;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
@@ -229,6 +231,18 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("live wallpaper: frame drawn", output[8] + output[9]);
             var settings = JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(Prefs(device)))["settings"]);
             Assert.EndsWith("waves.gif", (string)settings["liveWallperSettings"]["filePath"]);
+        }
+
+        [Fact]
+        public void ADesktopEntryIsFoundByPackageAndByActivityNameUnlessEitherSideHasNone()
+        {
+            var list = new[] { new AppUniqueInfo("com.x", "A"), new AppUniqueInfo("com.x", "B"), new AppUniqueInfo("com.y") };
+
+            Assert.Equal("A", AppServiceBase.FindUniqueItem(list, new AppUniqueInfo("com.x", "")).Name);
+            Assert.Equal("B", AppServiceBase.FindUniqueItem(list, new AppUniqueInfo("com.x", "B")).Name);
+            Assert.Null(AppServiceBase.FindUniqueItem(list, new AppUniqueInfo("com.x", "C")));
+            Assert.Equal("com.y", AppServiceBase.FindUniqueItem(list, new AppUniqueInfo("com.y", "Z")).PackageName);
+            Assert.Null(AppServiceBase.FindUniqueItem(list, new AppUniqueInfo("com.z")));
         }
     }
 }
