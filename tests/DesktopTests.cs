@@ -151,7 +151,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void TheBackgroundIsASolidColourAPickedImageOrTheBingImageOfTheWebReplacement()
+        public void TheBackgroundIsABuiltInWallpaperAColourAPickedImageOrTheBingImageOfTheWebReplacement()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
             byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
@@ -162,17 +162,19 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             File.WriteAllBytes(Path.Combine(web.Root, "www.bing.com", "th"), png);
 
             var output = HostSession.Run(device, new Dictionary<string, string> { ["LAUNCHER_WEB_BASE"] = web.BaseUrl },
-                "wait 1000", "longtap pagerdesktop", "menu \"Change background\"", "tap \"Background\"", "tap radioColor", "dump",
+                "wait 1000", "longtap pagerdesktop", "menu \"Change background\"", "tap \"Background\"", "tap imageView#3", "tap radioColor", "dump",
                 "tap radioSystemWallpaper", "tap selectWallpaperButton", "result CANCELED", "tap selectWallpaperButton", "result OK " + Path.Combine(device, "sdcard", "hills.png"),
                 "tap radioBingWallpaper", "wait 1000", "dump");
 
-            Assert.Contains("#desktopColorSettingControl", output[6]);
-            Assert.Contains("intent: android.intent.action.CHOOSER", output[8]);
-            Assert.DoesNotContain("wallpaper", output[9]);
-            Assert.Contains("intent: set wallpaper bitmap", output[11]);
-            Assert.Contains("intent: set wallpaper bitmap", output[12] + output[13]);
-            Assert.Contains("#bingWallPaperTitle \"Picture of the day: Quiet hills\"", output[14]);
+            Assert.Contains("intent: set wallpaper bitmap", output[5]);
+            Assert.Contains("#desktopColorSettingControl", output[7]);
+            Assert.Contains("intent: android.intent.action.CHOOSER", output[9]);
+            Assert.DoesNotContain("wallpaper", output[10]);
+            Assert.Contains("intent: set wallpaper bitmap", output[12]);
+            Assert.Contains("intent: set wallpaper bitmap", output[13] + output[14]);
+            Assert.Contains("#bingWallPaperTitle \"Picture of the day: Quiet hills\"", output[15]);
             var settings = JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(Prefs(device)))["settings"]);
+            Assert.Equal(2, (int)settings["wallPaperIndex"]);
             Assert.Equal(3, (int)settings["backgroundType"]);
             Assert.Equal("Hills (c) Someone", (string)settings["bingCopyright"]);
         }
