@@ -86,15 +86,20 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void AFolderIsLockedWithTheDeviceCredentialAndOpensOnlyAfterIt()
         {
-            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
             Assert.Contains("toast: The screen lock is off.", HostSession.Run(device, "wait 1000", "longtap \"Welcome\"", "menu \"Add folder security\"")[3]);
             Assert.False((bool)Desktop(device)["Welcome"]["IsSecure"]);
 
             File.WriteAllText(Path.Combine(device, "device.json"), "{\"keyguardSecure\":true}");
-            var output = HostSession.Run(device, "wait 1000", "longtap \"Welcome\"", "menu \"Add folder security\"", "result OK", "longtap \"Welcome\"");
-            Assert.Contains("intent: android.app.action.CONFIRM_DEVICE_CREDENTIAL", output[3]);
-            Assert.Contains("Remove folder security", output[5]);
+            var output = HostSession.Run(device, "wait 1000", "tap WindowsFontIconButton", "longtap \"Mail\"", "menu \"Add to desktop\"", "key BACK",
+                "drag \"Mail\" \"Welcome\"", "longtap \"Welcome\"", "menu \"Add folder security\"", "result OK", "longtap \"Welcome\"", "key BACK",
+                "tap WindowsFontIconButton", "dump");
+            Assert.Contains("intent: android.app.action.CONFIRM_DEVICE_CREDENTIAL", output[8]);
+            Assert.Contains("Remove folder security", output[10]);
             Assert.True((bool)Desktop(device)["Welcome"]["IsSecure"]);
+            // The secured folder's app is no longer listed in the start menu.
+            Assert.Contains("\"Camera\"", output[13]);
+            Assert.DoesNotContain("\"Mail\"", output[13]);
 
             // A new start has no recent authentication: opening asks again; cancelled, the folder stays shut.
             output = HostSession.Run(device, "tap \"Welcome\"", "result CANCELED", "dump", "tap \"Welcome\"", "result OK", "dump");
