@@ -149,10 +149,11 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
 
-            var output = HostSession.Run(device, AddMailAndCamera.Concat(new[] { "tap \"Camera\"", "tap \"Welcome\"", "tap \"Introduction\"" }).ToArray());
+            var output = HostSession.Run(device, AddMailAndCamera.Concat(new[] { "tap \"Camera\"", "tap \"Welcome\"", "tap \"Introduction\"", "tap \"This PC\"", "dump" }).ToArray());
 
             Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[8]);
             Assert.Contains("intent: android.intent.action.VIEW https://youtu.be/DxV63Qr2zio", output[10]);
+            Assert.Contains(output[12].Split('\n'), l => l.Contains("#window_logo") && l.EndsWith("This PC\""));
         }
 
         [Fact]
