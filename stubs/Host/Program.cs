@@ -108,8 +108,7 @@ namespace LauncherHost
                     break;
                 case "longtap":
                     View pressed = FindTarget(words, 1);
-                    // The finger lifts where it pressed: a drag that the long press started ends there, without a drop.
-                    MainThread.Run(() => { ViewTree.LongTap(pressed); Android.Views.DragEvent.CancelCurrent(); });
+                    Hold(pressed)(null);
                     break;
                 case "type":
                     View field = FindTarget(words, 1);
@@ -118,7 +117,7 @@ namespace LauncherHost
                     break;
                 case "drag":
                     View source = FindTarget(words, 1), target = FindTarget(words, 2);
-                    MainThread.Run(() => ViewTree.Drag(source, target));
+                    Hold(source)(target);
                     break;
                 case "swipe":
                     var (dx, dy) = words[1] switch { "left" => (-600f, 0f), "right" => (600f, 0f), "up" => (0f, -600f), _ => (0f, 600f) };
@@ -147,7 +146,9 @@ namespace LauncherHost
                 case "result":
                     var code = words[1].Equals("OK", StringComparison.OrdinalIgnoreCase) ? Result.Ok : Result.Canceled;
                     Android.Content.Intent data = null;
-                    if (words.Count > 2)
+                    if (words.Count > 2 && Apps.Find(words[2]) != null)
+                        data = new Android.Content.Intent().SetPackage(words[2]);
+                    else if (words.Count > 2)
                         data = new Android.Content.Intent().SetData(words[2].Contains("://") ? Android.Net.Uri.Parse(words[2]) : Android.Net.Uri.FromFile(new Java.IO.File(words[2])));
                     ActivityThread.Result(code, data);
                     break;
@@ -175,6 +176,16 @@ namespace LauncherHost
             }
             Settle();
             return true;
+        }
+
+        /// <summary>A finger held down on the view for a long press while the main thread runs on (the app's own
+        /// long-press timers fire); returns what lifts it (over a target view, or where it is).</summary>
+        static Action<View> Hold(View view)
+        {
+            var lift = MainThread.Run(() => ViewTree.PressDown(view, ViewTree.LongPressDuration));
+            Thread.Sleep(ViewTree.LongPressDuration);
+            MainThread.Idle();
+            return target => MainThread.Run(() => lift(target));
         }
 
         /// <summary>The view that a command names: an id name or a text, optionally with #N (ID#N or "Text" #N) for the N-th match.</summary>

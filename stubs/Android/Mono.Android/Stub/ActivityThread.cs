@@ -128,12 +128,18 @@ namespace Android.Stub
             return null;
         }
 
-        /// <summary>Delivers the answer of the app that was started for a result to the last pending request.</summary>
+        /// <summary>Delivers the answer of the app that was started for a result to the last pending request (or, when
+        /// none waits, the user's answer on the open live-wallpaper screen).</summary>
         public static void Result(Result code, Intent data = null)
         {
             MainThread.Run(() =>
             {
                 var activity = Activities.LastOrDefault(a => a.PendingRequestCode >= 0);
+                if (activity == null && LiveWallpapers.Shown != null)
+                {
+                    LiveWallpapers.Answer(code == Android.App.Result.Ok);
+                    return;
+                }
                 if (activity == null)
                     throw new InvalidOperationException("No activity waits for a result.");
                 int requestCode = activity.PendingRequestCode;
@@ -142,17 +148,54 @@ namespace Android.Stub
                 activity.PendingRequestIntent = null;
                 if (code == Android.App.Result.Ok)
                     SystemAnswered(request);
+                if (code == Android.App.Result.Ok)
+                    data = PickerAnswer(request, data);
+                // The widget screens (bind, configure) answer with the widget's id, as they must.
+                if (data == null && (request?.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetBind || request?.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetConfigure))
+                    data = new Intent().PutExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetId, request.GetIntExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetId, -1));
                 activity.PerformActivityResult(requestCode, code, data);
             });
         }
 
-        /// <summary>What the system keeps when the user agrees on its screen: a confirmed credential, an enabled device admin.</summary>
+        /// <summary>What a picker hands back. The activity picker (PICK_ACTIVITY), answered with an app's package, gives
+        /// the intent it was asked for (EXTRA_INTENT) addressed to that app. An app's CREATE_SHORTCUT activity answers
+        /// with its first shortcut of apps.json (or the app itself): EXTRA_SHORTCUT_NAME and EXTRA_SHORTCUT_INTENT.</summary>
+        static Intent PickerAnswer(Intent request, Intent data)
+        {
+            switch (request?.Action)
+            {
+                case Intent.ActionPickActivity:
+                    var picked = data?.Package == null ? null : Apps.Find(data.Package);
+                    if (picked == null)
+                        return data;
+                    var asked = request.GetParcelableExtra(Intent.ExtraIntent) as Intent;
+                    return new Intent(asked?.Action ?? Intent.ActionMain).SetClassName(picked.Package, picked.Activity);
+                case Intent.ActionCreateShortcut:
+                    var app = request.Component == null ? null : Apps.Find(request.Component.PackageName);
+                    if (data != null || app == null)
+                        return data;
+                    var shortcut = app.Shortcuts.FirstOrDefault();
+                    var target = new Intent(Intent.ActionMain).SetClassName(app.Package, app.Activity);
+                    if (shortcut.Id != null)
+                        target.PutExtra("shortcut_id", shortcut.Id);
+                    return new Intent().PutExtra(Intent.ExtraShortcutName, shortcut.Label ?? app.Label).PutExtra(Intent.ExtraShortcutIntent, target);
+                default:
+                    return data;
+            }
+        }
+
+        /// <summary>What the system keeps when the user agrees on its screen: a confirmed credential, an enabled device admin,
+        /// a widget bound to its provider.</summary>
         static void SystemAnswered(Intent request)
         {
             switch (request?.Action)
             {
                 case "android.app.action.CONFIRM_DEVICE_CREDENTIAL":
                     Javax.Crypto.Cipher.LastAuthenticated = DateTime.UtcNow;
+                    break;
+                case Android.Appwidget.AppWidgetManager.ActionAppwidgetBind:
+                    if (request.GetParcelableExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetProvider) is ComponentName provider)
+                        Android.Appwidget.AppWidgetManager.GetInstance(null).BindAfterUserConsent(request.GetIntExtra(Android.Appwidget.AppWidgetManager.ExtraAppwidgetId, -1), provider.PackageName);
                     break;
                 case Android.App.Admin.DevicePolicyManager.ActionAddDeviceAdmin:
                     if (request.GetParcelableExtra(Android.App.Admin.DevicePolicyManager.ExtraDeviceAdmin) is ComponentName admin)
@@ -333,6 +376,8 @@ namespace Android.Stub
             if (intent == null)
                 throw new ArgumentNullException(nameof(intent));
             Device.Send("intent", intent.ToString());
+            if (intent.Action == LiveWallpapers.ActionChangeLiveWallpaper)
+                LiveWallpapers.Shown = intent;
             if (from != null && requestCode >= 0)
             {
                 from.PendingRequestCode = requestCode;
