@@ -121,11 +121,12 @@ namespace LauncherHost
                 case "key":
                     string[] parts = words[1].Split('+');
                     bool ctrl = parts.Length > 1 && parts[0].Equals("ctrl", StringComparison.OrdinalIgnoreCase);
+                    var keySource = parts.Length > 1 && parts[0].Equals("mouse", StringComparison.OrdinalIgnoreCase) ? InputSourceType.Mouse : InputSourceType.Keyboard;
                     string name = parts[parts.Length - 1];
                     if (name.Equals("HOME", StringComparison.OrdinalIgnoreCase))
                         ActivityThread.Home();
                     else
-                        ActivityThread.Key(Enum.Parse<Keycode>(name, true), ctrl);
+                        ActivityThread.Key(Enum.Parse<Keycode>(name.Replace("_", ""), true), ctrl, keySource);
                     break;
                 case "menu":
                     string item = words[1];

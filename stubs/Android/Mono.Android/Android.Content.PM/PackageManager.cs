@@ -103,6 +103,9 @@ namespace Android.Content.PM
                     result.Add(new ResolveInfo { ActivityInfo = ActivityOf(app), IsDefault = true });
                 }
             }
+            string system = result.Count == 0 && intent.Component == null ? Android.Stub.SystemActivities.PackageFor(intent.Action, intent.Data?.Scheme) : null;
+            if (system != null)
+                result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = system + ".Main", PackageName = system }, IsDefault = true });
             return result;
         }
 

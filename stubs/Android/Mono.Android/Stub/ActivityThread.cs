@@ -164,16 +164,22 @@ namespace Android.Stub
         /// <summary>Presses BACK: OnKeyDown/OnKeyUp of the current activity, then OnBackPressed when not handled.</summary>
         public static void Back() => Key(Keycode.Back, false);
 
-        /// <summary>Presses a key on the current activity (with Ctrl held when ctrl).</summary>
-        public static void Key(Keycode keyCode, bool ctrl = false)
+        /// <summary>Presses a key on the current activity (with Ctrl held when ctrl: the left Ctrl key goes down
+        /// first and up last, as on a keyboard); source is where the key comes from (keyboard, mouse, gamepad).</summary>
+        public static void Key(Keycode keyCode, bool ctrl = false, InputSourceType source = InputSourceType.Keyboard)
         {
             MainThread.Run(() =>
             {
                 var activity = Current ?? throw new InvalidOperationException("No activity runs.");
+                if (ctrl)
+                    activity.DispatchKeyEvent(NewKeyEvent(KeyEventActions.Down, Keycode.CtrlLeft, true));
                 var down = NewKeyEvent(KeyEventActions.Down, keyCode, ctrl);
                 var up = NewKeyEvent(KeyEventActions.Up, keyCode, ctrl);
+                down.Source = up.Source = source;
                 activity.DispatchKeyEvent(down);
                 activity.DispatchKeyEvent(up);
+                if (ctrl)
+                    activity.DispatchKeyEvent(NewKeyEvent(KeyEventActions.Up, Keycode.CtrlLeft, true));
             });
         }
 
