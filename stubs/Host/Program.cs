@@ -150,6 +150,9 @@ namespace LauncherHost
                 case "install":
                     MainThread.Run(() => Apps.Install(words[1], words.Count > 2 ? words[2] : words[1]));
                     break;
+                case "pin":
+                    MainThread.Run(() => Apps.RequestPin(words[1], words[2]));
+                    break;
                 case "uninstall":
                     MainThread.Run(() => Apps.Uninstall(words[1]));
                     break;

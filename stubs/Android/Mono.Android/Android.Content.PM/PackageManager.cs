@@ -138,7 +138,7 @@ namespace Android.Content.PM
             return new PackageInfo
             {
                 PackageName = packageName,
-                VersionName = packageName == OwnPackage ? Android.Stub.Device.Setting("appVersion")?.ToString() ?? "1.0.0" : version,
+                VersionName = packageName == OwnPackage ? Android.Stub.Device.Setting("appVersion")?.ToString() ?? Android.Stub.AppManifest.VersionName ?? "1.0.0" : version,
                 VersionCode = 1,
                 LongVersionCode = 1,
                 ApplicationInfo = info,

@@ -336,6 +336,8 @@ namespace Android.Stub
         {
             if (intent == null)
                 throw new ArgumentNullException(nameof(intent));
+            if (intent.Component == null && intent.Package == null && SystemActivities.IsMissing(intent.Action))
+                throw new ActivityNotFoundException("No Activity found to handle " + intent);
             Device.Send("intent", intent.ToString());
             if (from != null && requestCode >= 0)
             {

@@ -67,5 +67,8 @@ namespace Android.Stub
 
         /// <summary>The app's label (android:label of the application), if the manifest gives a plain one.</summary>
         public static string Label => (string)Document?.Root?.Element("application")?.Attribute(android + "label");
+
+        /// <summary>The app's version name (android:versionName of the manifest), if given.</summary>
+        public static string VersionName => (string)Document?.Root?.Attribute(android + "versionName");
     }
 }

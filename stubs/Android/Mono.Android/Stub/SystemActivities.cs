@@ -9,12 +9,16 @@ namespace Android.Stub
 {
     public static partial class SystemActivities
     {
+        /// <summary>True when device.json takes this action's screen away (starting it fails as on such a device).</summary>
+        public static bool IsMissing(string action) =>
+            action != null && Device.Setting("missingActivities") is JsonArray missing && missing.Any(a => a?.ToString() == action);
+
         /// <summary>The package of the system screen that handles this action, or null.</summary>
         public static string PackageFor(string action, string scheme)
         {
             if (string.IsNullOrEmpty(action))
                 return null;
-            if (Device.Setting("missingActivities") is JsonArray missing && missing.Any(a => a?.ToString() == action))
+            if (IsMissing(action))
                 return null;
             if (action.StartsWith("android.settings."))
                 return "com.android.settings";

@@ -1,5 +1,5 @@
 // Stand-in of Play Core: Com.Google.Android.Play.Core.Review.ReviewManagerFactory. Its review manager's
-// flows complete at once and show nothing.
+// flows complete at once; showing the review is recorded ("review: ...") and nothing is drawn.
 using Com.Google.Android.Play.Core.Tasks;
 
 namespace Com.Google.Android.Play.Core.Review
@@ -33,6 +33,7 @@ namespace Com.Google.Android.Play.Core.Review
 
         public Task LaunchReviewFlow(global::Android.App.Activity activity, ReviewInfo reviewInfo)
         {
+            global::Android.Stub.Device.Send("review", "in-app review flow shown");
             return new CompletedTask(null);
         }
     }
