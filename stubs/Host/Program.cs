@@ -105,6 +105,10 @@ namespace LauncherHost
                     View view = FindTarget(words, 1);
                     MainThread.Run(() => ViewTree.Tap(view));
                     break;
+                case "doubletap":
+                    View twice = FindTarget(words, 1);
+                    MainThread.Run(() => { ViewTree.Tap(twice); ViewTree.Tap(twice); });
+                    break;
                 case "longtap":
                     View pressed = FindTarget(words, 1);
                     MainThread.Run(() => ViewTree.LongTap(pressed));
@@ -120,7 +124,8 @@ namespace LauncherHost
                     break;
                 case "swipe":
                     var (dx, dy) = words[1] switch { "left" => (-600f, 0f), "right" => (600f, 0f), "up" => (0f, -600f), _ => (0f, 600f) };
-                    MainThread.Run(() => ViewTree.Swipe(ActivityThread.ContentView, dx, dy));
+                    float startX = words.Count > 2 ? (words[2] == "left" ? 0.25f : 0.75f) : 0.5f;
+                    MainThread.Run(() => ViewTree.Swipe(ActivityThread.ContentView, dx, dy, 5, startX));
                     break;
                 case "key":
                     string[] parts = words[1].Split('+');

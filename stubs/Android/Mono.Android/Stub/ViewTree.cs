@@ -281,13 +281,13 @@ namespace Android.Stub
             return true;
         }
 
-        /// <summary>A swipe across the view from its middle by (dx, dy) pixels: down, a few moves, up.</summary>
-        public static void Swipe(View view, float dx, float dy, int steps = 5)
+        /// <summary>A swipe across the view by (dx, dy) pixels from its middle height, at startX of its width (0.5 = the middle): down, a few moves, up.</summary>
+        public static void Swipe(View view, float dx, float dy, int steps = 5, float startX = 0.5f)
         {
             long down = Environment.TickCount64;
             var location = new int[2];
             ScreenLocation(view, location);
-            float x = view.Width / 2f, y = view.Height / 2f;
+            float x = view.Width * startX, y = view.Height / 2f;
             view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down, MotionEventActions.Down, x, y, location[0] + x, location[1] + y));
             for (int i = 1; i <= steps; i++)
             {
