@@ -158,6 +158,9 @@ namespace LauncherHost
                 case "pin":
                     MainThread.Run(() => Apps.RequestPin(words[1], words[2]));
                     break;
+                case "fold":
+                    MainThread.Run(() => Device.Fold(words[1]));
+                    break;
                 case "uninstall":
                     MainThread.Run(() => Apps.Uninstall(words[1]));
                     break;

@@ -1,5 +1,5 @@
 // Stand-in of AndroidX: AndroidX.Window.Layout.WindowInfoTracker and IWindowInfoTracker. The window
-// layout comes from the device folder: device.json {"fold": {"state": "flat"|"half_opened",
+// layout comes from the device folder: device.json {"fold": {"state": "flat"|"half_opened"|"closed" (no feature),
 // "occlusion": "none"|"full", "orientation": "vertical"|"horizontal", "bounds": [l, t, r, b]}} gives
 // one folding feature; without it the device has no display feature (a plain phone).
 using System;
@@ -38,7 +38,7 @@ namespace AndroidX.Window.Layout
         {
             var features = new List<IDisplayFeature>();
             var fold = Device.Setting("fold");
-            if (fold != null)
+            if (fold != null && !string.Equals((string)fold["state"], "closed", StringComparison.OrdinalIgnoreCase))
             {
                 string state = (string)fold["state"] ?? "flat";
                 string occlusion = (string)fold["occlusion"] ?? "none";
