@@ -180,6 +180,11 @@ namespace Android.App
 
         public InterruptionFilter CurrentInterruptionFilter => filter;
 
-        public void SetInterruptionFilter(InterruptionFilter interruptionFilter) => filter = interruptionFilter;
+        /// <summary>Sets the device's Do Not Disturb mode; recorded as "system: interruption filter VALUE".</summary>
+        public void SetInterruptionFilter(InterruptionFilter interruptionFilter)
+        {
+            filter = interruptionFilter;
+            Android.Stub.Device.Send("system", "interruption filter " + interruptionFilter);
+        }
     }
 }
