@@ -210,11 +210,15 @@ namespace Android.Content
 
         public override void SendBroadcast(Intent intent) => Base.SendBroadcast(intent);
 
-        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Base.RegisterReceiver(receiver, filter);
+        // A receiver gets the context it was registered with (this activity or service) in OnReceive.
+        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) =>
+            Base is Android.Stub.ContextImpl impl ? impl.Register(receiver, filter, this) : Base.RegisterReceiver(receiver, filter);
 
-        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ActivityFlags flags) => Base.RegisterReceiver(receiver, filter, flags);
+        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ActivityFlags flags) =>
+            Base is Android.Stub.ContextImpl impl ? impl.Register(receiver, filter, this) : Base.RegisterReceiver(receiver, filter, flags);
 
-        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ReceiverFlags flags) => Base.RegisterReceiver(receiver, filter, flags);
+        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ReceiverFlags flags) =>
+            Base is Android.Stub.ContextImpl impl ? impl.Register(receiver, filter, this) : Base.RegisterReceiver(receiver, filter, flags);
 
         public override void UnregisterReceiver(BroadcastReceiver receiver) => Base.UnregisterReceiver(receiver);
 

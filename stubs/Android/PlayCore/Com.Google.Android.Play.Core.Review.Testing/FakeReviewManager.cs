@@ -18,6 +18,8 @@ namespace Com.Google.Android.Play.Core.Review.Testing
 
         public virtual Task LaunchReviewFlow(global::Android.App.Activity activity, ReviewInfo reviewInfo)
         {
+            if (reviewInfo == null)
+                throw new global::System.ArgumentNullException(nameof(reviewInfo), "A review flow needs the ReviewInfo of a completed request.");
             return new CompletedTask(null);
         }
     }

@@ -33,6 +33,8 @@ namespace Com.Google.Android.Play.Core.Review
 
         public Task LaunchReviewFlow(global::Android.App.Activity activity, ReviewInfo reviewInfo)
         {
+            if (reviewInfo == null)
+                throw new global::System.ArgumentNullException(nameof(reviewInfo), "A review flow needs the ReviewInfo of a completed request.");
             global::Android.Stub.Device.Send("review", "in-app review flow shown");
             return new CompletedTask(null);
         }
