@@ -29,7 +29,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             File.WriteAllText(PrefsFile(device), prefs.ToJsonString());
         }
 
-        static JsonNode Setting(string device, string key, string name) => JsonNode.Parse(Prefs(device)[key].GetValue<string>())[name];
+        static JsonNode Setting(string device, string key, string name) =>
+            Prefs(device)[key] is JsonNode json ? JsonNode.Parse(json.GetValue<string>())[name] : null;
 
         static int Count(string text, string part) => text.Split(part).Length - 1;
 
@@ -118,6 +119,141 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             EditPrefs(device, prefs => prefs["timeOfInstall"] = DateTime.UtcNow.AddDays(-16).ToString(CultureInfo.InvariantCulture));
             var output = HostSession.Run(device, "wait 300");
             Assert.Contains("review: in-app review flow shown", output[0] + output[1]);
+        }
+
+        static Dictionary<string, string> Env(WebServerSession web) => new Dictionary<string, string> { ["LAUNCHER_WEB_BASE"] = web.BaseUrl };
+
+        const string Mail = "api.sendgrid.com/v3/mail/send";
+
+        [Fact]
+        public void AnnouncementsArePostedAtMostOncePerTenDaysAndOnlyNewerOnes()
+        {
+            using var web = new WebServerSession(Directory.CreateTempSubdirectory("web").FullName);
+            string feed = "www.launcher.example/launcherNotifications.json";
+            web.Serve(feed, "{\"notifications\":[{\"id\":1,\"title\":\"Hello\",\"message\":\"First\"},{\"id\":3,\"title\":\"New look\",\"message\":\"Try it\"}],\"sendSuccessEmail\":true}");
+            string device = NewDevice();
+            string first = string.Concat(HostSession.Run(device, Env(web), "wait 800"));
+            Assert.Contains("notification: Hello | First", first);
+            Assert.Contains("notification: New look | Try it", first);
+            Assert.Contains(web.Posts(Mail), post => post.Contains("Read notification data Success"));
+            Assert.Equal(3, Setting(device, "agnosticSettings", "latestNotificationId").GetValue<int>());
+
+            web.Serve(feed, "{\"notifications\":[{\"id\":3,\"title\":\"New look\",\"message\":\"Try it\"},{\"id\":4,\"title\":\"Tips\",\"message\":\"Press Ctrl+S\"}]}");
+            Assert.DoesNotContain("notification:", string.Concat(HostSession.Run(device, Env(web), "wait 800")));
+
+            EditPrefs(device, prefs =>
+            {
+                var agnostic = JsonNode.Parse(prefs["agnosticSettings"].GetValue<string>());
+                agnostic["launcherNotificationsLastFetchedDateTimeUtc"] = DateTime.UtcNow.AddDays(-11).ToString("o");
+                prefs["agnosticSettings"] = agnostic.ToJsonString();
+            });
+            string third = string.Concat(HostSession.Run(device, Env(web), "wait 800"));
+            Assert.Contains("notification: Tips | Press Ctrl+S", third);
+            Assert.DoesNotContain("New look", third);
+        }
+
+        [Fact]
+        public void StoredCrashAndHandledErrorsAreMailedAtTheNextStart()
+        {
+            using var web = new WebServerSession(Directory.CreateTempSubdirectory("web").FullName);
+            string device = NewDevice();
+            HostSession.Run(device, Env(web), "tap cancel_button");
+            Assert.Empty(web.Posts(Mail));
+            EditPrefs(device, prefs =>
+            {
+                prefs["AppCrashMessage"] = "Time: x\r\nError: Unhandled Exception\r\nSystem.Exception: boom at start";
+                prefs["desktopApps"].AsArray().Add("{broken");
+            });
+
+            HostSession.Run(device, Env(web), "wait 800");
+            var posts = web.Posts(Mail);
+            Assert.Contains(posts, post => post.Contains("Crash report") && post.Contains("boom at start") && post.Contains("Launcher Version = 1.0"));
+            Assert.Contains(posts, post => post.Contains("Loading App={broken"));
+            Assert.Equal("", Prefs(device)["AppCrashMessage"].GetValue<string>());
+
+            HostSession.Run(device, Env(web), "wait 800");
+            Assert.Single(web.Posts(Mail), post => post.Contains("Crash report"));
+        }
+
+        [Fact]
+        public void KeyboardShortcutsOpenTheirPanelsWindowsAndScreens()
+        {
+            var output = HostSession.Run(NewDevice(), "tap cancel_button", "key ctrl+F", "dump", "key BACK", "key ctrl+S", "dump", "key BACK",
+                "key ctrl+M", "dump", "key BACK", "key ctrl+W", "dump", "key BACK", "key ctrl+I", "key ctrl+T", "key S", "dump",
+                "key ctrl+H", "wait 1000", "dump", "key ctrl+P", "wait 1000", "dump");
+            Assert.Contains("#SearchDialog", output[3]);
+            Assert.Contains("#StartMenu_X_Win10", output[6]);
+            Assert.Contains("#NotificationOverlayMenu", output[9]);
+            Assert.Contains("#AppWidgetLayout", output[12]);
+            Assert.Contains("intent: android.settings.SETTINGS", output[14]);
+            Assert.Contains("intent: android.intent.action.PICK_ACTIVITY", output[15]);
+            Assert.DoesNotContain("#StartMenu_X_Win10", output[17]);
+            Assert.Contains("\" Help\"", output[20]);
+            Assert.Contains("\" Personalize\"", output[23]);
+        }
+
+        [Fact]
+        public void GesturesActOnlyWhenEnabled()
+        {
+            var output = HostSession.Run(NewDevice(), "tap cancel_button", "swipe up left", "dump", "key ctrl+P", "tap \"Gestures\"",
+                "tap \"Enable gestures\"", "tap close_button", "swipe up left", "dump", "key BACK", "swipe up right", "dump", "key BACK",
+                "swipe down left", "dump", "doubletap pagerdesktop");
+            Assert.DoesNotContain("#StartMenu_X_Win10", output[3]);
+            Assert.Contains("#StartMenu_X_Win10", output[9]);
+            Assert.Contains("#NotificationOverlayMenu", output[12]);
+            Assert.Contains("#windowsTaskBarVertical", output[15]);
+            Assert.Contains("toast: To lock the screen, allow the launcher as a device admin.", output[16]);
+        }
+
+        [Fact]
+        public void FoldStatesFromTheDeviceReachTheFoldableSettingsPage()
+        {
+            string device = NewDevice("{\"fold\":{\"state\":\"half_opened\",\"occlusion\":\"full\",\"orientation\":\"vertical\",\"bounds\":[530,0,550,1920]}}");
+            var output = HostSession.Run(device, "tap cancel_button", "key ctrl+P", "tap \"Foldable device\"", "fold flat", "dump",
+                "fold half_opened", "dump", "fold closed", "dump", "tap \"Enable front screen independence\"");
+            Assert.Equal(2, Setting(device, "agnosticSettings", "deviceFoldType").GetValue<int>());
+            Assert.Contains("\"Fully open\"", output[5]);
+            Assert.Contains("\"Half open\"", output[7]);
+            Assert.Contains("\"Closed\"", output[9]);
+            Assert.False(Setting(device, "agnosticSettings", "enableFrontScreenIndependence").GetValue<bool>());
+        }
+
+        [Fact]
+        public void HelpWindowListsItsEntriesExpandsAnswersAndOpensVideos()
+        {
+            var output = HostSession.Run(NewDevice(), "tap cancel_button", "key ctrl+H", "dump", "tap \"How do I hide an app?\"", "dump", "tap \"Introduction\"");
+            Assert.Contains("\"How do I move the taskbar?\"", output[3]);
+            Assert.DoesNotContain("Hidden apps are listed", output[3]);
+            Assert.Contains("Hidden apps are listed under Personalize, Apps.", output[5]);
+            Assert.Contains("intent: android.intent.action.VIEW https://youtu.be/", output[6]);
+        }
+
+        [Fact]
+        public void LockNeedsDeviceAdminAndLocksOnceTheUserAgrees()
+        {
+            var output = HostSession.Run(NewDevice(), "tap cancel_button", "tap WindowsFontIconButton", "tap powerButton", "tap \"Lock device\"",
+                "dump", "tap \"Make me admin\"", "result CANCELED", "tap WindowsFontIconButton", "tap powerButton", "tap \"Lock device\"",
+                "tap \"Make me admin\"", "result OK", "tap WindowsFontIconButton", "tap powerButton", "tap \"Lock device\"", "dump");
+            Assert.Contains("toast: To lock the screen", output[4]);
+            Assert.Contains("#makeMeAdminSwitch", output[5]);
+            Assert.Contains("intent: android.app.action.ADD_DEVICE_ADMIN", output[6]);
+            Assert.Contains("toast: To lock the screen", output[10]);
+            Assert.Contains("intent: android.app.action.ADD_DEVICE_ADMIN", output[11]);
+            Assert.Contains("intent: lock screen", output[15]);
+        }
+
+        [Fact]
+        public void PowerMenuHidesMissingScreensAndRunsEachItem()
+        {
+            string device = NewDevice("{\"missingActivities\":[\"android.settings.AIRPLANE_MODE_SETTINGS\",\"android.settings.HOME_SETTINGS\"]}");
+            var output = HostSession.Run(device, "tap WindowsFontIconButton", "tap powerButton", "tap \"Airplane mode\"", "tap powerButton",
+                "tap \"Do not disturb\"", "tap powerButton", "tap \"Restart launcher\"");
+            Assert.DoesNotContain("dialog: ConfirmationDialog", output[0]);
+            Assert.Contains("Airplane mode", output[2]);
+            Assert.DoesNotContain("Change launcher", output[2]);
+            Assert.Contains("intent: android.settings.WIRELESS_SETTINGS", output[3]);
+            Assert.Contains("system: interruption filter Priority", output[5]);
+            Assert.Contains("startService", output[7]);
         }
     }
 }
