@@ -11,7 +11,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
 
-            var output = HostSession.Run(device, "dump", "tap WindowsFontIconButton", "dump", "key BACK", "dump");
+            // The first start asks once to become the default launcher (J3); the user declines.
+            var output = HostSession.Run(device, "tap cancel_button", "dump", "tap WindowsFontIconButton", "dump", "key BACK", "dump").Skip(1).ToList();
 
             string desktop = output[1];
             Assert.Contains("\"This PC\"", desktop);

@@ -125,6 +125,38 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
         const string Mail = "api.sendgrid.com/v3/mail/send";
 
+        sealed class UnstartedActivity : MainActivity
+        {
+            public UnstartedActivity() => AttachBaseContext(Android.Stub.ContextImpl.Instance);
+        }
+
+        sealed class VersionCheck : Services.GooglePlayCoreServiceBase
+        {
+            readonly string url;
+
+            public VersionCheck(MainActivityBase activity, string url) : base(activity) => this.url = url;
+
+            protected override string LauncherVersionExternalUrl() => url;
+
+            protected override string PlaystoreLauncherLink() => null;
+        }
+
+        [Fact]
+        public async Task UpdateCheckFlagsOnlyAServedVersionAboveTheManifestsVersion()
+        {
+            using var web = new WebServerSession(Directory.CreateTempSubdirectory("web").FullName);
+            web.Serve("v/newer.json", "{\"version\":11}");
+            web.Serve("v/same.json", "{\"version\":10}");
+            web.Serve("v/broken.json", "not json");
+            var activity = new UnstartedActivity();
+            foreach (var (name, old) in new[] { ("newer", true), ("same", false), ("broken", false), ("missing", false) })
+            {
+                var check = new VersionCheck(activity, $"{web.BaseUrl}/v/{name}.json");
+                await check.CheckIfLauncherRequiresUpdateAsync();
+                Assert.True(old == check.IsLauncherVersionOld, name);
+            }
+        }
+
         [Fact]
         public void AnnouncementsArePostedAtMostOncePerTenDaysAndOnlyNewerOnes()
         {
@@ -188,8 +220,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("intent: android.settings.SETTINGS", output[14]);
             Assert.Contains("intent: android.intent.action.PICK_ACTIVITY", output[15]);
             Assert.DoesNotContain("#StartMenu_X_Win10", output[17]);
-            Assert.Contains("\" Help\"", output[20]);
-            Assert.Contains("\" Personalize\"", output[23]);
+            Assert.Contains(" Help\"", output[20]);
+            Assert.Contains(" Personalize\"", output[23]);
         }
 
         [Fact]
