@@ -212,7 +212,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             var output = HostSession.Run(NewDevice(), "tap cancel_button", "key ctrl+F", "dump", "key BACK", "key ctrl+S", "dump", "key BACK",
                 "key ctrl+M", "dump", "key BACK", "key ctrl+W", "dump", "key BACK", "key ctrl+I", "key ctrl+T", "key S", "dump",
-                "key ctrl+H", "wait 1000", "dump", "key ctrl+P", "wait 1000", "dump");
+                "key ctrl+H", "wait 1000", "dump", "key ctrl+P", "wait 1000", "dump", "key ctrl+N", "dump");
             Assert.Contains("#SearchDialog", output[3]);
             Assert.Contains("#StartMenu_X_Win10", output[6]);
             Assert.Contains("#NotificationOverlayMenu", output[9]);
@@ -222,6 +222,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.DoesNotContain("#StartMenu_X_Win10", output[17]);
             Assert.Contains(" Help\"", output[20]);
             Assert.Contains(" Personalize\"", output[23]);
+            Assert.Contains("\"New folder\"", output[25]);
         }
 
         [Fact]
