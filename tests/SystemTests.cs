@@ -127,7 +127,11 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
         sealed class UnstartedActivity : MainActivity
         {
-            public UnstartedActivity() => AttachBaseContext(Android.Stub.ContextImpl.Instance);
+            public UnstartedActivity()
+            {
+                AttachBaseContext(Android.Stub.ContextImpl.Instance);
+                LocalStorageService = new Services.LocalStorageService(this);
+            }
         }
 
         sealed class VersionCheck : Services.GooglePlayCoreServiceBase
@@ -205,6 +209,17 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
             HostSession.Run(device, Env(web), "wait 800");
             Assert.Single(web.Posts(Mail), post => post.Contains("Crash report"));
+        }
+
+        [Fact]
+        public void AnUnhandledExceptionIsStoredForTheNextStart()
+        {
+            var activity = new UnstartedActivity();
+            using (new Utility.ExceptionHandler(activity))
+                Android.Runtime.AndroidEnvironment.RaiseUnhandled(new InvalidOperationException("boom in a click"));
+            string stored = activity.LocalStorageService.AppCrashMessageFromLastRun;
+            Assert.Contains("Error: Unhandled Exception", stored);
+            Assert.Contains("boom in a click", stored);
         }
 
         [Fact]
