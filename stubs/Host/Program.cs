@@ -106,6 +106,10 @@ namespace LauncherHost
                     View view = FindTarget(words, 1);
                     MainThread.Run(() => ViewTree.Tap(view));
                     break;
+                case "doubletap":
+                    View twice = FindTarget(words, 1);
+                    MainThread.Run(() => { ViewTree.Tap(twice); ViewTree.Tap(twice); });
+                    break;
                 case "longtap":
                     View pressed = FindTarget(words, 1);
                     Hold(pressed)(null);
@@ -121,7 +125,12 @@ namespace LauncherHost
                     break;
                 case "swipe":
                     var (dx, dy) = words[1] switch { "left" => (-600f, 0f), "right" => (600f, 0f), "up" => (0f, -600f), _ => (0f, 600f) };
-                    if (words.Count > 2)
+                    if (words.Count > 2 && (words[2] == "left" || words[2] == "right"))
+                    {
+                        float startX = words[2] == "left" ? 0.25f : 0.75f;
+                        MainThread.Run(() => ViewTree.Swipe(ActivityThread.ContentView, dx, dy, 5, startX));
+                    }
+                    else if (words.Count > 2)
                     {
                         View dragged = FindTarget(words, 2);
                         MainThread.Run(() => ViewTree.DragAcross(dragged, dx, dy));
@@ -132,11 +141,12 @@ namespace LauncherHost
                 case "key":
                     string[] parts = words[1].Split('+');
                     bool ctrl = parts.Length > 1 && parts[0].Equals("ctrl", StringComparison.OrdinalIgnoreCase);
+                    var keySource = parts.Length > 1 && parts[0].Equals("mouse", StringComparison.OrdinalIgnoreCase) ? InputSourceType.Mouse : InputSourceType.Keyboard;
                     string name = parts[parts.Length - 1];
                     if (name.Equals("HOME", StringComparison.OrdinalIgnoreCase))
                         ActivityThread.Home();
                     else
-                        ActivityThread.Key(Enum.Parse<Keycode>(name, true), ctrl);
+                        ActivityThread.Key(Enum.Parse<Keycode>(name.Replace("_", ""), true), ctrl, keySource);
                     break;
                 case "menu":
                     string item = words[1];
@@ -160,6 +170,12 @@ namespace LauncherHost
                     break;
                 case "install":
                     MainThread.Run(() => Apps.Install(words[1], words.Count > 2 ? words[2] : words[1]));
+                    break;
+                case "pin":
+                    MainThread.Run(() => Apps.RequestPin(words[1], words[2]));
+                    break;
+                case "fold":
+                    MainThread.Run(() => Device.Fold(words[1]));
                     break;
                 case "uninstall":
                     MainThread.Run(() => Apps.Uninstall(words[1]));

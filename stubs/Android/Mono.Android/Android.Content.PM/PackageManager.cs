@@ -93,14 +93,7 @@ namespace Android.Content.PM
                     result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = name, PackageName = OwnPackage, ApplicationInfo = OwnInfo() } });
                 return result;
             }
-            // The device's Settings app answers the system settings screens (android.settings.*), its clock app the alarms.
-            // The default-home chooser (HOME_SETTINGS) is not offered: the launcher is the device's only home app.
-            if (intent.Component == null && intent.Package == null && intent.Action != null && intent.Action.StartsWith("android.settings.", System.StringComparison.Ordinal)
-                && intent.Action != "android.settings.HOME_SETTINGS")
-            {
-                result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "com.android.settings.Settings", PackageName = "com.android.settings" }, IsDefault = true });
-                return result;
-            }
+            // The device's clock app answers the alarms (the settings screens are SystemActivities').
             if (intent.Component == null && intent.Package == null && intent.Action == "android.intent.action.SHOW_ALARMS")
             {
                 result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "com.android.deskclock.DeskClock", PackageName = "com.android.deskclock" }, IsDefault = true });
@@ -131,6 +124,9 @@ namespace Android.Content.PM
                 foreach (var app in Android.Stub.Apps.Installed.Where(a => a.Actions.Contains(intent.Action)))
                     result.Add(new ResolveInfo { ActivityInfo = ActivityOf(app), IsDefault = true });
             }
+            string system = result.Count == 0 && intent.Component == null ? Android.Stub.SystemActivities.PackageFor(intent.Action, intent.Data?.Scheme) : null;
+            if (system != null)
+                result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = system + ".Main", PackageName = system }, IsDefault = true });
             return result;
         }
 
@@ -163,7 +159,7 @@ namespace Android.Content.PM
             return new PackageInfo
             {
                 PackageName = packageName,
-                VersionName = packageName == OwnPackage ? Android.Stub.Device.Setting("appVersion")?.ToString() ?? "1.0.0" : version,
+                VersionName = packageName == OwnPackage ? Android.Stub.Device.Setting("appVersion")?.ToString() ?? Android.Stub.AppManifest.VersionName ?? "1.0.0" : version,
                 VersionCode = 1,
                 LongVersionCode = 1,
                 ApplicationInfo = info,

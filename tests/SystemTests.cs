@@ -1,0 +1,307 @@
+using System.Globalization;
+using System.Text.Json.Nodes;
+
+namespace Com.TalmeRex.Launcher.WinX.Tests
+{
+    // J3-J13, J56-J58: system hooks, outside web services, help, lock and power menu, each from the host's start.
+    public class SystemTests
+    {
+        const string Apps = "[{\"package\":\"com.example.mail\",\"activity\":\"com.example.mail.Main\",\"label\":\"Mail\",\"shortcuts\":[{\"id\":\"compose\",\"label\":\"Compose\"},{\"id\":\"inbox\",\"label\":\"Inbox\"}]},"
+            + "{\"package\":\"com.example.camera\",\"activity\":\"com.example.camera.Main\",\"label\":\"Camera\"}]";
+
+        static string NewDevice(string deviceJson = null)
+        {
+            string device = HostSession.NewDevice();
+            File.WriteAllText(Path.Combine(device, "apps.json"), Apps);
+            if (deviceJson != null)
+                File.WriteAllText(Path.Combine(device, "device.json"), deviceJson);
+            return device;
+        }
+
+        static string PrefsFile(string device) => Path.Combine(device, "data", "shared_prefs", "MainActivity.json");
+
+        static JsonNode Prefs(string device) => JsonNode.Parse(File.ReadAllText(PrefsFile(device)));
+
+        static void EditPrefs(string device, Action<JsonObject> edit)
+        {
+            var prefs = Prefs(device).AsObject();
+            edit(prefs);
+            File.WriteAllText(PrefsFile(device), prefs.ToJsonString());
+        }
+
+        static JsonNode Setting(string device, string key, string name) =>
+            Prefs(device)[key] is JsonNode json ? JsonNode.Parse(json.GetValue<string>())[name] : null;
+
+        static int Count(string text, string part) => text.Split(part).Length - 1;
+
+        [Fact]
+        public void DefaultLauncherPromptIsAskedOnceAndThePowerMenuOpensTheHomeSettings()
+        {
+            string device = NewDevice();
+            var first = HostSession.Run(device, "tap cancel_button");
+            Assert.Contains("dialog: ConfirmationDialog", first[0]);
+            Assert.DoesNotContain("HOME_SETTINGS", first[1]);
+
+            var second = HostSession.Run(device, "dump", "tap WindowsFontIconButton", "tap powerButton", "tap \"Change launcher\"");
+            Assert.DoesNotContain("dialog:", second[0]);
+            Assert.DoesNotContain("Make this launcher the default", second[1]);
+            Assert.Contains("intent: android.settings.HOME_SETTINGS", second[4]);
+
+            var answered = HostSession.Run(NewDevice(), "tap ok_button");
+            Assert.Contains("intent: android.settings.HOME_SETTINGS", answered[1]);
+        }
+
+        [Fact]
+        public void RestartKeepsTheLayoutAndResetDropsTheSettingsButKeepsTheDeviceId()
+        {
+            string device = NewDevice();
+            var output = HostSession.Run(device, "tap cancel_button", "key ctrl+P", "tap \"Gestures\"", "tap \"Enable gestures\"",
+                "tap \"Launcher\"", "tap resetLauncherSettingsButton", "tap cancel_button", "tap close_button",
+                "tap WindowsFontIconButton", "tap powerButton", "tap \"Restart launcher\"", "dump");
+            Assert.Contains("startService", output[11]);
+            Assert.Contains("\"This PC\"", output[12]);
+            Assert.True(Setting(device, "settings", "enableGestures").GetValue<bool>());
+            string deviceId = Prefs(device)["deviceId"].GetValue<string>();
+
+            output = HostSession.Run(device, "key ctrl+P", "tap \"Launcher\"", "tap resetLauncherSettingsButton", "tap ok_button");
+            Assert.Contains("dialog: ConfirmationDialog", output[3]);
+            Assert.Contains("startService", output[4]);
+            Assert.False(Setting(device, "settings", "enableGestures")?.GetValue<bool>() ?? false);
+            Assert.Equal(deviceId, Prefs(device)["deviceId"].GetValue<string>());
+        }
+
+        [Fact]
+        public void PinnedShortcutsAreAcceptedOnceAtTheNextCreationAndLaunch()
+        {
+            string device = NewDevice();
+            var output = HostSession.Run(device, "tap cancel_button", "pin com.example.mail compose", "dump",
+                "tap WindowsFontIconButton", "tap powerButton", "tap \"Restart launcher\"", "pin com.example.mail inbox",
+                "tap WindowsFontIconButton", "tap powerButton", "tap \"Restart launcher\"", "tap \"Compose\"", "dump");
+            Assert.DoesNotContain("\"Compose\"", output[3]);
+            Assert.Contains("intent: shortcut com.example.mail/compose", output[11]);
+            Assert.Equal(1, Count(output[12], "\"Compose\""));
+            Assert.Equal(1, Count(output[12], "\"Inbox\""));
+        }
+
+        [Fact]
+        public void InstallAndUninstallRefreshTheAppListsAndRemoveTheUninstalledAppsIcons()
+        {
+            string device = NewDevice();
+            HostSession.Run(device, "tap cancel_button");
+            EditPrefs(device, prefs => prefs["desktopApps"].AsArray().Add(
+                "{\"x\":2,\"y\":1,\"desktopId\":0,\"packageName\":\"com.example.camera\",\"label\":\"Camera\",\"type\":0,\"name\":\"com.example.camera.Main\"}"));
+
+            var output = HostSession.Run(device, "dump", "install com.example.notes \"Notes\"", "uninstall com.example.camera",
+                "wait 3500", "dump", "tap WindowsFontIconButton", "dump");
+            Assert.Contains("\"Camera\"", output[1]);
+            Assert.DoesNotContain("\"Camera\"", output[5]);
+            Assert.Contains("\"Notes\"", output[7]);
+            Assert.Contains("\"Mail\"", output[7]);
+            Assert.DoesNotContain("\"Camera\"", output[7]);
+            Assert.DoesNotContain("com.example.camera", Prefs(device)["desktopApps"].ToJsonString());
+        }
+
+        [Fact]
+        public void PowerBroadcastsShowToastsAndOtherAlertsShowNone()
+        {
+            var output = HostSession.Run(NewDevice(), "broadcast android.intent.action.ACTION_POWER_CONNECTED",
+                "broadcast android.intent.action.ACTION_POWER_DISCONNECTED", "broadcast android.intent.action.BATTERY_LOW");
+            Assert.Contains("toast: Device is charging", output[1]);
+            Assert.Contains("toast: Power disconnected", output[2]);
+            Assert.DoesNotContain("toast:", output[3]);
+        }
+
+        [Fact]
+        public void ReviewFlowRunsOnlyFifteenDaysAfterInstall()
+        {
+            string device = NewDevice();
+            Assert.DoesNotContain("review:", HostSession.Run(device, "wait 300")[0]);
+            EditPrefs(device, prefs => prefs["timeOfInstall"] = DateTime.UtcNow.AddDays(-16).ToString(CultureInfo.InvariantCulture));
+            var output = HostSession.Run(device, "wait 300");
+            Assert.Contains("review: in-app review flow shown", output[0] + output[1]);
+        }
+
+        static Dictionary<string, string> Env(WebServerSession web) => new Dictionary<string, string> { ["LAUNCHER_WEB_BASE"] = web.BaseUrl };
+
+        const string Mail = "api.sendgrid.com/v3/mail/send";
+
+        sealed class UnstartedActivity : MainActivity
+        {
+            public UnstartedActivity()
+            {
+                AttachBaseContext(Android.Stub.ContextImpl.Instance);
+                LocalStorageService = new Services.LocalStorageService(this);
+            }
+        }
+
+        sealed class VersionCheck : Services.GooglePlayCoreServiceBase
+        {
+            readonly string url;
+
+            public VersionCheck(MainActivityBase activity, string url) : base(activity) => this.url = url;
+
+            protected override string LauncherVersionExternalUrl() => url;
+
+            protected override string PlaystoreLauncherLink() => null;
+        }
+
+        [Fact]
+        public async Task UpdateCheckFlagsOnlyAServedVersionAboveTheManifestsVersion()
+        {
+            using var web = new WebServerSession(Directory.CreateTempSubdirectory("web").FullName);
+            web.Serve("v/newer.json", "{\"version\":11}");
+            web.Serve("v/same.json", "{\"version\":10}");
+            web.Serve("v/broken.json", "not json");
+            var activity = new UnstartedActivity();
+            foreach (var (name, old) in new[] { ("newer", true), ("same", false), ("broken", false), ("missing", false) })
+            {
+                var check = new VersionCheck(activity, $"{web.BaseUrl}/v/{name}.json");
+                await check.CheckIfLauncherRequiresUpdateAsync();
+                Assert.True(old == check.IsLauncherVersionOld, name);
+            }
+        }
+
+        [Fact]
+        public void AnnouncementsArePostedAtMostOncePerTenDaysAndOnlyNewerOnes()
+        {
+            using var web = new WebServerSession(Directory.CreateTempSubdirectory("web").FullName);
+            string feed = "www.launcher.example/launcherNotifications.json";
+            web.Serve(feed, "{\"notifications\":[{\"id\":1,\"title\":\"Hello\",\"message\":\"First\"},{\"id\":3,\"title\":\"New look\",\"message\":\"Try it\"}],\"sendSuccessEmail\":true}");
+            string device = NewDevice();
+            string first = string.Concat(HostSession.Run(device, Env(web), "wait 800"));
+            Assert.Contains("notification: Hello | First", first);
+            Assert.Contains("notification: New look | Try it", first);
+            Assert.Contains(web.Posts(Mail), post => post.Contains("Read notification data Success"));
+            Assert.Equal(3, Setting(device, "agnosticSettings", "latestNotificationId").GetValue<int>());
+
+            web.Serve(feed, "{\"notifications\":[{\"id\":3,\"title\":\"New look\",\"message\":\"Try it\"},{\"id\":4,\"title\":\"Tips\",\"message\":\"Press Ctrl+S\"}]}");
+            Assert.DoesNotContain("notification:", string.Concat(HostSession.Run(device, Env(web), "wait 800")));
+
+            EditPrefs(device, prefs =>
+            {
+                var agnostic = JsonNode.Parse(prefs["agnosticSettings"].GetValue<string>());
+                agnostic["launcherNotificationsLastFetchedDateTimeUtc"] = DateTime.UtcNow.AddDays(-11).ToString("o");
+                prefs["agnosticSettings"] = agnostic.ToJsonString();
+            });
+            string third = string.Concat(HostSession.Run(device, Env(web), "wait 800"));
+            Assert.Contains("notification: Tips | Press Ctrl+S", third);
+            Assert.DoesNotContain("New look", third);
+        }
+
+        [Fact]
+        public void StoredCrashAndHandledErrorsAreMailedAtTheNextStart()
+        {
+            using var web = new WebServerSession(Directory.CreateTempSubdirectory("web").FullName);
+            string device = NewDevice();
+            HostSession.Run(device, Env(web), "tap cancel_button");
+            Assert.Empty(web.Posts(Mail));
+            EditPrefs(device, prefs =>
+            {
+                prefs["AppCrashMessage"] = "Time: x\r\nError: Unhandled Exception\r\nSystem.Exception: boom at start";
+                prefs["desktopApps"].AsArray().Add("{broken");
+            });
+
+            HostSession.Run(device, Env(web), "wait 800");
+            var posts = web.Posts(Mail);
+            Assert.Contains(posts, post => post.Contains("Crash report") && post.Contains("boom at start") && post.Contains("Launcher Version = 1.0"));
+            Assert.Contains(posts, post => post.Contains("Loading App={broken"));
+            Assert.Equal("", Prefs(device)["AppCrashMessage"].GetValue<string>());
+
+            HostSession.Run(device, Env(web), "wait 800");
+            Assert.Single(web.Posts(Mail), post => post.Contains("Crash report"));
+        }
+
+        [Fact]
+        public void AnUnhandledExceptionIsStoredForTheNextStart()
+        {
+            var activity = new UnstartedActivity();
+            using (new Utility.ExceptionHandler(activity))
+                Android.Runtime.AndroidEnvironment.RaiseUnhandled(new InvalidOperationException("boom in a click"));
+            string stored = activity.LocalStorageService.AppCrashMessageFromLastRun;
+            Assert.Contains("Error: Unhandled Exception", stored);
+            Assert.Contains("boom in a click", stored);
+        }
+
+        [Fact]
+        public void KeyboardShortcutsOpenTheirPanelsWindowsAndScreens()
+        {
+            var output = HostSession.Run(NewDevice(), "tap cancel_button", "key ctrl+F", "dump", "key BACK", "key ctrl+S", "dump", "key BACK",
+                "key ctrl+M", "dump", "key BACK", "key ctrl+W", "dump", "key BACK", "key ctrl+I", "key ctrl+T", "key S", "dump",
+                "key ctrl+H", "wait 1000", "dump", "key ctrl+P", "wait 1000", "dump", "key ctrl+N", "dump");
+            Assert.Contains("#SearchDialog", output[3]);
+            Assert.Contains("#StartMenu_X_Win10", output[6]);
+            Assert.Contains("#NotificationOverlayMenu", output[9]);
+            Assert.Contains("#AppWidgetLayout", output[12]);
+            Assert.Contains("intent: android.settings.SETTINGS", output[14]);
+            Assert.Contains("intent: android.intent.action.PICK_ACTIVITY", output[15]);
+            Assert.DoesNotContain("#StartMenu_X_Win10", output[17]);
+            Assert.Contains(" Help\"", output[20]);
+            Assert.Contains(" Personalize\"", output[23]);
+            Assert.Contains("\"New folder\"", output[25]);
+        }
+
+        [Fact]
+        public void GesturesActOnlyWhenEnabled()
+        {
+            var output = HostSession.Run(NewDevice(), "tap cancel_button", "swipe up left", "dump", "key ctrl+P", "tap \"Gestures\"",
+                "tap \"Enable gestures\"", "tap close_button", "swipe up left", "dump", "key BACK", "swipe up right", "dump", "key BACK",
+                "swipe down left", "dump", "doubletap pagerdesktop");
+            Assert.DoesNotContain("#StartMenu_X_Win10", output[3]);
+            Assert.Contains("#StartMenu_X_Win10", output[9]);
+            Assert.Contains("#NotificationOverlayMenu", output[12]);
+            Assert.Contains("#windowsTaskBarVertical", output[15]);
+            Assert.Contains("toast: To lock the screen, allow the launcher as a device admin.", output[16]);
+        }
+
+        [Fact]
+        public void FoldStatesFromTheDeviceReachTheFoldableSettingsPage()
+        {
+            string device = NewDevice("{\"fold\":{\"state\":\"half_opened\",\"occlusion\":\"full\",\"orientation\":\"vertical\",\"bounds\":[530,0,550,1920]}}");
+            var output = HostSession.Run(device, "tap cancel_button", "key ctrl+P", "tap \"Foldable device\"", "fold flat", "dump",
+                "fold half_opened", "dump", "fold closed", "dump", "tap \"Enable front screen independence\"");
+            Assert.Equal(2, Setting(device, "agnosticSettings", "deviceFoldType").GetValue<int>());
+            Assert.Contains("\"Fully open\"", output[5]);
+            Assert.Contains("\"Half open\"", output[7]);
+            Assert.Contains("\"Closed\"", output[9]);
+            Assert.False(Setting(device, "agnosticSettings", "enableFrontScreenIndependence").GetValue<bool>());
+        }
+
+        [Fact]
+        public void HelpWindowListsItsEntriesExpandsAnswersAndOpensVideos()
+        {
+            var output = HostSession.Run(NewDevice(), "tap cancel_button", "key ctrl+H", "dump", "tap \"How do I hide an app?\"", "dump", "tap \"Introduction\"");
+            Assert.Contains("\"How do I move the taskbar?\"", output[3]);
+            Assert.DoesNotContain("Hidden apps are listed", output[3]);
+            Assert.Contains("Hidden apps are listed under Personalize, Apps.", output[5]);
+            Assert.Contains("intent: android.intent.action.VIEW https://youtu.be/", output[6]);
+        }
+
+        [Fact]
+        public void LockNeedsDeviceAdminAndLocksOnceTheUserAgrees()
+        {
+            var output = HostSession.Run(NewDevice(), "tap cancel_button", "tap WindowsFontIconButton", "tap powerButton", "tap \"Lock device\"",
+                "dump", "tap \"Make me admin\"", "result CANCELED", "tap WindowsFontIconButton", "tap powerButton", "tap \"Lock device\"",
+                "tap \"Make me admin\"", "result OK", "tap WindowsFontIconButton", "tap powerButton", "tap \"Lock device\"", "dump");
+            Assert.Contains("toast: To lock the screen", output[4]);
+            Assert.Contains("#makeMeAdminSwitch", output[5]);
+            Assert.Contains("intent: android.app.action.ADD_DEVICE_ADMIN", output[6]);
+            Assert.Contains("toast: To lock the screen", output[10]);
+            Assert.Contains("intent: android.app.action.ADD_DEVICE_ADMIN", output[11]);
+            Assert.Contains("intent: lock screen", output[15]);
+        }
+
+        [Fact]
+        public void PowerMenuHidesMissingScreensAndRunsEachItem()
+        {
+            string device = NewDevice("{\"missingActivities\":[\"android.settings.AIRPLANE_MODE_SETTINGS\",\"android.settings.HOME_SETTINGS\"]}");
+            var output = HostSession.Run(device, "tap WindowsFontIconButton", "tap powerButton", "tap \"Airplane mode\"", "tap powerButton",
+                "tap \"Do not disturb\"", "tap powerButton", "tap \"Restart launcher\"");
+            Assert.DoesNotContain("dialog: ConfirmationDialog", output[0]);
+            Assert.Contains("Airplane mode", output[2]);
+            Assert.DoesNotContain("Change launcher", output[2]);
+            Assert.Contains("intent: android.settings.WIRELESS_SETTINGS", output[3]);
+            Assert.Contains("system: interruption filter Priority", output[5]);
+            Assert.Contains("startService", output[7]);
+        }
+    }
+}
