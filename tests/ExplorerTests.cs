@@ -36,10 +36,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         public void J44_WindowMinimisesToItsPegSnapsMovesIsReusedBackClosesItAndShowDesktopMinimisesAll()
         {
             string device = NewDevice(("Documents/a.txt", "a"));
-            var output = HostSession.Run(device,
+            var output = HostSession.Run(device, "tap cancel_button",
                 "tap \"This PC\"", "tap minimize_button", "dump", "tap windowPegIcon",
                 "tap options_button", "menu \"Align\"", "tap iconTextViewId4#4",
-                "tap \"This PC\"", "dump", "key BACK", "dump");
+                "tap \"This PC\"", "dump", "key BACK", "dump").Skip(1).ToList();
 
             Assert.DoesNotContain("WindowsViewLayout", output[3]);
             Assert.Contains("WindowPegControl", output[3]);
@@ -87,7 +87,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             string device = NewDevice(("Documents/a.txt", "a"), ("Documents/b.txt", "b"));
             string docs = Path.Combine(device, "sdcard", "Documents");
-            var output = HostSession.Run(device,
+            var output = HostSession.Run(device, "tap cancel_button",
                 "tap \"This PC\"", "tap \"Documents\"",
                 "longtap \"b.txt\"", "menu \"Rename\"", "type editText1 c.txt", "key ENTER",
                 "longtap \"a.txt\"", "menu \"Rename\"", "type editText1 \"\"", "key ENTER",
@@ -96,7 +96,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "longtap \"c.txt\"", "menu \"Copy\"", "tap \"New folder\"", "tap \"Paste\"", "tap \"Back\"",
                 "longtap \"c.txt\"", "menu \"Delete\"", "tap ok_button",
                 "tap \"Recycle bin\"", "longtap \"c.txt\"", "menu \"Open file location\"", "dump", "tap ok_button",
-                "longtap \"c.txt\"", "menu \"Restore\"", "tap ok_button");
+                "longtap \"c.txt\"", "menu \"Restore\"", "tap ok_button").Skip(1).ToList();
 
             Assert.Contains("toast: The folder name cannot be empty.", output[10]);
             Assert.Equal("b", File.ReadAllText(Path.Combine(docs, "c.txt")));

@@ -44,11 +44,11 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         public void Win10StartMenuListsAppsAtoZLaunchesThemAndHasItsButtons()
         {
             string device = HostSession.NewDevice(Apps);
-            var output = HostSession.Run(device, "install com.example.notes \"Notes\"", "wait 3500", "tap WindowsFontIconButton", "dump",
+            var output = HostSession.Run(device, "tap cancel_button", "install com.example.notes \"Notes\"", "wait 3500", "tap WindowsFontIconButton", "dump",
                 "tap dismissButton", "tap \"Camera\"", "tap \"C\" #2", "dump",
                 "tap resizeButton", "tap rightButton1", "tap rightButton1", "tap closeDialog1", "tap powerButton", "key BACK",
                 "tap WindowsFontIconButton", "tap settingsButton", "tap WindowsFontIconButton", "tap personalizeButton", "dump",
-                "tap \"Premium\"", "tap radioWin11Style");
+                "tap \"Premium\"", "tap radioWin11Style").Skip(1).ToList();
             string menu = Between(output[4], "#StartMenu_X_Win10", "window:");
             Assert.Matches(AtoZ + ".*#labelId \"N\".*#label1 \"Notes\"", menu);
             Assert.Matches("(?s)#labelId \"Recently installed\".*#dismissButton.*#label1 \"Notes\".*#labelId \"B\"", menu);
@@ -74,12 +74,12 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         public void AppMenuRenamesAddsToDesktopFindsPinsAndSendsTheAppIntents()
         {
             string device = HostSession.NewDevice(Apps);
-            var output = HostSession.Run(device, "tap WindowsFontIconButton",
+            var output = HostSession.Run(device, "tap cancel_button", "tap WindowsFontIconButton",
                 "longtap \"Mail\"", "menu \"Rename\"", "type editText1 ", "key ENTER", "type editText1 Post", "key ENTER",
                 "longtap \"Camera\"", "menu \"Add to desktop\"", "longtap \"Camera\" #2", "menu \"Find on desktop\"", "dump",
                 "tap WindowsFontIconButton", "longtap \"Browser\"", "menu \"Pin to taskbar\"", "longtap \"Browser\"", "menu \"Pin to start\"",
                 "longtap \"Browser\"", "menu \"App info\"", "longtap \"Browser\"", "menu \"Share\"", "longtap \"Browser\"", "menu \"Uninstall\"",
-                "longtap \"Browser\"", "menu \"Change icon\"", "dump");
+                "longtap \"Browser\"", "menu \"Change icon\"", "dump").Skip(1).ToList();
             Assert.Contains("toast: The folder name cannot be empty.", output[5]);
             Assert.Contains("\"label\":\"Post\"", (string)JsonNode.Parse(File.ReadAllText(PrefsFile(device)))["appsCustomMetadata"]);
             // Find on desktop closes the start menu and shows the desktop, where the added app is.

@@ -79,9 +79,9 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             string device = Taskbar.Device();
 
-            var output = HostSession.Run(device, "tap WindowsFontIconButton", "longtap \"Mail\"", "tap \"Pin to taskbar\"",
+            var output = HostSession.Run(device, "tap cancel_button", "tap WindowsFontIconButton", "longtap \"Mail\"", "tap \"Pin to taskbar\"",
                 "longtap \"Camera\"", "tap \"Pin to taskbar\"", "longtap \"Mail\"", "tap \"Pin to start\"", "longtap \"Camera\"", "tap \"Pin to start\"",
-                "longtap \"Camera\"", "tap \"Move up\"", "key BACK", "drag Camera Mail", "key BACK", "tap Camera");
+                "longtap \"Camera\"", "tap \"Move up\"", "key BACK", "drag Camera Mail", "key BACK", "tap Camera").Skip(1).ToList();
 
             Assert.Contains("1 apps pinned to start", output[7]);
             Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[15]);
