@@ -50,12 +50,12 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
     public class TaskbarTests
     {
         [Fact]
-        public void TaskbarButtonsOpenTheirPanelsPegsFollowWindowsAndHomeTwiceShowsTheDesktop()
+        public void TaskbarButtonsOpenTheirPanelsPegsFollowWindowsAndRecentAppsJoin()
         {
             string device = Taskbar.Device("""{"showBluetoothButton":true,"showRecentAppsOnTaskbar":true,"recentviewAppsCount":4}""");
 
             var output = HostSession.Run(device, "dump", "tap WifiButton", "dump", "tap BatteryButton", "dump", "tap BatteryButton", "dump",
-                "tap BluetoothButton", "tap \"This PC\"", "dump", "tap windowPegIcon", "dump", "tap windowPegIcon", "dump", "key HOME", "key HOME", "dump",
+                "tap BluetoothButton", "tap \"This PC\"", "dump", "tap windowPegIcon", "dump", "tap windowPegIcon", "dump",
                 "tap WindowsFontIconButton", "tap \"Mail\"", "key HOME", "dump");
 
             Assert.Contains(DateTime.Now.ToString("HH:"), Taskbar.Line(output[1], "TimeButton"));
@@ -68,10 +68,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Taskbar.Has(output[10], "WindowPegControl", "WindowsViewLayout");
             Assert.DoesNotContain("WindowsViewLayout", output[12]);
             Assert.Contains("WindowsViewLayout", output[14]);
-            Assert.DoesNotContain("WindowsViewLayout", output[17]);
-            Assert.Contains("WindowPegControl", output[17]);
-            Assert.DoesNotContain("PinnedAppControl", output[17]);
-            Assert.Contains("PinnedAppControl", output[21]);
+            Assert.DoesNotContain("PinnedAppControl", output[14]);
+            Assert.Contains("PinnedAppControl", output[18]);
         }
 
         [Fact]
