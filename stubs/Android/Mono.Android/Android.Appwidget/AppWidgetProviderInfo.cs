@@ -54,16 +54,7 @@ namespace Android.Appwidget
         /// <summary>A ComponentName (another part of the stand-in) through its (package, class) constructor.</summary>
         static Android.Content.ComponentName NewComponent(string package, string cls)
         {
-            if (package == null)
-                return null;
-            try
-            {
-                return (Android.Content.ComponentName)Activator.CreateInstance(typeof(Android.Content.ComponentName), package, cls);
-            }
-            catch (MissingMethodException)
-            {
-                return null;
-            }
+            return package == null ? null : new Android.Content.ComponentName(package, cls);
         }
 
         internal string PackageName { get; private set; }
@@ -72,16 +63,14 @@ namespace Android.Appwidget
 
         internal bool BindAllowed { get; private set; }
 
-        /// <summary>Whether a ComponentName (core's type, compared by its PackageName/ClassName) names this provider.</summary>
+        /// <summary>Whether a ComponentName names this provider.</summary>
         internal bool Matches(Android.Content.ComponentName component)
         {
             if (component == null)
                 return false;
             if (ReferenceEquals(component, Provider) || (Provider != null && Provider.Equals(component)))
                 return true;
-            var type = component.GetType();
-            return type.GetProperty("PackageName")?.GetValue(component) as string == PackageName
-                && type.GetProperty("ClassName")?.GetValue(component) as string == ClassName;
+            return component.PackageName == PackageName && component.ClassName == ClassName;
         }
 
         internal string PreviewImageFile { get; private set; }

@@ -366,9 +366,6 @@ namespace Android.Content.Res
             }
         }
 
-        /// <summary>Stand-in: a ColorDrawable of the color.</summary>
-        internal static Drawable ColorDrawableOf(Color color) => new ColorDrawable(color);
-
         // ---------------------------------------------------------------- ids and files
 
         /// <summary>The id of a resource by name: "name" with defType, "type/name" or "package:type/name"; 0 when none.</summary>

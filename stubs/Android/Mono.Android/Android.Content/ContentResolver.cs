@@ -432,28 +432,13 @@ namespace Android.Content
             return cursor;
         }
 
-        /// <summary>The column values of a ContentValues (core's type), read by reflection.</summary>
+        /// <summary>The column values of a ContentValues.</summary>
         static Dictionary<string, object> ValuesOf(ContentValues values)
         {
             var result = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            if (values == null)
-                return result;
-            var type = values.GetType();
-            var keySet = type.GetMethod("KeySet", Type.EmptyTypes);
-            var get = type.GetMethod("Get", new[] { typeof(string) });
-            if (keySet != null && get != null && keySet.Invoke(values, null) is System.Collections.IEnumerable keys)
-            {
-                foreach (var key in keys)
-                    result[key.ToString()] = Plain(get.Invoke(values, new object[] { key.ToString() }));
-                return result;
-            }
-            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
-                if (field.GetValue(values) is System.Collections.IDictionary map)
-                {
-                    foreach (System.Collections.DictionaryEntry entry in map)
-                        result[entry.Key.ToString()] = Plain(entry.Value);
-                    break;
-                }
+            if (values != null)
+                foreach (var key in values.KeySet())
+                    result[key] = Plain(values.Get(key));
             return result;
         }
 
@@ -550,9 +535,8 @@ namespace Android.Content
         public Android.Graphics.Bitmap LoadThumbnail(Android.Net.Uri uri, Android.Util.Size size, Android.OS.CancellationSignal signal)
         {
             var bitmap = DecodeMedia(uri) ?? throw new FileNotFoundException("No thumbnail for " + uri);
-            // Size belongs to another part of the stand-in; its Width/Height are read by name.
-            int width = size?.GetType().GetProperty("Width")?.GetValue(size) as int? ?? bitmap.Width;
-            int height = size?.GetType().GetProperty("Height")?.GetValue(size) as int? ?? bitmap.Height;
+            int width = size?.Width ?? bitmap.Width;
+            int height = size?.Height ?? bitmap.Height;
             float scale = Math.Min(1f, Math.Min((float)width / bitmap.Width, (float)height / bitmap.Height));
             return scale >= 1f ? bitmap : Android.Graphics.Bitmap.CreateScaledBitmap(bitmap, Math.Max(1, (int)(bitmap.Width * scale)), Math.Max(1, (int)(bitmap.Height * scale)), true);
         }

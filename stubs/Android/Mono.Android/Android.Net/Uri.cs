@@ -41,10 +41,7 @@ namespace Android.Net
         {
             if (file == null)
                 throw new ArgumentNullException(nameof(file));
-            // Java.IO.File belongs to another part of the stand-in; its path is read by name.
-            var type = file.GetType();
-            string path = (type.GetProperty("AbsolutePath")?.GetValue(file) ?? type.GetProperty("Path")?.GetValue(file) ?? file.ToString()) as string;
-            return new Builder().Scheme("file").Authority("").Path(path).Build();
+            return new Builder().Scheme("file").Authority("").Path(file.AbsolutePath).Build();
         }
 
         public static Uri WithAppendedPath(Uri baseUri, string pathSegment) => baseUri.BuildUpon().AppendEncodedPath(pathSegment).Build();

@@ -439,7 +439,7 @@ namespace Android.Views
         public virtual void SetBackgroundColor(Color color)
         {
             BackgroundColor = color;
-            Background = Android.Content.Res.Resources.ColorDrawableOf(color);
+            Background = new Android.Graphics.Drawables.ColorDrawable(color);
         }
 
         /// <summary>Stand-in: the last color given to SetBackgroundColor (what its ColorDrawable holds).</summary>

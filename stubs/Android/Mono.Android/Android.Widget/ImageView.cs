@@ -66,15 +66,8 @@ namespace Android.Widget
             ImageResource = resId;
         }
 
-        /// <summary>A BitmapDrawable of the bitmap (found by name, its owner is Android.Graphics.Drawables), or null.</summary>
-        Drawable BitmapDrawableOf(Bitmap bitmap)
-        {
-            var type = typeof(ImageView).Assembly.GetType("Android.Graphics.Drawables.BitmapDrawable", false);
-            if (type == null)
-                return null;
-            var ctor = type.GetConstructor(new[] { typeof(Android.Content.Res.Resources), typeof(Bitmap) });
-            return ctor?.Invoke(new object[] { Resources, bitmap }) as Drawable;
-        }
+        /// <summary>A BitmapDrawable of the bitmap.</summary>
+        Drawable BitmapDrawableOf(Bitmap bitmap) => new BitmapDrawable(Resources, bitmap);
 
         /// <summary>Stand-in: how the image fits (FitCenter until set).</summary>
         public ScaleType ImageScaleType { get; private set; } = ScaleType.FitCenter;

@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Android.Service.Notification;
 
 namespace Android.Stub
@@ -115,60 +114,8 @@ namespace Android.Stub
             return count;
         }
 
-        /// <summary>A Notification with the title and text in its extras. Notification and Bundle belong to another
-        /// part of the stand-in, so they are built through their public members by name: a parameterless
-        /// constructor with the Extras property (a Bundle) and Bundle.PutString, or else Notification.Builder
-        /// (constructed with a null context) with SetContentTitle/SetContentText/Build.</summary>
-        static Android.App.Notification NewNotification(string title, string text)
-        {
-            var notificationType = typeof(Android.App.Notification);
-            var constructor = notificationType.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null);
-            if (constructor == null)
-                return Build(title, text) ?? throw new InvalidOperationException("Android.App.Notification can be made neither directly nor by its Builder");
-            var notification = (Android.App.Notification)constructor.Invoke(null);
-            var extrasProperty = notificationType.GetProperty("Extras", BindingFlags.Public | BindingFlags.Instance);
-            object extras = extrasProperty?.GetValue(notification);
-            if (extras == null && extrasProperty != null && extrasProperty.CanWrite)
-            {
-                extras = Activator.CreateInstance(extrasProperty.PropertyType, true);
-                extrasProperty.SetValue(notification, extras);
-            }
-            var putString = extras?.GetType().GetMethod("PutString", new[] { typeof(string), typeof(string) });
-            putString?.Invoke(extras, new object[] { Constant("ExtraTitle", "android.title"), title });
-            putString?.Invoke(extras, new object[] { Constant("ExtraText", "android.text"), text });
-            var when = notificationType.GetProperty("When", BindingFlags.Public | BindingFlags.Instance);
-            if (when != null && when.CanWrite && when.PropertyType == typeof(long))
-                when.SetValue(notification, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
-            return notification;
-        }
-
-        static Android.App.Notification Build(string title, string text)
-        {
-            var builderType = typeof(Android.App.Notification).GetNestedType("Builder");
-            if (builderType == null)
-                return null;
-            object builder = null;
-            foreach (var ctor in builderType.GetConstructors())
-            {
-                var parameters = ctor.GetParameters();
-                if (parameters.Length >= 1 && parameters.Length <= 2 && parameters[0].ParameterType == typeof(Android.Content.Context)
-                    && (parameters.Length == 1 || parameters[1].ParameterType == typeof(string)))
-                {
-                    builder = ctor.Invoke(parameters.Length == 1 ? new object[] { null } : new object[] { null, "default" });
-                    break;
-                }
-            }
-            if (builder == null)
-                return null;
-            builderType.GetMethod("SetContentTitle", new[] { typeof(string) })?.Invoke(builder, new object[] { title });
-            builderType.GetMethod("SetContentText", new[] { typeof(string) })?.Invoke(builder, new object[] { text });
-            return builderType.GetMethod("Build", Type.EmptyTypes)?.Invoke(builder, null) as Android.App.Notification;
-        }
-
-        static string Constant(string name, string fallback)
-        {
-            var field = typeof(Android.App.Notification).GetField(name, BindingFlags.Public | BindingFlags.Static);
-            return field?.GetValue(null) as string ?? fallback;
-        }
+        /// <summary>A Notification with the title and text in its extras.</summary>
+        static Android.App.Notification NewNotification(string title, string text) =>
+            new Android.App.Notification.Builder(null, null).SetContentTitle(title).SetContentText(text).Build();
     }
 }
