@@ -49,11 +49,14 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.DoesNotContain("WindowsViewLayout", output[11]);
             Assert.DoesNotContain("WindowPegControl", output[11]);
 
-            output = HostSession.Run(device, "tap \"This PC\"", "swipe down native_header_bar", "tap \"Documents\"",
+            // The resize marker (the first marker, in the window) drags the right edge 600 px out of the left half.
+            output = HostSession.Run(device, "tap \"This PC\"", "tap options_button", "menu \"Align\"", "swipe right iconTextViewId4#1",
+                "swipe down native_header_bar", "tap \"Documents\"",
                 "longtap \"a.txt\"", "menu \"Create desktop shortcut\"", "longtap \"a.txt\" #2", "menu \"Find on desktop\"", "dump");
-            Assert.DoesNotContain("WindowsViewLayout", output[8]);
-            Assert.Contains("WindowPegControl", output[8]);
-            Assert.Matches("\"FolderView\":{\"windowLocation\":0,\"x1\":\\d+,\"x2\":\\d+,\"y1\":[1-9]", Settings(device));
+            Assert.DoesNotContain("WindowsViewLayout", output[11]);
+            Assert.Contains("WindowPegControl", output[11]);
+            var saved = Regex.Match(Settings(device), "\"FolderView\":{\"windowLocation\":0,\"x1\":(\\d+),\"x2\":(\\d+),\"y1\":[1-9]");
+            Assert.Equal(541 + 600, int.Parse(saved.Groups[2].Value) - int.Parse(saved.Groups[1].Value));
         }
 
         [Fact]
@@ -166,6 +169,17 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.DoesNotContain("windowsTaskBarHorizontal", output[7]);
             Assert.Contains("exitFullscreenButton", output[7]);
             Assert.Contains("windowsTaskBarHorizontal", output[9]);
+
+            // Zoomed in, a picture keeps the pager from swiping until Reset zoom; at the fitted size it cannot zoom out.
+            PersonalizeTests.WritePng(Path.Combine(device, "sdcard", "Pictures", "p1.png"), 400, 200);
+            PersonalizeTests.WritePng(Path.Combine(device, "sdcard", "Pictures", "p2.png"), 200, 400);
+            output = HostSession.Run(device, "tap \"This PC\"", "tap \"Pictures\"", "tap label1#5", "tap \"p1.png\"",
+                "pinch out mediaviewer_image_view", "swipe left mediaViewPager", "dump", "tap \"Reset zoom\"", "swipe left mediaViewPager", "dump",
+                "pinch in mediaviewer_image_view", "swipe right mediaViewPager", "dump");
+
+            Assert.Contains(" p1.png\"", output[7]);
+            Assert.Contains(" p2.png\"", output[10]);
+            Assert.Contains(" p1.png\"", output[13]);
         }
 
         static void WriteWav(string path, double seconds)

@@ -138,6 +138,10 @@ namespace LauncherHost
                     else
                         MainThread.Run(() => ViewTree.Swipe(ActivityThread.ContentView, dx, dy));
                     break;
+                case "pinch":
+                    View pinched = FindTarget(words, 2);
+                    MainThread.Run(() => ViewTree.Pinch(pinched, words[1] == "out" ? 2f : 0.5f));
+                    break;
                 case "key":
                     string[] parts = words[1].Split('+');
                     bool ctrl = parts.Length > 1 && parts[0].Equals("ctrl", StringComparison.OrdinalIgnoreCase);

@@ -32,7 +32,12 @@ namespace AndroidX.ViewPager2.Adapter
 
         public override AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            return new FragmentViewHolder(new Android.Widget.FrameLayout(parent.Context));
+            // A page fills the pager, as ViewPager2 requires.
+            var page = new Android.Widget.FrameLayout(parent.Context)
+            {
+                LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent),
+            };
+            return new FragmentViewHolder(page);
         }
 
         public override void OnBindViewHolder(AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder holder, int position)

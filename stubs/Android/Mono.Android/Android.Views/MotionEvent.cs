@@ -1,4 +1,5 @@
-// Stand-in of Mono.Android: Android.Views.MotionEvent, one touch (or mouse) event: action, position, times.
+// Stand-in of Mono.Android: Android.Views.MotionEvent, one touch (or mouse) event: action, position, times; a
+// second finger (pointer id 1) when the host pinches.
 using System;
 
 namespace Android.Views
@@ -6,6 +7,7 @@ namespace Android.Views
     public sealed partial class MotionEvent : Java.Lang.Object
     {
         float x, y;
+        float? secondX, secondY;
 
         MotionEvent()
         {
@@ -27,11 +29,21 @@ namespace Android.Views
             return e;
         }
 
+        /// <summary>Stand-in: a two-finger event (pointer ids 0 and 1) at view-local points, as the host's pinch makes.</summary>
+        internal static MotionEvent ObtainTwo(long downTime, long eventTime, MotionEventActions action, float x, float y, float secondX, float secondY)
+        {
+            var e = Obtain(downTime, eventTime, action, x, y, MetaKeyStates.None);
+            e.secondX = secondX;
+            e.secondY = secondY;
+            return e;
+        }
+
         public static MotionEvent Obtain(MotionEvent other) =>
             new MotionEvent
             {
                 DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y,
                 RawX = other.RawX, RawY = other.RawY, MetaState = other.MetaState, Source = other.Source,
+                secondX = other.secondX, secondY = other.secondY,
             };
 
         public MotionEventActions Action { get; set; }
@@ -46,17 +58,19 @@ namespace Android.Views
 
         public InputSourceType Source { get; set; }
 
-        public int GetPointerId(int pointerIndex) => 0;
+        public int PointerCount => secondX.HasValue ? 2 : 1;
 
-        public int FindPointerIndex(int pointerId) => pointerId == 0 ? 0 : -1;
+        public int GetPointerId(int pointerIndex) => pointerIndex;
+
+        public int FindPointerIndex(int pointerId) => pointerId >= 0 && pointerId < PointerCount ? pointerId : -1;
 
         public float GetX() => x;
 
         public float GetY() => y;
 
-        public float GetX(int pointerIndex) => x;
+        public float GetX(int pointerIndex) => pointerIndex == 1 ? secondX.Value : x;
 
-        public float GetY(int pointerIndex) => y;
+        public float GetY(int pointerIndex) => pointerIndex == 1 ? secondY.Value : y;
 
         public float X => x;
 
@@ -70,6 +84,8 @@ namespace Android.Views
         {
             x += deltaX;
             y += deltaY;
+            secondX += deltaX;
+            secondY += deltaY;
         }
 
         public void SetLocation(float x, float y)

@@ -1,5 +1,6 @@
-// Stand-in of Mono.Android: Android.Views.ScaleGestureDetector. Only one pointer exists here, so no pinch is ever
-// recognised: touch events are inspected and nothing is reported.
+// Stand-in of Mono.Android: Android.Views.ScaleGestureDetector. While two fingers move, each move reports the
+// change of the distance between them as the scale factor.
+using System;
 using Android.Content;
 
 namespace Android.Views
@@ -13,11 +14,29 @@ namespace Android.Views
             this.listener = listener;
         }
 
-        public bool IsInProgress => false;
+        float previousSpan;
 
-        public float ScaleFactor => 1f;
+        public bool IsInProgress { get; private set; }
 
-        public bool OnTouchEvent(MotionEvent e) => true;
+        public float ScaleFactor { get; private set; } = 1f;
+
+        public bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.PointerCount < 2 || e.ActionMasked == MotionEventActions.PointerUp || e.ActionMasked == MotionEventActions.Cancel)
+            {
+                IsInProgress = false;
+                return true;
+            }
+            float span = (float)Math.Sqrt(Math.Pow(e.GetX(1) - e.GetX(0), 2) + Math.Pow(e.GetY(1) - e.GetY(0), 2));
+            if (e.ActionMasked == MotionEventActions.Move && previousSpan > 0)
+            {
+                IsInProgress = true;
+                ScaleFactor = span / previousSpan;
+                listener.OnScale(this);
+            }
+            previousSpan = span;
+            return true;
+        }
 
         public partial interface IOnScaleGestureListener
         {

@@ -283,13 +283,23 @@ namespace Android.Views
 
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
 
-        public int Left => left;
+        public int Left => laidOut ? left : UnlaidOffset(true);
 
-        public int Top => top;
+        public int Top => laidOut ? top : UnlaidOffset(false);
 
-        public int Right => laidOut ? right : left + Width;
+        public int Right => laidOut ? right : Left + Width;
 
-        public int Bottom => laidOut ? bottom : top + Height;
+        public int Bottom => laidOut ? bottom : Top + Height;
+
+        /// <summary>Where a view that was never laid out sits in its parent: at the far edge for a RelativeLayout
+        /// child aligned to the parent's right or bottom, else at 0.</summary>
+        int UnlaidOffset(bool horizontal)
+        {
+            if (!(LayoutParameters is Android.Widget.RelativeLayout.LayoutParams lp) || !(Parent is View parent)
+                || lp.RuleOf(horizontal ? Android.Widget.LayoutRules.AlignParentRight : Android.Widget.LayoutRules.AlignParentBottom) == 0)
+                return horizontal ? left : top;
+            return horizontal ? parent.Width - lp.RightMargin - Width : parent.Height - lp.BottomMargin - Height;
+        }
 
         public int Width => laidOut ? right - left : SizeFromParams(true);
 
@@ -380,14 +390,14 @@ namespace Android.Views
 
         public virtual float X
         {
-            get => left + translationX;
-            set => translationX = value - left;
+            get => Left + translationX;
+            set => translationX = value - Left;
         }
 
         public virtual float Y
         {
-            get => top + translationY;
-            set => translationY = value - top;
+            get => Top + translationY;
+            set => translationY = value - Top;
         }
 
         public virtual float GetX() => X;

@@ -334,7 +334,8 @@ namespace Android.Stub
         }
 
         /// <summary>A finger drag across this view by (dx, dy) pixels: the down goes to the view, or to the nearest
-        /// ancestor that takes the touch (as a tap's does); that view gets the moves and the up.</summary>
+        /// ancestor that takes the touch (as a tap's does); that view gets the moves and the up. When the app
+        /// removes the taker during the drag, the group that held it gets the rest, as on Android.</summary>
         public static void DragAcross(View view, float dx, float dy, int steps = 5)
         {
             long down = Environment.TickCount64;
@@ -346,13 +347,43 @@ namespace Android.Stub
                 return;
             var location = new int[2];
             ScreenLocation(taker, location);
+            var holder = taker.Parent as View;
             float x = taker.Width / 2f, y = taker.Height / 2f;
             for (int i = 1; i <= steps; i++)
             {
                 float mx = x + dx * i / steps, my = y + dy * i / steps;
+                if (taker.Parent == null && holder != null)
+                    taker = holder;
                 taker.DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + 20 * i, MotionEventActions.Move, mx, my, location[0] + mx, location[1] + my));
             }
+            if (taker.Parent == null && holder != null)
+                taker = holder;
             taker.DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + 20 * (steps + 1), MotionEventActions.Up, x + dx, y + dy, location[0] + x + dx, location[1] + y + dy));
+        }
+
+        /// <summary>Two fingers on the view, moved apart (factor above 1) or together: the view and the views in it are
+        /// drawn first, as shown views are, then it gets a down, the second finger's down, a few moves, the second
+        /// finger's up and the up.</summary>
+        public static void Pinch(View view, float factor, int steps = 5)
+        {
+            void DrawTree(View shown)
+            {
+                shown.Draw(new Android.Graphics.Canvas(shown.Width, shown.Height));
+                if (shown is ViewGroup group)
+                    for (int i = 0; i < group.ChildCount; i++)
+                        DrawTree(group.GetChildAt(i));
+            }
+            DrawTree(view);
+            long down = Environment.TickCount64;
+            float x = view.Width / 2f, y = view.Height / 2f, gap = Math.Max(1f, view.Height / 8f);
+            MotionEvent At(int step, MotionEventActions action, float half) =>
+                MotionEvent.ObtainTwo(down, down + 20 * step, action, x, y - half, x, y + half);
+            view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down, MotionEventActions.Down, x, y - gap, x, y - gap));
+            view.DispatchTouchEvent(At(1, MotionEventActions.PointerDown | (MotionEventActions)(1 << 8), gap));
+            for (int i = 1; i <= steps; i++)
+                view.DispatchTouchEvent(At(1 + i, MotionEventActions.Move, gap * (1 + (factor - 1) * i / steps)));
+            view.DispatchTouchEvent(At(steps + 2, MotionEventActions.PointerUp | (MotionEventActions)(1 << 8), gap * factor));
+            view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down + 20 * (steps + 3), MotionEventActions.Up, x, y - gap * factor, x, y - gap * factor));
         }
 
         /// <summary>Typing into the view: an EditText/TextView gets the text (TextChanged), a SearchView its query,
