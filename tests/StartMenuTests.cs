@@ -11,7 +11,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
     {
         // The A-Z list: a letter header before each app, in order.
         const string AtoZ = "(?s)#labelId \"B\".*#label1 \"Browser\".*#labelId \"C\".*#label1 \"Camera\".*#labelId \"M\".*#label1 \"Mail\"";
-        static readonly (string, string)[] Apps = { ("com.example.mail", "Mail"), ("com.example.camera", "Camera"), ("org.example.browser", "Browser") };
+        internal static readonly (string, string)[] Apps = { ("com.example.mail", "Mail"), ("com.example.camera", "Camera"), ("org.example.browser", "Browser") };
 
         [Fact]
         public void Win11StartMenuNeedsThePremiumPurchaseThenShowsPinnedAndRecentApps()

@@ -238,6 +238,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains(" Help\"", output[20]);
             Assert.Contains(" Personalize\"", output[23]);
             Assert.Contains("\"New folder\"", output[25]);
+
+            // Gamepad: a shoulder button right-clicks the view under the mouse pointer, A clicks it.
+            output = HostSession.Run(NewDevice(), "tap cancel_button", "hover \"This PC\"", "key BUTTON_L1", "key BACK",
+                "hover \"Recycle bin\"", "key BUTTON_A", "dump");
+            Assert.Contains("dialog: popup window:", output[3]);
+            Assert.Contains("Pin to start", output[3]);
+            Assert.Contains("WindowsViewLayout", output[7]);
         }
 
         [Fact]
@@ -302,6 +309,33 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("intent: android.settings.WIRELESS_SETTINGS", output[3]);
             Assert.Contains("system: interruption filter Priority", output[5]);
             Assert.Contains("startService", output[7]);
+        }
+    }
+    // J56, the About panel: no button or key of the code opens it, so the test opens it as the taskbar opens its panels.
+    [Collection(InProcessLauncher.Name)]
+    public class AboutPanelTests
+    {
+        [Fact]
+        public void AboutPanelButtonsOpenTheStoreShareCommunityHelpAndUninstall()
+        {
+            try
+            {
+                // The apps of the other in-process tests: the app keeps its app list in static fields across starts.
+                InProcessLauncher.Run(HostSession.NewDevice(StartMenuTests.Apps), "tap cancel_button");
+                Android.Stub.MainThread.Run(() => { _ = Views.WindowsTaskBarLayoutBase.OnButtonClickAsync(_Microsoft.Android.Resource.Designer.Resource.Id.aboutPageView); });
+                var output = InProcessLauncher.Run(null, "tap reviewAppButton", "tap shareLauncherButton", "tap redditButton", "tap facebookButton",
+                    "tap uninstallLauncherButton", "tap ok_button", "tap helpButton", "dump");
+                Assert.Contains("https://play.google.com/store/apps/details?id=com.TalmeRex.Launcher.WinX", output[1]);
+                Assert.Contains("SEND", output[2]);
+                Assert.Contains("reddit.com", output[3]);
+                Assert.Contains("facebook.com", output[4]);
+                Assert.Contains("UNINSTALL", output[6]);
+                Assert.Contains(" Help\"", output[8]);
+            }
+            finally
+            {
+                InProcessLauncher.Stop();
+            }
         }
     }
 }

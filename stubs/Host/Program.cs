@@ -106,6 +106,10 @@ namespace LauncherHost
                     View view = FindTarget(words, 1);
                     MainThread.Run(() => ViewTree.Tap(view));
                     break;
+                case "hover":
+                    View pointed = FindTarget(words, 1);
+                    MainThread.Run(() => ViewTree.Hover(pointed));
+                    break;
                 case "doubletap":
                     View twice = FindTarget(words, 1);
                     MainThread.Run(() => { ViewTree.Tap(twice); ViewTree.Tap(twice); });

@@ -217,6 +217,21 @@ namespace Android.Stub
         /// took it.</summary>
         public static bool Tap(View view) => PressDown(view, 50)(null);
 
+        static View hovered;
+
+        /// <summary>The mouse pointer moves onto the view: the view it leaves gets the hover exit, and the enter goes
+        /// to the view, or to the nearest ancestor that takes it (hover listener).</summary>
+        public static void Hover(View view)
+        {
+            long now = Environment.TickCount64;
+            if (hovered != null)
+                hovered.DispatchHoverEvent(EventAt(hovered, now, now, MotionEventActions.HoverExit));
+            hovered = null;
+            for (View v = view; v != null && hovered == null; v = v.Parent as View)
+                if (v.DispatchHoverEvent(EventAt(v, now, now, MotionEventActions.HoverEnter)))
+                    hovered = v;
+        }
+
         /// <summary>A long press on the view (the up comes after the long-press time).</summary>
         public static bool LongTap(View view) => PressDown(view, LongPressDuration)(null);
 
