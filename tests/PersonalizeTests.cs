@@ -115,7 +115,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.True(Settings(device)["freezeLayout"].GetValue<bool>());
             Assert.True(Settings(device)["disableAnimations"].GetValue<bool>());
 
-            HostSession.Run(device, Personalize("tap \"Launcher\"", "tap restoreLauncherSettingsButton", "tap ok_button", "wait 500"));
+            // The frozen layout refuses a rename; the restore then brings back the backup's unfrozen layout.
+            output = HostSession.Run(device, new[] { "longtap \"This PC\"", "menu \"Rename\"" }.Concat(
+                Personalize("tap \"Launcher\"", "tap restoreLauncherSettingsButton", "tap ok_button", "wait 500")).ToArray());
+            Assert.Contains("toast: The layout is locked.", output[2]);
             Assert.False(Settings(device)["freezeLayout"].GetValue<bool>());
 
             HostSession.Run(device, Personalize("tap \"Desktop\"", "tap \"Dark app labels\"", "tap \"Launcher\"", "tap resetLauncherSettingsButton", "tap ok_button", "wait 500"));
@@ -181,6 +184,15 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
             var settings = Settings(device);
             Assert.All(pages, p => Assert.True(settings[p.Setting].GetValue<bool>(), p.Setting));
+
+            // Applied: one tap no longer opens an icon, a double tap does; files open in the system viewer; search keeps its query.
+            Directory.CreateDirectory(Path.Combine(device, "sdcard", "Documents"));
+            File.WriteAllText(Path.Combine(device, "sdcard", "Documents", "a.txt"), "a");
+            var output = HostSession.Run(device, "tap \"This PC\"", "dump", "doubletap \"This PC\"", "doubletap \"Documents\"", "doubletap \"a.txt\"",
+                "key BACK", "key ctrl+F", "type searchEditText hello", "key BACK", "key ctrl+F", "dump");
+            Assert.DoesNotContain("WindowsViewLayout", output[2]);
+            Assert.Contains("intent: android.intent.action.VIEW file://" + Path.Combine(device, "sdcard", "Documents", "a.txt") + " type=text/plain", output[5]);
+            Assert.Contains("#searchEditText \"hello\"", output[11]);
         }
     }
 
