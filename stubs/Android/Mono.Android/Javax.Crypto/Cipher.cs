@@ -103,10 +103,7 @@ namespace Javax.Crypto
                     && (deviceKey.ValiditySeconds < 0 || (DateTime.UtcNow - LastAuthenticated.Value).TotalSeconds <= deviceKey.ValiditySeconds);
                 if (!fresh)
                 {
-                    var type = Android.Stub.Instances.FindType("Android.Security.Keystore.UserNotAuthenticatedException");
-                    if (type != null && Android.Stub.Instances.Create(type, null) is Exception notAuthenticated)
-                        throw notAuthenticated;
-                    throw new Java.Security.InvalidKeyException("User not authenticated");
+                    throw new Android.Security.Keystore.UserNotAuthenticatedException("User not authenticated");
                 }
             }
             mode = opmode;

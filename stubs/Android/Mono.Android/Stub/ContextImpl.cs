@@ -13,38 +13,29 @@ namespace Android.Stub
         static ContextImpl instance;
         static readonly object gate = new object();
 
-        /// <summary>The system service names and the types of their managers (by full name, made on first use).</summary>
-        public static readonly Dictionary<string, string> ServiceTypes = new Dictionary<string, string>
+        /// <summary>The system service names and the types of their managers (made on first use).</summary>
+        public static readonly Dictionary<string, Type> ServiceTypes = new Dictionary<string, Type>
         {
-            [ActivityService] = "Android.App.ActivityManager",
-            [AlarmService] = "Android.App.AlarmManager",
-            [AppWidgetService] = "Android.Appwidget.AppWidgetManager",
-            [AudioService] = "Android.Media.AudioManager",
-            [BatteryService] = "Android.OS.BatteryManager",
-            [BluetoothService] = "Android.Bluetooth.BluetoothManager",
-            [ClipboardService] = "Android.Content.ClipboardManager",
-            [ConnectivityService] = "Android.Net.ConnectivityManager",
-            [DevicePolicyService] = "Android.App.Admin.DevicePolicyManager",
-            [DisplayService] = "Android.Hardware.Display.DisplayManager",
-            [InputMethodService] = "Android.Views.InputMethods.InputMethodManager",
-            [KeyguardService] = "Android.App.KeyguardManager",
-            [LauncherAppsService] = "Android.Content.PM.LauncherApps",
-            [LayoutInflaterService] = "Android.Views.LayoutInflater",
-            [LocationService] = "Android.Locations.LocationManager",
-            [MediaSessionService] = "Android.Media.Session.MediaSessionManager",
-            [NfcService] = "Android.Nfc.NfcManager",
-            [NotificationService] = "Android.App.NotificationManager",
-            [PowerService] = "Android.OS.PowerManager",
-            [ShortcutService] = "Android.Content.PM.ShortcutManager",
-            [StatusBarService] = "Android.App.StatusBarManager",
-            [StorageService] = "Android.OS.Storage.StorageManager",
-            [TelephonyService] = "Android.Telephony.TelephonyManager",
-            [UserService] = "Android.OS.UserManager",
-            [VibratorService] = "Android.OS.Vibrator",
-            [WallpaperService] = "Android.App.WallpaperManager",
-            [WifiService] = "Android.Net.Wifi.WifiManager",
-            [WindowService] = "Android.Views.WindowManager",
-            [FingerprintService] = "Android.Hardware.Fingerprints.FingerprintManager",
+            [ActivityService] = typeof(Android.App.ActivityManager),
+            [AppWidgetService] = typeof(Android.Appwidget.AppWidgetManager),
+            [AudioService] = typeof(Android.Media.AudioManager),
+            [ClipboardService] = typeof(Android.Content.ClipboardManager),
+            [ConnectivityService] = typeof(Android.Net.ConnectivityManager),
+            [DevicePolicyService] = typeof(Android.App.Admin.DevicePolicyManager),
+            [InputMethodService] = typeof(Android.Views.InputMethods.InputMethodManager),
+            [KeyguardService] = typeof(Android.App.KeyguardManager),
+            [LauncherAppsService] = typeof(Android.Content.PM.LauncherApps),
+            [LayoutInflaterService] = typeof(Android.Views.LayoutInflater),
+            [NfcService] = typeof(Android.Nfc.NfcManager),
+            [NotificationService] = typeof(Android.App.NotificationManager),
+            [StatusBarService] = typeof(Android.App.StatusBarManager),
+            [StorageService] = typeof(Android.OS.Storage.StorageManager),
+            [TelephonyService] = typeof(Android.Telephony.TelephonyManager),
+            [UserService] = typeof(Android.OS.UserManager),
+            [VibratorService] = typeof(Android.OS.Vibrator),
+            [WallpaperService] = typeof(Android.App.WallpaperManager),
+            [WifiService] = typeof(Android.Net.Wifi.WifiManager),
+            [WindowService] = typeof(Android.Views.WindowManager),
         };
 
         readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
@@ -167,10 +158,7 @@ namespace Android.Stub
                     services[name] = service;
                     return service;
                 }
-                if (!ServiceTypes.TryGetValue(name, out var typeName))
-                    return null;
-                var type = Instances.FindType(typeName);
-                if (type == null)
+                if (!ServiceTypes.TryGetValue(name, out var type))
                     return null;
                 if (name == LayoutInflaterService)
                 {
@@ -179,7 +167,7 @@ namespace Android.Stub
                     creatingInflater = true;
                     try
                     {
-                        service = CreateInflater(type);
+                        service = Android.Views.LayoutInflater.From(this);
                     }
                     finally
                     {
@@ -198,15 +186,6 @@ namespace Android.Stub
                     services[name] = service;
                 return service;
             }
-        }
-
-        Java.Lang.Object CreateInflater(Type type)
-        {
-            var created = Instances.Create(type, this) as Java.Lang.Object;
-            if (created != null)
-                return created;
-            var from = type.GetMethod("From", new[] { typeof(Context) });
-            return from?.Invoke(null, new object[] { this }) as Java.Lang.Object;
         }
 
         public override void StartActivity(Intent intent) => StartActivity(intent, null);
