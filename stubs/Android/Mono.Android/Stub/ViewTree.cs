@@ -391,13 +391,14 @@ namespace Android.Stub
             DrawTree(view);
             long down = Environment.TickCount64;
             float x = view.Width / 2f, y = view.Height / 2f, gap = Math.Max(1f, view.Height / 8f);
+            var secondFinger = (MotionEventActions)(1 << (int)MotionEventActions.PointerIndexShift);
             MotionEvent At(int step, MotionEventActions action, float half) =>
                 MotionEvent.ObtainTwo(down, down + 20 * step, action, x, y - half, x, y + half);
             view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down, MotionEventActions.Down, x, y - gap, x, y - gap));
-            view.DispatchTouchEvent(At(1, MotionEventActions.PointerDown | (MotionEventActions)(1 << 8), gap));
+            view.DispatchTouchEvent(At(1, MotionEventActions.PointerDown | secondFinger, gap));
             for (int i = 1; i <= steps; i++)
                 view.DispatchTouchEvent(At(1 + i, MotionEventActions.Move, gap * (1 + (factor - 1) * i / steps)));
-            view.DispatchTouchEvent(At(steps + 2, MotionEventActions.PointerUp | (MotionEventActions)(1 << 8), gap * factor));
+            view.DispatchTouchEvent(At(steps + 2, MotionEventActions.PointerUp | secondFinger, gap * factor));
             view.DispatchTouchEvent(MotionEvent.ObtainAt(down, down + 20 * (steps + 3), MotionEventActions.Up, x, y - gap * factor, x, y - gap * factor));
         }
 
