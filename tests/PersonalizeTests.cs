@@ -186,18 +186,19 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.All(pages, p => Assert.True(settings[p.Setting].GetValue<bool>(), p.Setting));
 
             // Applied: one tap no longer opens an icon, a double tap does; files open in the system viewer; search keeps its query;
-            // with notification access and no notification, quick actions hide the notification centre.
+            // with notification access and no notification, quick actions hide the notification centre; the calendar's week starts on Monday.
             Directory.CreateDirectory(Path.Combine(device, "sdcard", "Documents"));
             File.WriteAllText(Path.Combine(device, "sdcard", "Documents", "a.txt"), "a");
             File.WriteAllText(Path.Combine(device, "device.json"), "{\"settings\": {\"secure\": {\"enabled_notification_listeners\": " +
                 "\"com.talmerex.launcher.winx/Com.TalmeRex.Launcher.WinX.Services.LauncherNotificationListenerService\"}}}");
             var output = HostSession.Run(device, "tap \"This PC\"", "dump", "doubletap \"This PC\"", "doubletap \"Documents\"", "doubletap \"a.txt\"",
-                "key BACK", "key ctrl+F", "type searchEditText hello", "key BACK", "key ctrl+F", "dump", "key BACK", "key ctrl+M", "dump");
+                "key BACK", "key ctrl+F", "type searchEditText hello", "key BACK", "key ctrl+F", "dump", "key BACK", "key ctrl+M", "dump", "key BACK", "tap TimeButton", "dump");
             Assert.DoesNotContain("WindowsViewLayout", output[2]);
             Assert.Contains("intent: android.intent.action.VIEW file://" + Path.Combine(device, "sdcard", "Documents", "a.txt") + " type=text/plain", output[5]);
             Assert.Contains("#searchEditText \"hello\"", output[11]);
             Assert.Contains("#NotificationOverlayMenu", output[14]);
             Assert.DoesNotContain("#notificationsContainer", output[14]);
+            Assert.Matches("TextView \">\"\n +TextView \"Mon\"", output[17]);
         }
     }
 

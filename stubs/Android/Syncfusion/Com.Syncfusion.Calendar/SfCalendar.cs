@@ -98,7 +98,17 @@ namespace Com.Syncfusion.Calendar
         public Java.Util.Locale Locale { get; set; }
 
         /// <summary>The first day of the week, a Java.Util.Calendar day (Sunday = 1, Monday = 2).</summary>
-        public int FirstDayOfWeek { get; set; } = 1;
+        public int FirstDayOfWeek
+        {
+            get => firstDayOfWeek;
+            set
+            {
+                firstDayOfWeek = value;
+                Rebuild();
+            }
+        }
+
+        int firstDayOfWeek = 1;
 
         public MonthViewSettings MonthViewSettings { get; set; } = new MonthViewSettings();
 
@@ -230,6 +240,10 @@ namespace Com.Syncfusion.Calendar
                 }
                 return;
             }
+
+            // The names of the week's days, from the first day of the week on.
+            for (int i = 0; i < 7; i++)
+                AddLabel(culture.DateTimeFormat.GetAbbreviatedDayName((DayOfWeek)((FirstDayOfWeek - 1 + i) % 7)), null);
 
             int days = DateTime.DaysInMonth(displayMonth.Year, displayMonth.Month);
             for (int d = 1; d <= days; d++)
