@@ -139,7 +139,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string device = NewDevice(("Documents/a.txt", "hello world hello"), ("Documents/b.txt", "world"), ("Documents/c.pdf", "%PDF"),
                 ("Movies/clip.mp4", new string('v', 64000)));
             string docs = Path.Combine(device, "sdcard", "Documents");
-            WriteWav(Path.Combine(device, "sdcard", "Music", "one.wav"), 2.5);
+            WriteWav(Path.Combine(device, "sdcard", "Music", "one.wav"), 10);
             WriteWav(Path.Combine(device, "sdcard", "Music", "two.wav"), 2.5);
             var output = HostSession.Run(device,
                 "tap \"This PC\"", "tap \"Documents\"", "tap \"a.txt\"",
@@ -154,13 +154,19 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("MediaViewNotSupportedPage", output[13]);
             Assert.False(File.Exists(Path.Combine(docs, "c.pdf")));
 
+            // Play, pause (the position stays), seek, and with "Play all" the end of one track plays the next.
             output = HostSession.Run(device,
                 "tap \"This PC\"", "tap \"Music\"", "tap label1#5", "tap \"one.wav\"", "dump",
-                "tap mediaplaybackcontrol_playstop_button", "wait 1200", "dump");
+                "tap mediaplaybackcontrol_playstop_button", "wait 1200", "tap mediaplaybackcontrol_playstop_button", "dump", "wait 1500", "dump",
+                "type mediaplaybackcontrol_seekbar 95", "dump", "tap \"Play all\"", "tap mediaplaybackcontrol_playstop_button", "wait 2500", "dump");
 
             Assert.Contains(" one.wav\"", output[5]);
-            Assert.Contains("#mediaplaybackcontrol_total_play_time \"00:02\"", output[5]);
-            Assert.Matches("#mediaplaybackcontrol_current_play_time \"00:0[12]\"", output[8]);
+            Assert.Contains("#mediaplaybackcontrol_total_play_time \"00:10\"", output[5]);
+            string paused = Regex.Match(output[9], "#mediaplaybackcontrol_seekbar \\[(\\d+)/100\\]").Groups[1].Value;
+            Assert.NotEqual("0", paused);
+            Assert.Contains($"#mediaplaybackcontrol_seekbar [{paused}/100]", output[11]);
+            Assert.Contains("#mediaplaybackcontrol_current_play_time \"00:09\"", output[13]);
+            Assert.Contains(" two.wav\"", output[17]);
 
             output = HostSession.Run(device,
                 "tap \"This PC\"", "tap \"Videos\"", "tap label1#5", "tap \"clip.mp4\"", "dump", "tap \"Full screen\"", "dump", "key BACK", "dump");
