@@ -57,6 +57,11 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("WindowPegControl", output[11]);
             var saved = Regex.Match(Settings(device), "\"FolderView\":{\"windowLocation\":0,\"x1\":(\\d+),\"x2\":(\\d+),\"y1\":[1-9]");
             Assert.Equal(541 + 600, int.Parse(saved.Groups[2].Value) - int.Parse(saved.Groups[1].Value));
+
+            // Maximised, the place is saved as the full desktop; the close button ends the window and its peg.
+            output = HostSession.Run(device, "tap \"This PC\"", "tap expand_compress_button", "tap close_button", "dump");
+            Assert.Contains("\"FolderView\":{\"windowLocation\":5,", Settings(device));
+            Assert.DoesNotContain("WindowPegControl", output[4]);
         }
 
         [Fact]
