@@ -363,32 +363,23 @@ namespace Android.Stub
             var location = new int[2];
             ScreenLocation(taker, location);
             var holder = taker.Parent as View;
+            View Receiver() => taker.Parent == null && holder != null ? holder : taker;
             float x = taker.Width / 2f, y = taker.Height / 2f;
             for (int i = 1; i <= steps; i++)
             {
                 float mx = x + dx * i / steps, my = y + dy * i / steps;
-                if (taker.Parent == null && holder != null)
-                    taker = holder;
-                taker.DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + 20 * i, MotionEventActions.Move, mx, my, location[0] + mx, location[1] + my));
+                Receiver().DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + 20 * i, MotionEventActions.Move, mx, my, location[0] + mx, location[1] + my));
             }
-            if (taker.Parent == null && holder != null)
-                taker = holder;
-            taker.DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + 20 * (steps + 1), MotionEventActions.Up, x + dx, y + dy, location[0] + x + dx, location[1] + y + dy));
+            Receiver().DispatchTouchEventToSelf(MotionEvent.ObtainAt(down, down + 20 * (steps + 1), MotionEventActions.Up, x + dx, y + dy, location[0] + x + dx, location[1] + y + dy));
         }
 
-        /// <summary>Two fingers on the view, moved apart (factor above 1) or together: the view and the views in it are
-        /// drawn first, as shown views are, then it gets a down, the second finger's down, a few moves, the second
+        /// <summary>Two fingers on the view, moved apart (factor above 1) or together: the view and the visible views in
+        /// it are drawn first, as shown views are, then it gets a down, the second finger's down, a few moves, the second
         /// finger's up and the up.</summary>
         public static void Pinch(View view, float factor, int steps = 5)
         {
-            void DrawTree(View shown)
-            {
+            foreach (var shown in Visible(view).ToList())
                 shown.Draw(new Android.Graphics.Canvas(shown.Width, shown.Height));
-                if (shown is ViewGroup group)
-                    for (int i = 0; i < group.ChildCount; i++)
-                        DrawTree(group.GetChildAt(i));
-            }
-            DrawTree(view);
             long down = Environment.TickCount64;
             float x = view.Width / 2f, y = view.Height / 2f, gap = Math.Max(1f, view.Height / 8f);
             var secondFinger = (MotionEventActions)(1 << (int)MotionEventActions.PointerIndexShift);
