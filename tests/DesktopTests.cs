@@ -168,19 +168,20 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             File.WriteAllBytes(Path.Combine(web.Root, "www.bing.com", "th"), png);
 
             var output = HostSession.Run(device, new Dictionary<string, string> { ["LAUNCHER_WEB_BASE"] = web.BaseUrl },
-                "wait 1000", "longtap pagerdesktop", "menu \"Change background\"", "tap \"Background\"", "tap imageView#3", "tap radioColor", "dump",
+                "wait 1000", "longtap pagerdesktop", "menu \"Change background\"", "tap \"Background\"", "tap imageView#3", "tap \"Start slideshow\"", "wait 1000", "tap radioColor", "dump",
                 "tap radioSystemWallpaper", "tap selectWallpaperButton", "result CANCELED", "tap selectWallpaperButton", "result OK " + Path.Combine(device, "sdcard", "hills.png"),
                 "tap radioBingWallpaper", "wait 1000", "dump");
 
-            Assert.Contains("intent: set wallpaper bitmap", output[5]);
-            Assert.Contains("#desktopColorSettingControl", output[7]);
-            Assert.Contains("intent: android.intent.action.CHOOSER", output[9]);
-            Assert.DoesNotContain("wallpaper", output[10]);
-            Assert.Contains("intent: set wallpaper bitmap", output[12]);
-            Assert.Contains("intent: set wallpaper bitmap", output[13] + output[14]);
-            Assert.Contains("#bingWallPaperTitle \"Picture of the day: Quiet hills\"", output[15]);
+            // One wallpaper for the pick and one for the slideshow's first step, none after.
+            Assert.Equal(2, string.Concat(output[5..10]).Split("intent: set wallpaper bitmap").Length - 1);
+            Assert.Contains("#desktopColorSettingControl", output[9]);
+            Assert.Contains("intent: android.intent.action.CHOOSER", output[11]);
+            Assert.DoesNotContain("wallpaper", output[12]);
+            Assert.Contains("intent: set wallpaper bitmap", output[14]);
+            Assert.Contains("intent: set wallpaper bitmap", output[15] + output[16]);
+            Assert.Contains("#bingWallPaperTitle \"Picture of the day: Quiet hills\"", output[17]);
             var settings = JsonNode.Parse((string)JsonNode.Parse(File.ReadAllText(Prefs(device)))["settings"]);
-            Assert.Equal(2, (int)settings["wallPaperIndex"]);
+            Assert.Equal(3, (int)settings["wallPaperIndex"]);
             Assert.Equal(3, (int)settings["backgroundType"]);
             Assert.Equal("Hills (c) Someone", (string)settings["bingCopyright"]);
         }

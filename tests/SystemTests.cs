@@ -239,12 +239,15 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains(" Personalize\"", output[23]);
             Assert.Contains("\"New folder\"", output[25]);
 
-            // Gamepad: a shoulder button right-clicks the view under the mouse pointer, A clicks it.
+            // Gamepad: a shoulder button right-clicks the view under the mouse pointer (the icon's long-press menu),
+            // as a mouse Back does, A clicks it; a keyboard Back closes the menu.
             output = HostSession.Run(NewDevice(), "tap cancel_button", "hover \"This PC\"", "key BUTTON_L1", "key BACK",
-                "hover \"Recycle bin\"", "key BUTTON_A", "dump");
-            Assert.Contains("dialog: popup window:", output[3]);
-            Assert.Contains("Pin to start", output[3]);
-            Assert.Contains("WindowsViewLayout", output[7]);
+                "hover \"Recycle bin\"", "key mouse+BACK", "dump", "key BACK", "dump", "hover \"Recycle bin\"", "key BUTTON_A", "dump");
+            Assert.Contains("| Remove from desktop |", output[3]);
+            Assert.Contains("| Remove from desktop |", output[6]);
+            Assert.Contains("window: PopupWindow", output[7]);
+            Assert.DoesNotContain("window: PopupWindow", output[9]);
+            Assert.Contains("WindowsViewLayout", output[12]);
         }
 
         [Fact]

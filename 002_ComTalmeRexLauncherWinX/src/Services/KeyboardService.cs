@@ -101,8 +101,9 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         public bool OnKeyDown(Keycode keyCode, KeyEvent e)
         {
             // Back with a repeat count above zero, i.e. a held key, falls through instead of being
-            // handled again; gamepad B and Y always act as Back.
-            if ((keyCode == Keycode.Back && e.RepeatCount == 0) || keyCode == Keycode.ButtonB || keyCode == Keycode.ButtonY)
+            // handled again, and so does a Back from the mouse (a right click, below); gamepad B
+            // and Y always act as Back.
+            if ((keyCode == Keycode.Back && e.RepeatCount == 0 && e.Source != InputSourceType.Mouse) || keyCode == Keycode.ButtonB || keyCode == Keycode.ButtonY)
             {
                 // Open dynamic views are closed first, and the back event is raised only when
                 // nothing was dismissed, so one press never does both.
@@ -188,8 +189,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             // stays Ctrl and a second letter within the time window fires another combination.
             PreviousKeyPressed = keyCode;
 
-            // A Back event whose source is the mouse is handled as a right click; this check comes
-            // after the first Back branch, so it only sees repeated Back events.
+            // A Back event whose source is the mouse is handled as a right click.
             if (keyCode == Keycode.Back && e.Source == InputSourceType.Mouse)
             {
                 IconizedMenu.DismissCurrentMenu();

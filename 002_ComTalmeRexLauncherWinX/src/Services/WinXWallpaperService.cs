@@ -86,7 +86,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             if (success)
             {
                 this.mainActivity.LauncherSettings.UpdateWinXWallpaperLastRefreshDateTimeInUtcSetting(DateTime.UtcNow);
-                this.mainActivity.LauncherSettings.SetDefaultWallpaperIndex(wallpaperIndex);
+                this.mainActivity.LauncherSettings.SetDefaultWallpaperIndex(wallpaperIndex, raiseEvent: false);
 
                 await SetThemeColorAsPrimaryColorOfWallpaperAsync();
             }

@@ -458,9 +458,14 @@ public abstract class AppControlBase : LinearLayout, Api.Views.Interfaces.IAppCo
         if (control is not null && control == this)
         {
             // A right click behaves exactly like a long click, including the drag start.
-            OnLongClickPrivate(this.LabelTextView);
+            IsRightClick = true;
+            OnLongClick(this.LabelTextView);
+            IsRightClick = false;
         }
     }
+
+    /// <summary>True while a right click (mouse or gamepad) runs the long click, which no touch started.</summary>
+    protected bool IsRightClick { get; private set; }
 
     public void ClearEventListners()
     {

@@ -613,7 +613,8 @@ public class DesktopAppControl : DesktopAppControlBase, IDesktopAppControl, View
 
     /// <summary>
     /// Widgets count as long-pressed whenever widgets are unlocked. Apps need the press to last
-    /// past 500 ms. Both need no motion past the threshold and no scroll in progress.
+    /// past 500 ms. Both need no motion past the threshold and no scroll in progress. A right click
+    /// counts as long-pressed without a touch.
     /// </summary>
     public override bool OnLongClick(View v)
     {
@@ -630,7 +631,7 @@ public class DesktopAppControl : DesktopAppControlBase, IDesktopAppControl, View
             {
                 return false;
             }
-            if (touchDownHappened && longclickDetected && !qualfiedForMotion)
+            if (IsRightClick || (touchDownHappened && longclickDetected && !qualfiedForMotion))
             {
 
                 return base.OnLongClick(v);
