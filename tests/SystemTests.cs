@@ -71,16 +71,15 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void PinnedShortcutsAreAcceptedOnceAtTheNextCreationAndLaunch()
+        public void PinnedShortcutsShowOnTheRunningDesktopAtOnceStayOnceAfterARestartAndLaunch()
         {
             string device = NewDevice();
-            var output = HostSession.Run(device, "tap cancel_button", "pin com.example.mail compose", "dump",
-                "tap WindowsFontIconButton", "tap powerButton", "tap \"Restart launcher\"", "pin com.example.mail inbox",
-                "tap WindowsFontIconButton", "tap powerButton", "tap \"Restart launcher\"", "tap \"Compose\"", "dump");
-            Assert.DoesNotContain("\"Compose\"", output[3]);
-            Assert.Contains("intent: shortcut com.example.mail/compose", output[11]);
-            Assert.Equal(1, Count(output[12], "\"Compose\""));
-            Assert.Equal(1, Count(output[12], "\"Inbox\""));
+            var output = HostSession.Run(device, "tap cancel_button", "pin com.example.mail compose", "dump", "tap \"Compose\"",
+                "tap WindowsFontIconButton", "tap powerButton", "tap \"Restart launcher\"", "pin com.example.mail inbox", "dump");
+            Assert.Equal(1, Count(output[3], "\"Compose\""));
+            Assert.Contains("intent: shortcut com.example.mail/compose", output[4]);
+            Assert.Equal(1, Count(output[9], "\"Compose\""));
+            Assert.Equal(1, Count(output[9], "\"Inbox\""));
         }
 
         [Fact]

@@ -281,6 +281,13 @@ namespace Com.TalmeRex.Launcher.WinX
             TelephoneService = new TelephoneService();
         }
 
+        // The running launcher (single task) gets later pin requests here rather than at creation.
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            AppService?.ProcessShortcutPinning(intent);
+        }
+
 
         private void LauncherSettings_ShowAndroidNavigationBarSettingChanged(object sender, EventArgs e)
         {

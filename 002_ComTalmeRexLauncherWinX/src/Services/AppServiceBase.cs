@@ -2376,7 +2376,14 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="bitmapIcon"></param>
         private void AcceptPinDesktopShortcut(string packageName, string shortcutLabel, Bitmap bitmapIcon)
         {
-            // A zero span and desktop 0 are stored directly, and no desktop-added event is raised.
+            // The running desktop places the shortcut at once (and stores it). Before the desktop is
+            // up (at creation), a zero span and desktop 0 are stored directly for it to load.
+            if (this.DesktopAppsAddedAsync != null)
+            {
+                this.AddShortcutToDesktopView(packageName, shortcutLabel, bitmapIcon);
+                return;
+            }
+
             var app = new DesktopApp
             {
                 DesktopId = 0,

@@ -24,7 +24,6 @@ namespace Android.Stub
                 .SetComponent(new ComponentName(ContextImpl.Instance.PackageName, ComponentName.JavaNameOf(activity.GetType())))
                 .PutExtra(LauncherApps.ExtraPinItemRequest, request);
             activity.PerformPause();
-            activity.Intent = intent;
             activity.PerformNewIntent(intent);
             activity.PerformResume();
             return request;
