@@ -145,7 +145,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public async Task UpdateCheckFlagsOnlyAServedVersionAboveTheManifestsVersion()
+        public async Task UpdateCheckFlagsOnlyAServedVersionAboveTheManifestsVersionWhichTheStartOffers()
         {
             using var web = new WebServerSession(Directory.CreateTempSubdirectory("web").FullName);
             web.Serve("v/newer.json", "{\"version\":11}");
@@ -158,6 +158,18 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 await check.CheckIfLauncherRequiresUpdateAsync();
                 Assert.True(old == check.IsLauncherVersionOld, name);
             }
+
+            // From the start: a newer served version shows the update dialog once, whose Ok opens the store; an equal one shows none.
+            string device = NewDevice();
+            HostSession.Run(device, "tap cancel_button");
+            var environment = new Dictionary<string, string> { ["LAUNCHER_WEB_BASE"] = web.BaseUrl };
+            web.Serve("www.talmerex.com/launcherversion.json", "{\"version\":11}");
+            var output = HostSession.Run(device, environment, "wait 2000", "dump", "tap ok_button", "dump");
+            Assert.Equal(1, Count(output[2], "#dialogTitle \"Update available\""));
+            Assert.Contains("intent: android.intent.action.VIEW https://play.google.com/store/apps/details?id=com.TalmeRex.Launcher.WinX", output[3]);
+            Assert.DoesNotContain("#dialogTitle", output[4]);
+            web.Serve("www.talmerex.com/launcherversion.json", "{\"version\":10}");
+            Assert.DoesNotContain("#dialogTitle", HostSession.Run(device, environment, "wait 2000", "dump")[2]);
         }
 
         [Fact]

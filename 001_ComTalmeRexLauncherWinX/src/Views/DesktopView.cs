@@ -137,6 +137,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             }
         }
 
+        /// <summary>The start-up update check; when the launcher is older than the published version, the update dialog is shown.</summary>
+        private async Task CheckIfLauncherRequiresUpdateAsync()
+        {
+            await this.MainActivity.GooglePlayCoreService.CheckIfLauncherRequiresUpdateAsync();
+            this.MainActivity?.GooglePlayCoreService?.LaunchAppUpdateFlow();
+        }
+
         private void DoThingsOnStartupOfApp()
         {
             try
@@ -145,7 +152,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 this.defaultLauncherManager = new DefaultLauncherManager(this.MainActivity);
                 this.defaultLauncherManager.MakeThisLauncherDefault();
 
-                _ = this.MainActivity.GooglePlayCoreService.CheckIfLauncherRequiresUpdateAsync();
+                _ = this.CheckIfLauncherRequiresUpdateAsync();
 
                 launcherSettings.UpdateColorSchemeChangedBeforeRestartSetting(false);
 
