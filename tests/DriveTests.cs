@@ -103,6 +103,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "longtap \"upfolder\"", "tap \"Copy\"", "longtap \"docs\"", "tap \"Paste\"", "wait 2000",
                 "longtap \"docs\"", "tap \"Copy\"", "longtap \"inbox\"", "tap \"Paste\"", "wait 2500",
                 "tap \"docs\"", "wait 800", "dump",
+                "tap \"b.txt\"", "longtap \"b.txt\"", "tap \"Signout\"", "tap \"upfolder\" #2", "wait 500",
                 "tap signoutFtpAccount", "tap ok_button", "wait 300", "dump" });
             var output = HostSession.Run(device, commands.ToArray());
 
@@ -116,6 +117,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Equal("local in", File.ReadAllText(Path.Combine(ftp.Root, "docs", "upfolder", "in.txt")));
             Assert.Equal("remote b", File.ReadAllText(Path.Combine(documents, "inbox", "docs", "b.txt")));
             Assert.Equal("local in", File.ReadAllText(Path.Combine(documents, "inbox", "docs", "upfolder", "in.txt")));
+            // An FTP file is not opened; the item menu's sign-out leaves the FTP drive unreachable.
+            int signout = commands.IndexOf("tap \"b.txt\"") + 1;
+            Assert.Contains("toast: Files on the FTP drive cannot be opened here.", output[signout]);
+            Assert.Contains("toast: The launcher has no permission to open FTP drive//docs/upfolder.", output[signout + 3] + output[signout + 4]);
 
             // The settings keep host, user and password encrypted, and sign-out empties them.
             string prefs = File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json"));
@@ -173,6 +178,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Equal("remote two", File.ReadAllText(Path.Combine(documents, "inbox", "two.txt")));
             Assert.Contains("#registerOneDriveAccount", output[^2]);
             Assert.DoesNotContain("#signoutOneDriveAccount", output[^2]);
+            Assert.DoesNotContain("\"anna@example.com\"", output[^2]);
         }
 
         [Fact]

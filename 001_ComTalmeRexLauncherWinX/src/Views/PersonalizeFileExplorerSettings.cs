@@ -463,6 +463,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             }
             else
             {
+                FindViewById<LinearLayout>(Resource.Id.registeredOneDriveAccounts)!.RemoveAllViews();
                 registerNewOneDriveAccount.Visibility = ViewStates.Visible;
                 signOutOneDriveAccount.Visibility = ViewStates.Gone;
             }

@@ -207,7 +207,7 @@ public class FTPService : IDisposable
                     Label = driveItem.Name,
                     SizeInBytes = size,
                     ModifiedDate = modifiedDate,
-                    AppType = isFolder ? AppType.SystemFolder : AppType.File,
+                    AppType = isFolder ? AppType.SystemFolder : AppType.SystemFile,
                     Name = StorageMediaType.Ftp.ToString()
                 };
                 result.Add(desktopApp);

@@ -357,8 +357,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
                         MainActivity.FileExplorerService.ShareAsync(new List<App>(1) { ConvertToApp() }, StorageMediaType);
                         break;
                     case Resource.Id.menu_signout:
-                        //Sign Out
-                        MainActivity.OneDriveService.SignOutUserAsync();
+                        //Sign Out of the drive the item is on
+                        if (StorageMediaType == StorageMediaType.Ftp)
+                            MainActivity.FTPService.SignOutUser();
+                        else
+                            MainActivity.OneDriveService.SignOutUserAsync();
                         break;
                     case Resource.Id.menu_setAsWallpaper:
                         //async
