@@ -111,13 +111,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void BatteryFlyoutShowsLevelAndStateAfterItsRefreshAndOpensSaverSettings()
+        public void BatteryFlyoutShowsLevelAndStateAsItOpensAndOpensSaverSettings()
         {
-            var output = HostSession.Run(Taskbar.Device(), "tap BatteryButton", "wait 10500", "dump", "tap powerSaverButton");
+            var output = HostSession.Run(Taskbar.Device(), "tap BatteryButton", "dump", "tap powerSaverButton");
 
-            Assert.Contains("\"80%\"", Taskbar.Line(output[3], "batteryValue"));
-            Assert.Contains("\"Charging\"", Taskbar.Line(output[3], "chargingState"));
-            Assert.Contains("intent: android.settings.BATTERY_SAVER_SETTINGS", output[4]);
+            Assert.Contains("\"80%\"", Taskbar.Line(output[2], "batteryValue"));
+            Assert.Contains("\"Charging\"", Taskbar.Line(output[2], "chargingState"));
+            Assert.Contains("intent: android.settings.BATTERY_SAVER_SETTINGS", output[3]);
         }
 
         [Fact]
@@ -125,12 +125,12 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             string device = Taskbar.Device("""{"showCellSignalButton":true}""");
 
-            var output = HostSession.Run(device, "tap CellSignalButton", "wait 10500", "dump", "tap phoneStrengthText");
+            var output = HostSession.Run(device, "tap CellSignalButton", "dump", "tap phoneStrengthText");
 
-            Assert.Contains("\"Carrier\"", Taskbar.Line(output[3], "networkCarrierName"));
-            Assert.Contains("\"Idle\"", Taskbar.Line(output[3], "callStateText"));
-            Assert.Contains("\"Good signal\"", output[3]);
-            Assert.Contains("intent: android.settings.AIRPLANE_MODE_SETTINGS", output[4]);
+            Assert.Contains("\"Carrier\"", Taskbar.Line(output[2], "networkCarrierName"));
+            Assert.Contains("\"Idle\"", Taskbar.Line(output[2], "callStateText"));
+            Assert.Contains("\"Good signal\"", output[2]);
+            Assert.Contains("intent: android.settings.AIRPLANE_MODE_SETTINGS", output[3]);
         }
 
         [Fact]
@@ -152,6 +152,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
             Assert.DoesNotContain("#WifiButton", output[1]);
             Assert.Contains("#layoutCollapsedTrayButtonWifi", output[3]);
+            Assert.Contains("\"80%\"", Taskbar.Line(output[3], "BatteryButtonTextView"));
             Assert.Contains("#WifiDialog", output[5]);
             Assert.DoesNotContain("#CollapsedSystemTrayDialog", output[5]);
             Assert.Contains("#PeopleDialog", output[8]);
@@ -161,11 +162,11 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
     public class SlowFlyoutTests
     {
         [Fact]
-        public void LocationFlyoutShowsTheDevicePositionAfterItsRefresh()
+        public void LocationFlyoutShowsTheDevicePositionAsItOpens()
         {
-            var output = HostSession.Run(Taskbar.Device(), "tap QuickActionOptionsButton", "tap \"Location\"", "wait 30500", "dump");
+            var output = HostSession.Run(Taskbar.Device(), "tap QuickActionOptionsButton", "tap \"Location\"", "dump");
 
-            Taskbar.Has(output[4], "\"Latitude: 48.1\"", "\"Longitude: 11.5\"", "\"Altitude: 520.00 m (1,706.04 ft)\"");
+            Taskbar.Has(output[3], "\"Latitude: 48.1\"", "\"Longitude: 11.5\"", "\"Altitude: 520.00 m (1,706.04 ft)\"");
         }
 
         [Fact]

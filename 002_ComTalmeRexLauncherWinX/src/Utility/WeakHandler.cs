@@ -33,8 +33,8 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             }
         }
 
-        // in milliseconds
-        public void PostDelayed(int delayInMS)
+        // in milliseconds; with no delay given the runnable is posted at once
+        public void PostDelayed(int delayInMS = 0)
         {
             try
             {

@@ -170,7 +170,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         protected virtual Color GetThemeColorWithTransparency() => ThemeUtilities.ThemeColorWithTransparency;
 
         /// <summary>
-        /// OnPopulateView always runs. The one-time work and the timer start only while the view is
+        /// OnPopulateView always runs. The one-time work and the timer start (its first tick at once) only while the view is
         /// visible. The timerStarted check prevents a second timer chain when this method is called
         /// again.
         /// </summary>
@@ -186,7 +186,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         RecurringIntervalInMilliSeconds > 0 &&
                         !IsDisposed)
                     {
-                        handler.PostDelayed(RecurringIntervalInMilliSeconds);
+                        handler.PostDelayed();
                         timerStarted = true;
                     }
                 }
