@@ -243,7 +243,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
                 output = InProcessLauncher.Run(null, "tap personalizeButton", "tap \"Apps\"", "tap \"Icon apps expandable\"", "dump",
                     "tap ctiSlctAllAppsButton", "tap iconPacksResetAllButton", "tap ok_button", "tap cancel_button",
-                    "tap \"Personalization\"", "tap \"Win11 style\"", "dump", "tap cancel_button", "tap changeColorButton", "tap thumbnail#3", "tap ok_button");
+                    "tap \"Personalization\"", "tap \"Win11 style\"", "dump", "tap cancel_button", "tap changeColorButton", "tap thumbnail#5", "tap ok_button");
                 Assert.Contains("#label1 \"Mail\"", output[4].Split("#appIconPackCustomizationsListLayout")[1]);
                 Assert.Null(activity.AppService.GetAppsCustomMetadata().GetDrawable(mail));
                 Assert.Contains("\"Win11 style\" [checked]", output[11]);
@@ -251,7 +251,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 Assert.Equal(LauncherStyle.Win11, activity.LauncherSettings.LauncherStyle);
                 // The new theme colour recolours the live taskbar.
                 var taskbar = (Android.Graphics.Drawables.ColorDrawable)MainThread.Run(() => ViewTree.Find("windowsTaskBarHorizontal")).Background;
-                Assert.NotEqual("#1F1F1F", activity.LauncherSettings.ThemeColor);
+                Assert.Equal("#744DA9", activity.LauncherSettings.ThemeColor);
                 Assert.Equal(activity.LauncherSettings.ThemeColor, $"#{taskbar.Color.R:X2}{taskbar.Color.G:X2}{taskbar.Color.B:X2}");
             }
             finally
