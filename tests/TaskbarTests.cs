@@ -288,18 +288,18 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "notify com.example.mail \"Hello\" \"First mail\" \"mail://inbox/1\"",
                 "notify com.example.mail \"Again\" \"Second mail\" \"mail://inbox/2\"", "notify com.example.camera \"Photo\" \"Saved\"",
                 "notify com.example.camera \"Video\" \"Saved\"", "notify android \"System\" \"Hidden\"", "wait 3500", "tap QuickActionOptionsButton", "dump",
-                "tap notificationFirstRow#2", "tap notificationFirstRow#1", "tap closeButton1", "wait 3500", "dump",
-                "tap clearAllNotificationsButton", "wait 3500", "dump");
+                "tap notificationFirstRow#2", "tap closeButton1", "wait 3500", "dump", "notify com.example.camera \"Photo\" \"Saved\"", "wait 3500",
+                "tap notificationFirstRow#1", "tap clearAllNotificationsButton", "wait 3500", "dump");
 
-            Taskbar.Has(output[12], "\"Again : Second mail\"", "\"Video : Saved\"", "#badgeText2 \"2\"");
+            Taskbar.Has(output[12], "\"Again : Second mail\"", "\"Video : Saved\"", "#badgeText2 \"2\"", "#badgeText1 \"2\"");
             Assert.DoesNotContain("Hidden", output[12]);
             Assert.Contains("intent: android.intent.action.VIEW mail://inbox/2 com.example.mail", output[13]);
-            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[14]);
-            Assert.DoesNotContain("\"Video : Saved\"", output[17]);
-            Assert.DoesNotContain("#badgeText2", output[17]);
-            Assert.Contains("#appNameLabel1 \"Mail\"", output[17]);
-            Assert.DoesNotContain("#contentLabel1", output[20]);
-            Assert.Contains("#notificationEmptyMessage", output[20]);
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[19]);
+            Assert.DoesNotContain("\"Video : Saved\"", output[16]);
+            Assert.DoesNotContain("#badgeText2", output[16]);
+            Assert.Contains("#appNameLabel1 \"Mail\"", output[16]);
+            Assert.DoesNotContain("#contentLabel1", output[22]);
+            Assert.Contains("#notificationEmptyMessage", output[22]);
 
             // Without notification access the centre offers the switch to the access settings instead.
             output = HostSession.Run(Taskbar.Device(deviceJson: "{}"), "tap QuickActionOptionsButton", "tap switchView");
