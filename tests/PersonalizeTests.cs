@@ -83,10 +83,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
             string picture = Path.Combine(device, "sdcard", "Pictures", "star.png");
             WritePng(picture, 20, 20);
+            string red = Path.Combine(device, "sdcard", "Pictures", "red.png");
+            WritePng(red, 20, 20, unchecked((int)0xFFC01020));
 
             var output = HostSession.Run(device, Personalize("tap \"Win10 classic style\"", "tap \"Win11 style\"", "tap cancel_button",
                 "tap \"Light mode\"", "tap cancel_button", "tap \"Super dark mode\"", "tap cancel_button", "type settingsPageTransparencySlider 40",
-                "tap changeIconButton", "result CANCELED", "tap changeIconButton", "result OK " + picture, "dump"));
+                "tap changeIconButton", "result CANCELED", "tap changeIconButton", "result OK " + picture, "dump", "tap settingsPageTakeColorFromWallpaperSwitch",
+                "tap \"Background\"", "tap radioSystemWallpaper", "tap selectWallpaperButton", "result OK " + red, "wait 5000"));
 
             Assert.Contains("dialog: ConfirmationDialog", output[5]);
             string page = output[16];
@@ -98,6 +101,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Equal(0, settings["launcherStyle"].GetValue<int>());
             Assert.Equal(40, settings["transparency"].GetValue<int>());
             Assert.StartsWith("iVBOR", settings["startButtonIcon"].GetValue<string>());
+            // The picked red wallpaper gives the theme (a shade of) its red.
+            Assert.Equal("#730913", settings["themeColor"].GetValue<string>());
         }
 
         [Fact]

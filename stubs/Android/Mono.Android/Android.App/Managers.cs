@@ -63,11 +63,14 @@ namespace Android.App
         /// <summary>Stand-in: the bitmap last set.</summary>
         public Android.Graphics.Bitmap Bitmap => bitmap;
 
+        /// <summary>Stand-in: the wallpaper last set, as a drawable.</summary>
         public Android.Graphics.Drawables.Drawable Drawable => drawable;
 
         public void SetBitmap(Android.Graphics.Bitmap value)
         {
-            bitmap = value;
+            // The system keeps its own copy: the caller may recycle its bitmap once set.
+            bitmap = Android.Graphics.Bitmap.CreateBitmap(value, 0, 0, value.Width, value.Height);
+            drawable = new Android.Graphics.Drawables.BitmapDrawable(null, bitmap);
             Android.Stub.Device.Send("intent", "set wallpaper bitmap");
         }
 
