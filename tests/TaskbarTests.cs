@@ -242,6 +242,33 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
     }
 
+    // With a test's own purchase the clock flyout shows the events of the selected calendars, each once.
+    [Collection(InProcessLauncher.Name)]
+    public class PaidCalendarTests
+    {
+        [Fact]
+        public void PaidUserSeesEachEventOfTheSelectedCalendarsOnce()
+        {
+            string day = DateTime.Today.ToString("yyyy-MM-dd'T'");
+            string device = Taskbar.Device("""{"showEventsInCalendar":true,"selectedCalendars":[1]}""", Taskbar.DeviceJson.Replace("""[{"id": 1, "name": "Personal"}], "events": []""",
+                $$"""[{"id": 1, "name": "Work"}, {"id": 2, "name": "Home"}], "events": [{"calendarId": 1, "title": "Dentist", "start": "{{day}}10:00"}, {"calendarId": 2, "title": "Gym", "start": "{{day}}18:00"}]"""));
+            Android.BillingClient.Api.BillingStandIn.AddPurchaseForTest("com.talmerex.launcher.winx.inapp.professional");
+            try
+            {
+                string dump = InProcessLauncher.Run(device, "tap TimeButton", "dump")[2];
+                for (int tries = 0; !dump.Contains("Dentist") && tries < 20; tries++)
+                    dump = InProcessLauncher.Run(null, "dump")[1];
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(dump, "\"Dentist / Work\""));
+                Assert.DoesNotContain("Gym", dump);
+            }
+            finally
+            {
+                InProcessLauncher.Stop();
+                Android.BillingClient.Api.BillingStandIn.ClearPurchasesForTest();
+            }
+        }
+    }
+
     public class ActionCentreTests
     {
         [Fact]

@@ -114,12 +114,18 @@ namespace Com.Syncfusion.Calendar
 
         public YearViewSettings YearViewSettings { get; set; } = new YearViewSettings();
 
-        /// <summary>The events of the calendar; those of the selected day are shown inline.</summary>
+        /// <summary>The events of the calendar; those of the selected day are shown inline. A value set off the
+        /// main thread is applied on the main looper, as the control's views are rebuilt there.</summary>
         public CalendarEventCollection DataSource
         {
             get => dataSource;
             set
             {
+                if (!Android.Stub.MainThread.IsCurrent)
+                {
+                    Android.Stub.MainThread.Post(() => DataSource = value);
+                    return;
+                }
                 dataSource = value;
                 Rebuild();
             }
