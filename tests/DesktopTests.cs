@@ -58,6 +58,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             var folder = Desktop(device)["New folder"];
             Assert.Equal(2, (int)folder["type"]);
             Assert.True(Guid.TryParse((string)folder["packageName"], out _));
+
+            // A device without the shortcut and widget pickers: the menu leaves out their items.
+            File.WriteAllText(Path.Combine(device, "device.json"), "{\"missingActivities\":[\"android.intent.action.PICK_ACTIVITY\",\"android.appwidget.action.APPWIDGET_PICK\"]}");
+            output = HostSession.Run(device, "wait 1000", "longtap pagerdesktop");
+            Assert.Contains("Change background", output[2]);
+            Assert.DoesNotContain("Add widget", output[2]);
+            Assert.DoesNotContain("Add shortcut", output[2]);
         }
 
         [Fact]

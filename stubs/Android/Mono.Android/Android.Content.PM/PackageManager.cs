@@ -99,8 +99,9 @@ namespace Android.Content.PM
                 result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "com.android.deskclock.DeskClock", PackageName = "com.android.deskclock" }, IsDefault = true });
                 return result;
             }
-            // The system's own pickers (activity picker, widget picker) are always there.
-            if (intent.Component == null && (intent.Action == Intent.ActionPickActivity || intent.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetPick))
+            // The system's own pickers (activity picker, widget picker), unless device.json's missingActivities takes them away.
+            if (intent.Component == null && (intent.Action == Intent.ActionPickActivity || intent.Action == Android.Appwidget.AppWidgetManager.ActionAppwidgetPick)
+                && !Android.Stub.SystemActivities.IsMissing(intent.Action))
             {
                 result.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "com.android.settings.ActivityPicker", PackageName = "com.android.settings" }, IsDefault = true });
                 return result;
