@@ -178,6 +178,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "tap \"Internal storage (C:)\"", "dump");
 
             Taskbar.Has(output[3], "\"RAM\"", "\"Internal storage (C:)\"", $"free of {drive.TotalSize / 1024.0 / 1024 / 1024:0.00} GB");
+            Assert.DoesNotContain("(D:)", output[3]);
             Assert.Contains("intent: android.settings.MEMORY_CARD_SETTINGS", output[4]);
             Taskbar.Has(output[6], "FolderView", "WindowPegControl");
         }
