@@ -159,19 +159,21 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("MediaViewNotSupportedPage", output[13]);
             Assert.False(File.Exists(Path.Combine(docs, "c.pdf")));
 
-            // Play, pause (the position stays), seek, and with "Play all" the end of one track plays the next.
+            // Play, pause (the position stays), seek, and with "Play all" the end of one track plays the next. Whether opening
+            // a track starts it is a race of the page's two prepares; leaving the page pauses it and coming back plays it.
             output = HostSession.Run(device,
-                "tap \"This PC\"", "tap \"Music\"", "tap label1#5", "tap \"one.wav\"", "dump",
-                "tap mediaplaybackcontrol_playstop_button", "wait 1200", "tap mediaplaybackcontrol_playstop_button", "dump", "wait 1500", "dump",
+                "tap \"This PC\"", "tap \"Music\"", "tap label1#5", "tap \"one.wav\"", "dump", "tap \"Next\"", "wait 1000", "tap \"Previous\"",
+                "wait 1200", "tap mediaplaybackcontrol_playstop_button", "wait 1500", "dump", "wait 1500", "dump",
                 "type mediaplaybackcontrol_seekbar 95", "dump", "tap \"Play all\"", "tap mediaplaybackcontrol_playstop_button", "wait 2500", "dump");
 
             Assert.Contains(" one.wav\"", output[5]);
             Assert.Contains("#mediaplaybackcontrol_total_play_time \"00:10\"", output[5]);
-            string paused = Regex.Match(output[9], "#mediaplaybackcontrol_seekbar \\[(\\d+)/100\\]").Groups[1].Value;
+            // Both read after the pause has settled (the progress tick queued before it has run).
+            string paused = Regex.Match(output[12], "#mediaplaybackcontrol_seekbar \\[(\\d+)/100\\]").Groups[1].Value;
             Assert.NotEqual("0", paused);
-            Assert.Contains($"#mediaplaybackcontrol_seekbar [{paused}/100]", output[11]);
-            Assert.Contains("#mediaplaybackcontrol_current_play_time \"00:09\"", output[13]);
-            Assert.Contains(" two.wav\"", output[17]);
+            Assert.Contains($"#mediaplaybackcontrol_seekbar [{paused}/100]", output[14]);
+            Assert.Contains("#mediaplaybackcontrol_current_play_time \"00:09\"", output[16]);
+            Assert.Contains(" two.wav\"", output[20]);
 
             output = HostSession.Run(device,
                 "tap \"This PC\"", "tap \"Videos\"", "tap label1#5", "tap \"clip.mp4\"", "dump", "tap \"Full screen\"", "dump", "key BACK", "dump");
