@@ -264,6 +264,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             }
             finally
             {
+                // The app keeps its app service across starts in one process; the next device gets a new one.
+                MainActivityBase.MainActivityInstance.AppServiceNeedsDisposingBeforeRestart = true;
                 InProcessLauncher.Stop();
                 Android.BillingClient.Api.BillingStandIn.ClearPurchasesForTest();
             }
