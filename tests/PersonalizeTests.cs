@@ -83,10 +83,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
             string picture = Path.Combine(device, "sdcard", "Pictures", "star.png");
             WritePng(picture, 20, 20);
+            string red = Path.Combine(device, "sdcard", "Pictures", "red.png");
+            WritePng(red, 20, 20, unchecked((int)0xFFC01020));
 
             var output = HostSession.Run(device, Personalize("tap \"Win10 classic style\"", "tap \"Win11 style\"", "tap cancel_button",
                 "tap \"Light mode\"", "tap cancel_button", "tap \"Super dark mode\"", "tap cancel_button", "type settingsPageTransparencySlider 40",
-                "tap changeIconButton", "result CANCELED", "tap changeIconButton", "result OK " + picture, "dump"));
+                "tap changeIconButton", "result CANCELED", "tap changeIconButton", "result OK " + picture, "dump", "tap settingsPageTakeColorFromWallpaperSwitch",
+                "tap \"Background\"", "tap radioSystemWallpaper", "tap selectWallpaperButton", "result OK " + red, "wait 5000"));
 
             Assert.Contains("dialog: ConfirmationDialog", output[5]);
             string page = output[16];
@@ -98,6 +101,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Equal(0, settings["launcherStyle"].GetValue<int>());
             Assert.Equal(40, settings["transparency"].GetValue<int>());
             Assert.StartsWith("iVBOR", settings["startButtonIcon"].GetValue<string>());
+            // The picked red wallpaper gives the theme (a shade of) its red.
+            Assert.Equal("#730913", settings["themeColor"].GetValue<string>());
         }
 
         [Fact]
@@ -243,7 +248,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
                 output = InProcessLauncher.Run(null, "tap personalizeButton", "tap \"Apps\"", "tap \"Icon apps expandable\"", "dump",
                     "tap ctiSlctAllAppsButton", "tap iconPacksResetAllButton", "tap ok_button", "tap cancel_button",
-                    "tap \"Personalization\"", "tap \"Win11 style\"", "dump", "tap cancel_button", "tap changeColorButton", "tap thumbnail#3", "tap ok_button");
+                    "tap \"Personalization\"", "tap \"Win11 style\"", "dump", "tap cancel_button", "tap changeColorButton", "tap thumbnail#5", "tap ok_button");
                 Assert.Contains("#label1 \"Mail\"", output[4].Split("#appIconPackCustomizationsListLayout")[1]);
                 Assert.Null(activity.AppService.GetAppsCustomMetadata().GetDrawable(mail));
                 Assert.Contains("\"Win11 style\" [checked]", output[11]);
@@ -251,7 +256,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 Assert.Equal(LauncherStyle.Win11, activity.LauncherSettings.LauncherStyle);
                 // The new theme colour recolours the live taskbar.
                 var taskbar = (Android.Graphics.Drawables.ColorDrawable)MainThread.Run(() => ViewTree.Find("windowsTaskBarHorizontal")).Background;
-                Assert.NotEqual("#1F1F1F", activity.LauncherSettings.ThemeColor);
+                Assert.Equal("#744DA9", activity.LauncherSettings.ThemeColor);
                 Assert.Equal(activity.LauncherSettings.ThemeColor, $"#{taskbar.Color.R:X2}{taskbar.Color.G:X2}{taskbar.Color.B:X2}");
             }
             finally

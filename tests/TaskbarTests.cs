@@ -179,6 +179,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "tap \"Internal storage (C:)\"", "dump");
 
             Taskbar.Has(output[3], "\"RAM\"", "\"Internal storage (C:)\"", $"free of {drive.TotalSize / 1024.0 / 1024 / 1024:0.00} GB");
+            Assert.DoesNotContain("(D:)", output[3]);
             Assert.Contains("intent: android.settings.MEMORY_CARD_SETTINGS", output[4]);
             Taskbar.Has(output[6], "FolderView", "WindowPegControl");
         }
@@ -243,6 +244,35 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
     }
 
+    // With a test's own purchase the clock flyout shows the events of the selected calendars, each once.
+    [Collection(InProcessLauncher.Name)]
+    public class PaidCalendarTests
+    {
+        [Fact]
+        public void PaidUserSeesEachEventOfTheSelectedCalendarsOnce()
+        {
+            string day = DateTime.Today.ToString("yyyy-MM-dd'T'");
+            string device = Taskbar.Device("""{"showEventsInCalendar":true,"selectedCalendars":[1]}""", Taskbar.DeviceJson.Replace("""[{"id": 1, "name": "Personal"}], "events": []""",
+                $$"""[{"id": 1, "name": "Work"}, {"id": 2, "name": "Home"}], "events": [{"calendarId": 1, "title": "Dentist", "start": "{{day}}10:00"}, {"calendarId": 2, "title": "Gym", "start": "{{day}}18:00"}]"""));
+            Android.BillingClient.Api.BillingStandIn.AddPurchaseForTest("com.talmerex.launcher.winx.inapp.professional");
+            try
+            {
+                string dump = InProcessLauncher.Run(device, "tap TimeButton", "dump")[2];
+                for (int tries = 0; !dump.Contains("Dentist") && tries < 20; tries++)
+                    dump = InProcessLauncher.Run(null, "dump")[1];
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(dump, "\"Dentist / Work\""));
+                Assert.DoesNotContain("Gym", dump);
+            }
+            finally
+            {
+                // The app keeps its app service across starts in one process; the next device gets a new one.
+                MainActivityBase.MainActivityInstance.AppServiceNeedsDisposingBeforeRestart = true;
+                InProcessLauncher.Stop();
+                Android.BillingClient.Api.BillingStandIn.ClearPurchasesForTest();
+            }
+        }
+    }
+
     public class ActionCentreTests
     {
         [Fact]
@@ -289,18 +319,18 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                 "notify com.example.mail \"Hello\" \"First mail\" \"mail://inbox/1\"",
                 "notify com.example.mail \"Again\" \"Second mail\" \"mail://inbox/2\"", "notify com.example.camera \"Photo\" \"Saved\"",
                 "notify com.example.camera \"Video\" \"Saved\"", "notify android \"System\" \"Hidden\"", "wait 3500", "tap QuickActionOptionsButton", "dump",
-                "tap notificationFirstRow#2", "tap notificationFirstRow#1", "tap closeButton1", "wait 3500", "dump",
-                "tap clearAllNotificationsButton", "wait 3500", "dump");
+                "tap notificationFirstRow#2", "tap closeButton1", "wait 3500", "dump", "notify com.example.camera \"Photo\" \"Saved\"", "wait 3500",
+                "tap notificationFirstRow#1", "tap clearAllNotificationsButton", "wait 3500", "dump");
 
-            Taskbar.Has(output[12], "\"Again : Second mail\"", "\"Video : Saved\"", "#badgeText2 \"2\"");
+            Taskbar.Has(output[12], "\"Again : Second mail\"", "\"Video : Saved\"", "#badgeText2 \"2\"", "#badgeText1 \"2\"");
             Assert.DoesNotContain("Hidden", output[12]);
             Assert.Contains("intent: android.intent.action.VIEW mail://inbox/2 com.example.mail", output[13]);
-            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[14]);
-            Assert.DoesNotContain("\"Video : Saved\"", output[17]);
-            Assert.DoesNotContain("#badgeText2", output[17]);
-            Assert.Contains("#appNameLabel1 \"Mail\"", output[17]);
-            Assert.DoesNotContain("#contentLabel1", output[20]);
-            Assert.Contains("#notificationEmptyMessage", output[20]);
+            Assert.Contains("intent: android.intent.action.MAIN com.example.camera/.Main", output[19]);
+            Assert.DoesNotContain("\"Video : Saved\"", output[16]);
+            Assert.DoesNotContain("#badgeText2", output[16]);
+            Assert.Contains("#appNameLabel1 \"Mail\"", output[16]);
+            Assert.DoesNotContain("#contentLabel1", output[22]);
+            Assert.Contains("#notificationEmptyMessage", output[22]);
 
             // Without notification access the centre offers the switch to the access settings instead.
             output = HostSession.Run(Taskbar.Device(deviceJson: "{}"), "tap QuickActionOptionsButton", "tap switchView");
