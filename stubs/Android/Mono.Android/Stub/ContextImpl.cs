@@ -136,8 +136,11 @@ namespace Android.Stub
         /// <summary>On Android this folder lies under the path of the primary volume (/storage/emulated/0, also
         /// /storage/self/primary), which code tells from a removable card by that path; here it is the same folder
         /// of the device's sdcard/, reached through this process's own view of the file system (/proc/self/root).</summary>
-        public override Java.IO.File GetExternalFilesDir(string type) =>
-            new Java.IO.File("/proc/self/root" + System.IO.Path.GetFullPath((type == null ? Folder("sdcard", "Android", "data", PackageName, "files") : Folder("sdcard", "Android", "data", PackageName, "files", type)).Path));
+        public override Java.IO.File GetExternalFilesDir(string type)
+        {
+            var folder = type == null ? Folder("sdcard", "Android", "data", PackageName, "files") : Folder("sdcard", "Android", "data", PackageName, "files", type);
+            return new Java.IO.File("/proc/self/root" + System.IO.Path.GetFullPath(folder.Path));
+        }
 
         public override Java.IO.File[] GetExternalFilesDirs(string type) => new[] { GetExternalFilesDir(type) };
 
