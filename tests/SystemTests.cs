@@ -325,7 +325,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("startService", output[7]);
         }
     }
-    // J56, the About panel: no button or key of the code opens it, so the test opens it as the taskbar opens its panels.
+    // J56, the About panel, opened from the start menu's power button, "Power options" (J58).
     [Collection(InProcessLauncher.Name)]
     public class AboutPanelTests
     {
@@ -335,8 +335,8 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             try
             {
                 // The apps of the other in-process tests: the app keeps its app list in static fields across starts.
-                InProcessLauncher.Run(HostSession.NewDevice(StartMenuTests.Apps), "tap cancel_button");
-                Android.Stub.MainThread.Run(() => { _ = Views.WindowsTaskBarLayoutBase.OnButtonClickAsync(_Microsoft.Android.Resource.Designer.Resource.Id.aboutPageView); });
+                InProcessLauncher.Run(HostSession.NewDevice(StartMenuTests.Apps), "tap cancel_button", "tap WindowsFontIconButton", "tap powerButton",
+                    "tap \"Power options\"");
                 var output = InProcessLauncher.Run(null, "tap reviewAppButton", "tap shareLauncherButton", "tap redditButton", "tap facebookButton",
                     "tap uninstallLauncherButton", "tap ok_button", "tap helpButton", "dump");
                 Assert.Contains("https://play.google.com/store/apps/details?id=com.TalmeRex.Launcher.WinX", output[1]);
