@@ -311,7 +311,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             this.rewindButton?.Dispose();
             this.forwardButton?.Dispose();
             this.playStopButton?.Dispose();
-            this.seekbar.SetOnSeekBarChangeListener(null);
+            this.seekbar?.SetOnSeekBarChangeListener(null);
             this.seekbar?.Dispose();
             this.playbackControlData = null;
 
