@@ -21,6 +21,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
         private SwipableEditText notepadControl;
         private string oldSearchText;
         private bool matchCaseDuringSearch;
+        private bool isDisposeRequested;
 
         private bool isNotePadTextDirty;
         /// <summary>
@@ -256,10 +257,12 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 
         protected override void Dispose(bool disposing)
         {
-            if (this.isDisposed)
+            if (this.isDisposed || this.isDisposeRequested)
             {
                 return;
             }
+
+            this.isDisposeRequested = true;
 
             // Disposal is deferred to PrivateDispose, which may run later from the save dialog.
             // isDisposed stays false until then.
