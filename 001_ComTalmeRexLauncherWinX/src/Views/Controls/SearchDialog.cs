@@ -165,7 +165,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             confirmationCallback = null;
             this.searchDialogView?.Dispose();
             this.searchDialogView = null;
-            base.OnDestroyView();
+            base.OnDismiss(dialog);
         }
         #endregion
     }
