@@ -36,6 +36,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         private int lastHeight;
         private int lastWidth;
         private DateTime pageScrollTime;
+        private bool pendingForceRotate;
 
         private int desktopCountsOnTheScreen = 1;
 
@@ -1071,6 +1072,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 {
                     PackageName = baseDesktopAppView.PackageName,
                     Name = baseDesktopAppView.Name,
+                    AppType = baseDesktopAppView.AppType,
                     GridX = baseDesktopAppView.GridX,
                     GridY = baseDesktopAppView.GridY,
                     SpanX = baseDesktopAppView.SpanX,
@@ -1227,8 +1229,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 if (this.checkAppsRotationHandler != null)
                 {
+                    forceRotate |= this.pendingForceRotate;
+                    this.pendingForceRotate = forceRotate;
                     Action action = () =>
                     {
+                        this.pendingForceRotate = false;
                         CheckAppsRotationCallback(forceRotate);
                     };
                     this.checkAppsRotationHandler.UpdateRunnable(action);
