@@ -113,6 +113,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         private bool isDisposed;
         private GridLayoutManager gridLayoutManager;
         private CancellationTokenSource cts;
+        private CancellationTokenSource loadCts;
 
         /// <summary>
         /// Every inflating constructor shares DrawViews. Wiring waits for InitializeWindowAsync,
@@ -769,19 +770,27 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             selectedFiles.Clear();
             // Getting a fresh token cancels any load still running from an earlier call, so a slow
             // folder cannot overwrite a newer one.
-            List<DesktopApp> files = await this.MainActivity.FileExplorerService.GetListOfFoldersOrFilesAsync(NavigationStep.MediaType, NavigationStep.FolderName, WindowViewId, sortOption, GetCancellationToken());
+            List<DesktopApp> files = await this.MainActivity.FileExplorerService.GetListOfFoldersOrFilesAsync(NavigationStep.MediaType, NavigationStep.FolderName, WindowViewId, sortOption, GetLoadCancellationToken());
             InitializeAdapter(files);
         }
 
         public CancellationToken GetCancellationToken()
         {
-            // A single token source is shared by loads, deletes, pastes and creates. Starting any
-            // of them cancels the one in flight.
+            // A single token source is shared by deletes, pastes and creates. Starting any of
+            // them cancels the one in flight. Loads use their own source.
             cts?.Cancel();
             cts?.Dispose();
             // Each operation is also cut off after 600 seconds.
             cts = new(TimeSpan.FromSeconds(600));
             return cts.Token;
+        }
+
+        private CancellationToken GetLoadCancellationToken()
+        {
+            loadCts?.Cancel();
+            loadCts?.Dispose();
+            loadCts = new(TimeSpan.FromSeconds(600));
+            return loadCts.Token;
         }
 
         private void InitializeAdapter(List<DesktopApp> folderApps = null, bool showCheckBoxes = false)
@@ -976,7 +985,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 // If any selected launcher item is secure, the whole delete waits for the security
                 // dialog.
-                if (selectedFiles.Any(t => t.IsSecure))
+                if (VisibilityAssister(appUniqueInfoToDelete).Any(t => t.IsSecure))
                 {
                     this.MainActivity.FingerPrintService.ShowSecurityDialog(DeleteDesktopItemsCallBack);
                 }
@@ -1048,9 +1057,9 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private void DeleteDesktopItemsCallBack()
         {
-            // This uses the full selection, not appUniqueInfoToDelete. It is also the callback
-            // after the security dialog.
-            this.MainActivity.AppService.RemoveAppsFromDesktopView(selectedFiles);
+            // This uses appUniqueInfoToDelete, or the full selection when it is null. It is also
+            // the callback after the security dialog.
+            this.MainActivity.AppService.RemoveAppsFromDesktopView(VisibilityAssister(appUniqueInfoToDelete));
             UpdateRibbonButtonsVisibility();
         }
 
@@ -2205,6 +2214,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 // view disposed.
                 cts?.Cancel();
                 cts?.Dispose();
+                loadCts?.Cancel();
+                loadCts?.Dispose();
                 RegisterOrUnRegisterEvents(register: false);
                 if (this.breadCrumbControl != null)
                 {
