@@ -498,7 +498,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         private void CleanupAfterDeletingFile()
         {
             mediaViewerInput.FolderFiles.RemoveAt(CurrentFileIndex);
-            var newPosition = mediaViewerInput.FolderFiles.Count >= CurrentFileIndex ? CurrentFileIndex : CurrentFileIndex - 1;
+            var newPosition = mediaViewerInput.FolderFiles.Count > CurrentFileIndex ? CurrentFileIndex : CurrentFileIndex - 1;
             var tempPagerAdapter = pagerAdapter;
             pagerAdapter = new MediaViewPagerAdapter(this, mediaViewerInput, MainActivity.SupportFragmentManager, MainActivity.Lifecycle);
             mediaViewPager.Adapter = pagerAdapter;
@@ -602,7 +602,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private ViewStates IsSaveButtonVisible()
         {
-            if (mediaViewerInput.FolderFiles.Count == 0) { return ViewStates.Gone; }
+            if (mediaViewerInput.FolderFiles.Count == 0 || CurrentFileIndex < 0) { return ViewStates.Gone; }
             var mediaFile = mediaViewerInput.FolderFiles[CurrentFileIndex];
             return MimeHelper.IsTextFile(mediaFile.Label) ? ViewStates.Visible : ViewStates.Gone;
         }
@@ -665,7 +665,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private ViewStates IsRotateButtonVisible()
         {
-            if (mediaViewerInput.FolderFiles.Count == 0) { return ViewStates.Gone; }
+            if (mediaViewerInput.FolderFiles.Count == 0 || CurrentFileIndex < 0) { return ViewStates.Gone; }
             var mediaFile = mediaViewerInput.FolderFiles[CurrentFileIndex];
             return MimeHelper.IsImageFile(mediaFile.Label) ? ViewStates.Visible : ViewStates.Gone;
         }
