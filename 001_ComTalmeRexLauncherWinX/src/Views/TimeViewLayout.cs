@@ -527,9 +527,22 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         events.Add(calendarEvent);
                     }
                 }
-                // Events are assigned to the control from the worker thread in one batch, after
-                // the cursor has been fully read.
-                sfCalendar.DataSource = events;
+                // Events are assigned to the control on the UI thread in one batch, after the
+                // cursor has been fully read, and only if that month is still the one shown.
+                MainActivityBase.RunOnUiThread(() =>
+                {
+                    try
+                    {
+                        if (!IsDisposed && sfCalendar != null && currentMonthWithEventsPopulated == month)
+                        {
+                            sfCalendar.DataSource = events;
+                        }
+                    }
+                    catch
+                    {
+                        // ignored
+                    }
+                });
             }
             catch
             {
