@@ -58,7 +58,9 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             Log.Info(TAG, "Inside Initialize");
             base.Initialize();
             wifiListControl = FindViewById<ListView>(Resource.Id.wifiConnectionListview);
+            wifiListControl.ItemClick -= WifiListView_ItemClick;
             wifiListControl.ItemClick += WifiListView_ItemClick;
+            MainActivityBase.LauncherWifiService.WifiConnectionsRefreshed -= WifiService_WifiConnectionsRefreshed;
             MainActivityBase.LauncherWifiService.WifiConnectionsRefreshed += WifiService_WifiConnectionsRefreshed;
 
             // A row selected before re-initialization is unchecked and forgotten so its connect
