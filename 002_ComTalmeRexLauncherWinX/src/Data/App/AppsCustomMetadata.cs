@@ -171,11 +171,11 @@ namespace Com.TalmeRex.Launcher.WinX.Data.App
 
 			if( AppCustomMetadataDictionary.ContainsKey( key ) )
 			{
-				// Setting the label back to the activity's own label removes the whole entry, icon
-				// pack included.
+				// Setting the label back to the activity's own label clears the custom label; the
+				// icon pack is kept.
 				if( launcherActivityInfo != null && launcherActivityInfo.Label == label )
 				{
-					AppCustomMetadataDictionary.Remove( key );
+					RemoveLabel( appUniqueInfo );
 				}
 				else
 				{
