@@ -67,7 +67,7 @@ public class FTPService : IDisposable
                     client ??= new AsyncFtpClient(settings.FtpHostName, settings.FtpUsername, settings.FtpPassword);
 
                     // If another caller is already connecting, this skips a second AutoConnect and
-                    // only reads IsConnected.
+                    // waits for that connect to finish before reading IsConnected.
                     if (!connectionInProgress)
                     {
                         await semaphore.WaitAsync(ct);
@@ -87,8 +87,13 @@ public class FTPService : IDisposable
                             semaphore.Release();
                         }
                     }
+                    else
+                    {
+                        await semaphore.WaitAsync(ct);
+                        semaphore.Release();
+                    }
 
-                    result = client.IsConnected;
+                    result = client?.IsConnected ?? false;
                 }
             }
             else
@@ -171,9 +176,9 @@ public class FTPService : IDisposable
         {
             long size;
             FtpListItem[] ftpItems;
+            await semaphore.WaitAsync(ct);
             try
             {
-                await semaphore.WaitAsync(ct);
                 ftpItems = await client.GetListing(inputPath, ct);
             }
             finally
@@ -295,9 +300,9 @@ public class FTPService : IDisposable
             newFolderName = Path.GetFileName(sourceFolderPath);
         }
 
+        await semaphore.WaitAsync(ct);
         try
         {
-            await semaphore.WaitAsync(ct);
             // Update with Skip leaves files already on the server untouched. The per-file status
             // list is not read, so only an escaping exception prevents Succeeded.
             var statusList = await client.UploadDirectory(sourceFolderPath, Path.Combine(targetFolderPath, newFolderName), FtpFolderSyncMode.Update, FtpRemoteExists.Skip, FtpVerify.None, null, null, ct);
@@ -319,9 +324,11 @@ public class FTPService : IDisposable
             newFileName = Path.GetFileName(sourceFilePath);
         }
 
+        bool semaphoreAcquired = false;
         try
         {
             await semaphore.WaitAsync(ct);
+            semaphoreAcquired = true;
             // Overwrite replaces a remote file of the same name; false means the remote folder is
             // not created first.
             FtpStatus status = await client.UploadFile(sourceFilePath, Path.Combine(targetFolderPath, newFileName), FtpRemoteExists.Overwrite, false, FtpVerify.None, null, ct);
@@ -334,7 +341,10 @@ public class FTPService : IDisposable
         }
         finally
         {
-            semaphore.Release();
+            if (semaphoreAcquired)
+            {
+                semaphore.Release();
+            }
         }
     }
 
@@ -366,9 +376,11 @@ public class FTPService : IDisposable
             newFileName = Path.GetFileName(sourceFilePath);
         }
 
+        bool semaphoreAcquired = false;
         try
         {
             await semaphore.WaitAsync(ct);
+            semaphoreAcquired = true;
             // DownloadFile takes the local path first; an existing local file is overwritten.
             FtpStatus status = await client.DownloadFile(Path.Combine(targetFolderPath, newFileName), sourceFilePath, FtpLocalExists.Overwrite, FtpVerify.None, null, ct);
             return status == FtpStatus.Success ? FileActionState.Succeeded : FileActionState.Failed;
@@ -379,7 +391,10 @@ public class FTPService : IDisposable
         }
         finally
         {
-            semaphore.Release();
+            if (semaphoreAcquired)
+            {
+                semaphore.Release();
+            }
         }
     }
 
@@ -390,9 +405,9 @@ public class FTPService : IDisposable
         {
             newFolderName = Path.GetFileName(sourceFolderPath);
         }
+        await semaphore.WaitAsync(ct);
         try
         {
-            await semaphore.WaitAsync(ct);
             // Existing local files are skipped; as with folder upload, only an exception keeps
             // this from returning Succeeded.
             var statusList = await client.DownloadDirectory(Path.Combine(targetFolderPath, newFolderName), sourceFolderPath, FtpFolderSyncMode.Update, FtpLocalExists.Skip, FtpVerify.None, null, null, ct);
