@@ -102,7 +102,7 @@ public class LauncherClipboardService : IDisposable
 						// it can be restored.
 						mainActivity.RecycleBinMappingData.SaveRecyclingMap(moveResultData.FinalFileName, item.PackageName);
 					}
-					if (isSourceRecycleBin)
+					if (isSourceRecycleBin && moveResult != FileActionState.NoOp)
 					{
 						// Restoring removes the mapping, keyed by the item's bin path.
 						mainActivity.RecycleBinMappingData.RemoveRecyclingMap(item.PackageName);
