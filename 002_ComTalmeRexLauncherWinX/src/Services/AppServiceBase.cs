@@ -276,7 +276,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             if (this.freshlyInstalledApps == null) this.freshlyInstalledApps = new List<App>();
             // A freshly installed app appears here only when it is already in the loaded list.
             // Otherwise nothing is added to the fresh list.
-            var app = this.allInstalledApps.Find(t => t.PackageName == package);
+            var app = this.GetAllInstalledApps().Find(t => t.PackageName == package);
             var existingApp = this.freshlyInstalledApps.Find(t => t.PackageName == package);
 
             if (app != null && existingApp == null)
@@ -342,14 +342,14 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="package"></param>
         private void OnAppUninstalledOnBackgroundThread(string package)
         {
+            var packages = new List<string>(1) { package };
+            this.RemoveShortcutsFromDesktopFolder(packages);
             Task.Factory.StartNew
                 (
                 () =>
                 {
                     // This runs on a thread-pool thread, so subscribers of
                     // AppUninstalledBackgroundThread must marshal any UI work themselves.
-                    var packages = new List<string>(1) { package };
-                    this.RemoveShortcutsFromDesktopFolder(packages);
                     this.AppUninstalledBackgroundThread?.Invoke(this, new AppPackageEventArgs(package));
                 }
                 );
