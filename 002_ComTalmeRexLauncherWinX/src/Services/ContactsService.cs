@@ -239,6 +239,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             // blocked.
             Task<List<App>> getAllContactsTask = Task.Factory.StartNew(() =>
             {
+                ICursor cursor = null;
                 try
                 {
                     List<App> contactList = new List<App>();
@@ -257,7 +258,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                         ContactsContract.Contacts.InterfaceConsts.Id,
                     };
 
-                    var cursor = mainActivity.ContentResolver.Query(ContactsContract.Contacts.ContentUri, dbFrequiredFields, null, null, null);
+                    cursor = mainActivity.ContentResolver.Query(ContactsContract.Contacts.ContentUri, dbFrequiredFields, null, null, null);
                     // A null cursor from the provider ends the loop at once and yields an empty
                     // list.
                     while (cursor?.MoveToNext() == true)
@@ -299,6 +300,11 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 catch
                 {
                     return null;
+                }
+                finally
+                {
+                    try { cursor?.Close(); }
+                    catch { }
                 }
             });
 
