@@ -171,6 +171,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
 			}
 			catch (KeyPermanentlyInvalidatedException)
 			{
+				passwordKeyGenerated = false;
 				BaseUtilities.ShowToast(mainActivity, Resource.String.operation_retry, ToastLength.Long);
 				return false;
 			}
