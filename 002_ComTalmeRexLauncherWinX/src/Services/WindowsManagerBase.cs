@@ -52,6 +52,8 @@ namespace Com.TalmeRex.Launcher.WinX.Services
 
         protected IWindowView ActiveView { get; set; }
 
+        private List<IWindowView> windowsMinimizedByToggle = new List<IWindowView>();
+
         private static readonly string TAG = $"TalmeRexWinX_{nameof(WindowsManagerBase)}";
 
         protected MainActivityBase MainActivity { get; private set; }
@@ -195,6 +197,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                         // Remembers which window had focus so a second call can give it focus
                         // again.
                         ActiveWindowBeforeDoubleTap = ActiveView;
+                        windowsMinimizedByToggle = openWindows;
 
                         foreach (var windowView in openWindows)
                         {
@@ -204,10 +207,12 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                     }
                     else if (openWindows != null && !disableToggle)
                     {
-                        foreach (var windowView in openWindows)
+                        foreach (var windowView in windowsMinimizedByToggle.Where(t => windowsList.Values.Any(l => l.Contains(t))))
                         {
                             BringWindowToFront(windowView);
                         }
+
+                        windowsMinimizedByToggle = new List<IWindowView>();
 
                         // Runs only when no window is visible and toggling is allowed. It brings
                         // back the remembered window, then clears it so a third call minimizes
