@@ -1193,7 +1193,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
         /// <summary>
         /// Press and unpress, and made active and made inactive, shift alpha by equal and opposite
         /// amounts. They only cancel out when paired and when no clamping at 0 or 255 happened in
-        /// between. Hover states are not handled in this switch.
+        /// between. Hover enter and hover exit use the same amounts as press and unpress.
         /// </summary>
         public static void ModifyBackgroundColor(this View view, ViewState viewState)
         {
@@ -1204,6 +1204,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                 switch (viewState)
                 {
                     case ViewState.Press:
+                    case ViewState.HoverEnter:
                         Color newColor = AddAlphaToColor(color, 80);
                         view.SetBackgroundColor(newColor);
                         break;
@@ -1214,6 +1215,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                         break;
 
                     case ViewState.Unpress:
+                    case ViewState.HoverExit:
                         newColor = AddAlphaToColor(color, -80);
                         view.SetBackgroundColor(newColor);
                         break;
