@@ -52,7 +52,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                 {
                     while (reader.HasNextLine)
                     {
-                        text += reader.NextLine();
+                        text += reader.NextLine() + (reader.HasNextLine ? "\n" : string.Empty);
                     }
                 }
             }
