@@ -149,6 +149,8 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                     childView.Dispose();
                 }
 
+                viewGroup.RemoveAllViews();
+
                 if (disposeContainer)
                 {
                     viewGroup?.Dispose();
