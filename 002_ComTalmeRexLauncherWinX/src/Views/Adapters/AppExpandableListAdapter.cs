@@ -347,7 +347,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Adapters
                     // regex and land in the '~' group.
                     string firstChar = $"{word[0]}";
                     if (alphabetsRegex.IsMatch(firstChar))
-                        return firstChar.ToUpper();
+                        return firstChar.ToUpperInvariant();
                     else if (numbersRegex.IsMatch(firstChar))
                         return $"#";
                 }
@@ -434,11 +434,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Adapters
             AppControlBase startViewAppControl;
             if (app is ContactApp)
             {
-                if (convertView != null)
+                if (convertView is ContactAppControl)
                 {
-                    // A recycled view is assumed to already be of the matching control type. The
-                    // cast throws if a contact row is recycled into an app row or the other way
-                    // round.
+                    // A recycled view is reused only when it is of the matching control type;
+                    // otherwise a new control is created.
                     startViewAppControl = (ContactAppControl)convertView;
                     startViewAppControl.InitializeLight(app, loadImageRightAway);
                 }
@@ -450,7 +449,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Adapters
             }
             else
             {
-                if (convertView != null)
+                if (convertView is StartViewAppControl)
                 {
                     startViewAppControl = (StartViewAppControl)convertView;
                     startViewAppControl.InitializeLight(app, loadImageRightAway);
