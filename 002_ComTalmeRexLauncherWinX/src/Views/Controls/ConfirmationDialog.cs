@@ -105,18 +105,20 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 		private void OkButton_Click(object sender, EventArgs e)
 		{
 			confirmationCallback?.Invoke();
+			cancelCallback = null;
 			Dismiss();
 		}
 
 		private void CancelButton_Click(object sender, EventArgs e)
 		{
 			cancelCallback?.Invoke();
+			cancelCallback = null;
 			Dismiss();
 		}
 
 		/// <summary>
-		/// cancelCallback runs here too, so it fires on every teardown, including after OK or
-		/// Cancel was chosen.
+		/// cancelCallback runs here too, so it fires when the dialog is closed without OK or
+		/// Cancel being chosen.
 		/// </summary>
 		public override void OnDestroyView()
 		{
