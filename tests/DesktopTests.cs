@@ -37,6 +37,27 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
+        public void AnIconPastTheLastColumnOfASmallerGridMovesIntoItAndKeepsItsRowAndSpan()
+        {
+            string device = HostSession.NewDevice(("com.example.mail", "Mail"));
+            HostSession.Run(device);
+            var prefs = JsonNode.Parse(File.ReadAllText(Prefs(device)));
+            var apps = prefs["desktopApps"].AsArray().Select(e => JsonNode.Parse(e.GetValue<string>())).ToList();
+            var bin = apps.Single(e => (string)e["label"] == "Recycle bin");
+            bin["x"] = 5;
+            bin["y"] = 2;
+            prefs["desktopApps"] = new JsonArray(apps.Select(e => (JsonNode)e.ToJsonString()).ToArray());
+            prefs["settings"] = "{\"cellsX\":3}";
+            File.WriteAllText(Prefs(device), prefs.ToJsonString());
+
+            HostSession.Run(device);
+            var saved = Desktop(device)["Recycle bin"];
+            Assert.Equal(2, (int)saved["x"]);
+            Assert.Equal(2, (int)saved["y"]);
+            Assert.Equal(1, (int)saved["spanX"]);
+        }
+
+        [Fact]
         public void LongPressOnTheDesktopShowsItsMenuWhoseNewFolderAddsAFolder()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));

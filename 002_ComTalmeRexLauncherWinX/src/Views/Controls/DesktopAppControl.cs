@@ -215,10 +215,11 @@ public class DesktopAppControl : DesktopAppControlBase, IDesktopAppControl, View
         if (app is DesktopApp ap)
         {
             DesktopId = ap.DesktopId;
-            GridX = ap.GridX;
-            GridY = ap.GridY;
             SpanX = ap.SpanX;
             SpanY = ap.SpanY;
+            gridY = ap.GridY;
+            GridX = ap.GridX;
+            GridY = ap.GridY;
 
             if (AppType == AppType.Widget)
             {
