@@ -281,7 +281,10 @@ public class FolderedAppControl : DesktopAppControlBase, IFolderedAppControl
                 return false;
             }
 
-            return FolderView.OnDragEvent(e);
+            if (IsInsideFileExplorer)
+            {
+                return FolderView.OnDragEvent(e);
+            }
         }
 
         return base.OnDragEvent(e);
