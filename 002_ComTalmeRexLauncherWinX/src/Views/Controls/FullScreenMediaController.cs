@@ -72,9 +72,9 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             await button.ShowPressEffectAsync();
 
             var intent = new Intent(Context, typeof(FullScreenVideoViewActivity));
-            // Passes "Yes" on only when the current screen was opened with "Yes". Any other value
-            // becomes an empty string.
-            string fullScreenInd = isFullScreen == "Yes" ? "Yes" : string.Empty;
+            // Passes "Yes" on only when the current screen was not opened with "Yes". Otherwise
+            // an empty string is passed, so the mode is toggled.
+            string fullScreenInd = isFullScreen == "Yes" ? string.Empty : "Yes";
 
             intent.PutExtra("fullScreenInd", fullScreenInd);
 
