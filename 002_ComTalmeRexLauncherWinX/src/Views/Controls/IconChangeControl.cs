@@ -129,8 +129,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 
             iconPackListLoadingProgress = FindViewById<ProgressBar>(Resource.Id.iconPackListLoadingProgress);
             showAppIconPreviewSwitch = FindViewById<IconizedSwitch>(Resource.Id.showAppIconPreviewSwitch);
-            showAppIconPreviewSwitch.CheckedChange += ShowAppIconPreviewSwitch_CheckedChange;
             showAppIconPreviewSwitch.Checked = mainActivity.LauncherSettings.ShowAppIconPreview;
+            showAppIconPreviewSwitch.CheckedChange += ShowAppIconPreviewSwitch_CheckedChange;
             appsCustomizationSettingsButton = FindViewById<IconizedButton>(Resource.Id.appsCustomizationSettingsButton);
             appsCustomizationSettingsButton.ConfigureAsyncButtonHandlers(AppsCustomizationSettingsButton_Click);
             InitializeTopRadioButtons();
@@ -323,7 +323,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             if (this.PickedIconPackPackageName != mainActivity.IconPackService.IconPackPackageNameInUse &&
                 this.PickedIconPackPackageName != this.initialIconPackPackageName)
             {
-                this.IconBitmapForAppUsingNewIconPack?.Recycle();
+                if (this.IconBitmapForAppUsingNewIconPack != this.initialIconPackBitmap)
+                {
+                    this.IconBitmapForAppUsingNewIconPack?.Recycle();
+                }
                 this.IconBitmapForAppUsingNewIconPack = null;
                 this.iconChangeDialog.EnableOKButton();
             }
