@@ -86,6 +86,16 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             return base.CallOnClick();
         }
 
+        public override bool PerformClick()
+        {
+            if (Enabled)
+            {
+                SwitchView.Checked = !SwitchView.Checked;
+            }
+
+            return base.PerformClick();
+        }
+
         public IconizedSwitch(Context context)
             : base(context)
         {
@@ -175,8 +185,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
         }
 
         /// <summary>
-        /// The checked handler is attached on each attach to a window; a detach and reattach
-        /// without Dispose would subscribe it again and raise CheckedChange twice per change.
+        /// The checked handler is attached on each attach to a window; any earlier subscription is
+        /// removed first so a detach and reattach raises CheckedChange only once per change.
         /// </summary>
         protected override void OnAttachedToWindow()
         {
@@ -184,6 +194,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             {
                 base.OnAttachedToWindow();
 
+                SwitchView.CheckedChange -= SwitchView_CheckedChange;
                 SwitchView.CheckedChange += SwitchView_CheckedChange;
             }
             catch (Exception ex)
