@@ -153,7 +153,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("#shortcutDescription \"mail merge\"", Between(output[10], "#querySuggestionsContainer", "#searchEditTextLayout"));
             // Suggestions off and history cleared: nothing is offered.
             Assert.DoesNotContain("#shortcutDescription", Between(output[17], "#querySuggestionsLayout", "#searchEditTextLayout"));
-            Assert.Equal(364, (int)Settings(device)["searchViewWidth"]);
+            Assert.Equal(362, (int)Settings(device)["searchViewWidth"]);
         }
 
         [Fact]

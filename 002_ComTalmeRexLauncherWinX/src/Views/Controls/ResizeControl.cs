@@ -186,16 +186,16 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
         {
             if (e.Event.Action == MotionEventActions.Down)
             {
-                // The press triggers one step at once; RecurringCallback then sends another step
-                // right away and schedules further repeats until the button is released.
+                // The press triggers one step at once; RecurringCallback then schedules further
+                // repeats until the button is released.
                 CurrentButtonPressed = buttonId;
                 OnButtonClicked(buttonId);
-                RecurringCallback();
+                handler?.PostDelayed(RecurringCallBackTimerInMS);
             }
-            else if (e.Event.Action == MotionEventActions.Up)
+            else if (e.Event.Action == MotionEventActions.Up || e.Event.Action == MotionEventActions.Cancel)
             {
-                // Only Up clears the pressed state. A Cancel leaves CurrentButtonPressed set, so
-                // repeats continue until disposal.
+                // Up or Cancel clears the pressed state, so repeats stop on release or
+                // cancellation.
                 CurrentButtonPressed = NoButton;
             }
         }
