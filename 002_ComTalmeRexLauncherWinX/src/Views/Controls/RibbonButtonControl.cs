@@ -237,6 +237,25 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             }
         }
 
+        protected override void OnDetachedFromWindow()
+        {
+            try
+            {
+                var activity = MainActivityBase.MainActivityInstance;
+                if (activity != null && activity.LauncherSettings != null)
+                {
+                    activity.LauncherSettings.ThemeColorChanged -= WinXSettingsChanged;
+                    activity.LauncherSettings.LauncherStyleChanged -= WinXSettingsChanged;
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Error(TAG, $"OnDetachedFromWindow. Exception: {ex}");
+                //Continue.
+            }
+            base.OnDetachedFromWindow();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (isDisposed)
