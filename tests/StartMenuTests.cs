@@ -60,7 +60,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             menu = Between(output[8], "#StartMenu_X_Win10", "window:");
             Assert.Matches("(?s)#alphabetGridLayout.*\"B\".*\"C\".*\"M\".*\"N\"", menu);
             Assert.DoesNotContain("Recently installed", menu);
-            Assert.Equal(328, (int)Settings(device)["startViewWidth"]);
+            Assert.Equal(324, (int)Settings(device)["startViewWidth"]);
             Assert.Contains("Power options", output[13]);
             Assert.Contains("intent: android.settings.SETTINGS", output[16]);
             Assert.Matches("#window_logo \"[^\"]*Personalize\"", output[19]);

@@ -303,16 +303,15 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls {
         /// <param name="buttonId"></param>
         /// <param name="e"></param>
         protected void OnTouch(int buttonId, View.TouchEventArgs e) {
-            // On press, one step is applied at once and RecurringCallback applies another
-            // immediately, then keeps posting ticks while the button stays held.
+            // On press, one step is applied at once and RecurringCallback keeps posting ticks
+            // while the button stays held.
             if (e.Event!.Action == MotionEventActions.Down) {
                 CurrentButtonPressed = buttonId;
                 OnButtonClicked(MainActivity, buttonId);
-                RecurringCallback();
+                handler?.PostDelayed(RecurringCallBackTimerInMS);
             }
-            else if (e.Event.Action == MotionEventActions.Up) {
-                // Only Up ends the repeat; a Cancel leaves CurrentButtonPressed set and the next
-                // tick keeps resizing.
+            else if (e.Event.Action == MotionEventActions.Up || e.Event.Action == MotionEventActions.Cancel) {
+                // Up or Cancel ends the repeat.
                 CurrentButtonPressed = NoButton;
             }
         }
