@@ -141,7 +141,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 Log.Debug(TAG, "Disposing");
 
-                liveWallPaperImageView.Dispose();
+                liveWallPaperImageView?.Dispose();
                 handler?.Dispose();
                 handler = null;
                 try
@@ -155,7 +155,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 }
                 catch { }
 
-                liveWallpaperMaintainAspectRatio.CheckedChange -= LiveWallpaperMaintainAspectRatio_CheckedChange;
+                if (liveWallpaperMaintainAspectRatio != null)
+                    liveWallpaperMaintainAspectRatio.CheckedChange -= LiveWallpaperMaintainAspectRatio_CheckedChange;
                 liveWallpaperMaintainAspectRatio?.Dispose();
                 liveWallpaperMaintainAspectRatio = null;
 
