@@ -144,7 +144,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             int appWidgetId = data.Extras.GetInt(AppWidgetManager.ExtraAppwidgetId, -1);
             var appWidgetInfo = GetAppWidgetInfo(appWidgetId);
             var widgetInfo = new LauncherAppWidgetInfo(this.MainActivity, appWidgetInfo);
-            AddWidget(widgetInfo);
+            AddOrConfigureAppWidget(appWidgetId, widgetInfo);
         }
 
         /// <summary>
