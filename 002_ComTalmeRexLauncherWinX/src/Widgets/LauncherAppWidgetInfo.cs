@@ -43,7 +43,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             try
             {
                 // The second argument is the screen density passed to the load call.
-                previewIcon = this.AppWidgetProviderInfo.LoadPreviewImage(it, 1);
+                previewIcon = this.AppWidgetProviderInfo.LoadPreviewImage(it, 0);
                 if (previewIcon != null && previewIcon.IntrinsicHeight > 10)
                 {
                     return previewIcon;
@@ -57,7 +57,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             Drawable icon = null;
             try
             {
-                icon = this.AppWidgetProviderInfo.LoadIcon(it, 1);
+                icon = this.AppWidgetProviderInfo.LoadIcon(it, 0);
                 if (icon != null && icon.IntrinsicHeight > 10)
                 {
                     return icon;
