@@ -4,7 +4,7 @@ using Com.TalmeRex.Launcher.WinX.Services;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // J14-J24: the desktop, from the launcher's start in the host.
+    // The desktop, from the launcher's start in the host.
     public class DesktopTests
     {
         static string Prefs(string device) => Path.Combine(device, "data", "shared_prefs", "MainActivity.json");

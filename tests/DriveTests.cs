@@ -5,7 +5,7 @@ using System.Text.Json.Nodes;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // J48 the FTP drive (against Debian's pyftpdlib), J49 the OneDrive drive (against stubs/DriveServer).
+    // The FTP drive (against Debian's pyftpdlib) and the OneDrive drive (against stubs/DriveServer).
     public class DriveTests
     {
         /// <summary>A server process serving a new folder, Root; stopped on Dispose.</summary>

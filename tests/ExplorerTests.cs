@@ -5,8 +5,7 @@ using Xunit;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // Issue 10: windows (J44), browsing folders (J45), file operations and the recycle bin (J46) and the
-    // media viewer (J47), each from the host's start on files made under the device's sdcard/.
+    // Windows, browsing folders, file operations and the recycle bin, and the media viewer, each from the host's start on files made under the device's sdcard/.
     public class ExplorerTests
     {
         static string NewDevice(params (string Path, string Text)[] files)
@@ -33,7 +32,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         static string Settings(string device) => File.ReadAllText(Path.Combine(device, "data", "shared_prefs", "MainActivity.json")).Replace("\\u0022", "\"");
 
         [Fact]
-        public void J44_WindowMinimisesToItsPegSnapsMovesIsReusedBackClosesItAndShowDesktopMinimisesAll()
+        public void WindowMinimisesToItsPegSnapsMovesIsReusedBackClosesItAndShowDesktopMinimisesAll()
         {
             string device = NewDevice(("Documents/a.txt", "a"));
             var output = HostSession.Run(device, "tap cancel_button",
@@ -65,7 +64,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J45_BrowsesWithHistoryBreadcrumbSortSelectionViewStylesAndTheMediaStore()
+        public void BrowsesWithHistoryBreadcrumbSortSelectionViewStylesAndTheMediaStore()
         {
             string device = NewDevice(("Documents/a.txt", "aaaa"), ("Documents/b.txt", "b"), ("Documents/Sub/c.txt", "c"),
                 ("Pictures/p1.png", "png"), ("Pictures/p2.png", "png"));
@@ -91,7 +90,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J46_NewRenameCopyDeleteToBinRestoreAndEmptyBin()
+        public void NewRenameCopyDeleteToBinRestoreAndEmptyBin()
         {
             string device = NewDevice(("Documents/a.txt", "a"), ("Documents/b.txt", "b"));
             string docs = Path.Combine(device, "sdcard", "Documents");
@@ -139,7 +138,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J47_ViewerFindsSavesOnLeaveDeletesAndPlaysAudioAndVideo()
+        public void ViewerFindsSavesOnLeaveDeletesAndPlaysAudioAndVideo()
         {
             string device = NewDevice(("Documents/a.txt", "hello world hello"), ("Documents/b.txt", "world"), ("Documents/c.pdf", "%PDF"),
                 ("Movies/clip.mp4", new string('v', 64000)));

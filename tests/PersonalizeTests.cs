@@ -6,7 +6,7 @@ using Com.TalmeRex.Launcher.WinX.Utility;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // J50-J55: the Personalize window (start menu > Personalize) and its ribbon pages.
+    // The Personalize window (start menu > Personalize) and its ribbon pages.
     public class PersonalizeTests
     {
         static string[] Personalize(params string[] commands) => new[] { "tap WindowsFontIconButton", "tap personalizeButton", "wait 300" }.Concat(commands).ToArray();
@@ -61,7 +61,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J50_InstalledIconPackIsListedAndPickedPerAppIconChangeAsksToBuy()
+        public void InstalledIconPackIsListedAndPickedPerAppIconChangeAsksToBuy()
         {
             string device = DeviceWithIconPack();
 
@@ -78,7 +78,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J51_ThemeStyleAndStartIconAreSavedPremiumStyleSchemeAndSuperDarkFlipBack()
+        public void ThemeStyleAndStartIconAreSavedPremiumStyleSchemeAndSuperDarkFlipBack()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
             string picture = Path.Combine(device, "sdcard", "Pictures", "star.png");
@@ -106,7 +106,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J52_BackupWritesSevenFilesRestoreReadsThemResetClearsSwitchesSave()
+        public void BackupWritesSevenFilesRestoreReadsThemResetClearsSwitchesSave()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
 
@@ -131,7 +131,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J53_PaymentDialogListsProductsAndUnpaidPremiumSwitchesFlipBack()
+        public void PaymentDialogListsProductsAndUnpaidPremiumSwitchesFlipBack()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
 
@@ -151,7 +151,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J54_DesktopStartPanelAndTaskbarPagesSaveAndApply()
+        public void DesktopStartPanelAndTaskbarPagesSaveAndApply()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
 
@@ -173,7 +173,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         }
 
         [Fact]
-        public void J55_OtherPagesEachSaveTheirSetting()
+        public void OtherPagesEachSaveTheirSetting()
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"));
             var pages = new (string Page, string Switch, string Setting)[]

@@ -7,7 +7,7 @@ using Designer = _Microsoft.Android.Resource.Designer.Resource;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // Issue 5: every layout and menu that the code uses inflates, and holds every id that the code looks up
+    // Every layout and menu that the code uses inflates, and holds every id that the code looks up
     // there with the type the code expects. ResourceLayoutTests.txt was generated once from the code's
     // FindViewById<T>(Resource.Id.x) lookups and menu handlers.
     [Collection(InProcessLauncher.Name)]

@@ -5,7 +5,7 @@ using Com.TalmeRex.Launcher.WinX.Services;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // J39-J43: the start menu (Win10 and Win11), the app menu, hidden apps, the start menu's search and the search panel.
+    // The start menu (Win10 and Win11), the app menu, hidden apps, the start menu's search and the search panel.
     [Collection(InProcessLauncher.Name)]
     public class StartMenuTests
     {

@@ -2,7 +2,7 @@ using System.Text.Json.Nodes;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // J1, J2: the launcher starts as Android starts it, shows its first-run desktop and the taskbar,
+    // The launcher starts as Android starts it, shows its first-run desktop and the taskbar,
     // and a second start reads the saved layout.
     public class StartTests
     {
@@ -11,7 +11,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         {
             string device = HostSession.NewDevice(("com.example.mail", "Mail"), ("com.example.camera", "Camera"));
 
-            // The first start asks once to become the default launcher (J3); the user declines.
+            // The first start asks once to become the default launcher; the user declines.
             var output = HostSession.Run(device, "tap cancel_button", "dump", "tap WindowsFontIconButton", "dump", "key BACK", "dump").Skip(1).ToList();
 
             string desktop = output[1];

@@ -3,7 +3,7 @@ using System.Text.Json.Nodes;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // J3-J13, J56-J58: system hooks, outside web services, help, lock and power menu, each from the host's start.
+    // System hooks, outside web services, help, lock and power menu, each from the host's start.
     public class SystemTests
     {
         const string Apps = "[{\"package\":\"com.example.mail\",\"activity\":\"com.example.mail.Main\",\"label\":\"Mail\",\"shortcuts\":[{\"id\":\"compose\",\"label\":\"Compose\"},{\"id\":\"inbox\",\"label\":\"Inbox\"}]},"
@@ -325,7 +325,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("startService", output[7]);
         }
     }
-    // J56, the About panel, opened from the start menu's power button, "Power options" (J58).
+    // The About panel, opened from the start menu's power button, "Power options".
     [Collection(InProcessLauncher.Name)]
     public class AboutPanelTests
     {

@@ -2,7 +2,7 @@ using System.Text.Json.Nodes;
 
 namespace Com.TalmeRex.Launcher.WinX.Tests
 {
-    // J25-J38: the taskbar, its flyouts, the quick-action tray and the notification centre, each
+    // The taskbar, its flyouts, the quick-action tray and the notification centre, each
     // through MainActivity started as the host starts it. The classes run in parallel.
     static class Taskbar
     {
@@ -212,7 +212,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         [Fact]
         public void ClockFlyoutShowsTheMonthAndOpensAlarmsCalendarAndItsSettings()
         {
-            // Events in the calendar are premium (J53): an unpaid user sees the month without them.
+            // Events in the calendar are premium: an unpaid user sees the month without them.
             var output = HostSession.Run(Taskbar.Device(), "tap TimeButton", "wait 1000", $"tap \"{DateTime.Today.Day}\"", "dump",
                 "tap TimeTextView", "tap DateView", "tap indicators_date_settings", "wait 1500", "dump");
 
