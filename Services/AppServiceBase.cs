@@ -2091,36 +2091,37 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="e"></param>
         private void MainActivityBase_ActivityResultCalled(object? sender, ActivityResultEventArgs e)
         {
-            // The request codes must match those used where each activity is started: 700 in
-            // AddShortcut and 800 in ConfigureShortcut. The others come from the widget host.
+            // The request codes must match those used where each activity is started: PICK_SHORTCUT
+            // in AddShortcut and CREATE_SHORTCUT in ConfigureShortcut. The others come from the
+            // widget host.
             if (e.ResultCode == Android.App.Result.Ok)
             {
                 switch (e.RequestCode)
                 {
-                    case 600:
+                    case ActivityRequestCodes.PICK_APPWIDGET:
                         this.mainActivity.AppWidgetHost.AddPickedWidget(e.Data);
                         break;
 
-                    case 900:
+                    case ActivityRequestCodes.CONFIGURE_APPWIDGET:
                         CreateAppWidgetAfterConfiguring(e.Data);
                         break;
 
-                    case 700:
+                    case ActivityRequestCodes.PICK_SHORTCUT:
                         this.ConfigureShortcut(e.Data);
                         break;
 
-                    case 800:
+                    case ActivityRequestCodes.CREATE_SHORTCUT:
                         this.CreateShortcut(e.Data);
                         break;
 
-                    case 1300:
+                    case ActivityRequestCodes.REQUEST_BIND_APPWIDGET:
                         this.mainActivity.AppWidgetHost.AddWidget(e.Data);
                         break;
                 }
             }
             else
             {
-                if (e.RequestCode == 600 && e.Data != null)
+                if (e.RequestCode == ActivityRequestCodes.PICK_APPWIDGET && e.Data != null)
                 {
                     // -1 means no widget id was given. A cancelled widget pick frees the id it had
                     // already allocated.
@@ -2131,7 +2132,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                         this.mainActivity.AppWidgetHost.DeleteAppWidgetId(appWidgetId);
                     }
                 }
-                else if (e.RequestCode == 800 || e.RequestCode == 700)
+                else if (e.RequestCode == ActivityRequestCodes.CREATE_SHORTCUT || e.RequestCode == ActivityRequestCodes.PICK_SHORTCUT)
                 {
                     BaseUtilities.ShowToast(this.mainActivity, Resource.String.app_service_shortcut_launch_failed);
                 }
@@ -2194,7 +2195,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             Intent intent = new Intent(Intent.ActionPickActivity);
             Intent createShortcutIntent = new Intent(Intent.ActionCreateShortcut);
             intent.PutExtra(Intent.ExtraIntent, createShortcutIntent);
-            this.mainActivity.TryStartActivityForResult(intent, 700, Resource.String.shortcutCreationErrorMessage, additionalMessageToLog: "Method:AppService.AddShortcut");
+            this.mainActivity.TryStartActivityForResult(intent, ActivityRequestCodes.PICK_SHORTCUT, Resource.String.shortcutCreationErrorMessage, additionalMessageToLog: "Method:AppService.AddShortcut");
         }
 
         /// <summary>
@@ -2203,7 +2204,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         /// <param name="data"></param>
         private void ConfigureShortcut(Intent data)
         {
-            this.mainActivity.TryStartActivityForResult(data, 800, Resource.String.shortcutCreationErrorMessage, additionalMessageToLog: "Method:AppService.ConfigureShortcut", sendEmailForError: false);
+            this.mainActivity.TryStartActivityForResult(data, ActivityRequestCodes.CREATE_SHORTCUT, Resource.String.shortcutCreationErrorMessage, additionalMessageToLog: "Method:AppService.ConfigureShortcut", sendEmailForError: false);
         }
 
         /// <summary>

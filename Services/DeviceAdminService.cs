@@ -36,8 +36,7 @@ public class DeviceAdminService : IDisposable
                 compName);
             intent.PutExtra(DevicePolicyManager.ExtraAddExplanation,
                 "You should enable the app!");
-            // Request code 500 identifies this request in the activity's result handling.
-            var result = mainActivity.TryStartActivityForResult(intent, 500, Resource.String.quick_action_errorMessage,
+            var result = mainActivity.TryStartActivityForResult(intent, ActivityRequestCodes.ADD_DEVICE_ADMIN, Resource.String.quick_action_errorMessage,
                 "EnableDevice", false);
 
             return result;

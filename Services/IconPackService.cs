@@ -696,7 +696,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         private void MainActivity_ActivityResultCalled(object sender, ActivityResultEventArgs e)
         {
             // Only picker results for request 1100 with an app already chosen are handled here.
-            if (e.RequestCode == 1100 && e.ResultCode == Result.Ok && e.Data != null && CurrentAppUniqueInfoForIconChange != null)
+            if (e.RequestCode == ActivityRequestCodes.PICK_IMAGE_FOR_ICON && e.ResultCode == Result.Ok && e.Data != null && CurrentAppUniqueInfoForIconChange != null)
             {
                 try
                 {

@@ -180,7 +180,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         {
             // Only request code 1000 with RESULT_OK (-1) and non-null data is handled. SelectImage
             // forwards whatever request code its caller passes in.
-            if (e.RequestCode == 1000 && (int)e.ResultCode == -1 && e.Data != null)
+            if (e.RequestCode == ActivityRequestCodes.PICK_IMAGE_FOR_WALLPAPER && e.ResultCode == Result.Ok && e.Data != null)
             {
                 try
                 {

@@ -175,7 +175,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private void SelectWallpaperButton_Click(object sender, EventArgs e)
         {
-            MainActivity.WinXWallpaperService.SelectImage(1000);
+            MainActivity.WinXWallpaperService.SelectImage(ActivityRequestCodes.PICK_IMAGE_FOR_WALLPAPER);
         }
 
         private void UseHighResolutoinBingImageSwitch_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)

@@ -210,7 +210,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             // picked image arrives later through a separate result path that only knows this
             // request code.
             mainActivity.IconPackService.CurrentAppUniqueInfoForIconChange = appUniqueInfo;
-            mainActivity.WinXWallpaperService.SelectImage(1100);
+            mainActivity.WinXWallpaperService.SelectImage(ActivityRequestCodes.PICK_IMAGE_FOR_ICON);
         }
 
         /// <summary>

@@ -132,14 +132,14 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             // results meant for other icon controls.
             IconChangeSettingControl.SelectedFolderId = this.DataId;
             // The request code must match the one checked in the result handler below.
-            this.mainActivity.WinXWallpaperService.SelectImage(1200); //Any random unique request code
+            this.mainActivity.WinXWallpaperService.SelectImage(ActivityRequestCodes.PICK_IMAGE_FOR_CHANGE_ICON_SETTING);
         }
 
         private void MainActivity_ActivityResultCalled(object sender, ActivityResultEventArgs e)
         {
             // All three checks are needed: another caller's request code, another control's pick,
             // and a cancelled pick with no data are all ignored.
-            if (e.RequestCode == 1200 && this.DataId == SelectedFolderId && e.Data != null) //Any random unique number to compare with
+            if (e.RequestCode == ActivityRequestCodes.PICK_IMAGE_FOR_CHANGE_ICON_SETTING && this.DataId == SelectedFolderId && e.Data != null)
             {
                 try
                 {
