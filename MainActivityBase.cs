@@ -687,7 +687,7 @@ namespace Com.TalmeRex.Launcher.WinX
                     // The check returns false when the permission is missing, which shows the
                     // permission toast; if it is granted, the failure has another cause and is
                     // reported.
-                    if (!PermissionsManager.CheckPhoneCallPermission(108)) {
+                    if (!PermissionsManager.CheckPhoneCallPermission(PermissionsManager.CallPermissionRequestId)) {
                         string message = string.Format(GetString(Resource.String.permissionErrorFormat), "'Make and manage phone calls'");
                         BaseUtilities.ShowToast(this, message, ToastLength.Long);
                     } else {
@@ -695,7 +695,7 @@ namespace Com.TalmeRex.Launcher.WinX
                     }
                 }
                 else if (exception.Message.Contains("android.permission.WRITE_EXTERNAL_STORAGE") || exception.Message.Contains("android.permission.READ_EXTERNAL_STORAGE")) {
-                    if (!PermissionsManager.CheckWriteStoragePermission(113)) {
+                    if (!PermissionsManager.CheckWriteStoragePermission(PermissionsManager.StoragePermissionRequestId)) {
                         string message = string.Format(GetString(Resource.String.permissionErrorFormat), "'Storage'");
                         BaseUtilities.ShowToast(this, message, ToastLength.Long);
                     } else {

@@ -1282,7 +1282,7 @@ namespace Com.TalmeRex.Launcher.WinX.FileExplorer
         /// </summary>
         private async Task<List<DesktopApp>?> GetConventionalFilesAsync(string filePath, FilesSortOption sortOption)
         {
-            if (!mainActivity!.PermissionsManager!.CheckWriteStoragePermission(110))
+            if (!mainActivity!.PermissionsManager!.CheckWriteStoragePermission(PermissionsManager.StoragePermissionRequestIdFromFileExplorer))
             {
                 throw new PermissionException("PermissionDenied");
             }
@@ -1667,12 +1667,12 @@ namespace Com.TalmeRex.Launcher.WinX.FileExplorer
         /// </summary>
         private async Task<List<DesktopApp>?> GetFolderOrFilesAsync(StorageMediaType mediaType, string albumToShow, FilesSortOption sortOption)
         {
-            if (!mainActivity!.PermissionsManager!.CheckWriteStoragePermission(110))
+            if (!mainActivity!.PermissionsManager!.CheckWriteStoragePermission(PermissionsManager.StoragePermissionRequestIdFromFileExplorer))
             {
                 throw new PermissionException("PermissionDenied");
             }
 
-            if (IsMediaRelatedFoldersOrFiles(mediaType) && !mainActivity!.PermissionsManager!.CheckAccessMediaLocationPermission(111))
+            if (IsMediaRelatedFoldersOrFiles(mediaType) && !mainActivity!.PermissionsManager!.CheckAccessMediaLocationPermission(PermissionsManager.AccessMediaLocationPermissionRequestIdFromFileExplorer))
             {
                 throw new PermissionException("PermissionDenied");
             }

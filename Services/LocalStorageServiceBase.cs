@@ -75,7 +75,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             {
                 // Local restore needs write-storage permission first. Without it the method
                 // returns quietly, and the progress handler is never invoked.
-                if (!MainActivity.PermissionsManager.CheckWriteStoragePermission(113))
+                if (!MainActivity.PermissionsManager.CheckWriteStoragePermission(PermissionsManager.StoragePermissionRequestId))
                     return;
 
                 var file = new Java.IO.File(directoryPath);

@@ -39,7 +39,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                     if (context is MainActivityBase mainActivity)
                     {
                         BaseUtilities.ShowToast(context, Resource.String.Permission_justification_location_from_wifiView, ToastLength.Long);
-                        mainActivity.PermissionsManager.CheckLocationPermission(102);
+                        mainActivity.PermissionsManager.CheckLocationPermission(PermissionsManager.LocationPermissionRequestIdFromWifiView);
                     }
                 }
 

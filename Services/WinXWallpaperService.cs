@@ -308,7 +308,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         {
             // The picker opens only when the storage permission check passes; 113 is the request
             // code used for that check.
-            if (this.mainActivity.PermissionsManager.CheckWriteStoragePermission(113))
+            if (this.mainActivity.PermissionsManager.CheckWriteStoragePermission(PermissionsManager.StoragePermissionRequestId))
             {
                 Intent intent = new Intent(Intent.ActionPick);
                 intent.SetType("image/*");

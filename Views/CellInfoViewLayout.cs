@@ -4,6 +4,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
+using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using System;
 using System.Threading.Tasks;
@@ -58,12 +59,12 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
             // Without location permission the whole panel is hidden and the phone state check is
             // skipped; 103 and 114 are the request codes passed to the permission manager.
-            if (MainActivityBase.PermissionsManager.CheckLocationPermission(103) == false)
+            if (MainActivityBase.PermissionsManager.CheckLocationPermission(PermissionsManager.LocationPermissionRequestIdFromCellInfoView) == false)
             {
                 this.Visibility = ViewStates.Gone;
                 return;
             }
-            if(MainActivityBase.PermissionsManager.CheckReadPhoneStatePermission(114) == false)
+            if(MainActivityBase.PermissionsManager.CheckReadPhoneStatePermission(PermissionsManager.ReadPhoneStatePermissionRequestIdFromCellView) == false)
             {
                 this.Visibility = ViewStates.Gone;
                 return;

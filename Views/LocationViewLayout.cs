@@ -135,7 +135,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
             // 101 is the request code passed to the permission check; without permission no
             // location is fetched, but true is still returned.
-            if (MainActivityBase.PermissionsManager.CheckLocationPermission(101))
+            if (MainActivityBase.PermissionsManager.CheckLocationPermission(PermissionsManager.LocationPermissionRequestIdFromLocationView))
             {
                 await GetLocationAsync();
             }

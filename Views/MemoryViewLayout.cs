@@ -4,6 +4,7 @@ using Android.Runtime;
 using Android.Util;
 using Android.Widget;
 using Com.TalmeRex.Launcher.WinX.FileExplorer;
+using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 using Java.Lang;
@@ -147,7 +148,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             Log.Info(TAG, $"Inside {nameof(OneTimePopulationWorkAsync)}");
 
             //If we have the permission only then continue
-            if (MainActivityBase.PermissionsManager.CheckWriteStoragePermission(112))
+            if (MainActivityBase.PermissionsManager.CheckWriteStoragePermission(PermissionsManager.StoragePermissionRequestIdFromMemoryView))
             {
                 //Yield before initializing the controls
                 await Task.Delay(0);

@@ -6,6 +6,7 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 
@@ -246,7 +247,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 // Calendar rows are built only once per view, and only when events are shown and
                 // the calendar permission check passes; later calls return early, so toggling the
                 // switch off and on does not add the rows twice.
-                if (!(this.calenderListPopulated == false && this.LauncherSettings.ShowEventsInCalendar == true && this.MainActivity.PermissionsManager.CheckWriteCalendarPermission(116)))
+                if (!(this.calenderListPopulated == false && this.LauncherSettings.ShowEventsInCalendar == true && this.MainActivity.PermissionsManager.CheckWriteCalendarPermission(PermissionsManager.WriteCalendarPermissionRequestIdFromTimeSettings)))
                 {
                     return;
                 }

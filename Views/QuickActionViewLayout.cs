@@ -10,6 +10,7 @@ using Android.Util;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
+using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using System;
 using System.Collections.Generic;
@@ -1088,7 +1089,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         /// </summary>
         public static void OpenMobileHotSpotSettings(MainActivityBase mainActivity)
         {
-            if (!mainActivity.PermissionsManager.CheckPhoneCallPermission(108))
+            if (!mainActivity.PermissionsManager.CheckPhoneCallPermission(PermissionsManager.CallPermissionRequestId))
             {
                 string callErrorMessage = string.Format(
                     mainActivity.GetString(Com.TalmeRex.Launcher.WinX.Resource.String.permissionNotGranted),
@@ -1116,7 +1117,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         public static async Task FlashlightToggleAsync(MainActivityBase mainActivity,
             CompoundButtonControl flashlightButtonControl)
         {
-            if (!mainActivity.PermissionsManager.CheckCameraPermission(109))
+            if (!mainActivity.PermissionsManager.CheckCameraPermission(PermissionsManager.CameraPermissionRequestIdFromFlashlightQuickAction))
             {
                 string callErrorMessage = string.Format(
                     mainActivity.GetString(Com.TalmeRex.Launcher.WinX.Resource.String.permissionNotGranted),
@@ -1151,7 +1152,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             try
             {
-                if (!this.MainActivityBase.PermissionsManager.CheckDontDisurbPermission(107))
+                if (!this.MainActivityBase.PermissionsManager.CheckDontDisurbPermission(PermissionsManager.DoNotDisturbPermissionRequestId))
                 {
                     return;
                 }

@@ -6,6 +6,7 @@ using Android.Media;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using Com.TalmeRex.Launcher.WinX.Services;
 using Com.TalmeRex.Launcher.WinX.Utility;
 using Com.TalmeRex.Launcher.WinX.Views.Controls;
 using Debug = System.Diagnostics.Debug;
@@ -153,7 +154,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             try
             {
                 //Check for any problems that would prevent the toggle from succeeding
-                if (!MainActivityBase.PermissionsManager.CheckDontDisurbPermission(107))
+                if (!MainActivityBase.PermissionsManager.CheckDontDisurbPermission(PermissionsManager.DoNotDisturbPermissionRequestId))
                 {
                     return;
                 }
@@ -203,7 +204,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // Completes at once; it only gives the otherwise synchronous body an await.
             await System.Threading.Tasks.Task.Delay(0);
-            if (!MainActivityBase.PermissionsManager.CheckDontDisurbPermission(106))
+            if (!MainActivityBase.PermissionsManager.CheckDontDisurbPermission(PermissionsManager.DoNotDisturbPermissionRequestIdFromVolumeView))
             {
                 // Without do-not-disturb permission the whole panel is hidden and no volume
                 // controls are built.

@@ -137,7 +137,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             Log.Info(TAG, "Inside OneTimePopulationWorkAsync");
             // Without location permission a toast is shown and the panel is hidden; no list is
             // ever requested.
-            if (!MainActivityBase.PermissionsManager.CheckLocationPermission(102))
+            if (!MainActivityBase.PermissionsManager.CheckLocationPermission(PermissionsManager.LocationPermissionRequestIdFromWifiView))
             {
                 var permissionErrorMessage = string.Format(MainActivityBase.GetString(Resource.String.ourPermission),
                     "'Access Location'");
