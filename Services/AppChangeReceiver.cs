@@ -114,7 +114,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                     collectionStarted = true;
                     InitializeRunnablesIfNull();
 
-                    handler.PostDelayed(3000);
+                    handler.PostDelayed(BaseConstants.NOTIFICATIONS_AGGREGATION_TIME_MS);
                 }
 
                 // A second event for the same package inside the window is recorded as

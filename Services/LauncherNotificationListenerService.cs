@@ -267,7 +267,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 {
                     collectionStarted = true;
                     InitializeRunnablesIfNull();
-                    handler.PostDelayed(3000);
+                    handler.PostDelayed(BaseConstants.NOTIFICATIONS_AGGREGATION_TIME_MS);
                 }
                 notificationDataActionList.Add(new NotificationDataAndAction { Sbn = sbn, NotificationAction = notificationAction });
             }

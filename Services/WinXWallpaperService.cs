@@ -541,7 +541,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 // The delay gives WallpaperManager time to apply the new wallpaper before its
                 // colours are read. Without it, the colours of the previous wallpaper may be
                 // picked up.
-                await Task.Delay(3000);
+                await Task.Delay(BaseConstants.WALLPAPER_THEME_UPDATE_DELAY_MS);
 
                 // The theme is taken from the wallpaper only when that option is on and the
                 // background is not a solid colour. Solid colours are handled by

@@ -1205,23 +1205,23 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                 {
                     case ViewState.Press:
                     case ViewState.HoverEnter:
-                        Color newColor = AddAlphaToColor(color, 80);
+                        Color newColor = AddAlphaToColor(color, BaseConstants.HoverAlpha);
                         view.SetBackgroundColor(newColor);
                         break;
 
                     case ViewState.ViewMadeActive:
-                        newColor = AddAlphaToColor(color, 100);
+                        newColor = AddAlphaToColor(color, BaseConstants.ActiveAlpha);
                         view.SetBackgroundColor(newColor);
                         break;
 
                     case ViewState.Unpress:
                     case ViewState.HoverExit:
-                        newColor = AddAlphaToColor(color, -80);
+                        newColor = AddAlphaToColor(color, -BaseConstants.HoverAlpha);
                         view.SetBackgroundColor(newColor);
                         break;
 
                     case ViewState.ViewMadeInactive:
-                        newColor = AddAlphaToColor(color, -100);
+                        newColor = AddAlphaToColor(color, -BaseConstants.ActiveAlpha);
                         view.SetBackgroundColor(newColor);
                         break;
                 }

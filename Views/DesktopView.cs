@@ -655,7 +655,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 this.appViewList.RemoveAll(t => t.PackageName == appUniqueInfo.PackageName && (string.IsNullOrEmpty(appUniqueInfo.Name) || t.Name == appUniqueInfo.Name));
             }
 
-            await Task.Delay(2000);
+            await Task.Delay(BaseConstants.DESKTOPVIEW_DESKTOP_DELETE_DELAY_MS);
 
             /*
              * Removing apps, re-adding may potentially result in an empty desktop.
@@ -770,7 +770,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 this.DisplayNotificationsIfPending();
                 this.RefreshWallPaperIfItIsTime();
 
-                handler.PostDelayed(240 * 1000); // Every four minutes.
+                handler.PostDelayed(BaseConstants.DESKTOPVIEW_REFRESH_DURATION_MS); // Every four minutes.
             }
             catch
             {
@@ -1237,7 +1237,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                         CheckAppsRotationCallback(forceRotate);
                     };
                     this.checkAppsRotationHandler.UpdateRunnable(action);
-                    this.checkAppsRotationHandler.PostDelayed(100);
+                    this.checkAppsRotationHandler.PostDelayed(BaseConstants.APP_ROTATION_DELAY_MS);
                 }
             }
             catch (Exception ex)

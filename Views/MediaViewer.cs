@@ -198,12 +198,12 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             if (currentSwipeDirection == MySwipeDirection.Right) // Right swipe.
             {
-                await Task.Delay(1);
+                await Task.Delay(BaseConstants.MediaViewerDelayInMsInChangingUnsupportedPage);
                 DisplayNextMedia(false);
             }
             else if (currentSwipeDirection == MySwipeDirection.Left) // Left swipe.
             {
-                await Task.Delay(1);
+                await Task.Delay(BaseConstants.MediaViewerDelayInMsInChangingUnsupportedPage);
                 DisplayNextMedia(true);
             }
         }

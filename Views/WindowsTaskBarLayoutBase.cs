@@ -1228,7 +1228,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 if (Visibility == ViewStates.Visible && taskbarHideHandler != null && !startingTheHideTaskbarCallback)
                 {
                     startingTheHideTaskbarCallback = true;
-                    taskbarHideHandler.PostDelayed(3000);
+                    taskbarHideHandler.PostDelayed(BaseConstants.TASKBAR_VISIBLE_DURATION_MS);
                 }
             }
         }

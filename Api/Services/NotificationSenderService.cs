@@ -85,9 +85,7 @@ namespace Com.TalmeRex.Launcher.WinX.Api.Services
         public async Task DisplayNotificationsIfPendingAsync(string LauncherNotificationsExternalUrl)
         {
             LauncherAgnosticSettings settings = mainActivity.LauncherAgnosticSettings;
-            // If the threshold is read as milliseconds, 864,000,000 is 10 × 86,400,000, which is
-            // ten days.
-            bool isItTimeToRefersh = !BaseUtilities.IsTimeWithinThreshold(settings.LauncherNotificationsLastFetchedDateTimeUtc, 864000000, true);
+            bool isItTimeToRefersh = !BaseUtilities.IsTimeWithinThreshold(settings.LauncherNotificationsLastFetchedDateTimeUtc, BaseConstants.LAUNCHER_NOTIFICATIONS_FETCH_AFTER_MS, true);
 
             if (debugMode)
             {

@@ -690,11 +690,11 @@ public abstract class AppControlBase : LinearLayout, Api.Views.Interfaces.IAppCo
         switch (e.Action)
         {
             case Android.Views.DragAction.Started:
-                // Schedules the delayed callback about 700 ms after the drag starts; if the drag
+                // Schedules the delayed callback after the drag starts; if the drag
                 // has not ended by then, the context menu opened by the same long click is
                 // dismissed, so a long press that turns into a drag does not leave the menu on
                 // screen.
-                this.handler?.PostDelayed(700);
+                this.handler?.PostDelayed(Utility.BaseConstants.MENU_DISMISS_DELAY_DURING_DRAG_MS);
                 // Reset after posting so that an Ended event from an earlier drag cannot stop the
                 // dismissal for this one.
                 this.dragEnded = false;

@@ -194,7 +194,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
                 dynamicIconRefreshHandler?.Dispose();
                 dynamicIconRefreshHandler = new WeakHandler(() => { RefreshIconCallback(app); });
                 // 300000 ms is five minutes between icon reloads.
-                dynamicIconRefreshHandler.PostDelayed(300000);
+                dynamicIconRefreshHandler.PostDelayed(BaseConstants.DYNAMIC_ICON_REFRESH_AFTER_MS);
             }
         }
 
@@ -214,7 +214,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
                 }
 
                 LoadImageAsync(app);
-                dynamicIconRefreshHandler.PostDelayed(300000);
+                dynamicIconRefreshHandler.PostDelayed(BaseConstants.DYNAMIC_ICON_REFRESH_AFTER_MS);
             }
             catch { }
         }

@@ -38,7 +38,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
         {
             // The viewer finishes its delayed page change before the placeholder is shown.
             await this.mediaViewer.ChangeCurrentPageDelayedAsync();
-            await Task.Delay(50);
+            await Task.Delay(Utility.BaseConstants.MediaViewerDelayInMsInMakingUnsupportedPageVisible);
             this.Visibility = ViewStates.Visible;
         }
 
