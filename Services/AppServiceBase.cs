@@ -524,15 +524,15 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             intent.AddCategory(Intent.CategoryLauncher);
 
             var activities = mainActivity.PackageManager.QueryIntentActivities(intent, 0);
-            var savedTiledApps = this.mainActivity.LocalStorageService.LoadTiledAppsFromStorage() as IEnumerable<App>;
+            var savedTiledApps = this.mainActivity.LocalStorageService.LoadTiledAppsFromStorage();
             this.hiddenAppPackages = this.mainActivity.LocalStorageService.GetHiddenAppsFromStorage();
             // A null result from storage means nothing was saved, so the default tile list is
             // used. An empty saved list stays empty.
             var mTiledApps = savedTiledApps ?? defaultTiledApps;
-            var savedPinnedApps = this.mainActivity.LocalStorageService.LoadPinnedAppsFromStorage() as IEnumerable<App>;
-            var mPinnedApps = (IEnumerable<App>)savedPinnedApps ?? Array.Empty<App>();
+            var savedPinnedApps = this.mainActivity.LocalStorageService.LoadPinnedAppsFromStorage();
+            var mPinnedApps = savedPinnedApps ?? Array.Empty<App>();
             var savedDesktopApps = this.mainActivity.LocalStorageService.LoadDesktopAppsFromStorage();
-            var savedRecentlyUsedApps = this.mainActivity.LocalStorageService.LoadRecentlyUsedAppsFromStorage() as IEnumerable<App>;
+            var savedRecentlyUsedApps = this.mainActivity.LocalStorageService.LoadRecentlyUsedAppsFromStorage();
             var mRecentlyUsedApps = savedRecentlyUsedApps ?? Array.Empty<App>();
             var appsCustomMetadata = this.GetAppsCustomMetadata();
             // On first run, when nothing is saved, the built-in default desktop layout is used.

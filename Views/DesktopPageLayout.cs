@@ -72,13 +72,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     var mainActivityInstance = MainActivityBase.MainActivityInstance;
                     mainActivityInstance.AppService.UnpinApps(new List<IAppUniqueInfo> { view as IAppUniqueInfo }, true);
                 }
-                else if((view as TiledAppControl) is TiledAppControl tiledAppControl && !tiledAppControl.IsRecentlyUsedApp)
+                else if(view is TiledAppControl tiledAppControl && !tiledAppControl.IsRecentlyUsedApp)
                 {
                     //Recently used apps will automatically go away in the next population cycle
                     var mainActivityInstance = MainActivityBase.MainActivityInstance;
                     mainActivityInstance.AppService.UnpinApps(new List<IAppUniqueInfo> { view as IAppUniqueInfo }, false);
                 }
-                else if(view as AppControlBase is AppControlBase appControl)
+                else if(view is AppControlBase appControl)
                 {
                     MainActivityBase mainActivityInstance = MainActivityBase.MainActivityInstance;
                     DesktopView mainDesktopView = mainActivityInstance.FindViewById<DesktopView>(Resource.Id.desktopView);
@@ -86,7 +86,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     // apps land on the page that received the drop.
                     mainDesktopView.UpdateActiveDesktopForDragAndDrop(this.PageIndex);
 
-                    if (view as FileExplorerAppControl is FileExplorerAppControl fileExplorerAppControl)
+                    if (view is FileExplorerAppControl fileExplorerAppControl)
                     {
                         // A file of the image gallery (Images media type) is rejected with a
                         // toast instead of getting a shortcut.

@@ -833,7 +833,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             BaseUtilities.RemoveButtonHandlers(exitFullscreenButton, ExitFullscreenButton_Click);
             exitFullscreenButton?.Dispose();
             pageChangeCallback?.Dispose();
-            (mediaViewPager as ViewGroup)?.DisposeAndRemoveChildren(false);
+            mediaViewPager?.DisposeAndRemoveChildren(false);
             mediaViewPager.Adapter = null;
             pagerAdapter?.Dispose();
             mediaViewPager?.Dispose();

@@ -652,15 +652,15 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
                     switch (view.ItemId)
                     {
-                        case (int)Resource.Id.menu_airplaneMode:
+                        case Resource.Id.menu_airplaneMode:
                             mainActivity.LauncherWifiService.LaunchAirplanModeSettings();
                             break;
 
-                        case (int)Resource.Id.menu_changeLauncher:
+                        case Resource.Id.menu_changeLauncher:
                             mainActivity.TryStartActivityForResult(mainActivity.PermissionsManager.ChangeLauncherIntent, 0,  Resource.String.unableToOpenAndroidSettings, "OnPowerButtonClick.menu_changeLauncher");
                             break;
 
-                        case (int)Resource.Id.menu_doNotDisturb:
+                        case Resource.Id.menu_doNotDisturb:
                             // Do Not Disturb is changed only when permission is already granted;
                             // otherwise the permission check handles the request.
                             if (mainActivity.PermissionsManager.CheckDontDisurbPermission(PermissionsManager.DoNotDisturbPermissionRequestId))
@@ -670,15 +670,15 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                             }
                             break;
 
-                        case (int)Resource.Id.menu_restart:
+                        case Resource.Id.menu_restart:
                             mainActivity.RestartLauncher();
                             break;
 
-                        case (int)Resource.Id.menu_lockDevice:
+                        case Resource.Id.menu_lockDevice:
                             mainActivity.DeviceAdminService.LockDevice();
                             break;
 
-                        case (int)Resource.Id.menu_powerMode:
+                        case Resource.Id.menu_powerMode:
                             BaseUtilities.UpdateDynamicViewsVisibility(MainActivityBase.MainActivityInstance, Resource.Id.powerPackOptionsScrollView, out bool newHiddenTabFoundOnThisCycle, false);
                             break;
                     }

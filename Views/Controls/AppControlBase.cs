@@ -423,7 +423,7 @@ public abstract class AppControlBase : LinearLayout, Api.Views.Interfaces.IAppCo
             // run first.
             this.textEditFrame = TextEditFrame;
             this.editText = EditTextView;
-            this.editText.SetBackgroundColor((Color)Utility.ThemeUtilities.MyTextContrastColor);
+            this.editText.SetBackgroundColor(Utility.ThemeUtilities.MyTextContrastColor);
             this.editText.SetOnEditorActionListener(this);
             SetCustomConfiguration();
 

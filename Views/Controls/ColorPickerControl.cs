@@ -51,7 +51,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
         /// </summary>
         private void DrawViews(Context context)
         {
-            var activity = (MainActivityBase)MainActivityBase.MainActivityInstance;
+            var activity = MainActivityBase.MainActivityInstance;
             var inflater = (LayoutInflater)activity.GetSystemService(Context.LayoutInflaterService);
             inflater.Inflate(Resource.Layout.ColorPickerControl, this);
         }
