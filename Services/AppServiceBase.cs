@@ -548,9 +548,9 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             foreach (var userHandle in userManager.UserProfiles)
             {
                 var serialNumber = userManager.GetSerialNumberForUser(userHandle);
-                // The name reads the other way round: this is true for the profile the launcher
-                // itself runs in, and that profile gets bare package names below.
-                var isWorking = personaSerialNumber == serialNumber;
+                // True for the profile the launcher itself runs in; that profile gets bare package
+                // names below.
+                var isLauncherProfile = personaSerialNumber == serialNumber;
 
                 // The key is the profile serial number. LaunchApp looks the handle up by the
                 // serial parsed out of the package name.
@@ -564,7 +564,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                         // from any other profile get ":serial" appended, so "com.x" in a profile
                         // with serial 10 becomes "com.x:10". That keeps the copies apart in every
                         // list and in stored data.
-                        var packageName = isWorking ? applicationInfo.PackageName : $"{applicationInfo.PackageName}:{serialNumber}";
+                        var packageName = isLauncherProfile ? applicationInfo.PackageName : $"{applicationInfo.PackageName}:{serialNumber}";
                         var name = (info.Name);
                         var uniqueInfo = new AppUniqueInfo(packageName, name);
                         var label = appsCustomMetadata.GetLabel(uniqueInfo, info.Label);

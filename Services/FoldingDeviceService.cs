@@ -40,7 +40,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         {
             // The executor runs each callback on whichever thread delivers it, not on the UI
             // thread, and any exception thrown by the callback is swallowed there.
-            wit.AddWindowLayoutInfoListener(mainActivity, RunOnUiThreadExecutor(), this);
+            wit.AddWindowLayoutInfoListener(mainActivity, CallingThreadExecutor(), this);
         }
 
         public void StopListening()
@@ -146,7 +146,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             }
         }
 
-        private IExecutor RunOnUiThreadExecutor()
+        private IExecutor CallingThreadExecutor()
         {
             return new MyExecutor();
         }

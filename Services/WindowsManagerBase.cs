@@ -187,9 +187,9 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                 bool closeOnHomeButtonPress = MainActivity.LauncherSettings.CloseWindowsOnHomeButtonPress || !onlyMinimize;
                 // The toggle mode runs only when windows are neither closed nor set to stay
                 // minimized.
-                bool minimizeOnHomeButtonPress = !closeOnHomeButtonPress && !MainActivity.LauncherSettings.LeaveWindowsMinimizedOnHomeButtonPress;
+                bool toggleOnHomeButtonPress = !closeOnHomeButtonPress && !MainActivity.LauncherSettings.LeaveWindowsMinimizedOnHomeButtonPress;
 
-                if (minimizeOnHomeButtonPress)
+                if (toggleOnHomeButtonPress)
                 {
                     var openWindows = GetWindowsWhichAreOpen();
                     if (openWindows.Count > 0)

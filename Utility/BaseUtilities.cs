@@ -198,7 +198,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
         /// </summary>
         public static View UpdateDynamicViewsVisibility(MainActivityBase context, int? currentViewId, out bool wasAnythingVisible, bool show = false)
         {
-            bool skipNextState = false;
+            bool visibilityChanged = false;
             wasAnythingVisible = false;
             if (context.IsDestroyed) { return null; }
 
@@ -218,7 +218,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                     {
                         oldView.ChangeVisibilityWithAnimation(ViewStates.Gone);
                         currentVisibleViewId = null;
-                        skipNextState = true;
+                        visibilityChanged = true;
                     }
                 }
             }
@@ -236,7 +236,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                 {
                     // Assume a change happened. This is reset only in the branch where a visible
                     // view is kept visible, so listeners are not notified when nothing changed.
-                    skipNextState = true;
+                    visibilityChanged = true;
 
                     ViewStates currentVisibilty = currentView.Visibility;
 
@@ -246,7 +246,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                         {
                             currentView.ChangeVisibilityWithAnimation(ViewStates.Visible);
                             currentVisibleViewId = currentViewId;
-                            skipNextState = false;
+                            visibilityChanged = false;
                         }
                         else
                         {
@@ -265,7 +265,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             // The keyboard is hidden and listeners are told only when a view was shown or hidden.
             // The event sender is the requested view, which may be null when only the old view was
             // closed.
-            if (skipNextState)
+            if (visibilityChanged)
             {
                 HideSoftKeyboard(context, context.CurrentFocus);
                 DynamicViewVisibilityChanged?.Invoke(currentView, new System.EventArgs());
@@ -1361,8 +1361,8 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                     if (maxBitmapSize < height)
                     {
                         recycleBitmap = true;
-                        newWidth = maxBitmapSize;
-                        newHeight = (maxBitmapSize * width) / height;
+                        newHeight = maxBitmapSize;
+                        newWidth = (maxBitmapSize * width) / height;
                     }
                 }
                 else
@@ -1370,12 +1370,12 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
                     if (maxBitmapSize < width)
                     {
                         recycleBitmap = true;
-                        newHeight = maxBitmapSize;
-                        newWidth = (maxBitmapSize * height) / width;
+                        newWidth = maxBitmapSize;
+                        newHeight = (maxBitmapSize * height) / width;
                     }
                 }
 
-                return recycleBitmap ? Bitmap.CreateScaledBitmap(bitmap, newHeight, newWidth, false) : bitmap;
+                return recycleBitmap ? Bitmap.CreateScaledBitmap(bitmap, newWidth, newHeight, false) : bitmap;
             }
             finally
             {

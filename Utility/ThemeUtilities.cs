@@ -529,11 +529,11 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
 
         private static Android.Graphics.Color ConvertToColor(int colorInt)
         {
-            int a = Android.Graphics.Color.GetRedComponent(colorInt);
-            int r = Android.Graphics.Color.GetGreenComponent(colorInt);
-            int g = Android.Graphics.Color.GetBlueComponent(colorInt);
+            int r = Android.Graphics.Color.GetRedComponent(colorInt);
+            int g = Android.Graphics.Color.GetGreenComponent(colorInt);
+            int b = Android.Graphics.Color.GetBlueComponent(colorInt);
 
-            Android.Graphics.Color color = BaseUtilities.GetColorFromRGBA(a, r, g, 255, false);
+            Android.Graphics.Color color = BaseUtilities.GetColorFromRGBA(r, g, b, 255, false);
             return color;
         }
        

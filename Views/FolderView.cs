@@ -924,7 +924,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     // appUniqueInfoToRestore is set by RestoreSelectedItems. When it is null, the
                     // current selection is restored. The array copy keeps the loop stable if the
                     // selection changes during the pastes.
-                    DesktopApp[] selectedFiles = VisibilityAssister(appUniqueInfoToRestore).ToArray();
+                    DesktopApp[] selectedFiles = GetSelectedOrGivenApps(appUniqueInfoToRestore).ToArray();
                     foreach (var selectedFile in selectedFiles)
                     {
                         // Each item is cut to the clipboard on its own, so it can be pasted back
@@ -985,7 +985,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             {
                 // If any selected launcher item is secure, the whole delete waits for the security
                 // dialog.
-                if (VisibilityAssister(appUniqueInfoToDelete).Any(t => t.IsSecure))
+                if (GetSelectedOrGivenApps(appUniqueInfoToDelete).Any(t => t.IsSecure))
                 {
                     this.MainActivity.FingerPrintService.ShowSecurityDialog(DeleteDesktopItemsCallBack);
                 }
@@ -1022,7 +1022,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 FileActionState result = FileActionState.Failed;
                 // appUniqueInfoToDelete was set when the dialog opened. When it is null, the
                 // current selection is used.
-                List<DesktopApp> selectedFiles = VisibilityAssister(appUniqueInfoToDelete);
+                List<DesktopApp> selectedFiles = GetSelectedOrGivenApps(appUniqueInfoToDelete);
                 progressBar.Visibility = ViewStates.Visible;
                 if (NavigationStep.MediaType == StorageMediaType.OneDrive)
                 {
@@ -1059,7 +1059,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // This uses appUniqueInfoToDelete, or the full selection when it is null. It is also
             // the callback after the security dialog.
-            this.MainActivity.AppService.RemoveAppsFromDesktopView(VisibilityAssister(appUniqueInfoToDelete));
+            this.MainActivity.AppService.RemoveAppsFromDesktopView(GetSelectedOrGivenApps(appUniqueInfoToDelete));
             UpdateRibbonButtonsVisibility();
         }
 
@@ -1257,7 +1257,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             createShortcutButtonVisibility = false;
             findShortcutButtonVisibility = false;
 
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             // Exactly one item is needed. The recycle bin never offers shortcuts.
             if (IsRecycleBinFolder || selectedApps.Count != 1)
             {
@@ -1320,7 +1320,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 if (allowWriteToDirectory)
                 {
                     createButtonVisible = true;
-                    List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+                    List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
                     if (selectedApps.Count == 1)
                     {
                         if (selectedApps[0].AppType == AppType.SystemFolder)
@@ -1346,14 +1346,14 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         public bool IsOriginalLocationButtonVisible(IAppUniqueInfo appUniqueInfo = null)
         {
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             // Only one original location can be shown at a time.
             return selectedApps.Count == 1 && IsRecycleBinFolder;
         }
 
         public bool IsRestoreBackButtonVisible(IAppUniqueInfo appUniqueInfo = null)
         {
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             return selectedApps.Count > 0 && IsRecycleBinFolder;
         }
 
@@ -1365,7 +1365,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         public bool IsDeleteButtonVisible(IAppUniqueInfo appUniqueInfo = null)
         {
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             if (selectedApps.Count == 0)
             {
                 return false;
@@ -1390,7 +1390,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         public bool IsSetAsWallpaperButtonVisible(IAppUniqueInfo appUniqueInfo = null)
         {
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             if (selectedApps.Count != 1)
             {
                 return false;
@@ -1416,7 +1416,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             if (IsRecycleBinFolder) return false;
 
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             if (selectedApps.Count == 0)
             {
                 return false;
@@ -1437,7 +1437,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             if (IsRecycleBinFolder) return false;
 
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             if (selectedApps.Count != 1)
             {
                 return false;
@@ -1463,7 +1463,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // Launcher items cannot be copied. Copy is offered only on storage, cloud and FTP.
             if (IsRecycleBinFolder) return false;
 
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             if(NavigationStep.MediaType == StorageMediaType.Files || NavigationStep.MediaType == StorageMediaType.OneDrive || NavigationStep.MediaType == StorageMediaType.Ftp)
             {
                 return selectedApps.Count > 0;
@@ -1475,7 +1475,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             if (IsRecycleBinFolder) return false;
 
-            List<DesktopApp> selectedApps = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedApps = GetSelectedOrGivenApps(appUniqueInfo);
             if (NavigationStep.MediaType == StorageMediaType.FolderAppControl)
             {
                 // A selection that includes a folder cannot be cut.
@@ -1545,7 +1545,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         /// not in folderApps. Without one, it returns the live selectedFiles list itself, not a
         /// copy.
         /// </summary>
-        private List<DesktopApp> VisibilityAssister(IAppUniqueInfo appUniqueInfo)
+        private List<DesktopApp> GetSelectedOrGivenApps(IAppUniqueInfo appUniqueInfo)
         {
             List<DesktopApp> selectedApps;
             if (appUniqueInfo != null)
@@ -1731,7 +1731,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         public void SaveSelectedItemsToClipboard(ClipboardExpectedAction clipboardExpectedAction, IAppUniqueInfo appUniqueInfo = null)
         {
-            List<DesktopApp> selectedFiles = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedFiles = GetSelectedOrGivenApps(appUniqueInfo);
             this.MainActivity.LauncherClipboardService.SaveToClipboard(selectedFiles, clipboardExpectedAction, NavigationStep.MediaType);
         }
 
@@ -1740,7 +1740,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // Saved for the handler that runs after the user confirms. Null means the whole
             // selection.
             this.appUniqueInfoToDelete = appUniqueInfo;
-            List<DesktopApp> selectedFiles = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedFiles = GetSelectedOrGivenApps(appUniqueInfo);
 
             int description = -1;
             if (NavigationStep.MediaType == StorageMediaType.Files && !IsRecycleBinFolder)
@@ -1758,7 +1758,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         public void DisplayOriginalLocation(IAppUniqueInfo appUniqueInfo = null)
         {
-            List<DesktopApp> selectedFiles = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedFiles = GetSelectedOrGivenApps(appUniqueInfo);
             int description = -1;
             if (selectedFiles != null && selectedFiles.Count > 0)
             {
@@ -1788,7 +1788,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // Saved for RestoreSelectedItemsHandlerAsync, which runs after confirmation.
             appUniqueInfoToRestore = appUniqueInfo;
-            List<DesktopApp> selectedFiles = VisibilityAssister(appUniqueInfo);
+            List<DesktopApp> selectedFiles = GetSelectedOrGivenApps(appUniqueInfo);
             int description = -1;
             description = selectedFiles.Count > 1 ? Resource.String.fileExplorer_restoreItems_question : Resource.String.fileExplorer_restoreItem_question;
             BaseUtilities.ShowDialogForConfirmation(this.MainActivity, RestoreSelectedItemsHandler, null, Resource.String.fileExplorer_restoreItems, description);

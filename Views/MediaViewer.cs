@@ -179,14 +179,14 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         /// </summary>
         public void OnSwipeRight(object sender, EventArgs e)
         {
-            var isRightToLeft = !MainActivity.DeviceConstants.IsRtl;
-            DisplayNextMedia(isRightToLeft, true);
+            var moveToPrevious = !MainActivity.DeviceConstants.IsRtl;
+            DisplayNextMedia(moveToPrevious, true);
         }
 
         public void OnSwipeLeft(object sender, EventArgs e)
         {
-            var isRightToLeft = MainActivity.DeviceConstants.IsRtl;
-            DisplayNextMedia(isRightToLeft, true);
+            var moveToPrevious = MainActivity.DeviceConstants.IsRtl;
+            DisplayNextMedia(moveToPrevious, true);
         }
 
         /// <summary>
@@ -532,7 +532,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // The two checks return true when a move is possible: a previous page exists when the
             // index is above 0, and a next page exists when the index is below Count - 1. For
             // example, with 5 files and index 4, "next" returns early.
-            var isAvailable = previous ? IsPreviousButtonDisabled() : IsNextButtonDisabled();
+            var isAvailable = previous ? CanMoveToPrevious() : CanMoveToNext();
             if (!isAvailable) { return; }
             var newIndex = previous ? CurrentFileIndex - 1 : CurrentFileIndex + 1;
             mediaViewPager.SetCurrentItem(newIndex, smoothScroll);
@@ -579,10 +579,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             ribbon.Visibility = navigationVisiblity;
             // The Disabled flag is the inverse of whether a move is possible, so Previous is
             // greyed out on the first file and Next on the last.
-            ribbon.Disabled = !IsPreviousButtonDisabled();
+            ribbon.Disabled = !CanMoveToPrevious();
             ribbon = ribbonButtonViewDictionary[RibbonButtonId_Next];
             ribbon.Visibility = navigationVisiblity;
-            ribbon.Disabled = !IsNextButtonDisabled();
+            ribbon.Disabled = !CanMoveToNext();
             if (dividersView.Count > 0)
             {
                 dividersView[0].Visibility = navigationVisiblity;
@@ -595,7 +595,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             return mediaViewerInput.FolderFiles.Count <= 1 ? ViewStates.Gone : ViewStates.Visible;
         }
 
-        private bool IsPreviousButtonDisabled()
+        private bool CanMoveToPrevious()
         {
             return CurrentFileIndex > 0;
         }
@@ -675,7 +675,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             return mediaViewerInput.FolderFiles.Count == 0 ? ViewStates.Gone : ViewStates.Visible;
         }
 
-        private bool IsNextButtonDisabled()
+        private bool CanMoveToNext()
         {
             return CurrentFileIndex < mediaViewerInput.FolderFiles.Count - 1;
         }

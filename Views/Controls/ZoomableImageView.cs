@@ -273,7 +273,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
                     canvas.Scale(this.scaleFactor, this.scaleFactor);
                     canvas.Rotate(this.rotationAngle, mediaWidth / 2, mediaHeight / 2);
 
-                    this.DrawToConvas(canvas);
+                    this.DrawToCanvas(canvas);
 
                     canvas.Restore();
                 }
@@ -282,7 +282,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             { }
         }
 
-        private void DrawToConvas(Canvas canvas)
+        private void DrawToCanvas(Canvas canvas)
         {
             if (this.movie != null)
             {
