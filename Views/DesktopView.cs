@@ -546,24 +546,24 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 
         private void LauncherSettings_HideDesktopFoldersLabelSettingChanged(object sender, EventArgs e)
         {
-            bool hideDesktopFoldersLabelActivateState = !this.MainActivity.LauncherSettings.HideDesktopFoldersLabel;
+            bool showDesktopFoldersLabel = !this.MainActivity.LauncherSettings.HideDesktopFoldersLabel;
             foreach (DesktopAppControl app in appViewList)
             {
                 if (FileExplorerService.IsFolder(app.AppType))
                 {
-                    app.UpdateLabelVisibility(hideDesktopFoldersLabelActivateState);
+                    app.UpdateLabelVisibility(showDesktopFoldersLabel);
                 }
             }
         }
 
         private void LauncherSettings_HideDesktopAppsLabelSettingChanged(object sender, EventArgs e)
         {
-            bool hideDesktopAppsLabelActivateState = !this.MainActivity.LauncherSettings.HideDesktopAppsLabel;
+            bool showDesktopAppsLabel = !this.MainActivity.LauncherSettings.HideDesktopAppsLabel;
             foreach (DesktopAppControl app in appViewList)
             {
                 if (!FileExplorerService.IsFolder(app.AppType))
                 {
-                    app.UpdateLabelVisibility(hideDesktopAppsLabelActivateState);
+                    app.UpdateLabelVisibility(showDesktopAppsLabel);
                 }
             }
         }

@@ -73,10 +73,10 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             ftpServerEditableControl.CallbackOnEditComplete = (newServerName) => FtpServerNameChangeCallBack(newServerName);
 
             ftpServerUsername = FindViewById<EditableTextControl>(Resource.Id.ftpUsername)!;
-            ftpServerUsername.CallbackOnEditComplete = (newServerName) => FtpUsernameChangeCallBack(newServerName);
+            ftpServerUsername.CallbackOnEditComplete = (newUsername) => FtpUsernameChangeCallBack(newUsername);
 
             ftpServerPassword = FindViewById<EditableTextControl>(Resource.Id.ftpPassword)!;
-            ftpServerPassword.CallbackOnEditComplete = (newServerName) => FtpPasswordChangeCallBack(newServerName);
+            ftpServerPassword.CallbackOnEditComplete = (newPassword) => FtpPasswordChangeCallBack(newPassword);
 
             signOutFtpAccountButton = FindViewById<IconizedButton>(Resource.Id.signoutFtpAccount)!;
             signOutFtpAccountButton.ConfigureAsyncButtonHandlers(OnSignoutFtpAccountClick);
@@ -168,11 +168,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             return true;
         }
 
-        private bool FtpUsernameChangeCallBack(string newServerName)
+        private bool FtpUsernameChangeCallBack(string newUsername)
         {
             // Only surrounding whitespace is removed; the username's case is kept.
-            newServerName = newServerName.Trim();
-            MainActivity.LauncherAgnosticSettings.UpdateFtpUserNameSetting(newServerName);
+            newUsername = newUsername.Trim();
+            MainActivity.LauncherAgnosticSettings.UpdateFtpUserNameSetting(newUsername);
 
             // On change of any FTP Properties, hide the validation results button
             validationResultIcon.Visibility = ViewStates.Gone;
@@ -180,11 +180,11 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             return true;
         }
 
-        private bool FtpPasswordChangeCallBack(string newServerName)
+        private bool FtpPasswordChangeCallBack(string newPassword)
         {
             // The password is stored exactly as entered, unlike the host and username, which are
             // trimmed.
-            MainActivity.LauncherAgnosticSettings.UpdateFtpPasswordSetting(newServerName);
+            MainActivity.LauncherAgnosticSettings.UpdateFtpPasswordSetting(newPassword);
 
             // On change of any FTP Properties, hide the validation results button
             validationResultIcon.Visibility = ViewStates.Gone;

@@ -900,8 +900,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             try
             {
-                string batteryText = mainActivity.TelephoneService.GetIconTextForCellSignal();
-                cellSignalButton.Text = batteryText;
+                string cellSignalIconText = mainActivity.TelephoneService.GetIconTextForCellSignal();
+                cellSignalButton.Text = cellSignalIconText;
             }
             catch
             {
@@ -930,8 +930,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             try
             {
-                string batteryText = Utilities.GetIconTextForVolumeButton(mainActivity);
-                volumeButton.Text = batteryText;
+                string volumeIconText = Utilities.GetIconTextForVolumeButton(mainActivity);
+                volumeButton.Text = volumeIconText;
             }
             catch
             {

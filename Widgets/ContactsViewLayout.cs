@@ -371,14 +371,14 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
 
             // Legacy Windows 10 mode uses square corners; otherwise the outer window gets
             // WideRadius and the search bar NarrowRadius.
-            var containerRadius = settings.IsLegacyWindows10Mode ? 0 : MainActivityBase.DeviceConstants.NarrowRadius;
-            var childRadius = settings.IsLegacyWindows10Mode ? 0 : MainActivityBase.DeviceConstants.WideRadius;
+            var searchBarRadius = settings.IsLegacyWindows10Mode ? 0 : MainActivityBase.DeviceConstants.NarrowRadius;
+            var windowRadius = settings.IsLegacyWindows10Mode ? 0 : MainActivityBase.DeviceConstants.WideRadius;
 
-            this.SetRoundedViewColorAndRadius(ThemeUtilities.WindowColor, childRadius, ThemeUtilities.OutlineColor1);
+            this.SetRoundedViewColorAndRadius(ThemeUtilities.WindowColor, windowRadius, ThemeUtilities.OutlineColor1);
             // An outline is drawn on the search bar only in light mode or super-dark mode; in
             // plain dark mode it has none.
             Color? childStrokeColor = settings.IsSuperDarkModeActive || !settings.IsDarkMode ? ThemeUtilities.OutlineColor1 : null;
-            contactsSerachViewLayout.SetRoundedViewColorAndRadius(ThemeUtilities.WindowContentColor, containerRadius, childStrokeColor);
+            contactsSerachViewLayout.SetRoundedViewColorAndRadius(ThemeUtilities.WindowContentColor, searchBarRadius, childStrokeColor);
         }
 
         #endregion

@@ -14,12 +14,12 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
     public class LauncherAppWidgetInfo
     {
         [DebuggerBrowsable(state: DebuggerBrowsableState.Never)]
-        MainActivityBase it;
+        MainActivityBase mainActivity;
         public LauncherAppWidgetInfo(MainActivityBase mainActivity, AppWidgetProviderInfo widgetProviderInfo)
         {
-            it = mainActivity;
+            this.mainActivity = mainActivity;
             this.AppWidgetProviderInfo = widgetProviderInfo;
-            this.Label = widgetProviderInfo.LoadLabel(it.PackageManager);
+            this.Label = widgetProviderInfo.LoadLabel(mainActivity.PackageManager);
             this.PackageName = widgetProviderInfo.Provider.PackageName;
             this.Name = widgetProviderInfo.Provider.ShortClassName;
         }
@@ -43,7 +43,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             try
             {
                 // The second argument is the screen density passed to the load call.
-                previewIcon = this.AppWidgetProviderInfo.LoadPreviewImage(it, 0);
+                previewIcon = this.AppWidgetProviderInfo.LoadPreviewImage(mainActivity, 0);
                 if (previewIcon != null && previewIcon.IntrinsicHeight > 10)
                 {
                     return previewIcon;
@@ -57,7 +57,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             Drawable icon = null;
             try
             {
-                icon = this.AppWidgetProviderInfo.LoadIcon(it, 0);
+                icon = this.AppWidgetProviderInfo.LoadIcon(mainActivity, 0);
                 if (icon != null && icon.IntrinsicHeight > 10)
                 {
                     return icon;
@@ -71,10 +71,10 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
             // Then fallback to search package with name PackageName and take its icon From there
             try
             {
-                var appMatchingPackageName = AppServiceBase.FindUniqueItem(it.AppService.GetUnsecuredAppPackages(), new AppUniqueInfo(this.PackageName));
+                var appMatchingPackageName = AppServiceBase.FindUniqueItem(mainActivity.AppService.GetUnsecuredAppPackages(), new AppUniqueInfo(this.PackageName));
                 if (appMatchingPackageName != null)
                 {
-                    return await it.AppService.LoadIcon(appMatchingPackageName);
+                    return await mainActivity.AppService.LoadIcon(appMatchingPackageName);
                 }
             }
             catch
