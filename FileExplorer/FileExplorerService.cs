@@ -379,14 +379,7 @@ namespace Com.TalmeRex.Launcher.WinX.FileExplorer
 
         public async Task<FileCopyResultData> MoveConventionalFileOrFolderToNewFolderAsync(string packageToMove, string newFolderPackageName, ClipboardExpectedAction expectedAction, string recommendedName, bool raiseEvent = true)
         {
-            Task<FileCopyResultData> moveTask = Task.Run(() =>
-            {
-                FileCopyResultData toReturn = MoveConventionalFileOrFolderToNewFolder(packageToMove, newFolderPackageName, expectedAction, recommendedName, raiseEvent);
-                return toReturn;
-            });
-
-            var files = await moveTask;
-            return files;
+            return await Task.Run(() => MoveConventionalFileOrFolderToNewFolder(packageToMove, newFolderPackageName, expectedAction, recommendedName, raiseEvent));
         }
 
         /// <summary>

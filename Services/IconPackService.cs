@@ -511,9 +511,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
                     apps.Add(app);
                 }
 
-                var list = new List<IconPackApp>();
-                list.AddRange(apps.OrderBy(t => t.Label));
-                return list;
+                return apps.OrderBy(t => t.Label).ToList();
             }
         }
 

@@ -533,8 +533,7 @@ namespace Com.TalmeRex.Launcher.WinX.Utility
             int g = Android.Graphics.Color.GetGreenComponent(colorInt);
             int b = Android.Graphics.Color.GetBlueComponent(colorInt);
 
-            Android.Graphics.Color color = BaseUtilities.GetColorFromRGBA(r, g, b, 255, false);
-            return color;
+            return BaseUtilities.GetColorFromRGBA(r, g, b, 255, false);
         }
        
 

@@ -1245,9 +1245,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         /// </summary>
         private bool IsAutoBrightnessModeOn()
         {
-            int brightnessmode = BaseUtilities.GetSystemInt(this.MainActivityBase, "screen_brightness_mode", 1);
-            var autoModeOn = brightnessmode == 1;
-            return autoModeOn;
+            return BaseUtilities.GetSystemInt(this.MainActivityBase, "screen_brightness_mode", 1) == 1;
         }
 
         /// <summary>

@@ -67,8 +67,7 @@ namespace Com.TalmeRex.Launcher.WinX.Widgets
         {
             if (widgetInfo != null && widgetInfo.AppWidgetProviderInfo.Provider != null)
             {
-                var isBindingSuccess = appWidgetManager.BindAppWidgetIdIfAllowed(widgetId, widgetInfo.AppWidgetProviderInfo.Profile, widgetInfo.AppWidgetProviderInfo.Provider, null);
-                return isBindingSuccess;
+                return appWidgetManager.BindAppWidgetIdIfAllowed(widgetId, widgetInfo.AppWidgetProviderInfo.Profile, widgetInfo.AppWidgetProviderInfo.Provider, null);
             }
             return false;
         }

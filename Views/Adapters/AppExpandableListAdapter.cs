@@ -413,8 +413,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Adapters
             // can ask during a data swap.
             if (FilteredApps != null && FilteredApps.Count > groupPosition)
             {
-                var childCount = FilteredApps[groupPosition].Count;
-                return childCount;
+                return FilteredApps[groupPosition].Count;
             }
             return 0;
         }

@@ -376,8 +376,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             }
             else
             {
-                var bitmap = mainActivity.IconPackService.FetchBitmapFromIconPack(iconPackPackageName, appUniqueInfo, launcherActivityInfo);
-              e.Result = bitmap;  
+                e.Result = mainActivity.IconPackService.FetchBitmapFromIconPack(iconPackPackageName, appUniqueInfo, launcherActivityInfo);
             }
             
         }
