@@ -103,7 +103,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
         protected override void InitializeYoutubeVideos()
         {
             // How to use Launcher Video
-            base.WelcomeVideoApps.Add(1, new DesktopApp()
+            base.WelcomeVideoApps.Add(BaseConstants.YoutubeIntroductionVideoId, new DesktopApp()
             {
                 PackageName = "https://youtu.be/DxV63Qr2zio",
                 Label = base.mainActivity.GetString(Resource.String.helpPage_introduction_video),
@@ -111,7 +111,7 @@ namespace Com.TalmeRex.Launcher.WinX.Services
             });
 
             // Premium Video
-            base.WelcomeVideoApps.Add(2, new DesktopApp()
+            base.WelcomeVideoApps.Add(BaseConstants.YoutubePremiumFeaturesVideoId, new DesktopApp()
             {
                 PackageName = "https://youtu.be/46vxcOUP65o",
                 Label = base.mainActivity.GetString(Resource.String.paymentControl_viewPremiumFeatures),

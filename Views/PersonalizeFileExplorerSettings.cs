@@ -219,7 +219,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             gridViewColumnCountChangeControl = FindViewById<CountChangeControl>(Resource.Id.gridViewColumnCountChangeControl)!;
             // Each value the control accepts is persisted immediately through the callback.
-            gridViewColumnCountChangeControl.Initialize(2, 4, 2, LauncherSettings.FileExplorerGridViewColumnCount, (newSize) => GridViewColumnCountChangeCallback(newSize));
+            gridViewColumnCountChangeControl.Initialize(BaseConstants.DefaultGridViewColumnCountMinValue, BaseConstants.DefaultGridViewColumnCountMaxValue, BaseConstants.DefaultGridViewColumnCountValue, LauncherSettings.FileExplorerGridViewColumnCount, (newSize) => GridViewColumnCountChangeCallback(newSize));
         }
 
         /// <summary>

@@ -65,8 +65,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 			Log.Info(TAG, "Inside InitializeView");
 
 			surfaceDuoShowcaseVideo = FindViewById<DemoAppControl>(Resource.Id.surface_duo_showcase_video);
-			// Index 1 must exist in WalkthroughVideoApps, or this throws while the page is built.
-			surfaceDuoShowcaseVideo.Initialize(MainActivity.AppService.WalkthroughVideoApps[1], true);
+			// The key must exist in WalkthroughVideoApps, or this throws while the page is built.
+			surfaceDuoShowcaseVideo.Initialize(MainActivity.AppService.WalkthroughVideoApps[(int)WalkThroughVideoActionEnum.WindowsManager], true);
 
 			enableFrontScreenIndependenceSwitch =
 				FindViewById<IconizedSwitch>(Resource.Id.enable_front_screen_independence_switch);

@@ -61,7 +61,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 			Log.Info(TAG, "Inside InitializeView");
 
             dragAndDropSupportVideo = FindViewById<DemoAppControl>(Resource.Id.drag_and_drop_support_video);
-            dragAndDropSupportVideo.Initialize(MainActivity.AppService.WelcomeVideoApps[4], true);
+            dragAndDropSupportVideo.Initialize(MainActivity.AppService.WelcomeVideoApps[(int)WelcomeVideoActionEnum.DragDrop], true);
 
             gesturesDetails = FindViewById<LinearLayout>(Resource.Id.gestures_details);
             // The gesture choices are hidden while gestures are disabled. This is set before the

@@ -73,8 +73,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             useOneDriveForBackupAndRestoreSwitch.CheckedChange += UseOneDriveForBackupAndRestoreSwitch_CheckedChange;
 
             premiumFeaturesLink = FindViewById<DemoAppControl>(Resource.Id.premiumFeaturesLink);
-            // Index 2 assumes WelcomeVideoApps holds at least three entries; fewer throws here.
-            premiumFeaturesLink.Initialize(MainActivity.AppService.WelcomeVideoApps[2], true);
+            // The key must exist in WelcomeVideoApps, or this throws here.
+            premiumFeaturesLink.Initialize(MainActivity.AppService.WelcomeVideoApps[BaseConstants.YoutubePremiumFeaturesVideoId], true);
 
             showSubscriptionButtonOnStartPanelSwitch = FindViewById<IconizedSwitch>(Resource.Id.showSubscriptionButtonOnStartPanelSwitch);
             // Checked means shown, stored as HideSubscriptionButtonOnStartPanel = false.

@@ -188,7 +188,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // StartLauncher is false for this control.
             var iconSettingData = new IconChangeSettingData()
             {
-                Id = 4,
+                Id = BaseConstants.UserProfileIconSettingsId,
                 HeaderTextResource = Resource.String.header_userProfileIcon,
                 DefaultIconResource = Resource.Drawable.ic_action_profile,
                 CurrentImage = MainActivity.LauncherAgnosticSettings.UserProfileIcon,

@@ -272,7 +272,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
             // Initialize Icons
             iconChangeSettingDataList = new List<IconChangeSettingData> {
             new () {
-                    Id=1,
+                    Id=BaseConstants.WindowsStartButtonIconSettingsId,
                     HeaderTextResource=Resource.String.settingsPageIconSettingLauncherIconTitle,
                     DefaultIconResource=Resource.Drawable.winstartbutton,
                     CurrentImage= LauncherSettings.WindowsStartButtonIcon,
@@ -280,7 +280,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     StartLauncher=false
                 },
             new () {
-                    Id=2,
+                    Id=BaseConstants.FolderFullIconSettingsId,
                     HeaderTextResource=Resource.String.settingsPageIconSettingNormalFolderIconTitle,
                     DefaultIconResource=Resource.Drawable.folderfullicon,
                     CurrentImage= LauncherSettings.FolderFullIcon,
@@ -288,7 +288,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     StartLauncher=true
                 },
             new () {
-                    Id=3,
+                    Id=BaseConstants.LockedFolderFullIconSettingsId,
                     HeaderTextResource=Resource.String.settingsPageIconSettingLockedFolderIconTitle,
                     DefaultIconResource=Resource.Drawable.userlockedfolderfullicon,
                     CurrentImage= LauncherSettings.LockedFolderFullIcon,
@@ -332,13 +332,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 // These ids match the Id values given in the icon data list. They are separate
                 // from the color ids because icons and colors use different callbacks, so the
                 // overlapping numbers never meet.
-                case 1:
+                case BaseConstants.WindowsStartButtonIconSettingsId:
                     LauncherSettings.SetWindowsStartButtonIcon(selectedBitmap);
                     break;
-                case 2:
+                case BaseConstants.FolderFullIconSettingsId:
                     LauncherSettings.SetFolderFullIcon(selectedBitmap);
                     break;
-                case 3:
+                case BaseConstants.LockedFolderFullIconSettingsId:
                     LauncherSettings.SetLockedFolderFullIcon(selectedBitmap);
                     break;
             }
