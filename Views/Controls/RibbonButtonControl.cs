@@ -239,21 +239,20 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
 
         protected override void OnDetachedFromWindow()
         {
-            try
-            {
-                var activity = MainActivityBase.MainActivityInstance;
-                if (activity != null && activity.LauncherSettings != null)
-                {
-                    activity.LauncherSettings.ThemeColorChanged -= WinXSettingsChanged;
-                    activity.LauncherSettings.LauncherStyleChanged -= WinXSettingsChanged;
-                }
-            }
-            catch (Exception ex)
-            {
-                Log.Error(TAG, $"OnDetachedFromWindow. Exception: {ex}");
-                //Continue.
-            }
+            UnsubscribeFromSettingsChanges();
             base.OnDetachedFromWindow();
+        }
+
+        private void UnsubscribeFromSettingsChanges()
+        {
+            var activity = MainActivityBase.MainActivityInstance;
+            // The activity or its settings may already be gone at teardown, so the unsubscribe
+            // is skipped then.
+            if (activity != null && activity.LauncherSettings != null)
+            {
+                activity.LauncherSettings.ThemeColorChanged -= WinXSettingsChanged;
+                activity.LauncherSettings.LauncherStyleChanged -= WinXSettingsChanged;
+            }
         }
 
         protected override void Dispose(bool disposing)
@@ -267,14 +266,7 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             {
                 Log.Debug(TAG, "Disposing");
                 // Dispose managed resources.
-                var activity = MainActivityBase.MainActivityInstance;
-                // The activity or its settings may already be gone at teardown, so the unsubscribe
-                // is skipped then.
-                if (activity != null && activity.LauncherSettings != null)
-                {
-                    activity.LauncherSettings.ThemeColorChanged -= WinXSettingsChanged;
-                    activity.LauncherSettings.LauncherStyleChanged -= WinXSettingsChanged;
-                }
+                UnsubscribeFromSettingsChanges();
 
                 CustomFontTextView?.Dispose();
 
