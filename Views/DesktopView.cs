@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android.Appwidget;
 using Android.Content;
@@ -491,7 +492,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                     {
                         // The app is not installed anymore. Likely uninstalled.
                         // Remove the desktop control from local storage and update the view.
-                        IEnumerable<DesktopAppControl> appUniqueInfoListToClean = appViewList.Where(t => t.PackageName.Contains(packageName)).ToList();
+                        // The package counts only as a whole name (as in "pkg:10", "pkg||||id" or a shortcut's intent), not inside a longer one.
+                        IEnumerable<DesktopAppControl> appUniqueInfoListToClean = appViewList.Where(t => Regex.IsMatch(t.PackageName, $@"(?<![\w.]){Regex.Escape(packageName)}(?![\w.])")).ToList();
                         int count = appUniqueInfoListToClean.Count();
                         if (count > 0) // at least main desktop app, including uninstalled shortcuts, and likely some held within a folder.
                         {

@@ -86,17 +86,20 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
         public void InstallAndUninstallRefreshTheAppListsAndRemoveTheUninstalledAppsIcons()
         {
             string device = NewDevice();
+            File.WriteAllText(Path.Combine(device, "apps.json"), Apps.TrimEnd(']') + ",{\"package\":\"com.example.cam\",\"activity\":\"com.example.cam.Main\",\"label\":\"Cam\"}]");
             HostSession.Run(device, "tap cancel_button");
             EditPrefs(device, prefs => prefs["desktopApps"].AsArray().Add(
                 "{\"x\":2,\"y\":1,\"desktopId\":0,\"packageName\":\"com.example.camera\",\"label\":\"Camera\",\"type\":0,\"name\":\"com.example.camera.Main\"}"));
 
-            var output = HostSession.Run(device, "dump", "install com.example.notes \"Notes\"", "uninstall com.example.camera",
-                "wait 3500", "dump", "tap WindowsFontIconButton", "dump");
+            // An app whose package is the start of Camera's leaves Camera's icon in place.
+            var output = HostSession.Run(device, "dump", "uninstall com.example.cam", "wait 3500", "dump", "install com.example.notes \"Notes\"",
+                "uninstall com.example.camera", "wait 3500", "dump", "tap WindowsFontIconButton", "dump");
             Assert.Contains("\"Camera\"", output[1]);
-            Assert.DoesNotContain("\"Camera\"", output[5]);
-            Assert.Contains("\"Notes\"", output[7]);
-            Assert.Contains("\"Mail\"", output[7]);
-            Assert.DoesNotContain("\"Camera\"", output[7]);
+            Assert.Contains("\"Camera\"", output[4]);
+            Assert.DoesNotContain("\"Camera\"", output[8]);
+            Assert.Contains("\"Notes\"", output[10]);
+            Assert.Contains("\"Mail\"", output[10]);
+            Assert.DoesNotContain("\"Camera\"", output[10]);
             Assert.DoesNotContain("com.example.camera", Prefs(device)["desktopApps"].ToJsonString());
         }
 
