@@ -116,13 +116,16 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         {
             // Keeps the current instance so the second SetLocation below is not skipped by the
             // reference check; passing through a Custom clone first forces the layout to be
-            // recomputed with the new desktop width and hinge width.
+            // recomputed with the new desktop width and hinge width. The location that compress
+            // and restore return to is put back afterwards, as both calls replace it.
             var oldLocation = CurrentLocation;
+            var restoreLocation = OldLocation;
             hingeWidth = this.MainActivity.LauncherSettings.HingeWidth;
             desktopWidth = this.desktopView.GetRealDesktopWidth(this.useDesktopAffinity);
             var updatedlocation = this.CurrentLocation.CloneAndUpdate(WindowLocation.FreeFlow);
             this.SetLocation(updatedlocation);
             this.SetLocation(oldLocation);
+            this.OldLocation = restoreLocation;
         }
 
         /// <summary>

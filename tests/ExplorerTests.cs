@@ -61,6 +61,11 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             output = HostSession.Run(device, "tap \"This PC\"", "tap expand_compress_button", "tap close_button", "dump");
             Assert.Contains("\"FolderView\":{\"windowLocation\":5,", Settings(device));
             Assert.DoesNotContain("WindowPegControl", output[4]);
+
+            // A re-layout of the windows (the taskbar turned vertical by a gesture) keeps where a maximised window restores to.
+            HostSession.Run(device, "key ctrl+P", "tap \"Gestures\"", "tap \"Enable gestures\"", "tap close_button", "tap \"This PC\"",
+                "tap minimize_button", "swipe down left", "wait 1000", "tap windowPegIcon", "tap expand_compress_button");
+            Assert.Contains("\"FolderView\":{\"windowLocation\":12,", Settings(device));
         }
 
         [Fact]
