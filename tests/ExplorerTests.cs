@@ -163,6 +163,13 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
             Assert.Contains("MediaViewNotSupportedPage", output[13]);
             Assert.False(File.Exists(Path.Combine(docs, "c.pdf")));
 
+            // Saved after its folder went to the bin, the text cannot be written, and the viewer says so.
+            Directory.CreateDirectory(Path.Combine(docs, "Sub"));
+            File.WriteAllText(Path.Combine(docs, "Sub", "d.txt"), "draft");
+            output = HostSession.Run(device, "tap \"This PC\"", "tap \"Documents\"", "tap \"Sub\"", "tap \"d.txt\"", "type mediaviewer_notepad_view changed",
+                "tap \"Documents\"", "longtap \"Sub\"", "menu \"Delete\"", "tap ok_button", "tap close_button", "tap ok_button");
+            Assert.Contains("toast: The operation failed.", output[11]);
+
             // Play, pause (the position stays), seek, and with "Play all" the end of one track plays the next. Whether opening
             // a track starts it is a race of the page's two prepares; leaving the page pauses it and coming back plays it.
             output = HostSession.Run(device,

@@ -251,7 +251,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views.Controls
             }
             catch
             {
-
+                // The file could not be written (its folder is gone, say): the edits stay unsaved.
+                BaseUtilities.ShowToast(this.mainActivity, Resource.String.media_viewer_operation_failed, ToastLength.Long);
             }
         }
 
