@@ -163,12 +163,12 @@ public class ExpandableControl :
             Expanded = null;
             SetOnClickListener(null);
             FocusChange -= Utility.BaseUtilities.OnFocusChange;
-        }
 
-        // Runs on finalizer paths as well as Dispose(true), since it sits outside the disposing
-        // check.
-        TextView?.Dispose();
-        IconView?.Dispose();
+            // Only on Dispose(true): both are looked up through FindViewById, which a finalizer
+            // must not call.
+            TextView?.Dispose();
+            IconView?.Dispose();
+        }
 
         base.Dispose(disposing);
     }
