@@ -173,13 +173,12 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 				launchAppsInMultiScreenSwitch.CheckedChange += LaunchAppsInMultiScreenSwitch_CheckedChange;
 				launchAppsInMultiTaskSwitch.CheckedChange += LaunchAppsInMultiTaskSwitch_CheckedChange;
 				splitDesktopViewSwitch.CheckedChange += SplitDesktopViewSwitch_CheckedChange;
+				useDesktopAffinityForNativeWindowsSwitch.CheckedChange += UseDesktopAffinityForNativeWindowsSwitch_CheckedChange;
 
-				// The fold event and the affinity switch handler are attached only when a folding
-				// service exists. Without one, changing the affinity switch saves nothing.
+				// The fold event is attached only when a folding service exists.
 				if (MainActivity.FoldingDeviceService != null)
 				{
 					MainActivity.FoldingDeviceService.FoldAngleChanged += FoldingDeviceService_FoldAngleChanged;
-					useDesktopAffinityForNativeWindowsSwitch.CheckedChange += UseDesktopAffinityForNativeWindowsSwitch_CheckedChange;
 				}
 			}
 			else
@@ -188,13 +187,13 @@ namespace Com.TalmeRex.Launcher.WinX.Views
 				launchAppsInMultiScreenSwitch.CheckedChange -= LaunchAppsInMultiScreenSwitch_CheckedChange;
 				launchAppsInMultiTaskSwitch.CheckedChange -= LaunchAppsInMultiTaskSwitch_CheckedChange;
 				splitDesktopViewSwitch.CheckedChange -= SplitDesktopViewSwitch_CheckedChange;
+				useDesktopAffinityForNativeWindowsSwitch.CheckedChange -= UseDesktopAffinityForNativeWindowsSwitch_CheckedChange;
 
 				// Must mirror the register branch exactly, so every handler that was added is
 				// removed and nothing else.
 				if (MainActivity.FoldingDeviceService != null)
 				{
 					MainActivity.FoldingDeviceService.FoldAngleChanged -= FoldingDeviceService_FoldAngleChanged;
-					useDesktopAffinityForNativeWindowsSwitch.CheckedChange -= UseDesktopAffinityForNativeWindowsSwitch_CheckedChange;
 				}
 			}
 		}
