@@ -135,8 +135,8 @@ namespace Com.TalmeRex.Launcher.WinX.Views
                 var calendarAgendaViewSize = this.MainActivity.LauncherSettings.CalendarAgendaViewSize;
                 this.agendaViewSizeTextView.Text = string.Format(this.Context.GetString(Resource.String.personalize_calendar_agendaView_sizeFormat), calendarAgendaViewSize);
                 // Each size button stays enabled while the size equals the default, even if the
-                // default lies outside the min and max, because the next press moves it to the
-                // minimum instead of stepping past a bound.
+                // default lies outside the min and max, because the next press moves it to a
+                // bound (decrease to the minimum, increase to the maximum) instead of stepping.
                 this.agendaViewDecreaseSizeButton.Enabled = calendarAgendaViewSize == this.MainActivity.DeviceConstants.DefaultCalendarAgendaViewSize || calendarAgendaViewSize > this.MainActivity.DeviceConstants.CalendarAgendaViewMinSize;
                 this.agendaViewIncreaseSizeButton.Enabled = calendarAgendaViewSize == this.MainActivity.DeviceConstants.DefaultCalendarAgendaViewSize || calendarAgendaViewSize < this.MainActivity.DeviceConstants.CalendarAgendaViewMaxSize;
                 // Reset is enabled only when the size differs from the default, since resetting
@@ -159,10 +159,9 @@ namespace Com.TalmeRex.Launcher.WinX.Views
         private void AgendaViewIncreaseSizeButton_Click(object sender, EventArgs e)
         {
             var calendarAgendaViewSize = this.MainActivity.LauncherSettings.CalendarAgendaViewSize;
-            // As with decrease, leaving the default jumps to the minimum size first; only after
-            // that does each press add one increment, so the first increase from the default can
-            // make the agenda smaller.
-            calendarAgendaViewSize = calendarAgendaViewSize == this.MainActivity.DeviceConstants.DefaultCalendarAgendaViewSize ? this.MainActivity.DeviceConstants.CalendarAgendaViewMinSize : calendarAgendaViewSize + this.MainActivity.DeviceConstants.CalendarAgendaViewSizeIncrement;
+            // Leaving the default jumps to the maximum size, so the first press never makes the
+            // agenda smaller; from a set size each press adds one increment.
+            calendarAgendaViewSize = calendarAgendaViewSize == this.MainActivity.DeviceConstants.DefaultCalendarAgendaViewSize ? this.MainActivity.DeviceConstants.CalendarAgendaViewMaxSize : calendarAgendaViewSize + this.MainActivity.DeviceConstants.CalendarAgendaViewSizeIncrement;
             this.MainActivity.LauncherSettings.SetCalendarAgendaViewSize(calendarAgendaViewSize);
             UpdateAgendaViewSizeButtonsVisibility();
         }

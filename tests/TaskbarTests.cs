@@ -262,6 +262,10 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
                     dump = InProcessLauncher.Run(null, "dump")[1];
                 Assert.Single(System.Text.RegularExpressions.Regex.Matches(dump, "\"Dentist / Work\""));
                 Assert.DoesNotContain("Gym", dump);
+
+                // With events shown as an agenda, its first size step up from the default makes it larger, not the smallest.
+                dump = InProcessLauncher.Run(null, "tap cancel_button", "key ctrl+P", "tap \"Pages\"", "tap \"Show agenda view\"", "tap agendaViewIncreaseSizeButton", "dump")[6];
+                Assert.Contains("#agendaViewSizeTextView \"Agenda size: 750\"", dump);
             }
             finally
             {
