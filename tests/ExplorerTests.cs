@@ -64,7 +64,7 @@ namespace Com.TalmeRex.Launcher.WinX.Tests
 
             // A re-layout of the windows (the taskbar turned vertical by a gesture) keeps where a maximised window restores to.
             HostSession.Run(device, "key ctrl+P", "tap \"Gestures\"", "tap \"Enable gestures\"", "tap close_button", "tap \"This PC\"",
-                "tap minimize_button", "swipe down left", "wait 1000", "tap windowPegIcon", "tap expand_compress_button");
+                "tap minimize_button", "swipe down left", "tap windowPegIcon", "tap expand_compress_button");
             Assert.Contains("\"FolderView\":{\"windowLocation\":12,", Settings(device));
         }
 
